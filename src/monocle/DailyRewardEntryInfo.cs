@@ -1,0 +1,14 @@
+using System;
+
+namespace jalvabex.prirovex.monocle
+{
+    [Serializable]
+    public class DailyRewardEntryInfo
+    {
+        /// <summary>
+        /// This is private, so the class exposes no rewards.
+        /// </summary>
+        private LootTableInfo[] rewardsList;
+       
+    }
+}

@@ -1,0 +1,9 @@
+using strange.extensions.signal.impl;
+
+namespace jalvabex.prirovex.monocle
+{
+    /// <summary>
+    /// Typed signal; the payload type is set at binding.
+    /// </summary>
+    public class GetQuestsViewModeSignalSignal<T> : global::strange.extensions.signal.impl.Signal<T> { };
+}

@@ -1,0 +1,7 @@
+namespace jalvabex.prirovex.monocle
+{
+	public interface IFtueSequenceType
+	{
+		bool UsesFtuePopupView();
+	}
+}

@@ -1,0 +1,59 @@
+using System;
+using Monocle;
+using strange.extensions.mediation.impl;
+using strange.extensions.signal.impl;
+using UnityEngine;
+using UnityEngine.UI;
+using com.ootii.Geometry;
+using strange.extensions.command.impl;
+using jalvabex.prirovex.sharedcomponents.core;
+using Monocle.Logging;
+
+namespace jalvabex.prirovex.monocle
+{
+	public class IE_ExportIslandJsonParams
+	{
+		public Action callback;
+	}
+
+	/// <summary>
+	/// Only invokes the caller's callback; the injected service and the two path properties are not
+	/// read in Execute.
+	/// </summary>
+	public class IE_ExportIslandJsonCommand : Command
+	{
+		[Inject]
+		public IslandPvPRulesService islandPvPRulesService { get; set; }
+
+		[Inject]
+		public IE_ExportIslandJsonParams parameters { get; set; }
+
+		string islandRulesDefinitionsFile
+		{
+			get
+			{
+				// Resolves two levels above the Assets folder, so the path depends on where the
+				// project sits on disk.
+				return Application.dataPath + "/../../GameData/IslandPvPRules.json";
+			}
+		}
+
+		string islandReportFolder
+		{
+			get
+			{
+				return Application.dataPath + "/../../Tools/IslandReports/";
+			}
+		}
+
+		public override void Execute()
+		{
+			// Throws if parameters or its callback is null.
+			parameters.callback();
+		}
+	}
+
+	public class IE_ExportIslandJsonSignal<T> : Signal<T>
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace jalvabex.prirovex.monocle
+{
+	using strange.extensions.signal.impl;
+
+	/// <summary>
+	/// Bound to RevokeGuildInviteCommand with RevokeGuildInviteParams.
+	/// </summary>
+	public class RevokeGuildInviteSignal<T> : Signal<T> {}
+}

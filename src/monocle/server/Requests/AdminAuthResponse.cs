@@ -1,0 +1,11 @@
+using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.sharedcomponents.protocol;
+
+namespace jalvabex.prirovex.monocle.server.Requests {
+	/// <summary>
+	/// Adds the admin name to the normal session and player IDs.
+	/// </summary>
+	public class AdminAuthResponse : AuthResponse {
+		public string adminUserName { get; set; }
+	}
+}

@@ -1,0 +1,14 @@
+using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.sharedcomponents.protocol;
+
+namespace jalvabex.prirovex.monocle.server.Requests {
+	/// <summary>
+	/// Discards a single <see cref="InboxItemInfo"/>
+	/// </summary>
+	public class DiscardInboxItemRequest {
+		/// <summary>
+		/// Only one item per request, unlike ClaimInboxItemsRequest.
+		/// </summary>
+		public string inboxItemID { get; set; }
+	}
+}

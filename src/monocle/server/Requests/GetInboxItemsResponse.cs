@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.sharedcomponents.protocol;
+
+namespace jalvabex.prirovex.monocle.server.Requests {
+	public class GetInboxItemsResponse : BaseResponse {
+		/// <summary>
+		/// May be null for an empty inbox.
+		/// </summary>
+		public List<InboxItemInfo> inboxItems { get; set; }
+	}
+}

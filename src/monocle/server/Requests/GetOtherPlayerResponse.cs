@@ -1,0 +1,14 @@
+using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.sharedcomponents.protocol;
+
+namespace jalvabex.prirovex.monocle.server.Requests {
+	/// <summary>
+	/// Encapsulates a response designed to show the client a limited set of information about another player.
+	/// </summary>
+	public class GetOtherPlayerResponse : BaseResponse {
+		/// <summary>
+		/// A limited view, so fields beyond the public ones may be null.
+		/// </summary>
+		public PlayerInfo playerInfo { get; set; }
+	}
+}
