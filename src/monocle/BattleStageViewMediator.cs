@@ -2,20 +2,11 @@ using UnityEngine;
 using strange.extensions.mediation.impl;
 using strange.extensions.signal.impl;
 using jalvabex.prirovex.monocle.server;
-using jalvabex.prirovex.monocle.server.Services;
 using jalvabex.prirovex.monocle.server.Requests;
-using jalvabex.prirovex.comm;
 using System;
-using jalvabex.prirovex.sharedcomponents.ui;
-using jalvabex.prirovex.sharedcomponents.facebook4unity;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.monocle.combat;
-using jalvabex.prirovex.monocle.data;
-using jalvabex.prirovex.sharedcomponents.objectpool;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.login.Core;
-using jalvabex.prirovex.sharedcomponents.routines;
-using jalvabex.prirovex.kongapis.hubmediation;
 using Vectrosity;
 
 namespace jalvabex.prirovex.monocle

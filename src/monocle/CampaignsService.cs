@@ -1,15 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using jalvabex.prirovex.monocle.purchaser;
-using jalvabex.prirovex.shared;
-using Stores;
 using UnityEngine;
 using UnityEngine.Networking;
 using System;
-using jalvabex.prirovex.sharedcomponents.screens;
-using jalvabex.prirovex.noticesservice;
-using jalvabex.prirovex.inventory;
 using LitJson;
 
 namespace jalvabex.prirovex.monocle

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;
 using System.Collections.Generic;
-using jalvabex.prirovex.sharedcomponents.scenemanager;
-using jalvabex.prirovex.sharedcomponents.commands.impl;
 using strange.extensions.context.api;
 using jalvabex.prirovex.sharedcomponents.core;
 using UnityEngine.Events;

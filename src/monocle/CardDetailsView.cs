@@ -8,16 +8,7 @@ namespace jalvabex.prirovex.monocle
 	using UnityEngine.UI;
 	using jalvabex.prirovex.sharedcomponents.core;
 	using TMPro;
-	using jalvabex.prirovex.sharedcomponents.modelpicker;
-	using PooledGameObjects;
-	using jalvabex.prirovex.sharedcomponents.network;
-	using jalvabex.prirovex.sharedcomponents.assetbundles;
-	using jalvabex.prirovex.sharedcomponents.statusicons;
-	using jalvabex.prirovex.sharedcomponents.delayedgameplay;
-	using Animation.Anims;
-	using jalvabex.prirovex.sharedcomponents.daycyclems;
 	using jalvabex.prirovex.sharedcomponents.audiomanager;
-	using Spine.Unity;
 	using strange.extensions.injector.api;
 
 	/// <summary>

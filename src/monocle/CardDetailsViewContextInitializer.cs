@@ -12,7 +12,6 @@ using strange.extensions.injector.api;
 using strange.extensions.implicitBind.impl;
 using strange.extensions.mediation.api;
 using strange.extensions.mediation.impl;
-using strange.extensions.mediation.context.impl;
 
 namespace jalvabex.prirovex.monocle
 	{

@@ -24,7 +24,6 @@ namespace jalvabex.prirovex.monocle
 	using strange.framework.impl;
 	using jalvabex.prirovex.sharedcomponents.core;
 	using TMPro;
-	using jalvabex.prirovex.sharedcomponents.daycyclems;
 	using jalvabex.prirovex.sharedcomponents.audiomanager;
 
 	/// <summary>

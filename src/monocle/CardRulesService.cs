@@ -5,11 +5,9 @@ namespace jalvabex.prirovex.monocle {
 	using System.Collections.ObjectModel;
 	using UnityEngine;
 	using LitJson;
-	using MiniJSON;
 
 	using Inject;
 
-	using tDataUnity = prirovex.data.dataunity;
 	using combat = jalvabex.prirovex.monocle.combat;
 
 	/// <summary>

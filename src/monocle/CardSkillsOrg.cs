@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.supernova.components;
-using jalvabex.prirovex.sharedcomponents.scenemanager;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using AssetBundles;

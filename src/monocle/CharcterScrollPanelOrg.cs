@@ -7,7 +7,6 @@ namespace jalvabex.prirovex.monocle
 	using strange.extensions.injector.api;
 	using jalvabex.prirovex.sharedcomponents.audiomanager;
 	using jalvabex.prirovex.sharedcomponents.core;
-	using jalvabex.prirovex.sharedcomponents.utils;
 	using UnityEngine.UI;
 
 	/// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.net.defs;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 
 namespace jalvabex.prirovex.monocle

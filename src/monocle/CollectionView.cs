@@ -1,8 +1,5 @@
 using jalvabex.prirovex.sharedcomponents.audiomanager;
-using jalvabex.prirovex.sharedcomponents.bnetelemetry;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.ftue;
-using jalvabex.prirovex.sharedcomponents.uicomponents;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ namespace jalvabex.prirovex.monocle {
 	using System;
 	using UnityEngine;
 	using LitJson;
-	using MiniJSON;
 
 	[Serializable]
 	public class DailyRewardsRulesService {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.monocle.server.Requests;
-using jalvabex.prirovex.data;
 using TMPro;
 
 namespace jalvabex.prirovex.monocle

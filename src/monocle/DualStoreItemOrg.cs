@@ -1,6 +1,4 @@
-using jalvabex.prirovex.sharedcomponents.cardservice;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.services;
 using UnityEngine;
 using UnityEngine.UI;
 using jalvabex.prirovex.sharedcomponents.audiomanager;

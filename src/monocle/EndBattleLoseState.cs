@@ -3,7 +3,6 @@ using UnityEngine;
 using jalvabex.prirovex.monocle.server.Requests;
 
 using jalvabex.prirovex.sharedcomponents.audiomanager;
-using jalvabex.prirovex.sharedcomponents.moai;
 using jalvabex.prirovex.sharedcomponents.core;
 using Vectrosity;
 

@@ -1,14 +1,11 @@
 using UnityEngine;
 
 using jalvabex.prirovex.monocle.server;
-using jalvabex.prirovex.monocle.server.data;
 using jalvabex.prirovex.monocle.server.Requests;
 
 using strange.extensions.signal.impl;
 
 using jalvabex.prirovex.sharedcomponents.audiomanager;
-using jalvabex.prirovex.sharedcomponents.moai;
-using jalvabex.prirovex.sharedcomponents.ui;
 using jalvabex.prirovex.sharedcomponents.core;
 using System;
 using Vectrosity;

@@ -3,16 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using jalvabex.prirovex.monocle;
-using jalvabex.prirovex.monocle.events.view;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
-using DarkTonic.MasterAudio;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.Video;
 using System.Linq;
 
 namespace  jalvabex.prirovex.monocle

@@ -3,10 +3,8 @@ using jalvabex.prirovex.sharedcomponents.core;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using jalvabex.prirovex.sharedcomponents.logger;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 
-using Logger = jalvabex.prirovex.sharedcomponents.logger.Logger;
 
 namespace jalvabex.prirovex.monocle {
 	/// <summary>

@@ -1,7 +1,4 @@
-using jalvabex.prirovex.sharedcomponents.analytics;
-using jalvabex.prirovex.sharedcomponents.bases.views;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.ui;
 using strange.extensions.mediation.impl;
 using UnityEngine;
 

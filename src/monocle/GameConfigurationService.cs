@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
-using UnityEngine.Assertions;
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.sharedcomponents;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.monocle.server.Requests;
 using strange.extensions.context.api;
-using jalvabex.prirovex.luaintegration;
 using jalvabex.prirovex.monocle;
 
 namespace jalvabex.prirovex.monocle

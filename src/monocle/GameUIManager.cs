@@ -1,7 +1,5 @@
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.ui;
 using jalvabex.prirovex.monocle.server.Requests;
-using P31RestKit;
 using strange.extensions.signal.impl;
 using strange.extensions.mediation.impl;
 namespace jalvabex.prirovex.monocle

@@ -3,7 +3,6 @@ using strange.extensions.mediation.impl;
 using strange.extensions.signal.impl;
 using strange.extensions.injector.impl;
 using jalvabex.prirovex.sharedcomponents.core;
-using Stores;
 
 namespace jalvabex.prirovex.monocle
 {

@@ -1,5 +1,4 @@
 using jalvabex.prirovex.sharedcomponents.audiomanager;
-using jalvabex.prirovex.sharedcomponents.services;
 using UnityEngine;
 using UnityEngine.UI;
 using jalvabex.prirovex.sharedcomponents.core;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using jalvabex.prirovex.common;
 using jalvabex.prirovex.sharedcomponents.core;
 using UnityEngine.UI;
 using TMPro;
@@ -9,7 +8,6 @@ using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.monocle.server.Requests;
 using strange.extensions.mediation.impl;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
-using jalvabex.prirovex.sharedComponents.core;
 
 namespace jalvabex.prirovex.monocle
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using jalvabex.prirovex.monocle.server;
-using jalvabex.prirovex.monocle.popups;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using jalvabex.prirovex.monocle.server.Requests;

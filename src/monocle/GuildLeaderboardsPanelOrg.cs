@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using jalvabex.prirovex.monocle.popups;
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using jalvabex.prirovex.sharedcomponents.core;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using System;
-using monoGoose.signal;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.monocle.server.Requests;
 

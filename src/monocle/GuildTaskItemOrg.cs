@@ -1,4 +1,3 @@
-using monoGoose.signal;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using P31.ThemedObjects;
 using UnityEngine;
 using UnityEngine.UI;
 using strange.framework.api;
@@ -25,13 +24,9 @@ using strange.extensions.reflector.impl;
 using strange.extensions.sequencer.api;
 using strange.extensions.sequencer.impl;
 using strange.extensions.signal.impl;
-using jalvabex.prirovex.monocle.server.ServerCommands.Commands;
 using jalvabex.prirovex.monocle.server.Requests;
-using jalvabex.prirovex.sharedcomponents.facebook;
-using jalvabex.prirovex.sharedcomponents.analytics;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
-using jalvabex.prirovex.sharedcomponents.store;
 using jalvabex.prirovex.sharedcomponents.core;
 
 namespace jalvabex.prirovex.monocle

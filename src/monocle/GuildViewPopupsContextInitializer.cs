@@ -1,4 +1,3 @@
-using P31.ThemedObjects;
 using UnityEngine;
 using UnityEngine.UI;
 using strange.framework.api;

@@ -1,7 +1,5 @@
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.services;
-using jalvabex.prirovex.sharedcomponents.util;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

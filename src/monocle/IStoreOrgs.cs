@@ -1,7 +1,5 @@
 using UnityEngine;
 using jalvabex.prirovex.sharedcomponents.core;
-using Spin;
-using jalvabex.prirovex.monoclient.core;
 
 namespace jalvabex.prirovex.monocle
 {

@@ -6,7 +6,6 @@ using jalvabex.prirovex.monocle.extensions;
 using jalvabex.prirovex.monocle.popcorn;
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.monocle.server.Requests;
-using jalvabex.prirovex.monocle.timing;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.sharedcomponents.core;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MiniJSON;
 
 using strange.extensions.command.impl;
 using jalvabex.prirovex.monocle.combat;
@@ -9,7 +8,6 @@ using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
-using jalvabex.prirovex.sharedcomponents.analytics.events;
 
 namespace jalvabex.prirovex.monocle
 {

@@ -1,10 +1,6 @@
 using jalvabex.prirovex.sharedcomponents.core;
 using UnityEngine;
 using UnityEngine.UI;
-using jalvabex.prirovex.sharedcomponents.services;
-using jalvabex.prirovex.sharedcomponents.cardservice;
-using jalvabex.prirovex.sharedcomponents.util;
-using jalvabex.prirovex.sharedcomponents.display;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using UnityEngine.Purchasing;
 

@@ -1,7 +1,5 @@
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.services;
-using jalvabex.prirovex.sharedcomponents.userservice;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;

@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using jalvabex.prirovex.sharedcomponents.services;
-using jalvabex.prirovex.sharedcomponents.cardservice;
-using jalvabex.prirovex.sharedcomponents.util;
-using jalvabex.prirovex.sharedcomponents.display;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using UnityEngine.Purchasing;
 

@@ -1,13 +1,11 @@
 using System;
 using UnityEngine;
-using MiniJSON;
 
 using strange.extensions.command.impl;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
-using jalvabex.prirovex.sharedcomponents.analytics.events;
 
 namespace jalvabex.prirovex.monocle
 {

@@ -1,11 +1,8 @@
 using strange.extensions.mediation.impl;
 using UnityEngine;
-using Utility.AssetBundles;
 
 using jalvabex.prirovex.monocle.combat;
 using Vectrosity;
-using Telravia.Net;
-using jalvabex.prirovex.monocle.gamestate;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 
 namespace jalvabex.prirovex.monocle {

@@ -1,13 +1,10 @@
 using System;
-using Monocle;
 using strange.extensions.mediation.impl;
 using strange.extensions.signal.impl;
 using UnityEngine;
 using UnityEngine.UI;
-using com.ootii.Geometry;
 using strange.extensions.command.impl;
 using jalvabex.prirovex.sharedcomponents.core;
-using Monocle.Logging;
 
 namespace jalvabex.prirovex.monocle
 {

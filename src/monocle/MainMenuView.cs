@@ -5,7 +5,6 @@ using jalvabex.prirovex.monocle.core;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.monocle.combat;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using System;
 using TMPro;

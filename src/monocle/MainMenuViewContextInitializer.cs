@@ -1,5 +1,4 @@
 using jalvabex.prirovex.monocle;
-using jalvabex.prirovex.sharedcomponents.api;
 using jalvabex.prirovex.sharedcomponents.core;
 using strange.extensions.command.api;
 using strange.extensions.injector.api;

@@ -2,10 +2,6 @@ using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
-using jalvabex.prirovex.sharedcomponents.scenemanager;
-using jalvabex.prirovex.sharedcomponents.serviceuri;
-using jalvabex.prirovex.sharedcomponents.localization;
-using jalvabex.prirovex.sharedcomponents.time;
 using strange.extensions.mediation.impl;
 
 namespace jalvabex.prirovex.monocle

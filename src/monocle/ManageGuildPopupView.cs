@@ -3,7 +3,6 @@ using jalvabex.prirovex.sharedcomponents.popupmanager;
 using strange.extensions.mediation.impl;
 using UnityEngine;
 using TMPro;
-using jalvabex.prirovex.sharedcomponents.playermetagame;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using UnityEngine.UI;
 

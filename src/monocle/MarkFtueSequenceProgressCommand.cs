@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MiniJSON;
 using strange.extensions.command.impl;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.monocle.server;

@@ -4,10 +4,8 @@
 namespace jalvabex.prirovex.monocle
 {
     using jalvabex.prirovex.sharedcomponents;
-    using jalvabex.prirovex.monocle.animation;
     using jalvabex.prirovex.sharedcomponents.core;
     using jalvabex.prirovex.monocle.combat;
-    using p31;
     using System;
     using System.Collections.Generic;
     using UnityEngine;

@@ -1,4 +1,3 @@
-using jalvabex.prirovex.sharedcomponents.assetmanager;
 using jalvabex.prirovex.sharedcomponents.core;
 using strange.extensions.mediation.impl;
 using System;
@@ -6,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using jalvabex.prirovex.sharedcomponents.playermetagame;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using UnityEngine.EventSystems;
 

@@ -6,7 +6,6 @@ using strange.extensions.mediation.impl;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
-using jalvabex.prirovex.sharedcomponents.scenemanager;
 
 namespace jalvabex.prirovex.monocle
 {

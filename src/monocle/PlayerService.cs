@@ -4,7 +4,6 @@ using jalvabex.prirovex.monocle.combat;
 using jalvabex.prirovex.monocle.server.chat.protocol;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.signal;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using System.Linq;
 using System.Collections.ObjectModel;

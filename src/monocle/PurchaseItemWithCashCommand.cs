@@ -5,7 +5,6 @@ using UnityEngine;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.monocle.server;
 using strange.extensions.signal.impl;
-using jalvabex.prirovex.armory.core;
 using UnityEngine.Purchasing;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 

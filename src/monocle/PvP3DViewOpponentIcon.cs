@@ -7,7 +7,6 @@ namespace jalvabex.prirovex.monocle
     using TMPro;
     using jalvabex.prirovex.monocle.combat;
     using jalvabex.prirovex.monocle.server.Requests;
-    using jalvabex.prirovex.sharedcomponents.module.safezone;
     using jalvabex.prirovex.sharedcomponents.core;
 
     /// <summary>

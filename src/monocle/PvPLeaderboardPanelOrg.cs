@@ -6,13 +6,8 @@ using UnityEngine.UI;
 using TMPro;
 using jalvabex.prirovex.monocle.server.Requests;
 
-using jalvabex.prirovex.monocle.player;
 using jalvabex.prirovex.monocle.server;
-using jalvabex.prirovex.monocle.userinterface;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.dynamicevents;
-using jalvabex.prirovex.sharedcomponents.userinterface;
-using jalvabex.prirovex.sharedcomponents.tutorialprompts;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 
 namespace jalvabex.prirovex.monocle

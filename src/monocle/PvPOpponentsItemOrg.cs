@@ -3,12 +3,9 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using TMPro;
 
-using jalvabex.prirovex.monocle.server.Responses;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.monocle.combat;
-using jalvabex.prirovex.monocle.server.Common;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.monocle.iap;
 
 namespace jalvabex.prirovex.monocle
 {

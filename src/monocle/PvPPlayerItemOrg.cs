@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using TMPro;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.monocle.server.Common;
 using jalvabex.prirovex.monocle.combat;
-using jalvabex.prirovex.monocle.server.Responses;
 using jalvabex.prirovex.monocle.server.Requests;
 
 namespace jalvabex.prirovex.monocle

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using jalvabex.prirovex.monocle.combat;
 using System.Collections.Generic;
-using jalvabex.prirovex.monocle.server.Responses;
 using jalvabex.prirovex.sharedcomponents.core;
 
 namespace jalvabex.prirovex.monocle

@@ -1,10 +1,6 @@
-using Assets.UI2.UIV2Controllers.Generic.QuestsWrapper.Mediators;
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.core.Signals;
-using jalvabex.prirovex.sharedcomponents.core.UI2.Quests.Signals;
-using ZenvivelDebug;
 using System;
 using strange.extensions.command.api;
 using strange.extensions.command.impl;

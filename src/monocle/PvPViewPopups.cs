@@ -1,7 +1,4 @@
 using jalvabex.prirovex.monocle.server.Requests;
-using jalvabex.prirovex.sharedcomponents.core.Signals;
-using DG.Tweening;
-using ZenvivelDebug;
 using System;
 using System.Collections.Generic;
 using strange.extensions.mediation.api;
@@ -12,10 +9,8 @@ using strange.extensions.signal.impl;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using CodeStage.AntiCheat.ObscuredTypes;
 using MoPub = NendUnityPlugin.AD.MoPub;
 using ServerRequests = jalvabex.prirovex.monocle.server.Requests;
-using Assets.UI2.UIV2Controllers.Generic.PopupDialog;
 using jalvabex.prirovex.sharedcomponents.core;
 
 namespace jalvabex.prirovex.monocle

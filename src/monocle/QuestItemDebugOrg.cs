@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using UnityEngine.UI;
-using Deepce;
 using jalvabex.prirovex.monocle.server.Requests;
 
 namespace jalvabex.prirovex.monocle

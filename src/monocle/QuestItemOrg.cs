@@ -1,9 +1,7 @@
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.monocle.server.Requests;
-using jalvabex.prirovex.monocle.server.Responses;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.logger;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using UnityEngine.Assertions;
 using strange.extensions.command.impl;
 using strange.extensions.context.api;
 using jalvabex.prirovex.sharedcomponents;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI; 
 using jalvabex.prirovex.sharedcomponents.core;
-using SimpleJSON;
 using TMPro;
 
 namespace jalvabex.prirovex.monocle { 

@@ -4,10 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using jalvabex.prirovex.math;
-using jalvabex.prirovex.common;
-using jalvabex.prirovex.mobile;
-using jalvabex.prirovex.service;
 using jalvabex.prirovex.sharedcomponents;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.monocle;

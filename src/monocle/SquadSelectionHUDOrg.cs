@@ -1,6 +1,5 @@
 using System.Text;
 using jalvabex.prirovex.sharedcomponents.core;
-using Prime31;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using jalvabex.prirovex.monocle.combat;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.saveload;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using TMPro;
-using I2.Loc;
 using System;
 using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.monocle.server.Requests;

@@ -5,7 +5,6 @@ using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using jalvabex.prirovex.monocle.server.Requests;
 using System;
-using jalvabex.prirovex.sharedcomponents.ftue;
 
 namespace jalvabex.prirovex.monocle
 {

@@ -9,8 +9,6 @@ using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.sharedcomponents;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
-using jalvabex.prirovex.sharedcomponents.soundmanager;
-using jalvabex.prirovex.monocle.enums;
 
 namespace jalvabex.prirovex.monocle
 {

@@ -9,7 +9,6 @@ using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using UnityEngine;
-using jalvabex.prirovex.monocle.enums;
 
 namespace jalvabex.prirovex.monocle
 {

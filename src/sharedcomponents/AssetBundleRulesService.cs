@@ -3,7 +3,6 @@ namespace jalvabex.prirovex.sharedcomponents {
 	using System;
 
 	using UnityEngine;
-	using UnityEngine.Assertions;
 
 	/// <summary>
 	/// Holds the asset bundle rules parsed from JSON, together with the version string supplied by

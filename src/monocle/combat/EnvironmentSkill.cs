@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.utility;
 
 namespace jalvabex.prirovex.monocle.combat
 {

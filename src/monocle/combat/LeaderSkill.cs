@@ -1,6 +1,5 @@
 using UnityEngine;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.utility;
 
 namespace jalvabex.prirovex.monocle.combat
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using jalvabex.prirovex.monocle.combat;
 using jalvabex.prirovex.sharedcomponents.core;
-using p31rk;
 
 namespace jalvabex.prirovex.monocle.combat
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using jalvabex.prirovex.monocle.data;
 using jalvabex.prirovex.monocle.characterEditor;
 
 namespace jalvabex.prirovex.monocle.combat

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.utility;
 
 namespace jalvabex.prirovex.monocle.combat
 {

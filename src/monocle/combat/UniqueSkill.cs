@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using jalvabex.prirovex.monocle.characterEditor;
-using jalvabex.prirovex.monocle.combatEffect;
 using UnityEngine;
 
 namespace jalvabex.prirovex.monocle.combat

@@ -1,5 +1,4 @@
 using jalvabex.prirovex.monocle.characterEditor;
-using jalvabex.prirovex.monocle.resourceGeneration;
 using UnityEngine;
 
 namespace jalvabex.prirovex.monocle.combat

@@ -1,5 +1,4 @@
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.world;
 using strange.extensions.mediation.impl;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Monocle.Graph;
-using Monocle.Sanity;
 using strange.extensions.command.api;
 using strange.extensions.mediation.impl;
 using jalvabex.prirovex.sharedcomponents.core;

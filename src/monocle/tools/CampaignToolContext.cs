@@ -2,30 +2,12 @@ using UnityEngine;
 using strange.extensions.context.impl;
 using strange.extensions.injector;
 using strange.extensions.command.api;
-using fenraren.sharedcomponents.itemcomponent;
-using fenraren.sharedcomponents;
 using jalvabex.prirovex.sharedcomponents;
 using jalvabex.prirovex.sharedcomponents.core;
 using System.Collections.Generic;
-using jalvabex.prirovex.sharedcomponents.location;
-using jalvabex.prirovex.sharedcomponents.resources;
 using System.Collections;
-using jalvabex.prirovex.sharedcomponents.subscriptionsrules;
 using System.Security.Cryptography;
-using jalvabex.prirovex.sharedcomponents.attribution;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
-using jalvabex.prirovex.sharedcomponents.powerupspurchasecalloutmanager;
-using jalvabex.prirovex.packagemanager;
-using jalvabex.prirovex.sharedcomponents.gamesensors;
-using jalvabex.prirovex.sharedcomponents.ads;
-using jalvabex.prirovex.sharedcomponents.eventbus;
-using jalvabex.prirovex.sharedcomponents.localstorage;
-using jalvabex.prirovex.sharedcomponents.onboarding;
-using jalvabex.prirovex.sharedcomponents.onboarding.caches;
-using jalvabex.prirovex.sharedcomponents.platform;
-using jalvabex.prirovex.sharedcomponents.talkingdatahelper;
-using jalvabex.prirovex.sharedcomponents.userturns;
-using jalvabex.prirovex.sharedcomponents.usersetting;
 
 namespace jalvabex.prirovex.monocle.tools
 {

@@ -3,7 +3,6 @@ using strange.extensions.injector;
 using strange.extensions.injector.api;
 using strange.extensions.command.api;
 using UnityEngine;
-using fenraren.sharedcomponents.itemcomponent;
 using jalvabex.prirovex.sharedcomponents.core;
 
 namespace jalvabex.prirovex.monocle.tools

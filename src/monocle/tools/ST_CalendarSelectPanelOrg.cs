@@ -3,11 +3,8 @@ using strange.extensions.command.impl;
 using strange.extensions.context.impl;
 using strange.extensions.mediation.impl;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.components;
 using jalvabex.prirovex.monocle;
-using P31.SP.Components;
 using TMPro;
-using P31.SP.Services;
 using UnityEngine;
 
 namespace jalvabex.prirovex.monocle.tools

@@ -1,4 +1,3 @@
-using jalvabex.prirovex.monocle.core;
 using jalvabex.prirovex.sharedcomponents.core;
 using strange.extensions.mediation.impl;
 using System.Collections.Generic;

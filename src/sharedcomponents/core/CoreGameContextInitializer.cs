@@ -11,7 +11,6 @@ using strange.extensions.mediation.api;
 using strange.extensions.mediation.impl;
 using strange.extensions.signal.impl;
 using strange.extensions.signal.api;
-using prirovex.client;
 
 namespace jalvabex.prirovex.sharedcomponents.core {
     public class CoreGameContextInitializer : IContextInitializer {

@@ -6,7 +6,6 @@ using strange.extensions.signal.impl;
 using UnityEngine;
 using jalvabex.prirovex.monocle;
 using System.Timers;
-using prirovex.client;
 using UnityEngine.UI;
 
 namespace jalvabex.prirovex.sharedcomponents.core {

@@ -1,10 +1,7 @@
 using UnityEngine;
 using System;
-using con.jalvabex.prirovex.monocle.core;
 using strange.extensions.mediation.impl;
 using jalvabex.prirovex.monocle;
-using MSPAIS;
-using Com.Clearevolve.Analytics;
 
 namespace jalvabex.prirovex.sharedcomponents.core {
     /*

@@ -1,12 +1,9 @@
-using con.jalvabex.prirovex.monocle.core;
-using con.jalvabex.prirovex.monocle.core.client.model;
 using System;
 using System.Collections.Generic;
 using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.monocle.server.Requests;
 using TMPro;
-using Com.Clearevolve.Analytics;
 using UnityEngine;
 using UnityEngine.UI;
 

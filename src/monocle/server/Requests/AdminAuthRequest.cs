@@ -1,5 +1,4 @@
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.protocol;
 
 namespace jalvabex.prirovex.monocle.server.Requests {
     /// <summary>

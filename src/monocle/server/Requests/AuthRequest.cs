@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using jalvabex.prirovex.monaco.authentication;
 using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.protocol;
 
 using DeltaDNA;
 

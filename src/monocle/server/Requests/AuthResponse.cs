@@ -1,6 +1,5 @@
 using System;
 
-using jalvabex.prirovex.monaco.authentication;
 
 using LitJson;
 

@@ -1,7 +1,6 @@
 using System;
 
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.protocol;
 
 using LitJson;
 

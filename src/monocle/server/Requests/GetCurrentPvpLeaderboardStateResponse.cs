@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.protocol;
 
 namespace jalvabex.prirovex.monocle.server.Requests {
 	/// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 
 using jalvabex.prirovex.monocle.server;
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.protocol;
 
 namespace jalvabex.prirovex.monocle.server.Requests {
 	//Response from a UserRequest containing all vital information about the player

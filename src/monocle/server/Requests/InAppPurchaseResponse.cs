@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using jalvabex.prirovex.sharedcomponents.core;
-using jalvabex.prirovex.sharedcomponents.protocol;
 
 namespace jalvabex.prirovex.monocle.server.Requests {
 	/// <summary>

@@ -2,10 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using jalvabex.prirovex.sharedcomponents.core;
 using TMPro;
-using jalvabex.prirovex.packagemanager;
-using fenraren.sharedcomponents.itemcomponent;
 using jalvabex.prirovex.sharedcomponents;
-using jalvabex.prirovex.sharedcomponents.controls;
 
 namespace jalvabex.prirovex.monocle.tools.admin
 {

@@ -1,7 +1,6 @@
 using strange.extensions.command.impl;
 using UnityEngine;
 
-using jalvabex.prirovex.monocle.ui.uibuilder;
 
 namespace jalvabex.prirovex.monocle.tools.admin{
 

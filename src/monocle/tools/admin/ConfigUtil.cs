@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UI;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.sharedcomponents.core;
 using System.Linq;
