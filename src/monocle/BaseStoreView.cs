@@ -253,7 +253,7 @@ namespace jalvabex.prirovex.monocle
 			// The dismiss sound and the back signal fire only when back is allowed.
 			if(ftueManagerService.IsInMandatoryFlowPhase()){
 				FtueSequenceStepHighlight.HighlightElements h = ftueManagerService.GetHighlightedElement();
-				if(h != FtueSequenceStepHighlight.HighlightElements.NONE){
+				if(h != FtueSequenceStepHighlight.HighlightElements.None){
 					return;
 				}
 			}

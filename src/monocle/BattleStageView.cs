@@ -530,7 +530,7 @@ namespace jalvabex.prirovex.monocle {
 					curHighlight == FtueSequenceStepHighlight.HighlightElements.BattleStageView_TagButton ||
 					curHighlight == FtueSequenceStepHighlight.HighlightElements.BattleStageView_SpecialAttack) {
 					
-					if (skill.GetSkillType() == Skill.SkillTypes.Normal1 && 
+					if (skill.GetSkillType() == Skill.SkillTypes.Basic && 
 						curHighlight != FtueSequenceStepHighlight.HighlightElements.BattleStageView_BasicAttack) {
 						return;
 					}
@@ -551,7 +551,7 @@ namespace jalvabex.prirovex.monocle {
 
 				// The tutorial step moves on before the unlock and cooldown checks below, so it
 				// can advance even when the skill is then refused.
-				if (skill.GetSkillType() == Skill.SkillTypes.Normal1) {
+				if (skill.GetSkillType() == Skill.SkillTypes.Basic) {
 					ftueManagerService.HandleHighlightedElementTriggered(FtueSequenceStepHighlight.HighlightElements.BattleStageView_BasicAttack);
 				} else {
 					ftueManagerService.HandleHighlightedElementTriggered(FtueSequenceStepHighlight.HighlightElements.BattleStageView_SpecialAttack);

@@ -9,6 +9,12 @@ namespace jalvabex.prirovex.monocle
     /// </summary>
     public class ButtonBadgeOrg : MonoBehaviour
     {
+        public enum BadgeValue
+        {
+            NONE = 0,
+            BLUE = 1
+        }
+
         public TMP_Text badgeTextLabelTmp;
 
         public Image checkIcon;

@@ -1,4 +1,5 @@
 using System.Collections;
+using jalvabex.prirovex.monocle.server.Requests;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,14 +1,13 @@
 namespace jalvabex.prirovex.monocle {
 
 	using System;
+	using jalvabex.prirovex.monocle.server.Requests;
 	using System.Collections.Generic;
 	using System.Collections.ObjectModel;
 	using UnityEngine;
 	using LitJson;
 
-	using Inject;
 
-	using combat = jalvabex.prirovex.monocle.combat;
 
 	/// <summary>
 	/// Read-only accessors over the card rules JSON: evolution, training, skill unlocks and

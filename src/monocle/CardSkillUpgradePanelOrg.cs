@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using jalvabex.prirovex.monocle.server.Requests;
 using TMPro;
 using jalvabex.prirovex.monocle.combat;
 using jalvabex.prirovex.sharedcomponents.core;

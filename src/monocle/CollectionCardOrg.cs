@@ -61,7 +61,7 @@ public class CollectionCardOrg : MonoBehaviour {
 			levelBox.SetActive(false);
 			starOrganizer.gameObject.SetActive(false);
 			collectionImage.color = Color.black;
-            abilityUpgradeBadge.SetValue(0, showZero: true);
+            abilityUpgradeBadge.SetValue(0, true);
 		} else {
 			levelBox.SetActive(true);
             levelText.text = "Level " + parentView.cardRulesService.GetLevelForXP(csi.xp);
@@ -70,7 +70,7 @@ public class CollectionCardOrg : MonoBehaviour {
 			starOrganizer.SetEvoLevel(csi.evoLevel, false);
 			collectionImage.color = Color.white;
 
-            abilityUpgradeBadge.SetValue(numUpgradesAvailable, showZero: true);
+            abilityUpgradeBadge.SetValue(numUpgradesAvailable, true);
 		}
 		shardBackground.SetActive(true);
 		// Example: 5 of 20 shards gives "Shards:5/20" and a fill of 0.25; with no target the bar

@@ -1,4 +1,5 @@
 using System;
+using jalvabex.prirovex.monocle.server.Requests;
 
 namespace jalvabex.prirovex.monocle
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.sharedcomponents.core;
 using TMPro;

@@ -1,6 +1,7 @@
 namespace jalvabex.prirovex.monocle {
 
 	using System;
+	using jalvabex.prirovex.monocle.server.Requests;
 	using UnityEngine;
 	using LitJson;
 

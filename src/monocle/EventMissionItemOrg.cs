@@ -290,7 +290,7 @@ namespace  jalvabex.prirovex.monocle
             List<string> ownedCards = new List<string>();
 
             // Get the list of cards that the player owns.
-            List<CardStateInfo> playerCardStates = parentEventsView.playerService.GetCardList();
+            var playerCardStates = parentEventsView.playerService.GetCardList();
 
             // Iterate through the player card collection that has a validity tag, has a level >= mission minimum and has an evo level >= mission minimum
             foreach (CardStateInfo cardStateInfo in playerCardStates)

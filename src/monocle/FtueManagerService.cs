@@ -646,9 +646,9 @@ namespace jalvabex.prirovex.monocle
 				if(currentSequenceStepIndex<steppedSequenceData.ftueSequenceSteps.Length)
 				{
 					FtueSequenceStepData currentStepData = steppedSequenceData.ftueSequenceSteps[currentSequenceStepIndex];
-					// A step waits for its own start trigger; None means it can start on any
+					// A step waits for its own start trigger; Automatic means it can start on any
 					// trigger.
-					if( currentStepData.triggerToStart!=FtueSequenceData.TriggerNames.None && 
+					if( currentStepData.triggerToStart!=FtueSequenceData.TriggerNames.Automatic && 
 					    currentStepData.triggerToStart != triggerName )
 					{
 						UnityEngine.Debug.Log("triggerName:"+triggerName+ " currentSequence:"+currentSequence.name+" currentStepData:"+currentStepData.ftueSequenceStep.name+" looking for trigger:"+currentStepData.triggerToStart);

@@ -1162,7 +1162,7 @@ namespace jalvabex.prirovex.monocle
 				// This case is reached only when the whole first segment is "store:shipmentsMain";
 				// since Split uses only '.', the colon stays in the key.
 				case "store:shipmentsMain":
-					ShipmentsViewParams shipmentsViewParams = new ShipmentsViewParams("store:shipmentsMain");
+					ShipmentsViewParams shipmentsViewParams = new ShipmentsViewParams("store:shipmentsMain", null);
 					this.showShipmentsViewSignal.Dispatch(shipmentsViewParams);
 					break;
 

@@ -62,7 +62,7 @@ namespace jalvabex.prirovex.monocle
 
                     // The details view gets no price or currency here; it receives only the
                     // services and the definition.
-                    parameters.OnPurchaseItem((object)sipsp);
+                    parameters.OnPurchaseItem(sipsp);
                     AudioManager.GetInstance().PlaySoundForUI(AudioManager.UISoundTypes.Nav_Click);
                 });
 

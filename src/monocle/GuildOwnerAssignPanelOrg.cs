@@ -35,7 +35,7 @@ namespace jalvabex.prirovex.monocle
 			{
 				Destroy(contentParent.transform.GetChild(i).gameObject);
 			}
-			PlayerInfo[] members = parentView.playerService.GetPlayerGuildInfo().members;
+			var members = parentView.playerService.GetPlayerGuildInfo().members;
 			foreach(PlayerInfo info in members)
 			{
 				// The current player is left out, so the owner can never pick themselves.

@@ -496,7 +496,7 @@ namespace jalvabex.prirovex.monocle
             {
                 return true;
             }
-            for (int i = 0; i < guildInfo.admins.Length; i++)
+            for (int i = 0; i < guildInfo.admins.Count; i++)
             {
                 if (playerID.Equals(guildInfo.admins[i].id))
                 {

@@ -1,4 +1,5 @@
 using jalvabex.prirovex.sharedcomponents.audiomanager;
+using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.sharedcomponents.core;
 using System;
 using System.Collections.Generic;
@@ -219,7 +220,7 @@ namespace jalvabex.prirovex.monocle
 
                 AudioManager.GetInstance().PlaySoundForUI(AudioManager.UISoundTypes.Nav_Click);
 
-                parameters.OnPurchaseItem((object)sipsp);
+                parameters.OnPurchaseItem(sipsp);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using jalvabex.prirovex.monocle.server.Requests;
 using System.Collections.Generic;
 
 namespace jalvabex.prirovex.monocle

@@ -6,6 +6,7 @@
  * A class meant to interface with server side RTS tourney rules.
  */
 using UnityEngine;
+using jalvabex.prirovex.monocle.server.Requests;
 using LitJson;
 using System.Collections.Generic;
 using System.Diagnostics;

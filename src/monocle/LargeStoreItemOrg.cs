@@ -1,4 +1,5 @@
 using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.monocle.server.Requests;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -189,7 +190,7 @@ namespace jalvabex.prirovex.monocle
 
 			AudioManager.GetInstance().PlaySoundForUI(AudioManager.UISoundTypes.Nav_Click);
 
-			parameters.OnPurchaseItem ((object)sipsp);
+			parameters.OnPurchaseItem (sipsp);
 		}
 	}
 }

@@ -515,7 +515,7 @@ namespace jalvabex.prirovex.monocle
 			if (ftueManagerService.IsInMandatoryFlowPhase())
 			{
 				FtueSequenceStepHighlight.HighlightElements highlightedElement = ftueManagerService.GetHighlightedElement();
-				if (highlightedElement != FtueSequenceStepHighlight.HighlightElements.NONE && highlightedElement != FtueSequenceStepHighlight.HighlightElements.MainMenuView_CollectionButton)
+				if (highlightedElement != FtueSequenceStepHighlight.HighlightElements.None && highlightedElement != FtueSequenceStepHighlight.HighlightElements.MainMenuView_CollectionButton)
 				{
 					return;
 				}
@@ -566,7 +566,7 @@ namespace jalvabex.prirovex.monocle
 			if (ftueManagerService.IsInMandatoryFlowPhase())
 			{
 				FtueSequenceStepHighlight.HighlightElements highlightedElement = ftueManagerService.GetHighlightedElement();
-				if (highlightedElement != FtueSequenceStepHighlight.HighlightElements.NONE && highlightedElement != FtueSequenceStepHighlight.HighlightElements.MainMenuView_StoreButton )
+				if (highlightedElement != FtueSequenceStepHighlight.HighlightElements.None && highlightedElement != FtueSequenceStepHighlight.HighlightElements.MainMenuView_StoreButton )
 				{
 					return;
 				}
@@ -591,7 +591,7 @@ namespace jalvabex.prirovex.monocle
 			if (ftueManagerService.IsInMandatoryFlowPhase())
 			{
 				FtueSequenceStepHighlight.HighlightElements highlightedElement = ftueManagerService.GetHighlightedElement();
-				if (highlightedElement != FtueSequenceStepHighlight.HighlightElements.NONE && highlightedElement != FtueSequenceStepHighlight.HighlightElements.MainMenuView_GuildButton)
+				if (highlightedElement != FtueSequenceStepHighlight.HighlightElements.None && highlightedElement != FtueSequenceStepHighlight.HighlightElements.MainMenuView_GuildButton)
 				{
 					return;
 				}
@@ -608,7 +608,7 @@ namespace jalvabex.prirovex.monocle
 			if (ftueManagerService.IsInMandatoryFlowPhase())
 			{
 				FtueSequenceStepHighlight.HighlightElements highlightedElement = ftueManagerService.GetHighlightedElement();
-				if (highlightedElement != FtueSequenceStepHighlight.HighlightElements.NONE && highlightedElement != FtueSequenceStepHighlight.HighlightElements.MainMenuView_PvPButton)
+				if (highlightedElement != FtueSequenceStepHighlight.HighlightElements.None && highlightedElement != FtueSequenceStepHighlight.HighlightElements.MainMenuView_PvPButton)
 				{
 					return;
 				}
@@ -961,7 +961,7 @@ namespace jalvabex.prirovex.monocle
 			if (ftueManagerService.IsInMandatoryFlowPhase())
 			{
 				FtueSequenceStepHighlight.HighlightElements highlightedElement = ftueManagerService.GetHighlightedElement();
-				if (highlightedElement != FtueSequenceStepHighlight.HighlightElements.NONE && highlightedElement != FtueSequenceStepHighlight.HighlightElements.MainMenuView_CampaignButton)
+				if (highlightedElement != FtueSequenceStepHighlight.HighlightElements.None && highlightedElement != FtueSequenceStepHighlight.HighlightElements.MainMenuView_CampaignButton)
 				{
 					return;
 				}

@@ -1,4 +1,5 @@
 using System;
+using jalvabex.prirovex.monocle.server;
 using System.Collections.Generic;
 using jalvabex.prirovex.monocle.combat;
 using jalvabex.prirovex.monocle.server.chat.protocol;

@@ -97,7 +97,7 @@ namespace jalvabex.prirovex.monocle
             
             // Player-owned cards read as Ally. Any other card is Boss when its mission enemy type
             // says so, and Enemy otherwise.
-            if (cardSelectedState.cardOwner == CombatCardState.CardStateOwner.Player) {
+            if (cardSelectedState.cardOwner == CombatCardState.CardOwnerTypes.Player) {
                 characterTypeLabel.text = LocalizationManager.GetInstance().GetString("kLang_Battle.Ally");
             }
             else if (cardSelectedState.cardStateInfo.missionEnemyType == MissionEnemyInfo.MissionEnemyTypes.Boss) {

@@ -186,11 +186,11 @@ namespace jalvabex.prirovex.monocle
                 combinedMeshRenderers.Clear();
 
                 //Get topology definition
-                IslandTerritoryDefinition[] islandsForTopology = islandPvpRulesService.GetIslandTerritoryDefinitions(usedTopologyID);
+                var islandsForTopology = islandPvpRulesService.GetIslandTerritoryDefinitions(usedTopologyID);
 
                 //Setup world for topology
 
-                for (int i = 0; i < islandsForTopology.Length; i++)
+                for (int i = 0; i < islandsForTopology.Count; i++)
                 {
                     IslandTerritoryDefinition currITD = islandsForTopology[i];
 

@@ -78,7 +78,7 @@ namespace jalvabex.prirovex.monocle
                     cardState.PopulateFromCardInfo(ci, cdi, parent.cardRulesService.GetLevelForXP(ci.xp), statsFromGear, string.Empty);
 
                     characterCarouselItems[i].gameObject.SetActive(true);
-                    characterCarouselItems[i].SetCardStateInfo(parent.assetsMgtService, parent.cardRulesService, parent.equipmentRulesService, cdi, cardState, 0, false, isBoughtOrOwned: false, isInCarousel: false);
+                    characterCarouselItems[i].SetCardStateInfo(parent.assetsMgtService, parent.cardRulesService, parent.equipmentRulesService, cdi, cardState, 0, false);
                     characterCarouselItems[i].PopulateElement(elementTag, cdi, parentPvPViewPopups.assetsMgtService);
                 }
             }

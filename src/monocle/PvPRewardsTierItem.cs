@@ -1,4 +1,5 @@
 using UnityEngine;
+using jalvabex.prirovex.monocle.server.Requests;
 using UnityEngine.UI;
 using jalvabex.prirovex.monocle.combat;
 using System.Collections.Generic;

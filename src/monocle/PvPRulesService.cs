@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using jalvabex.prirovex.monocle.server.Requests;
 using System.Collections.ObjectModel;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.monocle;

@@ -1,4 +1,5 @@
 using TMPro;
+using jalvabex.prirovex.monocle.server.Requests;
 using UnityEngine;
 using UnityEngine.UI;
 

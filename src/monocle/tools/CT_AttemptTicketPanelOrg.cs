@@ -1,4 +1,5 @@
 using jalvabex.prirovex.monocle.tools;
+using jalvabex.prirovex.monocle.server.Requests;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -101,14 +101,14 @@ namespace jalvabex.prirovex.monocle.tools
             if (!this.prevID.Equals(currentCampaign.id))
             {
                 //update all sector that had the old id to the new id
-                List<SectorDefinitionInfo> sectorsToUpdate = parentCampaignToolMainView.campaignsService.GetSectors(this.prevID);
+                IEnumerable<SectorDefinitionInfo> sectorsToUpdate = parentCampaignToolMainView.campaignsService.GetSectors(this.prevID);
                 foreach (SectorDefinitionInfo sdi in sectorsToUpdate)
                 {
                     sdi.campaignID = this.currentCampaign.id;
                 }
 
                 // update all cdis that have the old as a next difficulty
-                List<CampaignDefinitionInfo> campaignsToUpdate = parentCampaignToolMainView.campaignsService.GetCampaigns();
+                IEnumerable<CampaignDefinitionInfo> campaignsToUpdate = parentCampaignToolMainView.campaignsService.GetCampaigns();
                 // Includes the edited campaign itself, so a campaign naming itself as next
                 // difficulty is renamed too.
                 foreach (CampaignDefinitionInfo cdi in campaignsToUpdate)

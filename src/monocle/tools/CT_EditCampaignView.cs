@@ -1,4 +1,5 @@
 using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.monocle.server.Requests;
 using strange.extensions.mediation.impl;
 using System;
 using System.Collections.Generic;

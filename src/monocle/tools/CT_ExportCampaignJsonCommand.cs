@@ -7,6 +7,7 @@ using LitJson;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 namespace jalvabex.prirovex.monocle.tools
 {

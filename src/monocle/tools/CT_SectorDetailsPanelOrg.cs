@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using jalvabex.prirovex.monocle.server.Requests;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -130,7 +131,7 @@ namespace jalvabex.prirovex.monocle.tools
 			if (!prevID.Equals(currentSector.id))
 			{
 				// update all missions to point to us
-				List<MissionDefinitionInfo> relatedMissions = parentEditCampaignView.campaignsService.GetMissions(prevID);
+				List<MissionDefinitionInfo> relatedMissions = new List<MissionDefinitionInfo>(parentEditCampaignView.campaignsService.GetMissions(prevID));
 				for (int i = 0; i < relatedMissions.Count; i++)
 				{
 					MissionDefinitionInfo mission = relatedMissions[i];

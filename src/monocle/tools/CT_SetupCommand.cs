@@ -1,4 +1,5 @@
 using System;
+using jalvabex.prirovex.monocle.server.Requests;
 using strange.extensions.command.impl;
 using System.IO;
 using System.Collections.Generic;

@@ -19,12 +19,12 @@ namespace jalvabex.prirovex.monocle.tools
 			injectionBinder.Bind<IPlayerModel>().To<DefaultPlayerModel>().ToSingleton().CrossContext();
 			injectionBinder.Bind<StorePurchasingService>().To<StorePurchasingService>().ToSingleton();
 			injectionBinder.Bind<PlayerService>().To<PlayerService>().ToSingleton().CrossContext();
-			injectionBinder.Bind<global::TagRulesService>().To<global::TagRulesService>().ToSingleton().CrossContext();
+			injectionBinder.Bind<TagRulesService>().To<TagRulesService>().ToSingleton().CrossContext();
 			injectionBinder.Bind<EventDefinitionsService>().To<EventDefinitionsService>().ToSingleton().CrossContext();
 			injectionBinder.Bind<global::jalvabex.prirovex.sharedcomponents.AssetBundleRulesService>().To<global::jalvabex.prirovex.sharedcomponents.AssetBundleRulesService>().ToSingleton().CrossContext();
-			injectionBinder.Bind<global::FtueRulesService>().To<global::FtueRulesService>().ToSingleton().CrossContext();
-			injectionBinder.Bind<global::FtueManagerService>().To<global::FtueManagerService>().ToSingleton().CrossContext();
-			injectionBinder.Bind<global::DailyRewardsRulesService>().To<global::DailyRewardsRulesService>().ToSingleton().CrossContext();
+			injectionBinder.Bind<FtueRulesService>().To<FtueRulesService>().ToSingleton().CrossContext();
+			injectionBinder.Bind<FtueManagerService>().To<FtueManagerService>().ToSingleton().CrossContext();
+			injectionBinder.Bind<DailyRewardsRulesService>().To<DailyRewardsRulesService>().ToSingleton().CrossContext();
 			injectionBinder.Bind<GameRulesService>().To<GameRulesService>().ToSingleton().CrossContext();
 			injectionBinder.Bind<GameConfigurationService>().To<GameConfigurationService>().ToSingleton().CrossContext();
 			injectionBinder.Bind<PlayerRulesService>().To<PlayerRulesService>().ToSingleton().CrossContext();
@@ -32,7 +32,7 @@ namespace jalvabex.prirovex.monocle.tools
 			injectionBinder.Bind<CardRulesService>().To<CardRulesService>().ToSingleton().CrossContext();
 			injectionBinder.Bind<CardDefinitionService>().To<CardDefinitionService>().ToSingleton().CrossContext();
 			injectionBinder.Bind<SharedLootService>().To<SharedLootService>().ToSingleton().CrossContext();
-			injectionBinder.Bind<global::StoreDefinitionService>().To<global::StoreDefinitionService>().ToSingleton().CrossContext();
+			injectionBinder.Bind<StoreDefinitionService>().To<StoreDefinitionService>().ToSingleton().CrossContext();
 			injectionBinder.Bind<QuestRulesService>().To<QuestRulesService>().ToSingleton().CrossContext();
 			injectionBinder.Bind<QuestDefinitionService>().To<QuestDefinitionService>().ToSingleton().CrossContext();
 			injectionBinder.Bind<InboxService>().To<InboxService>().ToSingleton().CrossContext();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using jalvabex.prirovex.monocle.server.Requests;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

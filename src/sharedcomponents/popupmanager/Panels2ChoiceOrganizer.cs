@@ -1,4 +1,5 @@
 using UnityEngine;
+using jalvabex.prirovex.monocle.server.Requests;
 using System;
 using TMPro;
 using UnityEngine.UI;

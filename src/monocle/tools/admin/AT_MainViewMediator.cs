@@ -1,4 +1,5 @@
 using UnityEngine;
+using strange.extensions.mediation.impl;
 using UnityEngine.UI;
 using jalvabex.prirovex.sharedcomponents.core;
 using TMPro;

@@ -65,7 +65,7 @@ namespace jalvabex.prirovex.monocle.tools.admin {
 			Debug.Log ("AT_SetupDataCommand:Execute");
 
 			// Load strings first
-			LocalizationManagerInitializer locInitializer = Instantiate( Resources.Load("LocalizationManagerInitializer", typeof(LocalizationManagerInitializer)) ) as LocalizationManagerInitializer;
+			LocalizationManagerInitializer locInitializer = GameObject.Instantiate( Resources.Load("LocalizationManagerInitializer", typeof(LocalizationManagerInitializer)) ) as LocalizationManagerInitializer;
 			locInitializer.transform.parent = contextView.transform;
 			locInitializer.Initialize();
 		
@@ -130,7 +130,7 @@ namespace jalvabex.prirovex.monocle.tools.admin {
 			// Preload Card Asset Bundles
 			int numBundles = assetBundleNames.Count;
 			for(int b=0; b<assetBundleNames.Count; b++) {
-				LoadAllAssetsForAssetBundle assetBundle = Instantiate( Resources.Load("LoadAllAssetsForAssetBundle", typeof(LoadAllAssetsForAssetBundle)) ) as LoadAllAssetsForAssetBundle;
+				LoadAllAssetsForAssetBundle assetBundle = GameObject.Instantiate( Resources.Load("LoadAllAssetsForAssetBundle", typeof(LoadAllAssetsForAssetBundle)) ) as LoadAllAssetsForAssetBundle;
 				assetBundle.transform.parent = contextView.transform;
 				assetBundle.assetBundleName = assetBundleNames[b];
 				// The counter is shared by all the bundles' callbacks, so "CardBundles" is removed
@@ -155,7 +155,7 @@ namespace jalvabex.prirovex.monocle.tools.admin {
          		LocalizationLoadComplete(string.Empty);
       		} else {
 				string locTextFilename = LocalizationManager.GetInstance().GetFilenameForDesiredLanguage();
-				S3Loader s3Loader = Instantiate( Resources.Load("S3Loader", typeof(S3Loader)) ) as S3Loader;
+				S3Loader s3Loader = GameObject.Instantiate( Resources.Load("S3Loader", typeof(S3Loader)) ) as S3Loader;
 				s3Loader.transform.parent = contextView.transform;
 				string assetPath = localizationPath + locTextFilename;
 				s3Loader.LoadFromS3( assetPath, LocalizationLoadComplete, LocalizationLoadFailed );
@@ -204,7 +204,7 @@ namespace jalvabex.prirovex.monocle.tools.admin {
 		}
 			
 		protected void LoadTextFileFromS3(string url, Action<string> completeCallback){
-			S3Loader s3Loader = Instantiate( Resources.Load("S3Loader", typeof(S3Loader)) ) as S3Loader;
+			S3Loader s3Loader = GameObject.Instantiate( Resources.Load("S3Loader", typeof(S3Loader)) ) as S3Loader;
 			s3Loader.transform.parent = contextView.transform;
 			s3Loader.LoadFromS3(url, completeCallback, null);
 		}
