@@ -5,11 +5,7 @@ using strange.extensions.command.api;
 using strange.extensions.command.impl;
 using strange.extensions.context.api;
 using strange.extensions.context.impl;
-using strange.extensions.dispatcher.api;
-using strange.extensions.dispatcher.eventdispatcher.api;
-using strange.extensions.dispatcher.eventdispatcher.impl;
 using strange.extensions.injector.api;
-using strange.extensions.implicitBind.impl;
 using strange.extensions.mediation.api;
 using strange.extensions.mediation.impl;
 

@@ -1,7 +1,6 @@
 using strange.extensions;
 using strange.extensions.command.api;
 using strange.extensions.command.impl;
-using strange.extensions.dispatcher.eventdispatcher.api;
 
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.monocle.server;

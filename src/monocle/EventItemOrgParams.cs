@@ -1,4 +1,3 @@
-using strange.extensions.dispatcher.api;
 using strange.extensions.injector.api;
 using jalvabex.prirovex.sharedcomponents.core;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using strange.extensions.signal.api;
 using strange.extensions.signal.impl;
 using strange.extensions.command.impl;
 

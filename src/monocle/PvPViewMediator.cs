@@ -6,7 +6,6 @@ using strange.extensions.command.api;
 using strange.extensions.command.impl;
 using strange.extensions.context.api;
 using strange.extensions.context.impl;
-using strange.extensions.dispatcher.api;
 using strange.extensions.injector.api;
 using strange.extensions.mediation.api;
 using strange.extensions.mediation.impl;

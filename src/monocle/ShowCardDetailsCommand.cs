@@ -1,7 +1,6 @@
 using jalvabex.prirovex.sharedcomponents.core;
 using strange;
 using strange.extensions.injector.api;
-using strange.extensions.dispatcher.api;
 using strange.extensions.command.impl;
 using strange.extensions.signal.impl;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using strange.extensions.command.api;
 using strange.extensions.command.impl;
 using strange.extensions.context.api;
-using strange.extensions.dispatcher.api;
 using strange.extensions.injector.api;
 using strange.extensions.mediation.api;
 using jalvabex.prirovex.monoclesandbox;

@@ -5,7 +5,6 @@ using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using strange;
 using strange.extensions.injector.api;
-using strange.extensions.dispatcher.api;
 using strange.extensions.command.impl;
 using strange.extensions.signal.impl;
 using UnityEngine;

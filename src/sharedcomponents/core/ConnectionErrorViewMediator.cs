@@ -1,5 +1,4 @@
 using jalvabex.prirovex.monocle;
-using strange.extensions.dispatcher.eventdispatcher.api;
 using strange.extensions.mediation.impl;
 
 namespace jalvabex.prirovex.sharedcomponents.core

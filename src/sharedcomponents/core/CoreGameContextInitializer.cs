@@ -10,7 +10,6 @@ using strange.extensions.injector.impl;
 using strange.extensions.mediation.api;
 using strange.extensions.mediation.impl;
 using strange.extensions.signal.impl;
-using strange.extensions.signal.api;
 
 namespace jalvabex.prirovex.sharedcomponents.core {
     public class CoreGameContextInitializer : IContextInitializer {
