@@ -1,0 +1,9 @@
+// Replaces StrangeIoC: one signal -> commands binding.
+namespace strange.extensions.command.api
+{
+    public interface ICommandBinding
+    {
+        ICommandBinding To<T>();
+        ICommandBinding Once();
+    }
+}
