@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using jalvabex.prirovex.monocle.server.Requests;
 using UnityEngine;
 using System.Linq;
-using jalvabex.prirovex.monoclesandbox.ai;
 using jalvabex.prirovex.monocle.combat;
 using jalvabex.prirovex.sharedcomponents.core;
 

@@ -1,7 +1,6 @@
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using jalvabex.prirovex.monocle.server.Requests;
-using jalvabex.prirovex.monocle.core;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
 using jalvabex.prirovex.monocle.combat;
 using UnityEngine;

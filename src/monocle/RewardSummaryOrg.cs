@@ -1,5 +1,4 @@
 using jalvabex.prirovex.monocle.server.Requests;
-using jalvabex.prirovex.monocle.server.Responses;
 using jalvabex.prirovex.sharedcomponents;
 using jalvabex.prirovex.sharedcomponents.core;
 using TMPro;

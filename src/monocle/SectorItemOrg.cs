@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.audiomanager;
-using jalvabex.prirovex.sharedcomponents.developertools;
 using System.Linq;
 using TMPro;
 using Vectrosity;

@@ -9,7 +9,6 @@ using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.sharedcomponents;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
-using jalvabex.prirovex.monocle.requests;
 using jalvabex.prirovex.monocle.server.Requests;
 using AssetBundles;
 
