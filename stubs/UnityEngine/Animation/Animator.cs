@@ -1,0 +1,86 @@
+// Stand-in for Unity: UnityEngine.Animator (parameters keep what is set; no state machine runs, so layers stay in
+// their default state with no transition and no clip).
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        List<AnimatorControllerParameter> _parameters;
+        object _owner;   // the animator the list belongs to (a copy made by Instantiate gets a copy of it)
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public float speed { get; set; } = 1f;
+        public bool isInitialized => true;
+
+        // The parameters set so far.
+        public AnimatorControllerParameter[] parameters => Params.ToArray();
+
+        List<AnimatorControllerParameter> Params
+        {
+            get
+            {
+                if (!ReferenceEquals(_owner, this))
+                {
+                    _owner = this;
+                    List<AnimatorControllerParameter> copy = new List<AnimatorControllerParameter>();
+                    if (_parameters != null) foreach (AnimatorControllerParameter p in _parameters) copy.Add(p.Copy());
+                    _parameters = copy;
+                }
+                return _parameters;
+            }
+        }
+
+        AnimatorControllerParameter Find(int hash) => Params.Find(p => p.nameHash == hash);
+
+        AnimatorControllerParameter Get(int hash, AnimatorControllerParameterType type)
+        {
+            AnimatorControllerParameter p = Find(hash);
+            if (p == null)
+            {
+                p = new AnimatorControllerParameter { nameHash = hash, type = type };
+                Params.Add(p);
+            }
+            return p;
+        }
+
+        public void SetBool(string name, bool value) => Get(StringToHash(name), AnimatorControllerParameterType.Bool).boolValue = value;
+        public void SetBool(int id, bool value) => Get(id, AnimatorControllerParameterType.Bool).boolValue = value;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => Find(id)?.boolValue ?? false;
+
+        public void SetFloat(string name, float value) => Get(StringToHash(name), AnimatorControllerParameterType.Float).floatValue = value;
+        public void SetFloat(int id, float value) => Get(id, AnimatorControllerParameterType.Float).floatValue = value;
+
+        // A trigger stays set until a transition consumes it; none runs here.
+        public void SetTrigger(string name) => Get(StringToHash(name), AnimatorControllerParameterType.Trigger).boolValue = true;
+        public void SetTrigger(int id) => Get(id, AnimatorControllerParameterType.Trigger).boolValue = true;
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => default(AnimatorStateInfo);
+        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => default(AnimatorTransitionInfo);
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+
+        // Back to the default values: bools and triggers off, floats zero.
+        public void Rebind()
+        {
+            foreach (AnimatorControllerParameter p in Params)
+            {
+                p.boolValue = false;
+                p.floatValue = 0f;
+            }
+        }
+
+        // The CRC-32 of the name's UTF-8 bytes.
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFFu;
+            foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
+            }
+            return unchecked((int)~crc);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for Unity: UnityEngine.AudioSource (plays nothing).
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for Unity: UnityEngine.SystemLanguage.
+namespace UnityEngine
+{
+    public enum SystemLanguage
+    {
+        English = 10
+    }
+}

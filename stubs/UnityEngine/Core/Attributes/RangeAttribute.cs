@@ -1,0 +1,14 @@
+// Stand-in for Unity: UnityEngine.RangeAttribute (editor metadata; nothing reads it here).
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : PropertyAttribute
+    {
+        public readonly float min;
+        public readonly float max;
+
+        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+    }
+}

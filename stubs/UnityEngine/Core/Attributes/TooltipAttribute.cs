@@ -1,0 +1,13 @@
+// Stand-in for Unity: UnityEngine.TooltipAttribute (editor metadata; nothing reads it here).
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TooltipAttribute : PropertyAttribute
+    {
+        public readonly string tooltip;
+
+        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+    }
+}

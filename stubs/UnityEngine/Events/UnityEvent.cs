@@ -1,0 +1,14 @@
+// Stand-in for Unity: UnityEngine.Events.UnityEvent (a parameterless event whose listeners Invoke calls in order).
+namespace UnityEngine.Events
+{
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => listeners.Add(call);
+        public void RemoveListener(UnityAction call) => listeners.Remove(call);
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in Snapshot()) call();
+        }
+    }
+}

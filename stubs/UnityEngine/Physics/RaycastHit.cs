@@ -1,0 +1,9 @@
+// Stand-in for Unity: UnityEngine.RaycastHit (what a ray hit).
+namespace UnityEngine
+{
+    public struct RaycastHit
+    {
+        public Collider collider { get; internal set; }
+        public Vector3 point { get; internal set; }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity: UnityEngine.HideFlags.
+namespace UnityEngine
+{
+    [System.Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        DontSave = 52,
+    }
+}

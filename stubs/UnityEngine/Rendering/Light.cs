@@ -1,0 +1,10 @@
+// Stand-in for Unity: UnityEngine.Light (its settings kept; nothing is lit).
+namespace UnityEngine
+{
+    public class Light : Behaviour
+    {
+        public Color color { get; set; } = Color.white;
+        public float intensity { get; set; } = 1f;
+        public float range { get; set; } = 10f;
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for Unity: UnityEngine.RenderSettings (scene lighting and fog settings kept).
+namespace UnityEngine
+{
+    public static class RenderSettings
+    {
+        public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
+        public static bool fog { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for Unity (TextMesh Pro): TMPro.TextMeshProUGUI (TMP text on a UI canvas).
+namespace TMPro
+{
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+}
