@@ -46,8 +46,8 @@ namespace jalvabex.prirovex.monocle
 				}
 				costString += guildResetCost[i].currency + ":" + guildResetCost[i].quantity;
 				if (!parentSquadSelectionView.playerService.HasInventoryItem(
-					cost: guildResetCost[i].quantity, 
-					tag: guildResetCost[i].currency))
+					amount: guildResetCost[i].quantity, 
+					itemString: guildResetCost[i].currency))
 				{
 					canAfford = false;
 				}
@@ -182,8 +182,8 @@ namespace jalvabex.prirovex.monocle
 					BorrowHeroInfoPanelOrg heroPanel = Instantiate(borrowHeroPanelPrefab, contentParent.transform);
 					heroPanel.transform.localScale = Vector3.one;
 					heroPanel.ShowGuildResetPanel(
-						timeService: parentSquadSelectionView.timeService,
-						startTimeUtcHour: parentSquadSelectionView.cardRulesService.GetBorrowGuildResetHour());
+						ts: parentSquadSelectionView.timeService,
+						resetHour: parentSquadSelectionView.cardRulesService.GetBorrowGuildResetHour());
 					heroPanel.buyGuildRefreshButton.onClick.AddListener(OnBuyGuildRefreshButton);
 					heroPanel.guildPlayerNameLabel.gameObject.SetActive(false);
 				}

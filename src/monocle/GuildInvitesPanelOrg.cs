@@ -87,7 +87,7 @@ namespace jalvabex.prirovex.monocle
                 else
                 {
                     // If we are no longer the guild admin we cant see this panel
-                    parentGuildView.Show();
+                    parentGuildView.Show(null);
                 }
             
             }, (string httpError, ErrorResponse errorResponse) => {

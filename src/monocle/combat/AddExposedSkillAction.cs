@@ -46,7 +46,7 @@ namespace jalvabex.prirovex.monocle.combat
 			skillTokens.Add(GetDurationAtSkillLevel(skillLevel).ToString());
 
 			string accumString = string.Empty;
-			if (accumulatorType != AccumulatorTypes.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				accumString = "\nTODO - Add accumulator Description";
 			}

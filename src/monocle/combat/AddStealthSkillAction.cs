@@ -41,7 +41,7 @@ namespace jalvabex.prirovex.monocle.combat
 			skillTokens.Add(GetSkillTargetsString());
 
 			string accumString = string.Empty;
-			if (accumulatorType != AccumulatorTypes.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				accumString = "\nTODO - Add accumulator Description";
 			}

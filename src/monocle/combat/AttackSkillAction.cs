@@ -45,7 +45,7 @@ namespace jalvabex.prirovex.monocle.combat
 			
 			string actionString = string.Empty;
 			
-			if (accumulatorType != SkillAccumulatorType.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				string messageKey = "kLang_SkillsDesc.AttackSkillAccumulatorAction";
 				List<string> replacements = new List<string>();

@@ -41,7 +41,7 @@ namespace jalvabex.prirovex.monocle.combat
 			
 			// The accumulator text has no targets slot, while the plain text puts the targets
 			// third, so the two message keys expect their placeholders in different orders.
-			if (accumulatorType != SkillAccumulatorType.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				string messageKey = "kLang_SkillsDesc.BuffStatSkillAccumulatorAction";
 				List<string> replacements = new List<string>();

@@ -528,7 +528,7 @@ namespace jalvabex.prirovex.monocle.combat
                         statsString.Length = 0;
                         statsString.Append("\t" + GetNameForLog() + " has " + eventToResole.skillSource.skillName);
 
-                        if (eventToResole.affectedBuffStat != SkillAction.Stats.None )
+                        if (eventToResole.affectedBuffStat != SkillAction.BuffStats.None )
                         {
                             if (eventToResole.statAddAmount > 0)
                             {
@@ -581,7 +581,7 @@ namespace jalvabex.prirovex.monocle.combat
                         {
                             statsString.Length = 0;
                             statsString.Append("\t" + GetNameForLog() + " has " + ongoingSkillActionEffects[i].skillSource.skillName);                            
-                            if (ongoingSkillActionEffects[i].affectedBuffStat != SkillAction.Stats.None)
+                            if (ongoingSkillActionEffects[i].affectedBuffStat != SkillAction.BuffStats.None)
                             {
                                 if (ongoingSkillActionEffects[i].statAddAmount > 0)
                                 {
@@ -1444,7 +1444,7 @@ namespace jalvabex.prirovex.monocle.combat
                     combatManager.AddToCombatLog("\n" + cardDefinitionInfo.cardDefinitionID + " uses Leader Skill " + leaderSkill.skillName);
                 }
 
-                leaderSkill.EvaluateIfSkillActionsProc();
+                leaderSkill.EvaluateIfSkillActionsProc(null);
                 if (leaderSkill.DidAnySkillActionsProc())
                 {
                     leaderSkill.TriggerSkill(true, false);
@@ -1499,7 +1499,7 @@ namespace jalvabex.prirovex.monocle.combat
                     combatManager.AddToCombatLog("\n" + cardDefinitionInfo.cardDefinitionID + " uses Environment Skill " + environmentSkill.skillName);
                 }
 
-                environmentSkill.EvaluateIfSkillActionsProc();
+                environmentSkill.EvaluateIfSkillActionsProc(null);
                 if (environmentSkill.DidAnySkillActionsProc())
                 {
                     environmentSkill.TriggerSkill(false, true);

@@ -47,7 +47,7 @@ namespace jalvabex.prirovex.monocle.combat
 			
 			string actionString = string.Empty;
 			
-			if (accumulatorType != SkillAccumulatorType.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				string messageKey = "kLang_SkillsDesc.DebuffStatSkillAccumulatorAction";
 				List<string> replacements = new List<string>();

@@ -50,7 +50,7 @@ namespace jalvabex.prirovex.monocle.combat
             replacements.Add(healPct.ToString());
 			
 			string accumulatorText = string.Empty;
-			if (accumulatorType != SkillAccumulatorType.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				// Accumulator heals have no localized text, so this fixed line is appended as is.
 				accumulatorText = "\nTODO - Add HealSkillAction accumulator Description";

@@ -54,7 +54,7 @@ namespace jalvabex.prirovex.monocle.combat
 			locParams.Add (GetHealPctAtSkillLevel(skillLevel).ToString());
             
             string acc = "";
-            if (accumulatorType != AccumulatorType.None)
+            if (accumulatorType != AccumulatorTypes.Unused)
             {
                 acc ="\nTODO - Add LeechSkillAction accumulator Description";
             }

@@ -50,7 +50,7 @@ namespace jalvabex.prirovex.monocle.combat
          
 
             string acc = "";
-            if (accumulatorType != AccumulatorType.None)
+            if (accumulatorType != AccumulatorTypes.Unused)
             {
                 acc = "\nTODO - Add ModifyCooldownSkillAction accumulator Description";
             }

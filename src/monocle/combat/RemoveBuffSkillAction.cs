@@ -50,7 +50,7 @@ namespace jalvabex.prirovex.monocle.combat
 			locParams.Add(GetSkillTargetsString());
 			
 			string acc = "";
-			if (accumulatorType != AccumulatorType.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				acc ="\nTODO - Add RemoveBuffSkillAction accumulator Description";
 			}

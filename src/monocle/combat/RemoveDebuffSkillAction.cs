@@ -49,7 +49,7 @@ namespace jalvabex.prirovex.monocle.combat
 			locParams.Add (GetSkillTargetsString ());
 			
 			string acc = "";
-			if (accumulatorType != AccumulatorType.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				acc ="\nTODO - Add RemoveDebuffSkillAction accumulator Description";
 			}
@@ -83,7 +83,7 @@ namespace jalvabex.prirovex.monocle.combat
 			{
 				if (skillUser.ongoingSkillActionEffects[i].isUsed)
 				{
-					if	(	skillUser.ongoingSkillActionEffects[i].affectedBuffStat != BuffStatTypes.None
+					if	(	skillUser.ongoingSkillActionEffects[i].affectedBuffStat != BuffStats.None
 						&&	(skillUser.ongoingSkillActionEffects[i].statAddAmount < 0 || skillUser.ongoingSkillActionEffects[i].statAddPctAmount < 0))
 					{
 						return true;

@@ -44,7 +44,7 @@ namespace jalvabex.prirovex.monocle.combat
 			locParams.Add (flagToRemove.ToString ());
 			
 			string acc = "";
-			if (accumulatorType != AccumulatorType.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				acc ="\nTODO - Add RemoveFlagSkillAction accumulator Description";
 			}

@@ -42,7 +42,7 @@ namespace jalvabex.prirovex.monocle.combat
 			locParams.Add (GetSkillTargetsString ());
 			
 			string acc = "";
-			if (accumulatorType != AccumulatorType.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				acc ="\nTODO - Add RemoveTurnMeterSkillAction accumulator Description";
 			}

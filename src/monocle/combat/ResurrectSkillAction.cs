@@ -43,7 +43,7 @@ namespace jalvabex.prirovex.monocle.combat
 			locParams.Add (GetHealPctAtSkillLevel(skillLevel).ToString());
 			
 			string acc = "";
-			if (accumulatorType != AccumulatorType.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				acc ="\nTODO - Add ResurrectSkillAction accumulator Description";
 			}

@@ -45,7 +45,7 @@ namespace jalvabex.prirovex.monocle.combat
 			descriptionVariables.Add(GetSkillTargetsString());
 
 			string accumulatorDescription			= string.Empty;
-			if (accumulatorType != AccumulatorType.None)
+			if (accumulatorType != AccumulatorTypes.Unused)
 			{
 				accumulatorDescription = "\nTODO - Add TriggerAllyAttackSkillAction accumulator Description";
 			}

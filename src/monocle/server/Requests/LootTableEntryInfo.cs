@@ -16,5 +16,17 @@ namespace jalvabex.prirovex.monocle.server.Requests {
 			get;
 			set;
 		}
+
+		/// <summary>
+		/// Names a shared loot table that stands in place of this entry.
+		/// </summary>
+		public string namedTableReference {
+			get;
+			set;
+		}
+
+		public bool IsNamedReference() {
+			return !string.IsNullOrEmpty(namedTableReference);
+		}
 	}
 }

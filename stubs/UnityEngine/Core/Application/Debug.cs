@@ -13,6 +13,7 @@ namespace UnityEngine
         public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), "");
         public static void LogError(object message) => Write(LogType.Error, ToText(message), Environment.StackTrace);
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), Environment.StackTrace);
+        public static void LogErrorFormat(Object context, string format, params object[] args) => LogErrorFormat(format, args);
 
         public static void LogException(Exception exception) =>
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");

@@ -98,6 +98,21 @@ namespace UnityEngine
 
         internal static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
+        internal static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        {
+            Vector3 a = from.normalized, b = to.normalized;
+            float d = Vector3.Dot(a, b);
+            if (d < -0.999999f)
+            {
+                Vector3 axis = Vector3.Cross(Vector3.right, a);
+                if (axis.sqrMagnitude < 1e-12f) axis = Vector3.Cross(Vector3.up, a);
+                axis = axis.normalized;
+                return new Quaternion(axis.x, axis.y, axis.z, 0f);
+            }
+            Vector3 c = Vector3.Cross(a, b);
+            return new Quaternion(c.x, c.y, c.z, 1f + d).Normalized();
+        }
+
         internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
         Quaternion Normalized()

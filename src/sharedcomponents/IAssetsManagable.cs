@@ -1,0 +1,9 @@
+namespace jalvabex.prirovex.sharedcomponents
+{
+	/// <summary>
+	/// Marks a service that loads assets from asset bundles.
+	/// </summary>
+	public interface IAssetsManagable
+	{
+	}
+}

@@ -1,0 +1,139 @@
+// Stand-in for Unity: UnityEngine.AssetBundle, written here beside the AssetBundleManager stand-in (the Unity
+// stand-in has no asset bundles). A bundle is empty: each asset asked for is a blank placeholder of the asked
+// type, made once per name and type and kept (a GameObject or component is an inactive prefab-like asset,
+// made as Resources makes a prefab that is not written; a Sprite, Texture2D, TextAsset, ... a new blank one).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class AssetBundle : Object
+    {
+        private readonly List<Object> assets = new List<Object>();
+        private readonly Dictionary<(string, Type), Object> assetsByKey = new Dictionary<(string, Type), Object>();
+
+        internal AssetBundle(string bundleName)
+        {
+            name = bundleName;
+        }
+
+        /// <summary>
+        /// With no type asked, the file extension tells it (.prefab or none: GameObject, .png/.jpg: Texture2D,
+        /// .txt/.json/.bytes: TextAsset, .controller: RuntimeAnimatorController, .mat: Material); a .asset is a
+        /// ScriptableObject of a class the name does not tell, so it is not found (null), nor is any other kind.
+        /// </summary>
+        public Object LoadAsset(string assetName)
+        {
+            if (assetName == null) return null;
+            switch (System.IO.Path.GetExtension(assetName).ToLowerInvariant())
+            {
+                case "":
+                case ".prefab": return LoadAsset(assetName, typeof(GameObject));
+                case ".png":
+                case ".jpg": return LoadAsset(assetName, typeof(Texture2D));
+                case ".txt":
+                case ".json":
+                case ".bytes": return LoadAsset(assetName, typeof(TextAsset));
+                case ".controller": return LoadAsset(assetName, typeof(RuntimeAnimatorController));
+                case ".mat": return LoadAsset(assetName, typeof(Material));
+                default: return null;
+            }
+        }
+
+        public T LoadAsset<T>(string assetName) where T : Object
+        {
+            return LoadAsset(assetName, typeof(T)) as T;
+        }
+
+        public Object LoadAsset(string assetName, Type type)
+        {
+            if (assetName == null) return null;
+            Object asset;
+            if (assetsByKey.TryGetValue((assetName, type), out asset) && asset) return asset;
+            asset = Placeholder(assetName, type);
+            if (asset == null) return null;
+            assetsByKey[(assetName, type)] = asset;
+            assets.Add(asset);
+            return asset;
+        }
+
+        /// <summary>The placeholders handed out so far (an empty bundle holds nothing else).</summary>
+        public Object[] LoadAllAssets()
+        {
+            assets.RemoveAll(a => !a);
+            return assets.ToArray();
+        }
+
+        public T[] LoadAllAssets<T>() where T : Object
+        {
+            List<T> result = new List<T>();
+            foreach (Object asset in LoadAllAssets())
+            {
+                if (asset is T t) result.Add(t);
+            }
+            return result.ToArray();
+        }
+
+        /// <summary>Done at once: the placeholders are made when asked for.</summary>
+        public AssetBundleRequest LoadAllAssetsAsync()
+        {
+            return new DoneAssetBundleRequest();
+        }
+
+        public string[] GetAllAssetNames()
+        {
+            List<string> names = new List<string>();
+            foreach ((string assetName, Type type) in assetsByKey.Keys)
+            {
+                if (!names.Contains(assetName)) names.Add(assetName);
+            }
+            return names.ToArray();
+        }
+
+        internal void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects)
+            {
+                foreach (Object asset in assets)
+                {
+                    Destroy(asset is Component c ? c.gameObject : asset);
+                }
+            }
+            assets.Clear();
+            assetsByKey.Clear();
+        }
+
+        private Object Placeholder(string assetName, Type type)
+        {
+            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                // Resources hands out a prefab that is not written as an inactive asset GameObject (holding the
+                // component asked for); the path names a folder that holds no file.
+                return Resources.Load("AssetBundles/" + name + "/" + assetName.Replace('/', '_'), type == typeof(Object) ? typeof(GameObject) : type);
+            }
+            if (type == typeof(TextAsset))
+            {
+                // A text asset with empty text (its constructor is the engine's own).
+                return (Object)Activator.CreateInstance(typeof(TextAsset), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public,
+                    null, new object[] { assetName, new byte[0] }, null);
+            }
+            if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, Type.EmptyTypes, null) == null)
+            {
+                return null;
+            }
+            // A new blank Sprite, Texture2D, Material, RuntimeAnimatorController, ... made as the engine makes one.
+            Object asset = (Object)Activator.CreateInstance(type, true);
+            asset.name = assetName;
+            return asset;
+        }
+
+        private class DoneAssetBundleRequest : AssetBundleRequest
+        {
+            public override bool isDone
+            {
+                get { return true; }
+            }
+        }
+    }
+}

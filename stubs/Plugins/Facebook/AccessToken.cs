@@ -1,0 +1,18 @@
+// Stand-in for the Facebook SDK (Facebook.Unity): the signed-in user's token; there is none unless a
+// test signs in through FB.SignInForTest.
+namespace Facebook.Unity
+{
+    public class AccessToken
+    {
+        public static AccessToken CurrentAccessToken { get; internal set; }
+
+        public string TokenString { get; private set; }
+        public string UserId { get; private set; }
+
+        internal AccessToken(string tokenString, string userId)
+        {
+            TokenString = tokenString;
+            UserId = userId;
+        }
+    }
+}

@@ -1,0 +1,34 @@
+// Stand-in for the Facebook SDK (Facebook.Unity): Init succeeds at once; nobody is logged in and there is
+// no access token, unless a test's own call signs in (SignInForTest).
+namespace Facebook.Unity
+{
+    public static class FB
+    {
+        public static bool IsInitialized { get; private set; }
+
+        public static bool IsLoggedIn
+        {
+            get { return AccessToken.CurrentAccessToken != null; }
+        }
+
+        public static void Init(InitDelegate onInitComplete)
+        {
+            IsInitialized = true;
+            if (onInitComplete != null)
+            {
+                onInitComplete();
+            }
+        }
+
+        public static void LogOut()
+        {
+            AccessToken.CurrentAccessToken = null;
+        }
+
+        /// <summary>Test hook: signs in as the given user with the given token (null userId signs out).</summary>
+        public static void SignInForTest(string userId, string tokenString)
+        {
+            AccessToken.CurrentAccessToken = userId == null ? null : new AccessToken(tokenString, userId);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for Vectrosity (line drawing): how segments are joined.
+namespace Vectrosity
+{
+    public enum Joins
+    {
+        Fill
+    }
+}

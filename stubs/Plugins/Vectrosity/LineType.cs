@@ -1,0 +1,8 @@
+// Stand-in for Vectrosity (line drawing): the kinds of line.
+namespace Vectrosity
+{
+    public enum LineType
+    {
+        Continuous
+    }
+}
