@@ -23,6 +23,9 @@ namespace jalvabex.prirovex.sharedcomponents.core
 		[Inject]
 		public ILocalConfigService localConfService { get; set; }
 
+		[Inject]
+		public LocalConfigurationLoadedSignal localConfLoadedSignal { get; set; }
+
 		/// <summary>
 		/// Set in PostConstruct; null until injection completes.
 		/// </summary>
@@ -36,8 +39,9 @@ namespace jalvabex.prirovex.sharedcomponents.core
 
 			s = go.AddComponent<TimeManager>();
 			s.localConfService = localConfService;
-			// The manager waits frame by frame for this signal before its first sync.
-			s.syncTimeSignal = syncTimeSignal;
+			// The manager waits frame by frame for this signal before its first sync; it is handed
+			// on once the local config names the game server.
+			localConfLoadedSignal.AddOnce(() => s.syncTimeSignal = syncTimeSignal);
 		}
 
 		/// <summary>
