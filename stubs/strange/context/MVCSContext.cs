@@ -1,5 +1,7 @@
 // Replaces StrangeIoC: the context the game's contexts extend: injection, signal commands and
 // mediation. The command binder is whatever ICommandBinder is bound to at the time it is asked for.
+// Views that wake before their context exists wait, and are mediated once the context's bindings are mapped.
+using System.Collections.Generic;
 using strange.extensions.command.api;
 using strange.extensions.command.impl;
 using strange.extensions.context.api;
@@ -12,6 +14,9 @@ namespace strange.extensions.context.impl
     public class MVCSContext : CrossContext
     {
         private MediationBinder mediation;
+
+        /// <summary>Views that woke before any context existed, mediated when their context is made.</summary>
+        private static readonly List<View> pendingViews = new List<View>();
 
         public MVCSContext(MonoBehaviour view) : base(view)
         {
@@ -41,6 +46,15 @@ namespace strange.extensions.context.impl
         {
             base.postBindings();
             Binder.InjectInto(contextView, null);
+            foreach (View view in pendingViews.ToArray())
+            {
+                ContextView holder = view == null ? null : view.GetComponentInParent<ContextView>();
+                if (view != null && (holder == null || holder == contextView))
+                {
+                    pendingViews.Remove(view);
+                    mediation.Mediate(view);
+                }
+            }
         }
 
         /// <summary>
@@ -68,6 +82,10 @@ namespace strange.extensions.context.impl
             if (context != null)
             {
                 context.mediation.Mediate(view);
+            }
+            else if (!pendingViews.Contains(view))
+            {
+                pendingViews.Add(view);
             }
         }
     }
