@@ -74,8 +74,7 @@ namespace jalvabex.prirovex.monocle
 
 			commandBinder.Bind<BindAccountSignal<BindAccountParams>>().To<BindAccountCommand>();
 			commandBinder.Bind<RebindAccountSignal<RebindAccountParams>>().To<RebindAccountCommand>();
-			// No command logs into Facebook yet; the signal is shared so its dispatchers resolve.
-			injectionBinder.Bind<LogIntoFacebookSignal<LogIntoFacebookParams>>().ToSingleton().CrossContext();
+			commandBinder.Bind<LogIntoFacebookSignal<LogIntoFacebookParams>>().To<LogIntoFacebookCommand>();
 		}
 
 		public void Launch(IInjectionBinder injectionBinder, IMediationBinder mediationBinder, ICommandBinder commandBinder)

@@ -20,6 +20,12 @@ namespace Facebook.Unity
             }
         }
 
+        /// <summary>No login dialog can be shown here: answers at once with the current state.</summary>
+        public static void LogInWithReadPermissions(System.Collections.Generic.IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+        {
+            callback(new LoginResult { Error = IsLoggedIn ? null : "Facebook login is not available here" });
+        }
+
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
