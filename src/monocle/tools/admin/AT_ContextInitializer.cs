@@ -20,6 +20,9 @@ namespace jalvabex.prirovex.monocle.tools.admin{
 			// As a singleton, every injectee gets the same signal instance, so listeners added
 			// anywhere hear the command's completion dispatch.
 			injectionBinder.Bind<AT_SetupDataCompleteSignal>().ToSingleton();
+			injectionBinder.Bind<AT_ShowMainViewSignal<bool>>().ToSingleton();
+			commandBinder.Bind<StartSignal>().To<AT_StartCommand>();
+			mediationBinder.Bind<AT_MainView>().To<AT_MainViewMediator>();
 		}
 
 		public void Launch(IInjectionBinder injectionBinder, IMediationBinder mediationBinder, ICommandBinder commandBinder){}

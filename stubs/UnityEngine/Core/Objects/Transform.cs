@@ -42,6 +42,15 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, parentT)) return;
+            // As Unity: a transform cannot become its own parent or the child of one below it.
+            for (Transform t = p; t != null; t = t.parentT)
+            {
+                if (ReferenceEquals(t, this))
+                {
+                    Debug.LogError("Cannot set the parent of " + go.name + " to itself or to one of its children");
+                    return;
+                }
+            }
             SetParentQuiet(p, worldPositionStays);
             Engine.RefreshActivation(go);
         }

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameServer;
+using LitJson;
+using strange.extensions.context.impl;
+using strange.extensions.injector.api;
+using UnityEngine;
+using Xunit;
+
+// The Unity stand-in is static and single-threaded.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Monocle.Tests
+{
+    /// <summary>
+    /// One test root for the process: T/src/Assets/StreamingAssets holds the client configs pointing at
+    /// the game server stand-in started here on free loopback ports; T/src/Assets/Resources and T/GameData
+    /// link to the repository's. MONOCLE_ROOT=T is set before any Unity API is touched.
+    /// </summary>
+    public static class TestEnvironment
+    {
+        public static readonly string RepoRoot = Server.FindRepoRoot();
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "monocle-tests-" + Guid.NewGuid().ToString("N"));
+        public static readonly Server Server = new Server();
+
+        static TestEnvironment()
+        {
+            string assets = Path.Combine(Root, "src", "Assets");
+            string streaming = Path.Combine(assets, "StreamingAssets");
+            Directory.CreateDirectory(streaming);
+            string[] links = { Path.Combine(assets, "Resources"), Path.Combine(Root, "GameData") };
+            Directory.CreateSymbolicLink(links[0], Path.Combine(RepoRoot, "src", "Assets", "Resources"));
+            Directory.CreateSymbolicLink(links[1], Path.Combine(RepoRoot, "GameData"));
+            Environment.SetEnvironmentVariable("MONOCLE_ROOT", Root);
+            // At exit: unlink the links (never their targets), then remove the root.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+            {
+                Server.Stop();
+                foreach (string link in links) new FileInfo(link).Delete();
+                if (links.All(l => !Path.Exists(l))) Directory.Delete(Root, true);
+            };
+
+            Server.Start(0, 0);
+            string realStreaming = Path.Combine(RepoRoot, "src", "Assets", "StreamingAssets");
+            foreach (string file in Directory.GetFiles(realStreaming))
+            {
+                string target = Path.Combine(streaming, Path.GetFileName(file));
+                if (!file.EndsWith(".json") || !Path.GetFileName(file).StartsWith("config"))
+                {
+                    File.Copy(file, target);
+                    continue;
+                }
+                JsonData config = JsonMapper.ToObject(File.ReadAllText(file));
+                config["gameServerPort"] = Server.Port;
+                config["chatServerPort"] = Server.Chat.Port;
+                File.WriteAllText(target, config.ToJson());
+            }
+        }
+
+        /// <summary>Before each test: clean engine state and fresh PlayerPrefs/downloads.</summary>
+        public static void Reset()
+        {
+            string persistent = Path.Combine(Root, "persistent-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("MONOCLE_PERSISTENT", persistent);
+            PlayerLoop.Reset();
+        }
+
+        /// <summary>Puts the bootstrap on a new GameObject, as the scene does, and returns its context's binder.</summary>
+        public static IInjectionBinder Boot<T>() where T : ContextView
+        {
+            T bootstrap = new GameObject(typeof(T).Name).AddComponent<T>();
+            return ((MVCSContext)bootstrap.context).injectionBinder;
+        }
+
+        public static JsonData GameData(string file)
+        {
+            return JsonMapper.ToObject(File.ReadAllText(Path.Combine(RepoRoot, "GameData", file)));
+        }
+    }
+
+    public abstract class UnityTest
+    {
+        protected UnityTest()
+        {
+            TestEnvironment.Reset();
+        }
+    }
+}
