@@ -1,7 +1,8 @@
 // The host's part, and no more: creates one GameObject holding the bootstrap named on the command line (as the
 // scene would) and runs the Unity stand-in's frames until Application.Quit or the limit given.
-// The scene's other objects named after it (e.g. GameUIManager) are made first, their serialized fields
-// filled with blank placeholders, as the scene (which is not in the repository) would hold them.
+// The scene's other objects named after it (e.g. GameUIManager) are made first, under the bootstrap's object, their
+// serialized fields filled with blank placeholders, as the scene (which is not in the repository) would hold them;
+// every object wakes before the first frame, as when a scene loads.
 // Usage: player <Bootstrap> [SceneObject ...] [--frames N] [--seconds S]
 using System;
 using System.Collections;
@@ -35,22 +36,28 @@ public static class Program
         Type type = FindType(args[0]);
         if (type == null) return Unknown(args[0]);
 
-        // The scene's views wake and start first; the context mediates them when it is made.
+        // As the scene loads, every object wakes before the first frame: the scene's views, which live under the
+        // bootstrap's object (the context view), wake first; the context mediates them when it is made.
+        GameObject go = new GameObject(type.Name);
         foreach (Type sceneType in sceneObjects)
         {
             GameObject sceneGo = new GameObject(sceneType.Name);
             sceneGo.SetActive(false);
+            sceneGo.transform.SetParent(go.transform, false);
             Fill(sceneGo.AddComponent(sceneType), 0);
             sceneGo.SetActive(true);
         }
-        if (sceneObjects.Count > 0) PlayerLoop.RunFrames(1);
 
-        // As the scene loads: the object's components and the links between them are in place before Awake.
-        GameObject go = new GameObject(type.Name);
-        go.SetActive(false);
-        Component bootstrap = go.AddComponent(type);
-        if (type.Name == "LaunchAutoCombat") Link(bootstrap, "autoCombatManager");
-        go.SetActive(true);
+        // The object's components and the links between them are in place before Awake.
+        Component bootstrap;
+        if (type.Name == "LaunchAutoCombat")
+        {
+            go.SetActive(false);
+            bootstrap = go.AddComponent(type);
+            Link(bootstrap, "autoCombatManager");
+            go.SetActive(true);
+        }
+        else bootstrap = go.AddComponent(type);
 
         double limit = seconds >= 0 ? seconds : 1e9;
         if (frames >= 0)
@@ -79,7 +86,7 @@ public static class Program
     }
 
     // Serialized fields as a scene holds them: strings empty, lists empty, a component or GameObject on a
-    // child (or the one of that type above it), to a few levels; art and other assets stay missing.
+    // child (or the one of that type above it), to a few levels, a prefab as an asset; art and other assets stay missing.
     static void Fill(Component owner, int depth)
     {
         for (Type t = owner.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
@@ -97,27 +104,75 @@ public static class Program
     static object Placeholder(Component owner, Type type, string name, int depth)
     {
         if (type == typeof(string)) return "";
-        if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+        if (type.IsArray) return Items(owner, type.GetElementType(), name, depth);
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
-        if (type == typeof(GameObject)) return Child(owner, name).gameObject;
+        // A prefab (a field named so, for Instantiate and pools) is an asset: an inactive object outside the scene.
+        bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+        if (type == typeof(GameObject)) return (prefab ? Asset(name) : Child(owner, name)).gameObject;
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
         if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= 4) return null;
-        for (Transform t = owner.transform; t != null; t = t.parent)
+        for (Transform t = owner.transform; t != null && !prefab; t = t.parent)
         {
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
             if (above != null) return above;
         }
-        Transform child = Child(owner, name);
+        Transform child = prefab ? Asset(name) : Child(owner, name);
         if (type == typeof(Transform) || type == typeof(RectTransform)) return child;
         Component made = child.gameObject.AddComponent(type);
+        foreach (Type asked in Asked(owner.GetType()).Concat(Asked(type)))
+            if (!child.GetComponents<Component>().Any(c => asked.IsInstanceOfType(c))) child.gameObject.AddComponent(asked);
         Fill(made, depth + 1);
         return made;
+    }
+
+    // An array of components holds as many as its class counts (a static int named ...Count), else none.
+    static Array Items(Component owner, Type element, string name, int depth)
+    {
+        FieldInfo count = owner.GetType().GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+            .FirstOrDefault(f => f.FieldType == typeof(int) && f.Name.EndsWith("Count", StringComparison.Ordinal));
+        int n = count != null && typeof(Component).IsAssignableFrom(element) ? (int)count.GetValue(null) : 0;
+        Array items = Array.CreateInstance(element, Math.Max(n, 0));
+        for (int i = 0; i < items.Length; i++) items.SetValue(Placeholder(owner, element, name + i, depth), i);
+        return items;
+    }
+
+    // The engine components a class's code takes with GetComponent<T>() from its own object or the objects it
+    // is linked to (an image effect's Camera, a tile's Button): found in its methods' calls, as the scene's
+    // objects would hold them.
+    static readonly Dictionary<Type, List<Type>> askedBy = new Dictionary<Type, List<Type>>();
+    static List<Type> Asked(Type owner)
+    {
+        if (askedBy.TryGetValue(owner, out List<Type> found)) return found;
+        found = new List<Type>();
+        foreach (MethodInfo m in owner.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        {
+            byte[] il = m.GetMethodBody()?.GetILAsByteArray() ?? new byte[0];
+            for (int i = 0; i + 4 < il.Length; i++)
+            {
+                int token = BitConverter.ToInt32(il, i + 1);
+                if ((il[i] != 0x28 && il[i] != 0x6F) || (token >> 24) != 0x2B) continue;   // call/callvirt of a generic method instance
+                MethodBase called;
+                try { called = m.Module.ResolveMethod(token); }
+                catch (ArgumentException) { continue; }   // the bytes were not an instruction's token
+                Type t = called.Name == "GetComponent" ? called.GetGenericArguments()[0] : null;
+                if (t != null && t.Assembly == typeof(Component).Assembly && !t.IsAbstract && !found.Contains(t)) found.Add(t);
+            }
+        }
+        askedBy[owner] = found;
+        return found;
     }
 
     static Transform Child(Component owner, string name)
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(owner.transform, false);
+        return go.transform;
+    }
+
+    static Transform Asset(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
         return go.transform;
     }
 

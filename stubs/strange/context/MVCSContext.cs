@@ -1,6 +1,7 @@
 // Replaces StrangeIoC: the context the game's contexts extend: injection, signal commands and
 // mediation. The command binder is whatever ICommandBinder is bound to at the time it is asked for.
-// Views that wake before their context exists wait, and are mediated once the context's bindings are mapped.
+// Views that wake before their context exists wait, and are mediated once the context's bindings are mapped,
+// together with the views under the context view that have not registered yet.
 using System.Collections.Generic;
 using strange.extensions.command.api;
 using strange.extensions.command.impl;
@@ -52,6 +53,14 @@ namespace strange.extensions.context.impl
                 if (view != null && (holder == null || holder == contextView))
                 {
                     pendingViews.Remove(view);
+                    mediation.Mediate(view);
+                }
+            }
+            // The views under the context view that have not registered yet (inactive ones included) are mediated now.
+            foreach (View view in contextView.GetComponentsInChildren<View>(true))
+            {
+                if (!view.registeredWithContext && view.GetComponentInParent<ContextView>() == contextView)
+                {
                     mediation.Mediate(view);
                 }
             }
