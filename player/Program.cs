@@ -36,28 +36,7 @@ public static class Program
         Type type = FindType(args[0]);
         if (type == null) return Unknown(args[0]);
 
-        // As the scene loads, every object wakes before the first frame: the scene's views, which live under the
-        // bootstrap's object (the context view), wake first; the context mediates them when it is made.
-        GameObject go = new GameObject(type.Name);
-        foreach (Type sceneType in sceneObjects)
-        {
-            GameObject sceneGo = new GameObject(sceneType.Name);
-            sceneGo.SetActive(false);
-            sceneGo.transform.SetParent(go.transform, false);
-            Fill(sceneGo.AddComponent(sceneType), 0);
-            sceneGo.SetActive(true);
-        }
-
-        // The object's components and the links between them are in place before Awake.
-        Component bootstrap;
-        if (type.Name == "LaunchAutoCombat")
-        {
-            go.SetActive(false);
-            bootstrap = go.AddComponent(type);
-            Link(bootstrap, "autoCombatManager");
-            go.SetActive(true);
-        }
-        else bootstrap = go.AddComponent(type);
+        LoadScene(type, sceneObjects);
 
         double limit = seconds >= 0 ? seconds : 1e9;
         if (frames >= 0)
@@ -71,6 +50,29 @@ public static class Program
             PlayerLoop.Run(limit);
         }
         return 0;
+    }
+
+    // As the scene loads, every object wakes before the first frame: the scene's views, which live under the
+    // bootstrap's object (the context view), wake first; the context mediates them when it is made.
+    public static Component LoadScene(Type type, List<Type> sceneObjects)
+    {
+        GameObject go = new GameObject(type.Name);
+        foreach (Type sceneType in sceneObjects)
+        {
+            GameObject sceneGo = new GameObject(sceneType.Name);
+            sceneGo.SetActive(false);
+            sceneGo.transform.SetParent(go.transform, false);
+            Fill(sceneGo.AddComponent(sceneType), 0);
+            sceneGo.SetActive(true);
+        }
+
+        // The object's components and the links between them are in place before Awake.
+        if (type.Name != "LaunchAutoCombat") return go.AddComponent(type);
+        go.SetActive(false);
+        Component bootstrap = go.AddComponent(type);
+        Link(bootstrap, "autoCombatManager");
+        go.SetActive(true);
+        return bootstrap;
     }
 
     static Type FindType(string name)
