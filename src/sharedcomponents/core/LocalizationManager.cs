@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace jalvabex.prirovex.sharedcomponents.core
@@ -97,7 +98,7 @@ namespace jalvabex.prirovex.sharedcomponents.core
 		}
 
 		/// <summary>
-		/// The text with {i} replaced by parameters[i].
+		/// The text with {i} replaced by parameters[i], in one pass, so a parameter's own braces stay.
 		/// </summary>
 		public string GetString(string key, List<string> parameters)
 		{
@@ -107,11 +108,11 @@ namespace jalvabex.prirovex.sharedcomponents.core
 				return text;
 			}
 
-			for (int i = 0; i < parameters.Count; i++)
+			return Regex.Replace(text, @"\{(\d+)\}", m =>
 			{
-				text = text.Replace("{" + i + "}", parameters[i]);
-			}
-			return text;
+				int i = int.Parse(m.Groups[1].Value);
+				return i < parameters.Count ? parameters[i] : m.Value;
+			});
 		}
 
 		/// <summary>
