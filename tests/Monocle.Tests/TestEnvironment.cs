@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using GameServer;
 using LitJson;
 using strange.extensions.context.impl;
@@ -15,8 +14,9 @@ namespace Monocle.Tests
 {
     /// <summary>
     /// One test root for the process: T/src/Assets/StreamingAssets holds the client configs pointing at
-    /// the game server stand-in started here on free loopback ports; T/src/Assets/Resources and T/GameData
-    /// link to the repository's. MONOCLE_ROOT=T is set before any Unity API is touched.
+    /// the game server stand-in started here on free loopback ports; T/src/Assets/Resources links to the
+    /// repository's; T/GameData is a copy of the repository's, so that the tools' exports never write the
+    /// repository. MONOCLE_ROOT=T is set before any Unity API is touched.
     /// </summary>
     public static class TestEnvironment
     {
@@ -29,16 +29,17 @@ namespace Monocle.Tests
             string assets = Path.Combine(Root, "src", "Assets");
             string streaming = Path.Combine(assets, "StreamingAssets");
             Directory.CreateDirectory(streaming);
-            string[] links = { Path.Combine(assets, "Resources"), Path.Combine(Root, "GameData") };
-            Directory.CreateSymbolicLink(links[0], Path.Combine(RepoRoot, "src", "Assets", "Resources"));
-            Directory.CreateSymbolicLink(links[1], Path.Combine(RepoRoot, "GameData"));
+            string resources = Path.Combine(assets, "Resources");
+            Directory.CreateSymbolicLink(resources, Path.Combine(RepoRoot, "src", "Assets", "Resources"));
+            CopyFolder(Path.Combine(RepoRoot, "GameData"), Path.Combine(Root, "GameData"));
+            CopyFolder(Path.Combine(RepoRoot, "Tools"), Path.Combine(Root, "Tools"));
             Environment.SetEnvironmentVariable("MONOCLE_ROOT", Root);
-            // At exit: unlink the links (never their targets), then remove the root.
+            // At exit: unlink Resources (never its target), then remove the root with its GameData and Tools copies.
             AppDomain.CurrentDomain.ProcessExit += (s, e) =>
             {
                 Server.Stop();
-                foreach (string link in links) new FileInfo(link).Delete();
-                if (links.All(l => !Path.Exists(l))) Directory.Delete(Root, true);
+                new FileInfo(resources).Delete();
+                if (!Path.Exists(resources)) Directory.Delete(Root, true);
             };
 
             Server.Start(0, 0);
@@ -58,6 +59,13 @@ namespace Monocle.Tests
             }
         }
 
+        static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string dir in Directory.GetDirectories(from)) CopyFolder(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+
         /// <summary>Before each test: clean engine state and fresh PlayerPrefs/downloads.</summary>
         public static void Reset()
         {
@@ -75,7 +83,7 @@ namespace Monocle.Tests
 
         public static JsonData GameData(string file)
         {
-            return JsonMapper.ToObject(File.ReadAllText(Path.Combine(RepoRoot, "GameData", file)));
+            return JsonMapper.ToObject(File.ReadAllText(Path.Combine(Root, "GameData", file)));
         }
     }
 

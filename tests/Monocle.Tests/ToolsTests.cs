@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using jalvabex.prirovex.monocle;
+using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.monocle.tools;
 using jalvabex.prirovex.sharedcomponents.core;
 using LitJson;
@@ -50,6 +52,47 @@ namespace Monocle.Tests
             List<string> cards = Ids(TestEnvironment.GameData("CardDefinitions.json")["cardDefinitions"], "cardDefinitionID");
             Assert.All(cards, id => Assert.NotNull(binder.GetInstance<CardDefinitionService>().GetCardDefinition(id)));
             AssertSetupEndsWithStart(binder);
+        }
+
+        [Fact]
+        public void CampaignTool_export_rewrites_the_definitions_writes_loot_reports_and_reimports()
+        {
+            IInjectionBinder binder = TestEnvironment.Boot<CampaignToolBootstrap>();
+            PlayerLoop.RunFrames(3);
+            CampaignsService campaigns = binder.GetInstance<CampaignsService>();
+            CampaignsModel edited = campaigns.campaignsModel;
+            CampaignDefinitionInfo campaign = campaigns.GetCampaigns().First();
+            SectorDefinitionInfo sector = campaigns.GetSectors(campaign.id).First();
+            // A mission added as CT_EditCampaignView.AddNewMission adds it, with one sure reward of 7 Gold.
+            var added = new MissionDefinitionInfo { id = sector.id + "m" + (campaigns.GetMissions(sector.id).Count() + 1), sectorID = sector.id, missionSetPiece = "nostromo1" };
+            added.rewardsLootTable = new LootTableInfo { entries = new List<List<LootTableEntryInfo>> { new List<LootTableEntryInfo> { new LootTableEntryInfo { itemName = "Gold", itemQuantity = 7, weight = 1 } } } };
+            edited.missions.Add(added);
+            string reports = Path.Combine(TestEnvironment.Root, "Tools", "CampaignReports");
+            bool exported = false;
+
+            // As CT_ExportView.OnExportWithLootTableButton: its callback re-dispatches SetupSignal (re-import).
+            binder.GetInstance<CT_ExportCampaignJsonSignal<CT_ExportCampaignJsonParams>>().Dispatch(new CT_ExportCampaignJsonParams
+            {
+                exportLootTables = true,
+                callback = () => { exported = true; binder.GetInstance<SetupSignal>().Dispatch(); },
+            });
+            PlayerLoop.RunFrames(2);
+
+            Assert.True(exported, "export callback not called");
+            JsonData written = TestEnvironment.GameData("CampaignDefinitions.json");
+            Assert.Contains(added.id, Ids(written["missions"], "id"));
+            Assert.NotSame(edited, campaigns.campaignsModel);
+            Assert.Equal(sector.id, campaigns.GetMissionInfo(added.id).sectorID);
+            Assert.Equal(7, campaigns.GetMissionInfo(added.id).GetPotentialItemRewardQty("Gold"));
+
+            string report = Directory.GetFiles(reports, "LootReport_" + campaign.id + "_*.csv").Single();
+            List<string[]> rows = File.ReadAllLines(report).Select(l => l.Split(',')).ToList();
+            string[] gold = rows.Single(r => r[0] == "Gold");
+            List<MissionDefinitionInfo> missions = campaigns.GetAllMissions(campaign.id).ToList();
+            Assert.Equal(missions.Sum(m => m.GetPotentialItemRewardQty("Gold")).ToString(), gold[1]);
+            Assert.Equal(missions.Count(m => m.GetPotentialItemRewardQty("Gold") > 0).ToString(), gold[2]);
+            int column = System.Array.IndexOf(rows[0], added.id + " qty");
+            Assert.Equal(new[] { "7", "1", "7" }, gold.Skip(column).Take(3));
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace strange.extensions.command.impl
             this.signalType = signalType;
             this.signal = signal;
             listener = OnDispatch;
-            signal.AddDelegate(listener, listener, false);
+            signal.AddDelegate(listener, listener, false, true);
         }
 
         public ICommandBinding To<T>()

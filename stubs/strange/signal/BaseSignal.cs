@@ -1,7 +1,10 @@
-// Replaces StrangeIoC: what every signal shares: its listeners, called in the order added. A listener
-// added during a dispatch is first called on the next one; one removed during a dispatch is not called.
+// Replaces StrangeIoC: what every signal shares: its listeners, called in the order added, and after them the
+// commands bound to it (a mediator hears a signal before the command it starts runs: AT_MainViewMediator
+// hides the admin view on StartSignal, and AT_StartCommand then shows it). A listener added during a
+// dispatch is first called on the next one; one removed during a dispatch is not called.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace strange.extensions.signal.impl
 {
@@ -15,7 +18,7 @@ namespace strange.extensions.signal.impl
             this.parameterTypes = parameterTypes;
         }
 
-        internal void AddDelegate(Delegate key, Action<object[]> call, bool once)
+        internal void AddDelegate(Delegate key, Action<object[]> call, bool once, bool command = false)
         {
             foreach (Listener listener in listeners)
             {
@@ -24,7 +27,7 @@ namespace strange.extensions.signal.impl
                     return;
                 }
             }
-            listeners.Add(new Listener { key = key, call = call, once = once });
+            listeners.Add(new Listener { key = key, call = call, once = once, command = command });
         }
 
         internal void RemoveDelegate(Delegate key)
@@ -42,7 +45,8 @@ namespace strange.extensions.signal.impl
 
         internal void Invoke(object[] args)
         {
-            foreach (Listener listener in listeners.ToArray())
+            Listener[] now = listeners.ToArray();
+            foreach (Listener listener in now.Where(l => !l.command).Concat(now.Where(l => l.command)))
             {
                 if (listener.removed)
                 {
@@ -62,6 +66,7 @@ namespace strange.extensions.signal.impl
             internal Action<object[]> call;
             internal bool once;
             internal bool removed;
+            internal bool command;
         }
     }
 }
