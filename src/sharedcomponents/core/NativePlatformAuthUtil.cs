@@ -6,87 +6,60 @@ namespace jalvabex.prirovex.sharedcomponents.core
 {
 	/// <summary>
 	/// The native platform sign-in (Google Play Games / Game Center) with no platform account on
-	/// the device: not signed in, no credentials, achievements and scores not recorded, until
-	/// SignIn gives it an account.
+	/// the device: never signed in, no credentials, achievements and scores not recorded.
 	/// </summary>
 	public class NativePlatformAuthUtil
 	{
-		private AuthRequest.AuthType authType = AuthRequest.AuthType.ANONYMOUS;
-		private string playerID;
-		private string playerName;
-		private string credentials;
-
-		/// <summary>
-		/// Signs in the given platform account (as the platform's own sign-in would).
-		/// </summary>
-		public void SignIn(AuthRequest.AuthType authType, string playerID, string playerName, string credentials)
-		{
-			this.authType = authType;
-			this.playerID = playerID;
-			this.playerName = playerName;
-			this.credentials = credentials;
-		}
-
 		public bool IsAuthenticated()
 		{
-			return !string.IsNullOrEmpty(credentials);
+			return false;
 		}
 
 		/// <summary>
-		/// The platform's auth type; ANONYMOUS while no platform account is signed in.
+		/// ANONYMOUS: no platform account is signed in.
 		/// </summary>
 		public AuthRequest.AuthType GetCurrentAuthType()
 		{
-			return authType;
+			return AuthRequest.AuthType.ANONYMOUS;
 		}
 
 		public string GetNativePlayerID()
 		{
-			return playerID;
+			return null;
 		}
 
 		public string GetNativePlayerName()
 		{
-			return playerName;
-		}
-
-		public void LogOut()
-		{
-			authType = AuthRequest.AuthType.ANONYMOUS;
-			playerID = null;
-			playerName = null;
-			credentials = null;
+			return null;
 		}
 
 		/// <summary>
-		/// Calls successCallback with the signed-in account's credentials, else errorCallback.
+		/// Nobody is signed in, so there is nobody to sign out.
+		/// </summary>
+		public void LogOut()
+		{
+		}
+
+		/// <summary>
+		/// There is no signed-in account, so the error callback is called.
 		/// </summary>
 		public void FetchNativePlatformAuthCredentials(Action<string> successCallback, Action<string> errorCallback, bool interactive)
 		{
-			if (IsAuthenticated())
-			{
-				successCallback(credentials);
-			}
-			else
-			{
-				errorCallback("Not signed in to a native platform account");
-			}
+			errorCallback("Not signed in to a native platform account");
 		}
 
+		/// <summary>
+		/// Not recorded: no platform account is signed in.
+		/// </summary>
 		public void RecordAchievementCompleted(string achievementID)
 		{
-			if (IsAuthenticated())
-			{
-				Debug.LogFormat("[NativePlatformAuth] Achievement {0} completed for {1}", achievementID, playerID);
-			}
 		}
 
+		/// <summary>
+		/// Not recorded: no platform account is signed in.
+		/// </summary>
 		public void RecordLeaderboardScore(string leaderboardID, long score)
 		{
-			if (IsAuthenticated())
-			{
-				Debug.LogFormat("[NativePlatformAuth] Score {0} on {1} for {2}", score, leaderboardID, playerID);
-			}
 		}
 
 		public void ShowNativeAchievementsUI()

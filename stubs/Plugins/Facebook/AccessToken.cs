@@ -1,5 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): the signed-in user's token; there is none unless a
-// test signs in through FB.SignInForTest.
+// Stand-in for the Facebook SDK (Facebook.Unity): the signed-in user's token; there is none here.
 namespace Facebook.Unity
 {
     public class AccessToken
@@ -8,11 +7,5 @@ namespace Facebook.Unity
 
         public string TokenString { get; private set; }
         public string UserId { get; private set; }
-
-        internal AccessToken(string tokenString, string userId)
-        {
-            TokenString = tokenString;
-            UserId = userId;
-        }
     }
 }

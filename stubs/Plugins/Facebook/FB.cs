@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): Init succeeds at once; nobody is logged in and there is
-// no access token, unless a test's own call signs in (SignInForTest).
+// no access token.
 namespace Facebook.Unity
 {
     public static class FB
@@ -29,12 +29,6 @@ namespace Facebook.Unity
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
-        }
-
-        /// <summary>Test hook: signs in as the given user with the given token (null userId signs out).</summary>
-        public static void SignInForTest(string userId, string tokenString)
-        {
-            AccessToken.CurrentAccessToken = userId == null ? null : new AccessToken(tokenString, userId);
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a listed product; receipt is set only when a purchase
-// is answered paid (through the test hook UnityPurchasing.AnswerNextPurchasePaid).
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a listed product; it has no receipt, as no purchase is
+// ever paid here.
 namespace UnityEngine.Purchasing
 {
     public class Product
@@ -7,7 +7,7 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get; private set; }
-        public string receipt { get; internal set; }
+        public string receipt { get; private set; }
 
         internal Product(ProductDefinition definition, ProductMetadata metadata)
         {

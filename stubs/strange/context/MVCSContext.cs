@@ -1,8 +1,7 @@
 // Replaces StrangeIoC: the context the game's contexts extend: injection, signal commands and
 // mediation. The command binder is whatever ICommandBinder is bound to at the time it is asked for.
-// Views that wake before their context exists wait, and are mediated once the context's bindings are mapped,
-// together with the views under the context view that have not registered yet.
-using System.Collections.Generic;
+// The views under the context view that have not registered yet (they woke before it) are mediated once the
+// context's bindings are mapped.
 using strange.extensions.command.api;
 using strange.extensions.command.impl;
 using strange.extensions.context.api;
@@ -15,9 +14,6 @@ namespace strange.extensions.context.impl
     public class MVCSContext : CrossContext
     {
         private MediationBinder mediation;
-
-        /// <summary>Views that woke before any context existed, mediated when their context is made.</summary>
-        private static readonly List<View> pendingViews = new List<View>();
 
         public MVCSContext(MonoBehaviour view) : base(view)
         {
@@ -47,15 +43,6 @@ namespace strange.extensions.context.impl
         {
             base.postBindings();
             Binder.InjectInto(contextView, null);
-            foreach (View view in pendingViews.ToArray())
-            {
-                ContextView holder = view == null ? null : view.GetComponentInParent<ContextView>();
-                if (view != null && (holder == null || holder == contextView))
-                {
-                    pendingViews.Remove(view);
-                    mediation.Mediate(view);
-                }
-            }
             // The views under the context view that have not registered yet (inactive ones included) are mediated now.
             foreach (View view in contextView.GetComponentsInChildren<View>(true))
             {
@@ -91,10 +78,6 @@ namespace strange.extensions.context.impl
             if (context != null)
             {
                 context.mediation.Mediate(view);
-            }
-            else if (!pendingViews.Contains(view))
-            {
-                pendingViews.Add(view);
             }
         }
     }

@@ -49,7 +49,7 @@ namespace jalvabex.prirovex.monocle.server.Requests {
 		}
 
 		public bool FlatEntriesHasReferencedTable() {
-			return FlatEntries().Exists(e => e.IsNamedReference());
+			return dereferencedEntries == null && entries != null && entries.Exists(group => group.Exists(e => e.IsNamedReference()));
 		}
 
 		public void CacheDereferencedEntries(List<LootTableEntryInfo> entriesIn) {
