@@ -79,11 +79,8 @@ namespace jalvabex.prirovex.monocle
                 return;
             }
 
-            var guildInfo = playerService.GetPlayerGuildInfo();
-            string myID = playerService.GetPlayerID();
-            bool inGuild = guildInfo != null;
-            bool isAdmin = inGuild && ((guildInfo.owner != null && guildInfo.owner.id == myID)
-                || (guildInfo.admins != null && guildInfo.admins.Find(pi => pi.id == myID) != null));
+            bool inGuild = playerService.HasGuild();
+            bool isAdmin = playerService.IsPlayerGuildAdmin();
 
             if (guildChannelButton != null)
             {

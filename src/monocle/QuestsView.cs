@@ -134,12 +134,8 @@ namespace jalvabex.prirovex.monocle
             bool dailyAndEventUnlocked = questRulesService == null
                 || playerService.GetPlayerLevel() >= questRulesService.GetDailyAndEventUnlockLevel();
 
-            // DayOfWeek numbers Sunday 0; resetsOnWeekdays numbers Monday 1 to Sunday 7.
-            int dayOfWeek = (int)timeService.s.time.DayOfWeek;
-            if (dayOfWeek == 0)
-            {
-                dayOfWeek = 7;
-            }
+            // resetsOnWeekdays numbers Monday 1 to Sunday 7.
+            int dayOfWeek = TimeService.WeekdayNumber(timeService.s.time);
 
             return questDefinitionService.GetValidQuestDefinitions().Where(q =>
             {

@@ -47,16 +47,26 @@ namespace jalvabex.prirovex.monocle
 			{
 				return new List<CostOptionInfo>();
 			}
-			if (costDailyMultiplierPerPurchase == null || costDailyMultiplierPerPurchase.Count == 0)
+			return ScaleCostOptions(costOptions, costDailyMultiplierPerPurchase, numPurchasedToday);
+		}
+
+		/// <summary>
+		/// Each cost scaled by the multiplier for the purchase after numPurchasedToday purchases
+		/// today (the last multiplier applies beyond the list). With no multipliers the costs
+		/// themselves are returned.
+		/// </summary>
+		internal static List<CostOptionInfo> ScaleCostOptions(List<CostOptionInfo> costs, List<int> multipliers, int numPurchasedToday)
+		{
+			if (multipliers == null || multipliers.Count == 0)
 			{
-				return costOptions;
+				return costs;
 			}
 
-			int index = Math.Min(Math.Max(numPurchasedToday, 0), costDailyMultiplierPerPurchase.Count - 1);
-			int multiplier = costDailyMultiplierPerPurchase[index];
+			int index = Math.Min(Math.Max(numPurchasedToday, 0), multipliers.Count - 1);
+			int multiplier = multipliers[index];
 
 			List<CostOptionInfo> result = new List<CostOptionInfo>();
-			foreach (CostOptionInfo cost in costOptions)
+			foreach (CostOptionInfo cost in costs)
 			{
 				CostOptionInfo scaled = new CostOptionInfo();
 				scaled.currency = cost.currency;

@@ -48,23 +48,7 @@ namespace jalvabex.prirovex.monocle
 		/// </summary>
 		public List<CostOptionInfo> GetResfreshCostOptions(int numPurchasedToday)
 		{
-			if (refreshCostDailyMultiplierPerPurchase == null || refreshCostDailyMultiplierPerPurchase.Count == 0)
-			{
-				return refreshCost;
-			}
-
-			int index = Math.Min(Math.Max(numPurchasedToday, 0), refreshCostDailyMultiplierPerPurchase.Count - 1);
-			int multiplier = refreshCostDailyMultiplierPerPurchase[index];
-
-			List<CostOptionInfo> result = new List<CostOptionInfo>();
-			foreach (CostOptionInfo cost in refreshCost)
-			{
-				CostOptionInfo scaled = new CostOptionInfo();
-				scaled.currency = cost.currency;
-				scaled.quantity = cost.quantity * multiplier;
-				result.Add(scaled);
-			}
-			return result;
+			return StoreDefinitionInfo.ScaleCostOptions(refreshCost, refreshCostDailyMultiplierPerPurchase, numPurchasedToday);
 		}
 	}
 }

@@ -86,7 +86,7 @@ namespace jalvabex.prirovex.sharedcomponents.core
 
 			if (resetEveryHours > 0)
 			{
-				int periodsPassed = (int)((now - midnight).TotalHours / resetEveryHours);
+				int periodsPassed = PeriodsSinceMidnight(now, resetEveryHours);
 				DateTime next = midnight.AddHours((periodsPassed + 1) * resetEveryHours);
 				if (next > midnight.AddDays(1))
 				{
@@ -143,7 +143,7 @@ namespace jalvabex.prirovex.sharedcomponents.core
 
 			if (resetEveryHours > 0)
 			{
-				int periodsPassed = (int)((now - midnight).TotalHours / resetEveryHours);
+				int periodsPassed = PeriodsSinceMidnight(now, resetEveryHours);
 				lastReset = midnight.AddHours(periodsPassed * resetEveryHours);
 			}
 
@@ -183,9 +183,17 @@ namespace jalvabex.prirovex.sharedcomponents.core
 		}
 
 		/// <summary>
+		/// Whole periods of the given hours passed since the midnight that starts now's day.
+		/// </summary>
+		private static int PeriodsSinceMidnight(DateTime now, int periodHours)
+		{
+			return (int)((now - now.Date).TotalHours / periodHours);
+		}
+
+		/// <summary>
 		/// Monday = 1 through Sunday = 7, the numbering the game definitions use.
 		/// </summary>
-		private static int WeekdayNumber(DateTime date)
+		public static int WeekdayNumber(DateTime date)
 		{
 			int day = (int)date.DayOfWeek;
 			return day == 0 ? 7 : day;
