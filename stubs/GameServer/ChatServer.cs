@@ -39,11 +39,6 @@ namespace GameServer
             this.server = server;
         }
 
-        public List<string> Log(string channel)
-        {
-            lock (server.StateLock) return log.ContainsKey(channel) ? new List<string>(log[channel]) : new List<string>();
-        }
-
         public void Start(int port)
         {
             listener = new TcpListener(IPAddress.Loopback, port);
@@ -97,11 +92,11 @@ namespace GameServer
             JsonData cmd;
             try { cmd = JsonMapper.ToObject(line); }
             catch (Exception) { Control(c, "ERR", "BAD_COMMAND"); return; }
-            string type = Str(cmd, "type"), channel = Str(cmd, "channel");
+            string type = Server.Str(cmd, "type"), channel = Server.Str(cmd, "channel");
 
             if (type == "AUTH")
             {
-                c.player = server.State.PlayerForSession(Str(cmd, "sessionID"));
+                c.player = server.State.PlayerForSession(Server.Str(cmd, "sessionID"));
                 if (c.player == null) { Control(c, "ERR", "NOT_AUTHENTICATED"); return; }
                 c.channels.Clear();
                 if (cmd.Keys.Contains("channels") && cmd["channels"] != null && cmd["channels"].IsArray)
@@ -133,7 +128,7 @@ namespace GameServer
                     string msg = JsonMapper.ToJson(new Dictionary<string, object>
                     {
                         { "id", (nextID++).ToString() }, { "channel", channel }, { "senderName", c.player.name },
-                        { "senderPlayerID", c.player.id }, { "message", Str(cmd, "message") }, { "timestamp", GameState.Now() },
+                        { "senderPlayerID", c.player.id }, { "message", Server.Str(cmd, "message") }, { "timestamp", GameState.Now() },
                     });
                     if (!log.ContainsKey(channel)) log[channel] = new List<string>();
                     log[channel].Add(msg);
@@ -174,11 +169,6 @@ namespace GameServer
         {
             try { c.writer.WriteLine(line); }
             catch (Exception) { }
-        }
-
-        static string Str(JsonData d, string key)
-        {
-            return d.IsObject && d.Keys.Contains(key) && d[key] != null && d[key].IsString ? (string)d[key] : null;
         }
     }
 }

@@ -70,7 +70,6 @@ namespace GameServer
             if (!string.IsNullOrEmpty(suggestedName)) p.name = suggestedName;
             p.language = language;
             Complete(p);
-            p.boundAccounts = new List<string> { "ANONYMOUS" };
             foreach (string[] c in credentials)
             {
                 Accounts[c[0] + ":" + c[1]] = p.id;

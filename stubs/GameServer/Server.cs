@@ -170,7 +170,7 @@ namespace GameServer
             HttpListenerResponse resp = ctx.Response;
             resp.StatusCode = reply.Status;
             resp.ContentType = reply.ContentType;
-            resp.Headers[CURRENT_CONF_HEADER] = ConfigurationVersion();
+            resp.Headers[CURRENT_CONF_HEADER] = Versions().configuration;
             resp.ContentLength64 = bytes.Length;
             resp.OutputStream.Write(bytes, 0, bytes.Length);
             resp.Close();
@@ -266,7 +266,7 @@ namespace GameServer
             return d != null && d.IsObject && d.Keys.Contains(key) && d[key] != null;
         }
 
-        static string Str(JsonData d, string key)
+        internal static string Str(JsonData d, string key)
         {
             return Has(d, key) && d[key].IsString ? (string)d[key] : null;
         }
@@ -278,31 +278,42 @@ namespace GameServer
             return Convert.ToHexString(h).Substring(0, 12).ToLowerInvariant();
         }
 
-        // The game definition files present, with their versions.
-        List<KeyValuePair<string, string>> GameDefVersions()
+        // The versions of the game definition files present and of the whole configuration (those and the
+        // localization files), read again only when one of those files has changed (last-write time or size).
+        class ConfigVersions
         {
-            List<KeyValuePair<string, string>> defs = new List<KeyValuePair<string, string>>();
+            public string stamp;
+            public List<KeyValuePair<string, string>> gameDefs = new List<KeyValuePair<string, string>>();
+            public string configuration;
+        }
+
+        ConfigVersions versions;
+
+        ConfigVersions Versions()
+        {
+            string loc = Path.Combine(GameDataDir, "localization");
+            string[] locFiles = Directory.Exists(loc) ? Directory.GetFiles(loc).OrderBy(f => f).ToArray() : new string[0];
+            string stamp = string.Join("|", GameDefFiles.Values.Select(f => Path.Combine(GameDataDir, f)).Concat(locFiles)
+                .Select(f => new FileInfo(f)).Select(f => f.Exists ? f.FullName + ":" + f.LastWriteTimeUtc.Ticks + ":" + f.Length : ""));
+            if (versions != null && versions.stamp == stamp) return versions;
+
+            ConfigVersions v = new ConfigVersions { stamp = stamp };
             foreach (KeyValuePair<string, string> d in GameDefFiles)
             {
                 string file = Path.Combine(GameDataDir, d.Value);
-                if (File.Exists(file)) defs.Add(new KeyValuePair<string, string>(d.Key, Hash(File.ReadAllText(file))));
+                if (File.Exists(file)) v.gameDefs.Add(new KeyValuePair<string, string>(d.Key, Hash(File.ReadAllText(file))));
             }
-            return defs;
-        }
-
-        string ConfigurationVersion()
-        {
-            string loc = Path.Combine(GameDataDir, "localization");
-            string locText = Directory.Exists(loc)
-                ? string.Join("|", Directory.GetFiles(loc).OrderBy(f => f).Select(File.ReadAllText)) : "";
-            return Hash(string.Join(",", GameDefVersions().Select(d => d.Key + "=" + d.Value)) + locText);
+            string locText = string.Join("|", locFiles.Select(File.ReadAllText));
+            v.configuration = Hash(string.Join(",", v.gameDefs.Select(d => d.Key + "=" + d.Value)) + locText);
+            return versions = v;
         }
 
         Reply Configuration(string baseUrl)
         {
-            string version = ConfigurationVersion();
+            ConfigVersions v = Versions();
+            string version = v.configuration;
             List<object> gameDefs = new List<object>();
-            foreach (KeyValuePair<string, string> d in GameDefVersions())
+            foreach (KeyValuePair<string, string> d in v.gameDefs)
                 gameDefs.Add(new Dictionary<string, object> { { "id", d.Key }, { "url", baseUrl + "gamedata/" + GameDefFiles[d.Key] }, { "version", d.Value } });
 
             Dictionary<string, object> resp = new Dictionary<string, object> { { "version", version } };
@@ -338,16 +349,23 @@ namespace GameServer
             return Json(new Dictionary<string, object> { { "clientRequestTime", t }, { "serverTime", GameState.Now() } });
         }
 
+        // The fields PlayerInfo and GetPlayerResponse share, then the given ones.
+        static Dictionary<string, object> PlayerFields(Player p, Dictionary<string, object> more)
+        {
+            Dictionary<string, object> d = new Dictionary<string, object>
+            {
+                { "id", p.id }, { "name", p.name }, { "level", p.level }, { "friendCode", p.friendCode },
+                { "isRegisteredForIslandPvP", p.isRegisteredForIslandPvP }, { "lastActiveDate", p.lastActiveDate },
+            };
+            foreach (KeyValuePair<string, object> kv in more) d.Add(kv.Key, kv.Value);
+            return d;
+        }
+
         // PlayerInfo
         Dictionary<string, object> PlayerInfo(Player p)
         {
             Guild g = State.GuildOf(p);
-            return new Dictionary<string, object>
-            {
-                { "id", p.id }, { "name", p.name }, { "level", p.level }, { "friendCode", p.friendCode },
-                { "isRegisteredForIslandPvP", p.isRegisteredForIslandPvP }, { "lastActiveDate", p.lastActiveDate },
-                { "guildID", p.guildID }, { "guildName", g == null ? null : g.name },
-            };
+            return PlayerFields(p, new Dictionary<string, object> { { "guildID", p.guildID }, { "guildName", g == null ? null : g.name } });
         }
 
         // GuildInfo
@@ -379,11 +397,9 @@ namespace GameServer
         // GetPlayerResponse
         Dictionary<string, object> PlayerResponse(Player p)
         {
-            return new Dictionary<string, object>
+            return PlayerFields(p, new Dictionary<string, object>
             {
-                { "id", p.id }, { "name", p.name }, { "level", p.level }, { "friendCode", p.friendCode },
-                { "isRegisteredForIslandPvP", p.isRegisteredForIslandPvP }, { "banned", p.banned }, { "maintenanceMode", false },
-                { "lastActiveDate", p.lastActiveDate },
+                { "banned", p.banned }, { "maintenanceMode", false },
                 { "islandPvpTierNumber", p.islandPvpTierNumber }, { "islandPvpShardID", p.islandPvpShardID },
                 { "islandPvpRank", p.islandPvpRank }, { "islandPvpTierVersion", p.islandPvpTierVersion },
                 { "islandSetsByTerritory", p.islandSetsByTerritory },
@@ -394,7 +410,7 @@ namespace GameServer
                 { "dailyPurchaseCounts", p.dailyPurchaseCounts }, { "lastDailyPurchaseCountResetDate", p.lastDailyPurchaseCountResetDate },
                 { "lifetimePurchaseCounts", p.lifetimePurchaseCounts }, { "boundAccounts", p.boundAccounts },
                 { "dailyQuestPlayerLevel", p.dailyQuestPlayerLevel }, { "dailyQuestPlayerLevelLastReset", p.dailyQuestPlayerLevelLastReset },
-            };
+            });
         }
 
         // MainMenuResponse: the guild, the island PvP reward state (registered players only) and the inbox.

@@ -7,32 +7,23 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        List<AnimatorControllerParameter> _parameters;
-        object _owner;   // the animator the list belongs to (a copy made by Instantiate gets a copy of it)
+        List<AnimatorControllerParameter> _parameters = new List<AnimatorControllerParameter>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
         public bool isInitialized => true;
 
         // The parameters set so far.
-        public AnimatorControllerParameter[] parameters => Params.ToArray();
+        public AnimatorControllerParameter[] parameters => _parameters.ToArray();
 
-        List<AnimatorControllerParameter> Params
+        // A copy made by Instantiate gets copies of the parameters.
+        internal override void OnCloned()
         {
-            get
-            {
-                if (!ReferenceEquals(_owner, this))
-                {
-                    _owner = this;
-                    List<AnimatorControllerParameter> copy = new List<AnimatorControllerParameter>();
-                    if (_parameters != null) foreach (AnimatorControllerParameter p in _parameters) copy.Add(p.Copy());
-                    _parameters = copy;
-                }
-                return _parameters;
-            }
+            base.OnCloned();
+            _parameters = _parameters.ConvertAll(p => p.Copy());
         }
 
-        AnimatorControllerParameter Find(int hash) => Params.Find(p => p.nameHash == hash);
+        AnimatorControllerParameter Find(int hash) => _parameters.Find(p => p.nameHash == hash);
 
         AnimatorControllerParameter Get(int hash, AnimatorControllerParameterType type)
         {
@@ -40,7 +31,7 @@ namespace UnityEngine
             if (p == null)
             {
                 p = new AnimatorControllerParameter { nameHash = hash, type = type };
-                Params.Add(p);
+                _parameters.Add(p);
             }
             return p;
         }
@@ -51,7 +42,6 @@ namespace UnityEngine
         public bool GetBool(int id) => Find(id)?.boolValue ?? false;
 
         public void SetFloat(string name, float value) => Get(StringToHash(name), AnimatorControllerParameterType.Float).floatValue = value;
-        public void SetFloat(int id, float value) => Get(id, AnimatorControllerParameterType.Float).floatValue = value;
 
         // A trigger stays set until a transition consumes it; none runs here.
         public void SetTrigger(string name) => Get(StringToHash(name), AnimatorControllerParameterType.Trigger).boolValue = true;
@@ -64,7 +54,7 @@ namespace UnityEngine
         // Back to the default values: bools and triggers off, floats zero.
         public void Rebind()
         {
-            foreach (AnimatorControllerParameter p in Params)
+            foreach (AnimatorControllerParameter p in _parameters)
             {
                 p.boolValue = false;
                 p.floatValue = 0f;

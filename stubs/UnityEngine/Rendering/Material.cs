@@ -5,11 +5,10 @@ namespace UnityEngine
 {
     public class Material : Object
     {
-        Dictionary<string, float> _floats;
-        Dictionary<string, Color> _colors;
-        Dictionary<string, Texture> _textures;
-        HashSet<string> _keywords;
-        object _owner;   // the material the dictionaries belong to (a copy made by Instantiate gets copies)
+        Dictionary<string, float> floats = new Dictionary<string, float>();
+        Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+        HashSet<string> keywords = new HashSet<string>();
 
         internal Material() { }
 
@@ -17,27 +16,23 @@ namespace UnityEngine
         {
             name = source.name;
             renderQueue = source.renderQueue;
-            _owner = this;
-            _floats = new Dictionary<string, float>(source.floats);
-            _colors = new Dictionary<string, Color>(source.colors);
-            _textures = new Dictionary<string, Texture>(source.textures);
-            _keywords = new HashSet<string>(source.keywords);
+            CopyProperties(source);
         }
 
-        void Own()
+        // A copy made by Instantiate gets copies of the dictionaries.
+        internal override void OnCloned()
         {
-            if (ReferenceEquals(_owner, this)) return;
-            _owner = this;
-            _floats = _floats == null ? new Dictionary<string, float>() : new Dictionary<string, float>(_floats);
-            _colors = _colors == null ? new Dictionary<string, Color>() : new Dictionary<string, Color>(_colors);
-            _textures = _textures == null ? new Dictionary<string, Texture>() : new Dictionary<string, Texture>(_textures);
-            _keywords = _keywords == null ? new HashSet<string>() : new HashSet<string>(_keywords);
+            base.OnCloned();
+            CopyProperties(this);
         }
 
-        Dictionary<string, float> floats { get { Own(); return _floats; } }
-        Dictionary<string, Color> colors { get { Own(); return _colors; } }
-        Dictionary<string, Texture> textures { get { Own(); return _textures; } }
-        HashSet<string> keywords { get { Own(); return _keywords; } }
+        void CopyProperties(Material source)
+        {
+            floats = new Dictionary<string, float>(source.floats);
+            colors = new Dictionary<string, Color>(source.colors);
+            textures = new Dictionary<string, Texture>(source.textures);
+            keywords = new HashSet<string>(source.keywords);
+        }
 
         // 2000 is the queue of opaque geometry.
         public int renderQueue { get; set; } = 2000;

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public class MeshFilter : Component
     {
-        object _owner;   // the filter whose own copy sharedMesh is (reading mesh makes that copy once)
+        bool _ownMesh;   // sharedMesh is this filter's own copy (reading mesh makes that copy once)
 
         public Mesh sharedMesh { get; set; }
 
@@ -12,20 +12,27 @@ namespace UnityEngine
         {
             get
             {
-                if (!ReferenceEquals(_owner, this) && sharedMesh != null)
+                if (!_ownMesh && sharedMesh != null)
                 {
                     Mesh copy = sharedMesh.Clone();
                     copy.name = sharedMesh.name + " Instance";
                     sharedMesh = copy;
                 }
-                _owner = this;
+                _ownMesh = true;
                 return sharedMesh;
             }
             set
             {
                 sharedMesh = value;
-                _owner = this;
+                _ownMesh = true;
             }
+        }
+
+        // A copy made by Instantiate makes its own copy of the mesh when asked.
+        internal override void OnCloned()
+        {
+            base.OnCloned();
+            _ownMesh = false;
         }
     }
 }

@@ -7,18 +7,17 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material _instance;
-        Dictionary<string, Vector4> _block;
-        object _owner;   // the renderer _instance and _block belong to (a copy made by Instantiate gets its own)
+        Dictionary<string, Vector4> _block = new Dictionary<string, Vector4>();
 
         public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
 
-        void Own()
+        // A copy made by Instantiate gets its own property block and makes its own material instance when asked.
+        internal override void OnCloned()
         {
-            if (ReferenceEquals(_owner, this)) return;
-            _owner = this;
+            base.OnCloned();
             _instance = null;
-            _block = _block == null ? new Dictionary<string, Vector4>() : new Dictionary<string, Vector4>(_block);
+            _block = new Dictionary<string, Vector4>(_block);
         }
 
         // Reading material gives this renderer its own copy of the shared material, as in Unity.
@@ -26,7 +25,6 @@ namespace UnityEngine
         {
             get
             {
-                Own();
                 if (sharedMaterial == null) return null;
                 if (!ReferenceEquals(_instance, sharedMaterial))
                 {
@@ -38,7 +36,6 @@ namespace UnityEngine
             }
             set
             {
-                Own();
                 sharedMaterial = value;
                 _instance = value;
             }
@@ -46,14 +43,12 @@ namespace UnityEngine
 
         public void GetPropertyBlock(MaterialPropertyBlock properties)
         {
-            Own();
             properties.vectors.Clear();
             foreach (KeyValuePair<string, Vector4> kv in _block) properties.vectors[kv.Key] = kv.Value;
         }
 
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
-            Own();
             _block.Clear();
             foreach (KeyValuePair<string, Vector4> kv in properties.vectors) _block[kv.Key] = kv.Value;
         }

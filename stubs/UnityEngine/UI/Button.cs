@@ -7,20 +7,13 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : UnityEvent { }
 
-        ButtonClickedEvent _onClick;
-        object _owner;   // the Button the event belongs to (a copy made by Instantiate gets its own)
+        public ButtonClickedEvent onClick { get; private set; } = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick
+        // A copy made by Instantiate gets its own event.
+        internal override void OnCloned()
         {
-            get
-            {
-                if (!ReferenceEquals(_owner, this))
-                {
-                    _owner = this;
-                    _onClick = new ButtonClickedEvent();
-                }
-                return _onClick;
-            }
+            base.OnCloned();
+            onClick = new ButtonClickedEvent();
         }
     }
 }

@@ -10,39 +10,24 @@ namespace UnityEngine.UI
             public string text { get; set; }
         }
 
-        List<OptionData> _options;
-        object _owner;   // the dropdown the list belongs to (a copy made by Instantiate gets a copy of it)
-        int _value;
+        DropdownOptions<OptionData> _state = new DropdownOptions<OptionData>(s => new OptionData { text = s });
 
-        public List<OptionData> options
-        {
-            get
-            {
-                if (!ReferenceEquals(_owner, this))
-                {
-                    _owner = this;
-                    _options = _options == null ? new List<OptionData>() : new List<OptionData>(_options);
-                }
-                return _options;
-            }
-        }
+        public List<OptionData> options => _state.options;
 
-        // The index is kept within the options.
         public int value
         {
-            get => _value;
-            set => _value = System.Math.Clamp(value, 0, System.Math.Max(0, options.Count - 1));
+            get => _state.value;
+            set => _state.value = value;
         }
 
-        public void AddOptions(List<string> options)
-        {
-            foreach (string s in options) this.options.Add(new OptionData { text = s });
-        }
+        public void AddOptions(List<string> options) => _state.AddOptions(options);
 
-        public void ClearOptions()
+        public void ClearOptions() => _state.ClearOptions();
+
+        internal override void OnCloned()
         {
-            options.Clear();
-            _value = 0;
+            base.OnCloned();
+            _state = _state.Copy();
         }
     }
 }

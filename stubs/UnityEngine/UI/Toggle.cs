@@ -9,20 +9,14 @@ namespace UnityEngine.UI
 
         bool _isOn;
         ToggleGroup _group;
-        ToggleEvent _onValueChanged;
-        object _owner;   // the Toggle the event belongs to (a copy made by Instantiate gets its own)
 
-        public ToggleEvent onValueChanged
+        public ToggleEvent onValueChanged { get; private set; } = new ToggleEvent();
+
+        // A copy made by Instantiate gets its own event.
+        internal override void OnCloned()
         {
-            get
-            {
-                if (!ReferenceEquals(_owner, this))
-                {
-                    _owner = this;
-                    _onValueChanged = new ToggleEvent();
-                }
-                return _onValueChanged;
-            }
+            base.OnCloned();
+            onValueChanged = new ToggleEvent();
         }
 
         public ToggleGroup group

@@ -6,22 +6,15 @@ namespace UnityEngine.UI
 {
     public class ToggleGroup : UIBehaviour
     {
-        List<Toggle> _toggles;
-        object _owner;   // the group the list belongs to: a copy made by Instantiate starts empty, its toggles register on enable
+        List<Toggle> toggles = new List<Toggle>();
 
         internal bool allowSwitchOff;
 
-        List<Toggle> toggles
+        // A copy made by Instantiate starts empty: its toggles register on enable.
+        internal override void OnCloned()
         {
-            get
-            {
-                if (!ReferenceEquals(_owner, this))
-                {
-                    _owner = this;
-                    _toggles = new List<Toggle>();
-                }
-                return _toggles;
-            }
+            base.OnCloned();
+            toggles = new List<Toggle>();
         }
 
         internal void RegisterToggle(Toggle toggle)

@@ -14,6 +14,5 @@ namespace UnityEngine
         }
 
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
     }
 }

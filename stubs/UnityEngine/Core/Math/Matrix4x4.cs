@@ -1,12 +1,12 @@
-// Stand-in for Unity: UnityEngine.Matrix4x4 (real maths: TRS and MultiplyPoint).
+// Stand-in for Unity: UnityEngine.Matrix4x4 (real maths: TRS and MultiplyPoint; only affine matrices are made, so
+// the bottom row is always 0 0 0 1 and is not kept).
 namespace UnityEngine
 {
     public struct Matrix4x4
     {
-        public float m00, m01, m02, m03;
-        public float m10, m11, m12, m13;
-        public float m20, m21, m22, m23;
-        public float m30, m31, m32, m33;
+        float m00, m01, m02, m03;
+        float m10, m11, m12, m13;
+        float m20, m21, m22, m23;
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -17,19 +17,13 @@ namespace UnityEngine
             {
                 m00 = x.x, m01 = y.x, m02 = z.x, m03 = pos.x,
                 m10 = x.y, m11 = y.y, m12 = z.y, m13 = pos.y,
-                m20 = x.z, m21 = y.z, m22 = z.z, m23 = pos.z,
-                m33 = 1f
+                m20 = x.z, m21 = y.z, m22 = z.z, m23 = pos.z
             };
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            Vector3 r = new Vector3(
-                m00 * p.x + m01 * p.y + m02 * p.z + m03,
-                m10 * p.x + m11 * p.y + m12 * p.z + m13,
-                m20 * p.x + m21 * p.y + m22 * p.z + m23);
-            return w != 0f && w != 1f ? r / w : r;
-        }
+        public Vector3 MultiplyPoint(Vector3 p) => new Vector3(
+            m00 * p.x + m01 * p.y + m02 * p.z + m03,
+            m10 * p.x + m11 * p.y + m12 * p.z + m13,
+            m20 * p.x + m21 * p.y + m22 * p.z + m23);
     }
 }

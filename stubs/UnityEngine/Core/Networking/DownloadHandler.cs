@@ -7,7 +7,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] received;
 
-        public byte[] data => received;
         public string text => received == null ? "" : Encoding.UTF8.GetString(received);
     }
 }

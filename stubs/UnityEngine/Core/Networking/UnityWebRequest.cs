@@ -9,7 +9,6 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest
     {
-        public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
 
         internal static readonly HttpClient client = new HttpClient();
@@ -27,7 +26,7 @@ namespace UnityEngine.Networking
         }
 
         public static UnityWebRequest Get(string uri) =>
-            new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
+            new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
 
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }

@@ -3,10 +3,10 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
+        readonly UnityWebRequest request;
 
-        public UnityWebRequest webRequest { get; }
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { this.request = request; }
 
-        public override bool isDone => webRequest.finished;
+        public override bool isDone => request.finished;
     }
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
             });
         }
 
-        public bool isDone => finished;
         public string error { get; private set; }
         public string text => body == null ? "" : Encoding.UTF8.GetString(body);
 

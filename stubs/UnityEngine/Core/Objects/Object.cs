@@ -20,11 +20,13 @@ namespace UnityEngine
 
         internal Object ShallowClone() => (Object)MemberwiseClone();
 
+        // Called by Instantiate on each copy it makes: ShallowClone shares the original's lists and events, and a
+        // class that keeps some gives the copy its own here.
+        internal virtual void OnCloned() { }
+
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Cloner.Clone(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>

@@ -16,6 +16,7 @@ namespace UnityEngine
                 Object copy = original.ShallowClone();
                 copy.destroyPending = false;
                 copy.name = original.name + "(Clone)";
+                copy.OnCloned();
                 return copy;
             }
 
@@ -91,6 +92,7 @@ namespace UnityEngine
                 cc.go = copy;
                 cc.destroyPending = false;
                 if (cc is MonoBehaviour mb) { mb.awoken = false; mb.started = false; mb.liveEnabled = false; }
+                cc.OnCloned();
                 copy.components.Add(cc);
                 map[c] = cc;
             }

@@ -158,18 +158,16 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            Coroutine co = new Coroutine { owner = mb, routine = routine };
+            Coroutine co = new Coroutine { owner = mb };
             co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour mb, Coroutine co, IEnumerator routine)
+        internal static void StopCoroutine(MonoBehaviour mb, Coroutine co)
         {
-            foreach (Coroutine c in coroutines.ToArray())
-                if (ReferenceEquals(c.owner, mb) && (ReferenceEquals(c, co) || (routine != null && ReferenceEquals(c.routine, routine))))
-                    Finish(c);
+            if (co != null && ReferenceEquals(co.owner, mb) && coroutines.Contains(co)) Finish(co);
         }
 
         internal static void StopCoroutines(MonoBehaviour mb)

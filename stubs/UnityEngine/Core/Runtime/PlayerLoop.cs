@@ -7,12 +7,12 @@ namespace UnityEngine
     public static class PlayerLoop
     {
         // Real time left between frames, so that time passes and web requests progress.
-        public static int frameSleepMilliseconds = 2;
+        const int frameSleepMilliseconds = 2;
 
         // One frame: Start, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, destroys.
         static void Frame()
         {
-            if (frameSleepMilliseconds > 0) Thread.Sleep(frameSleepMilliseconds);
+            Thread.Sleep(frameSleepMilliseconds);
             Time.Advance();
             Engine.Frame();
         }
@@ -43,9 +43,6 @@ namespace UnityEngine
         }
 
         public static bool quitRequested => Engine.quitRequested;
-
-        public static void SendApplicationFocus(bool focus) => Engine.SendToAll("OnApplicationFocus", focus);
-        public static void SendApplicationPause(bool pause) => Engine.SendToAll("OnApplicationPause", pause);
 
         // Destroys every object and clears all engine state (for tests).
         public static void Reset()
