@@ -143,7 +143,7 @@ namespace Monocle.Tests
             string dir = Path.Combine(TestEnvironment.Root, "autocombat-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             foreach (string file in new[] { "AutoCombatParams.json", "CardDefinitions.json", "CardRules.json", "EquipmentRules.json" })
-                File.Copy(Path.Combine(TestEnvironment.RepoRoot, "GameData", file), Path.Combine(dir, file));
+                File.Copy(Path.Combine(TestEnvironment.Root, "GameData", file), Path.Combine(dir, file));
             JsonData config = TestEnvironment.GameData("AutoCombatParams.json");
             string previous = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(dir);

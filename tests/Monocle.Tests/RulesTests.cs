@@ -17,7 +17,7 @@ namespace Monocle.Tests
     {
         static string GameDataText(string file)
         {
-            return File.ReadAllText(Path.Combine(TestEnvironment.RepoRoot, "GameData", file));
+            return File.ReadAllText(Path.Combine(TestEnvironment.Root, "GameData", file));
         }
 
         [Fact]
@@ -30,7 +30,7 @@ namespace Monocle.Tests
                 LocalizationManager loc = LocalizationManager.GetInstance();
 
                 // The tool's English file: header skipped, every plain row "key,text", the quoted row whole.
-                string[] lines = File.ReadAllLines(Path.Combine(TestEnvironment.RepoRoot, "GameData", "localization", "strings_en.csv"));
+                string[] lines = File.ReadAllLines(Path.Combine(TestEnvironment.Root, "GameData", "localization", "strings_en.csv"));
                 Assert.Equal("KEY", loc.GetString("KEY"));
                 foreach (string line in lines.Skip(1).Where(l => l.Contains(',') && !l.Contains('"')))
                 {
