@@ -8,7 +8,7 @@ using LitJson;
 
 namespace GameServer
 {
-    public class GameState
+    public partial class GameState
     {
         public readonly Dictionary<string, Player> Players = new Dictionary<string, Player>();
         public readonly Dictionary<string, Guild> Guilds = new Dictionary<string, Guild>();

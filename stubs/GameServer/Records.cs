@@ -45,7 +45,7 @@ namespace GameServer
         public string lastCompletedStep;
     }
 
-    public class InboxItem
+    public partial class InboxItem
     {
         public string itemID;
         public string titleTextLocKey;
@@ -62,7 +62,7 @@ namespace GameServer
 
     // A player: the fields of GetPlayerResponse (less the guild, which is looked up by guildID),
     // plus what the server keeps about the player.
-    public class Player
+    public partial class Player
     {
         public string id;
         public string name;
@@ -99,7 +99,7 @@ namespace GameServer
         public List<InboxItem> inbox;
     }
 
-    public class Guild
+    public partial class Guild
     {
         public string id;
         public string name;

@@ -7,6 +7,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -24,7 +25,7 @@ namespace GameServer
         public int Status;      // the status answered
     }
 
-    public class Server
+    public partial class Server
     {
         const string SESSION_HEADER = "X-PRIROVEX-Session";
         const string CURRENT_CONF_HEADER = "X-PRIROVEX-Current-Conf-Version";
@@ -55,6 +56,17 @@ namespace GameServer
 
         HttpListener listener;
         Thread thread;
+        // Each area's routes of a player live in its own file (Server.<Area>.cs), in a method named <Area>Routes
+        // that answers the request, or returns null when the route is not the area's.
+        delegate Reply AreaRoutes(ReceivedRequest r, string[] seg, Player p);
+        readonly List<AreaRoutes> areaRoutes;
+
+        public Server()
+        {
+            areaRoutes = GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
+                .Where(m => m.Name.EndsWith("Routes", StringComparison.Ordinal) && m.ReturnType == typeof(Reply))
+                .OrderBy(m => m.Name).Select(m => (AreaRoutes)m.CreateDelegate(typeof(AreaRoutes), this)).ToList();
+        }
         readonly List<ReceivedRequest> received = new List<ReceivedRequest>();
 
         public int Port { get; private set; }
@@ -218,13 +230,21 @@ namespace GameServer
                 (get && seg.Length == 2 && seg[0] == "guilds" && State.Guilds.ContainsKey(seg[1])) ||
                 (get && r.Path == "mainMenu") ||
                 (post && seg.Length >= 2 && seg[0] == "sessions");
-            if (!known) return Error(404, "NOT_FOUND", "No route for " + r.Method + " /" + r.Path);
 
             string sessionID;
             r.Headers.TryGetValue(SESSION_HEADER, out sessionID);
             Player p = State.PlayerForSession(sessionID);
             if (p == null) return Error(401, "SESSION_EXPIRED", "Unknown session " + sessionID);
             p.lastActiveDate = GameState.Now();
+            if (!known)
+            {
+                foreach (AreaRoutes area in areaRoutes)
+                {
+                    Reply reply = area(r, seg, p);
+                    if (reply != null) return reply;
+                }
+                return Error(404, "NOT_FOUND", "No route for " + r.Method + " /" + r.Path);
+            }
 
             if (r.Path == "players") return Json(PlayerResponse(p));
             if (seg[0] == "players")
