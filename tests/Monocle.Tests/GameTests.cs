@@ -16,26 +16,21 @@ namespace Monocle.Tests
         [Fact]
         public void Game_starts_with_the_served_player_and_polls_the_main_menu()
         {
-            var exceptions = new List<string>();
-            Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
-            int before = TestEnvironment.Server.Received.Count;
-
-            var bootstrap = (GameBootstrap)Program.LoadScene(typeof(GameBootstrap), new List<Type> { typeof(GameUIManager) });
-            IInjectionBinder binder = ((MVCSContext)bootstrap.context).injectionBinder;
+            var game = new RunningGame();
             bool started = false;
-            binder.GetInstance<StartSignal>().AddListener(() => started = true);
+            game.Get<StartSignal>().AddListener(() => started = true);
 
-            Assert.True(PlayerLoop.RunUntil(() => TestEnvironment.Server.Received.Skip(before).Any(r => r.Path == "mainMenu"), 30), "no mainMenu poll");
+            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu"), 30), "no mainMenu poll");
             Assert.True(started, "StartSignal not dispatched");
-            Assert.Empty(exceptions);
+            Assert.Empty(game.Exceptions);
 
-            var players = TestEnvironment.Server.Received.Skip(before).Single(r => r.Path == "players");
+            var players = game.Requests.Single(r => r.Path == "players");
             GameServer.Player served;
             lock (TestEnvironment.Server.StateLock)
             {
                 served = TestEnvironment.Server.State.PlayerForSession(players.Headers["X-PRIROVEX-Session"]);
             }
-            PlayerService playerService = binder.GetInstance<PlayerService>();
+            PlayerService playerService = game.Get<PlayerService>();
             Assert.Equal(served.id, playerService.GetPlayerID());
             Assert.Equal(served.inventory.Single(i => i.itemName == "Gold").itemQuantity, playerService.GetGold());
         }

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using jalvabex.prirovex.monocle;
+using strange.extensions.context.impl;
+using strange.extensions.injector.api;
+using UnityEngine;
+
+namespace Monocle.Tests
+{
+    /// <summary>
+    /// The game as the host starts it (Program.LoadScene), run to its main menu against the test server:
+    /// its context's binder, the exceptions it logged, and the player as the server stand-in keeps it.
+    /// </summary>
+    public class RunningGame
+    {
+        public readonly List<string> Exceptions = new List<string>();
+        public readonly GameBootstrap Bootstrap;
+        public readonly IInjectionBinder Binder;
+        public readonly int RequestsBefore;
+
+        public RunningGame()
+        {
+            Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) Exceptions.Add(message + "\n" + stack); };
+            RequestsBefore = TestEnvironment.Server.Received.Count;
+            Bootstrap = (GameBootstrap)Program.LoadScene(typeof(GameBootstrap), new List<Type> { typeof(GameUIManager) });
+            Binder = ((MVCSContext)Bootstrap.context).injectionBinder;
+        }
+
+        /// <summary>Starts the game and runs it until the main menu has polled.</summary>
+        public static RunningGame AtMainMenu()
+        {
+            RunningGame game = new RunningGame();
+            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu"), 30)) throw new TimeoutException("no mainMenu poll");
+            return game;
+        }
+
+        public T Get<T>() { return Binder.GetInstance<T>(); }
+
+        public bool RunUntil(Func<bool> condition, double seconds = 10) { return PlayerLoop.RunUntil(condition, seconds); }
+
+        /// <summary>The requests the server stand-in received since this game started.</summary>
+        public List<ReceivedRequest> Requests { get { return TestEnvironment.Server.Received.Skip(RequestsBefore).ToList(); } }
+
+        /// <summary>Runs until the server has answered a request on the path, and returns it.</summary>
+        public ReceivedRequest Await(string method, string path, double seconds = 10)
+        {
+            int before = Requests.Count;
+            RunUntil(() => Requests.Skip(before).Any(r => r.Method == method && r.Path == path), seconds);
+            PlayerLoop.RunFrames(2);
+            return Requests.Skip(before).FirstOrDefault(r => r.Method == method && r.Path == path);
+        }
+
+        /// <summary>Reads the player as the server stand-in keeps it, under its lock.</summary>
+        public R ServerPlayer<R>(Func<Player, R> read)
+        {
+            lock (TestEnvironment.Server.StateLock)
+                return read(TestEnvironment.Server.State.Players[Get<PlayerService>().GetPlayerID()]);
+        }
+
+        /// <summary>The active view (a component) of type T in the scene.</summary>
+        public T View<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+    }
+}
