@@ -425,7 +425,7 @@ namespace GameServer
                 { "islandSetsByTerritory", p.islandSetsByTerritory },
                 { "inventory", p.inventory }, { "cards", p.cards }, { "missions", p.missions },
                 { "guild", GuildInfo(State.GuildOf(p)) }, { "priorSquads", p.priorSquads }, { "quests", p.quests },
-                { "ftueProgress", p.ftueProgress },
+                { "ftueProgress", p.ftueProgress }, { "currentBattle", p.currentBattle },
                 { "numDailyRewardsClaimed", p.numDailyRewardsClaimed }, { "lastDailyRewardClaimedDate", p.lastDailyRewardClaimedDate },
                 { "dailyPurchaseCounts", p.dailyPurchaseCounts }, { "lastDailyPurchaseCountResetDate", p.lastDailyPurchaseCountResetDate },
                 { "lifetimePurchaseCounts", p.lifetimePurchaseCounts }, { "boundAccounts", p.boundAccounts },
