@@ -3,7 +3,8 @@
 // The scene's other objects named after it (e.g. GameUIManager) are made first, under the bootstrap's object, their
 // serialized fields filled with blank placeholders, as the scene (which is not in the repository) would hold them;
 // every object wakes before the first frame, as when a scene loads.
-// Usage: player <Bootstrap> [SceneObject ...] [--frames N] [--seconds S]
+// A scene named on the command line (Scenes: MonocleMainScene, ...) loads its objects, the bootstrap first.
+// Usage: player <Scene> | <Bootstrap> [SceneObject ...] [--frames N] [--seconds S]
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,14 +12,33 @@ using System.Linq;
 using System.Reflection;
 using System.Globalization;
 using UnityEngine;
+using UnityEngine.UI;
+using jalvabex.prirovex.monocle;
 
 public static class Program
 {
+    // The scenes the host loads: a name and its objects' MonoBehaviour types, the bootstrap first, as the Unity
+    // scenes (not in the repository) hold them. MonocleMainScene: the game's bootstrap, its UI manager and every
+    // view that a game context initializer mediates and that no other view holds (the popups).
+    public static readonly Dictionary<string, List<string>> Scenes = new Dictionary<string, List<string>>
+    {
+        ["MonocleMainScene"] = new List<string>
+        {
+            "GameBootstrap", "GameUIManager", "PopupManagerView", "ConnectionErrorView", "FtuePopupView",
+            "BackgroundView", "Campaign3DView", "PvP3DView", "CharacterRenderView", "DebugPerformanceView", "DailyRewardsPopupView",
+            "QuickPurchasePopupView", "PlayerDetailsPopupView", "PlayerBannedPopupView", "PlayerLevelUpPopupView",
+            "SettingsPopupView", "TermsOfServicePopupView", "GuildDetailsPopupView", "GuildViewPopups",
+            "ManageGuildPopupView", "PvPViewPopups", "MissionRewardsPopupView", "SimulateMissionPopupView",
+            "InventoryItemDetailsPopupView", "CardLevelUpPopupView", "CardEquipmentLevelUpPopupView",
+            "SkillUpgradePopupView",
+        },
+    };
+
     public static int Main(string[] args)
     {
         if (args.Length == 0)
         {
-            Console.Error.WriteLine("usage: player <Bootstrap> [SceneObject ...] [--frames N] [--seconds S]");
+            Console.Error.WriteLine("usage: player <Scene> | <Bootstrap> [SceneObject ...] [--frames N] [--seconds S]");
             return 2;
         }
 
@@ -33,10 +53,9 @@ public static class Program
             else return Unknown(args[i]);
         }
 
-        Type type = FindType(args[0]);
-        if (type == null) return Unknown(args[0]);
-
-        LoadScene(type, sceneObjects);
+        if (Scenes.ContainsKey(args[0])) LoadScene(args[0]);
+        else if (FindType(args[0]) == null) return Unknown(args[0]);
+        else LoadScene(FindType(args[0]), sceneObjects);
 
         double limit = seconds >= 0 ? seconds : 1e9;
         if (frames >= 0)
@@ -50,6 +69,13 @@ public static class Program
             PlayerLoop.Run(limit);
         }
         return 0;
+    }
+
+    /// <summary>Loads a scene of the table by its name and returns its bootstrap.</summary>
+    public static Component LoadScene(string scene)
+    {
+        List<Type> types = Scenes[scene].Select(FindType).ToList();
+        return LoadScene(types[0], types.Skip(1).ToList());
     }
 
     // As the scene loads, every object wakes before the first frame: the scene's views, which live under the
@@ -77,7 +103,7 @@ public static class Program
 
     static Type FindType(string name)
     {
-        Assembly monocle = typeof(jalvabex.prirovex.monocle.GameBootstrap).Assembly;
+        Assembly monocle = typeof(GameBootstrap).Assembly;
         return monocle.GetTypes().FirstOrDefault(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t));
     }
 
@@ -103,16 +129,27 @@ public static class Program
         }
     }
 
+    // Nesting as deep as the views' own serialized parts go (an item's headshot in a carousel in a panel in a view).
+    const int MaxDepth = 8;
+
     static object Placeholder(Component owner, Type type, string name, int depth)
     {
         if (type == typeof(string)) return "";
         if (type.IsArray) return Items(owner, type.GetElementType(), name, depth);
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+        // Unity serializes no interface-typed field: it stays null.
+        if (type.IsInterface) return null;
         // A prefab (a field named so, for Instantiate and pools) is an asset: an inactive object outside the scene.
         bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-        if (type == typeof(GameObject)) return (prefab ? Asset(name) : Child(owner, name)).gameObject;
+        if (type == typeof(GameObject))
+        {
+            Transform made = prefab ? Asset(name) : Child(owner, name);
+            if (prefab && depth < MaxDepth && PrefabHolds.TryGetValue(owner.GetType().Name + "." + name, out Type[] held))
+                foreach (Type heldType in held) Add(made, heldType, owner.GetType(), depth + 1);
+            return made.gameObject;
+        }
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
-        if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= 4) return null;
+        if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= MaxDepth) return null;
         for (Transform t = owner.transform; t != null && !prefab; t = t.parent)
         {
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
@@ -120,12 +157,36 @@ public static class Program
         }
         Transform child = prefab ? Asset(name) : Child(owner, name);
         if (type == typeof(Transform) || type == typeof(RectTransform)) return child;
+        return Add(child, type, owner.GetType(), depth + 1);
+    }
+
+    // The component on its object with the engine components that it and its owner take from it, its fields filled.
+    // A Button has its Image as its target graphic, as Unity's default button.
+    static Component Add(Transform child, Type type, Type owner, int depth)
+    {
         Component made = child.gameObject.AddComponent(type);
-        foreach (Type asked in Asked(owner.GetType()).Concat(Asked(type)))
-            if (!child.GetComponents<Component>().Any(c => asked.IsInstanceOfType(c))) child.gameObject.AddComponent(asked);
-        Fill(made, depth + 1);
+        IEnumerable<Type> asked = Asked(owner).Concat(Asked(type));
+        if (made is Button) asked = asked.Append(typeof(Image));
+        foreach (Type t in asked)
+            if (!child.GetComponents<Component>().Any(c => t.IsInstanceOfType(c))) child.gameObject.AddComponent(t);
+        Fill(made, depth);
         return made;
     }
+
+    // What a prefab typed GameObject holds, as the prefab would: the components that its users take from its
+    // instances (GameObjectPool.Pop<T>, GetComponent<T>), by the owner's type and field.
+    static readonly Dictionary<string, Type[]> PrefabHolds = new Dictionary<string, Type[]>
+    {
+        ["MissionDetailsOrg.enemyPrefab"] = new[] { typeof(CharacterCarouselItem) },
+        ["MissionDetailsOrg.rewardsPrefab"] = new[] { typeof(EquipmentThumbnailOrg) },
+        ["GemsPacksOrg.storeItemPrefab"] = new[] { typeof(Button), typeof(LargeStoreIAPItemOrg) },
+        ["CardPacksOrg.storeItemIAPPrefab"] = new[] { typeof(Button), typeof(LargeStoreIAPItemOrg) },
+        ["CardPacksOrg.storeItemPrefab"] = new[] { typeof(LargeStoreItemOrg) },
+        ["SingleItemStoreOrg.storeItemPrefab"] = new[] { typeof(LargeStoreItemOrg) },
+        ["ShipmentsStoreOrg.storeItemPrefab"] = new[] { typeof(DualStoreItemOrg) },
+        ["BaseStoresContainerOrg.tabPrefab"] = new[] { typeof(MonocleButtonGroupItem) },
+        ["PackDetailsOrg.itemPrefab"] = new[] { typeof(StoreRewardsItemOrg) },
+    };
 
     // An array of components holds as many as its class counts (a static int named ...Count), else none.
     static Array Items(Component owner, Type element, string name, int depth)

@@ -10,7 +10,7 @@ using UnityEngine;
 namespace Monocle.Tests
 {
     /// <summary>
-    /// The game as the host starts it (Program.LoadScene), run to its main menu against the test server:
+    /// The game as the host starts it (Program.LoadScene of MonocleMainScene), run to its main menu against the test server:
     /// its context's binder, the exceptions it logged, and the player as the server stand-in keeps it.
     /// </summary>
     public class RunningGame
@@ -24,7 +24,7 @@ namespace Monocle.Tests
         {
             Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) Exceptions.Add(message + "\n" + stack); };
             RequestsBefore = TestEnvironment.Server.Received.Count;
-            Bootstrap = (GameBootstrap)Program.LoadScene(typeof(GameBootstrap), new List<Type> { typeof(GameUIManager) });
+            Bootstrap = (GameBootstrap)Program.LoadScene("MonocleMainScene");
             Binder = ((MVCSContext)Bootstrap.context).injectionBinder;
         }
 
