@@ -1,0 +1,276 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GameServer;
+using jalvabex.prirovex.monocle;
+using jalvabex.prirovex.monocle.server.Requests;
+using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.sharedcomponents.popupmanager;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+namespace Monocle.Tests
+{
+    /// <summary>Campaign missions from the main menu: browse, squad and borrow, start, end, resume, simulate, attempts, events.</summary>
+    public class CampaignTests : UnityTest
+    {
+        static T Field<T>(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f != null) return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        // The player changed on the server (as by play elsewhere), then the client started again on the same account.
+        static RunningGame Restart(RunningGame game, Action<Player> change)
+        {
+            game.ServerPlayer(p => { change(p); return 0; });
+            PlayerLoop.Reset();
+            return RunningGame.AtMainMenu();
+        }
+
+        static void Item(Player p, string name, int quantity, long? lastRecharge = null)
+        {
+            p.inventory.RemoveAll(i => i.itemName == name);
+            p.inventory.Add(new GameServer.InventoryItem { itemName = name, itemQuantity = quantity, lastRechargeTime = lastRecharge });
+        }
+
+        static int Amount(Player p, string name) { return p.inventory.Where(i => i.itemName == name).Sum(i => i.itemQuantity); }
+
+        static SectorItemOrg OpenCampaign(RunningGame game)
+        {
+            game.View<MainMenuView>().OnShowCampaignButton();
+            game.RunUntil(() => game.View<SectorItemOrg>() != null, 2);
+            return game.View<SectorItemOrg>();
+        }
+
+        static EventMissionItemOrg OpenDailyEvent(RunningGame game)
+        {
+            game.View<MainMenuView>().OnShowDailyEventsButton();
+            game.RunUntil(() => game.View<EventItemOrg>() != null, 2);
+            game.View<EventItemOrg>().selectButton.onClick.Invoke();
+            game.RunUntil(() => game.View<EventMissionItemOrg>() != null, 2);
+            return game.View<EventMissionItemOrg>();
+        }
+
+        // The campaign's battle button on the selected mission, then the squad's battle button.
+        static ReceivedRequest StartFirstMission(RunningGame game)
+        {
+            OpenCampaign(game).OnBattleButton();
+            PlayerLoop.RunFrames(2);
+            game.View<SquadSelectionView>().OnBattle();
+            return game.Await("POST", "battles/start");
+        }
+
+        List<object> Popups(RunningGame game)
+        {
+            List<object> shown = new List<object>();
+            game.Get<ShowPopup1ChoiceSignal<Panel1ChoiceInfo>>().AddListener(i => shown.Add(i));
+            game.Get<ShowPopup2ChoiceSignal<Panel2ChoiceInfo>>().AddListener(i => shown.Add(i));
+            return shown;
+        }
+
+        [Fact]
+        public void Campaign_view_shows_the_sector_missions_their_cost_and_prerequisites()
+        {
+            var game = RunningGame.AtMainMenu();
+            game = Restart(game, p => p.missions.Add(new MissionState { missionDefID = "c1s1m1", stars = 3 }));
+
+            SectorItemOrg sector = OpenCampaign(game);
+
+            // The last mission whose prerequisites are met is selected; the one after it is locked.
+            Assert.Equal("c1s1m2", sector.selectedMissionId);
+            var items = Field<List<MissionItemOrg>>(sector, "missionItemOrgs");
+            Assert.True(items[0].IsAvailable() && items[1].IsAvailable());
+            Assert.False(items[2].IsAvailable());
+            Assert.Equal("6", Field<TMPro.TMP_Text>(sector, "battleButtonCost").text);
+            Assert.True(sector.battleButton.interactable);
+            Assert.Equal(3, game.Get<PlayerService>().GetMission("c1s1m1").stars);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void Starting_a_mission_takes_its_energy_and_opens_the_battle_with_the_served_seed()
+        {
+            var game = RunningGame.AtMainMenu();
+
+            ReceivedRequest start = StartFirstMission(game);
+
+            Assert.Equal(200, start.Status);
+            Assert.Equal("c1s1m1", (string)JsonMapper.ToObject(start.Body)["missionID"]);
+            Assert.Equal(24, game.Get<PlayerService>().GetEnergy());
+            long seed = game.ServerPlayer(p => { Assert.Equal(24, Amount(p, "Energy")); Assert.Equal(3, p.priorSquads["c1"].Count); return p.currentBattle.seed; });
+            BattleStageView view = game.View<BattleStageView>();
+            Assert.NotNull(view);
+            Assert.Equal(seed, Field<BattleStageViewStateData>(view, "battleStateData").combatSeed);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void A_start_without_the_energy_on_the_server_reaches_the_failure_popup()
+        {
+            var game = RunningGame.AtMainMenu();
+            game.ServerPlayer(p => { Item(p, "Energy", 2); return 0; });
+            ErrorResponse failed = null;
+            game.Get<ServerCommandFailedSignal<string, ErrorResponse>>().AddListener((http, e) => failed = e);
+
+            ReceivedRequest start = StartFirstMission(game);
+
+            Assert.Equal(400, start.Status);
+            Assert.Equal("ERR_NOT_ENOUGH_CURRENCY", failed.err);
+            Assert.Equal(2, game.ServerPlayer(p => Amount(p, "Energy")));
+            Assert.Null(game.ServerPlayer(p => p.currentBattle));
+            Assert.Null(game.View<BattleStageView>());
+        }
+
+        [Fact]
+        public void A_start_during_the_battle_cooldown_shows_its_popup()
+        {
+            var game = RunningGame.AtMainMenu();
+            game.ServerPlayer(p => p.lastBattleStart = GameState.Now());
+            var popups = Popups(game);
+
+            ReceivedRequest start = StartFirstMission(game);
+
+            Assert.Equal(429, start.Status);
+            var popup = Assert.IsType<Panel1ChoiceInfo>(popups.Single());
+            Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Battle.ErrBattleCooldownTitle"), popup.titleText);
+            Assert.Equal(30, game.Get<PlayerService>().GetEnergy());
+            Assert.Null(game.View<BattleStageView>());
+        }
+
+        [Fact]
+        public void An_interrupted_battle_is_ended_as_abandoned_at_the_next_start()
+        {
+            var game = RunningGame.AtMainMenu();
+            StartFirstMission(game);
+            Assert.NotNull(game.ServerPlayer(p => p.currentBattle));
+
+            game = Restart(game, p => { });
+            ReceivedRequest end = game.Await("POST", "battles/end");
+
+            Assert.Equal(200, end.Status);
+            Assert.Equal(-2, (int)JsonMapper.ToObject(end.Body)["stars"]);
+            Assert.Null(game.ServerPlayer(p => p.currentBattle));
+            Assert.Null(game.Get<PlayerService>().GetPlayerPreviousBattleInfo());
+            Assert.Equal(0, game.Get<PlayerService>().GetMission("c1s1m1").stars);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void EndMission_is_sent_again_after_a_server_error()
+        {
+            var game = RunningGame.AtMainMenu();
+            StartFirstMission(game);
+            PlayerLoop.Reset();
+            game = new RunningGame();
+            // Once the client holds the definitions, the server's copy breaks: its next battles/end fails.
+            string definitions = Path.Combine(TestEnvironment.Root, "GameData", "CampaignDefinitions.json");
+            string text = File.ReadAllText(definitions);
+            game.RunUntil(() => game.Requests.Any(r => r.Path == "players"), 30);
+            File.WriteAllText(definitions, "{");
+            try { game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/end"), 10); }
+            finally { File.WriteAllText(definitions, text); }
+            game.RunUntil(() => game.Requests.Count(r => r.Path == "battles/end") == 2, 5);
+
+            Assert.Equal(new[] { 500, 200 }, game.Requests.Where(r => r.Path == "battles/end").Select(r => r.Status));
+            Assert.Null(game.ServerPlayer(p => p.currentBattle));
+            Assert.Null(game.Get<PlayerService>().GetPlayerPreviousBattleInfo());
+        }
+
+        [Fact]
+        public void Simulating_a_mastered_mission_pays_energy_and_sim_tickets_and_shows_the_rewards()
+        {
+            var game = RunningGame.AtMainMenu();
+            game = Restart(game, p => { p.missions.Add(new MissionState { missionDefID = "c1s1m1", stars = 3 }); Item(p, "SimTicket", 5); });
+            SectorItemOrg sector = OpenCampaign(game);
+            sector.SelectMission("c1s1m1");
+
+            sector.OnSimulateButton();
+            SimulateMissionPopupView popup = game.View<SimulateMissionPopupView>();
+            popup.OnPlusButton();
+            popup.OnAcceptButton();
+            ReceivedRequest auto = game.Await("POST", "battles/auto");
+
+            Assert.Equal("2", auto.Query["times"]);
+            PlayerService player = game.Get<PlayerService>();
+            Assert.Equal(18, player.GetEnergy());
+            Assert.Equal(3, player.GetSimTickets());
+            Assert.Equal(1200, player.GetGold());
+            game.ServerPlayer(p => { Assert.Equal(18, Amount(p, "Energy")); Assert.Equal(3, Amount(p, "SimTicket")); Assert.Equal(1200, Amount(p, "Gold")); return 0; });
+            Assert.NotNull(game.View<MissionRewardsPopupView>());
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void Resetting_an_event_missions_attempts_pays_the_reset_and_fills_them()
+        {
+            var game = RunningGame.AtMainMenu();
+            game = Restart(game, p => Item(p, "MISSION_ATTEMPT:e1s1m1", 0, GameState.Now()));
+            EventMissionItemOrg mission = OpenDailyEvent(game);
+
+            mission.OnBattleButton();
+            game.View<Panel2ChoiceOrganizer>().OnOption2Button();
+            ReceivedRequest reset = game.Await("POST", "players/mission/reset");
+
+            Assert.Equal(200, reset.Status);
+            PlayerService player = game.Get<PlayerService>();
+            Assert.Equal(2, player.GetAttemptTicketsForMission("e1s1m1"));
+            Assert.Equal(90, player.GetGems());
+            Assert.Equal(1, player.GetAttemptTicketAmountPurchasedToday("e1s1m1"));
+            game.ServerPlayer(p => { Assert.Equal(2, Amount(p, "MISSION_ATTEMPT:e1s1m1")); Assert.Equal(90, Amount(p, "GemEarned")); return 0; });
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void Events_view_lists_the_daily_event_and_starts_its_mission()
+        {
+            var game = RunningGame.AtMainMenu();
+
+            EventMissionItemOrg mission = OpenDailyEvent(game);
+            mission.OnBattleButton();
+            game.Await("GET", "battles/borrow");
+            game.View<SquadSelectionView>().OnBattle();
+            ReceivedRequest start = game.Await("POST", "battles/start");
+
+            Assert.Equal("e1s1m1", (string)JsonMapper.ToObject(start.Body)["missionID"]);
+            Assert.Equal(22, game.Get<PlayerService>().GetEnergy());
+            Assert.Equal("e1s1m1", game.ServerPlayer(p => p.currentBattle.missionID));
+            Assert.NotNull(game.View<BattleStageView>());
+        }
+
+        [Fact]
+        public void Borrowing_a_guildmates_hero_after_buying_back_the_guild_borrows()
+        {
+            var game = RunningGame.AtMainMenu();
+            game.ServerPlayer(p => { p.guildBorrowsToday = 3; return p.guildBorrowsDate = GameState.Now(); });
+            EventMissionItemOrg mission = OpenDailyEvent(game);
+
+            mission.OnBattleButton();
+            game.Await("GET", "battles/borrow");
+            BorrowHeroPanelOrg panel = game.View<BorrowHeroPanelOrg>();
+            BorrowHeroInfoPanelOrg[] rows = Field<Transform>(panel, "contentParent").GetComponentsInChildren<BorrowHeroInfoPanelOrg>();
+            Assert.Equal(2, rows.Length);   // the reset offer, the featured hero; no guildmate left today
+            rows[0].buyGuildRefreshButton.onClick.Invoke();
+            game.View<Panel2ChoiceOrganizer>().OnOption2Button();
+            Assert.Equal(200, game.Await("POST", "battles/borrow/reset").Status);
+            game.Await("GET", "battles/borrow");
+            rows = Field<Transform>(panel, "contentParent").GetComponentsInChildren<BorrowHeroInfoPanelOrg>();
+            BorrowHeroInfoPanelOrg guildmate = rows.Single(r => r.guildPlayerNameLabel.text == "Captain Vell");
+            guildmate.selectButton.onClick.Invoke();
+            game.View<SquadSelectionView>().OnBattle();
+            ReceivedRequest start = game.Await("POST", "battles/start");
+
+            Assert.Equal(80, game.Get<PlayerService>().GetGems());
+            Assert.Equal("npc_captain", (string)JsonMapper.ToObject(start.Body)["borrowedCardPlayerID"]);
+            game.ServerPlayer(p => { Assert.Equal(80, Amount(p, "GemEarned")); Assert.Equal(1, p.guildBorrowsToday); return 0; });
+            Assert.Empty(game.Exceptions);
+        }
+    }
+}
