@@ -139,7 +139,7 @@ namespace jalvabex.prirovex.monocle
             // Do the following to clear out the store variant.
 
             // clear out the stored variant override
-            PlayerPrefs.DeleteKey("FTUE_VARIANT_OVERRIDE_KEY");
+            PlayerPrefs.DeleteKey("STORE_VARIANT_OVERRIDE_KEY");
 
             // The selected store variant is now "None" so select the default choice.
             storeVariantDropdown.value = 0;

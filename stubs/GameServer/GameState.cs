@@ -16,6 +16,8 @@ namespace GameServer
         public readonly Dictionary<string, string> Accounts = new Dictionary<string, string>();
         // session id -> player id
         public readonly Dictionary<string, string> Sessions = new Dictionary<string, string>();
+        // The configuration variants a player can be put in (Data/configVariants.json).
+        public readonly List<string> ConfigVariants;
 
         // The template of a new player (Data/newPlayer.json) and the inbox items every new player gets (Data/inbox.json).
         readonly string newPlayerJson;
@@ -31,6 +33,7 @@ namespace GameServer
         {
             newPlayerJson = File.ReadAllText(Path.Combine(dataDir, "newPlayer.json"));
             newPlayerInboxJson = File.ReadAllText(Path.Combine(dataDir, "inbox.json"));
+            ConfigVariants = JsonMapper.ToObject<List<string>>(File.ReadAllText(Path.Combine(dataDir, "configVariants.json")));
 
             foreach (Player p in JsonMapper.ToObject<List<Player>>(File.ReadAllText(Path.Combine(dataDir, "players.json"))))
             {
@@ -64,12 +67,7 @@ namespace GameServer
                     return Players[playerID];
             }
 
-            Player p = JsonMapper.ToObject<Player>(newPlayerJson);
-            p.id = Guid.NewGuid().ToString();
-            p.friendCode = (nextFriendCode++).ToString("D12");
-            if (!string.IsNullOrEmpty(suggestedName)) p.name = suggestedName;
-            p.language = language;
-            Complete(p);
+            Player p = NewPlayer(suggestedName, language);
             foreach (string[] c in credentials)
             {
                 Accounts[c[0] + ":" + c[1]] = p.id;
@@ -89,9 +87,29 @@ namespace GameServer
                 guild.memberIDs.Add(p.id);
             else
                 p.guildID = null;
+            return p;
+        }
 
+        // A player made from the template (its guild not joined), known from then on.
+        public Player NewPlayer(string name, string language)
+        {
+            Player p = JsonMapper.ToObject<Player>(newPlayerJson);
+            p.id = Guid.NewGuid().ToString();
+            p.friendCode = (nextFriendCode++).ToString("D12");
+            if (!string.IsNullOrEmpty(name)) p.name = name;
+            p.language = language;
+            Complete(p);
             Players[p.id] = p;
             return p;
+        }
+
+        // Adds a quantity (negative to take) to the player's item of that name, made when missing; never below 0.
+        public static InventoryItem Add(Player p, string itemName, int quantity)
+        {
+            InventoryItem item = p.inventory.FirstOrDefault(i => i.itemName == itemName);
+            if (item == null) p.inventory.Add(item = new InventoryItem { itemName = itemName });
+            item.itemQuantity = Math.Max(0, item.itemQuantity + quantity);
+            return item;
         }
 
         public string NewSession(Player p)

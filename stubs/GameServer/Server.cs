@@ -349,6 +349,12 @@ namespace GameServer
             return Json(resp);
         }
 
+        // A game definitions file of GameData/, as the client downloads it.
+        JsonData GameData(string file)
+        {
+            return JsonMapper.ToObject(File.ReadAllText(Path.Combine(GameDataDir, file)));
+        }
+
         static Reply TextFile(string dir, string name)
         {
             string file = Path.Combine(dir, name);
