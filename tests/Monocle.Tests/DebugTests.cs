@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.sharedcomponents.popupmanager;
 using UnityEngine;
 using Xunit;
 
@@ -65,6 +66,37 @@ namespace Monocle.Tests
             long sent = long.Parse(game.Await("POST", "debug/currency").Headers["X-PRIROVEX-Event-Debug"]);
             Assert.InRange(sent, 86400000 - 2000, 86400000 + 2000);
             timePanel.OnClearDebugEventTimeButton();
+            Assert.Empty(game.Exceptions);
+        }
+    
+        [Fact]
+        public void Debug_panel_completes_missions_fills_the_guild_checks_the_RNG_lists_variants_and_causes_an_error()
+        {
+            RunningGame game = RunningGame.AtMainMenu();
+            DebugCommandsView debug = OpenDebugPanel(game);
+            string popup = null;
+            game.Get<ShowPopup1ChoiceSignal<Panel1ChoiceInfo>>().AddListener(info => popup = info.titleText + ": " + info.descriptionText);
+
+            debug.DebugUnlockAllMissions();
+            Assert.True(game.RunUntil(() => popup != null), "no popup");
+            Assert.Equal("Unlocked!: All Missions Unlocked!", popup);
+            Assert.Equal(3, game.Get<PlayerService>().GetMission("c1s1m1").stars);
+
+            popup = null;
+            debug.DebugTestRNG();
+            Assert.True(game.RunUntil(() => popup != null), "no RNG popup");
+            Assert.Equal("RNG Check Result: Everything's nominal.", popup);
+
+            debug.OnDebugFillGuildButton();
+            int max = (int)TestEnvironment.GameData("GuildRules.json")["maxMemberCount"];
+            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetPlayerGuildInfo().members.Count == max), "guild not filled");
+
+            debug.OnDebugSetVariantButton();
+            game.Await("GET", "debug/variants");
+            Assert.Contains(game.View<DebugSetVariantPanelOrg>().configVariantDropdown.options, o => o.text == "variant_b");
+
+            debug.TestCauseServerError();
+            Assert.Equal(500, game.Await("GET", "debug/error").Status);
             Assert.Empty(game.Exceptions);
         }
     }
