@@ -5,7 +5,6 @@
 // CardDefinitions); the combat itself runs in the client. A loot group gives its most likely entry.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using LitJson;
 
@@ -33,8 +32,6 @@ namespace GameServer
             return null;
         }
 
-        JsonData Def(string file) { return JsonMapper.ToObject(File.ReadAllText(Path.Combine(GameDataDir, file))); }
-
         static double Num(JsonData d) { return double.Parse(d.ToString(), System.Globalization.CultureInfo.InvariantCulture); }
 
         static JsonData Find(JsonData list, string key, string value)
@@ -50,13 +47,6 @@ namespace GameServer
             if (mission == null) return null;
             JsonData sector = Find(campaigns["sectors"], "id", Str(mission, "sectorID"));
             return new[] { mission, sector, Find(campaigns["campaigns"], "id", Str(sector, "campaignID")) };
-        }
-
-        static InventoryItem Item(Player p, string name)
-        {
-            InventoryItem item = p.inventory.FirstOrDefault(i => i.itemName == name);
-            if (item == null) p.inventory.Add(item = new InventoryItem { itemName = name });
-            return item;
         }
 
         // Gems are held as GemEarned + GemPaid.
@@ -77,9 +67,8 @@ namespace GameServer
                 int left = (int)c["quantity"] * n;
                 foreach (string name in Str(c, "currency") == "Gem" ? new[] { "GemEarned", "GemPaid" } : new[] { Str(c, "currency") })
                 {
-                    InventoryItem item = Item(p, name);
-                    int taken = Math.Min(left, item.itemQuantity);
-                    item.itemQuantity -= taken;
+                    int taken = Math.Min(left, Amount(p, name));
+                    GameState.Add(p, name, -taken);
                     left -= taken;
                     changed.Add(name);
                 }
@@ -90,7 +79,7 @@ namespace GameServer
         // InventoryInfo entries of the items named.
         static List<object> Inventory(Player p, IEnumerable<string> names)
         {
-            return names.Select(n => (object)Item(p, n)).ToList();
+            return names.Select(n => (object)GameState.Add(p, n, 0)).ToList();
         }
 
         static bool SameDay(long then, int resetHour)
@@ -115,9 +104,9 @@ namespace GameServer
         // BorrowCardResponse: the sector's featured cards, and the guildmates' cards while borrows are left today.
         Reply Borrowables(Player p, string missionID)
         {
-            JsonData[] m = Mission(Def("CampaignDefinitions.json"), missionID);
+            JsonData[] m = Mission(GameData("CampaignDefinitions.json"), missionID);
             if (m == null) return Error(404, "ERR_INVALID_MISSION", "No mission " + missionID);
-            JsonData cardRules = Def("CardRules.json");
+            JsonData cardRules = GameData("CardRules.json");
             List<object> borrowables = new List<object>();
             foreach (JsonData cardID in m[1]["borrowableCards"])
                 borrowables.Add(new Dictionary<string, object> { { "borrowCardType", (int)BorrowType.FEATURED }, { "card", NewCard((string)cardID) }, { "player", null } });
@@ -134,7 +123,7 @@ namespace GameServer
         // ResetBorrowCardsRequest: buys back today's guildmate borrows, paid in the named currency.
         Reply ResetBorrows(Player p, JsonData req)
         {
-            JsonData cardRules = Def("CardRules.json");
+            JsonData cardRules = GameData("CardRules.json");
             if (State.GuildOf(p) == null) return Error(400, "ERR_NO_GUILD", "The player is in no guild");
             if (Guildmates(p).Count == 0) return Error(400, "ERR_NO_GUILDMATE", "The guild has no other member");
             if (GuildBorrowsLeft(p, cardRules) > 0) return Error(400, "ERR_BORROW_OPTIONS_AVAILABLE", "Guildmate borrows are left today");
@@ -149,7 +138,7 @@ namespace GameServer
         // StartMissionRequest -> StartMissionResponse: the sector's cost taken, the battle kept until battles/end.
         Reply StartBattle(Player p, JsonData req)
         {
-            JsonData[] m = Mission(Def("CampaignDefinitions.json"), Str(req, "missionID"));
+            JsonData[] m = Mission(GameData("CampaignDefinitions.json"), Str(req, "missionID"));
             if (m == null) return Error(404, "ERR_INVALID_MISSION", "No mission " + Str(req, "missionID"));
             long now = GameState.Now();
             if (now - p.lastBattleStart < BattleCooldownMillis) return Error(429, "ERR_BATTLE_COOLDOWN", "A battle was started just now");
@@ -158,7 +147,7 @@ namespace GameServer
             if (!Pay(p, m[1]["cost"].Cast<JsonData>(), 1, changed)) return Error(400, "ERR_NOT_ENOUGH_CURRENCY", "Not enough energy for the mission");
             if (Has(req, "borrowedCardType") && req["borrowedCardType"].ToString() == ((int)BorrowType.GUILDMATE).ToString())
             {
-                GuildBorrowsLeft(p, Def("CardRules.json"));
+                GuildBorrowsLeft(p, GameData("CardRules.json"));
                 p.guildBorrowsToday++;
                 p.guildBorrowsDate = now;
             }
@@ -173,7 +162,7 @@ namespace GameServer
         Reply EndBattle(Player p, JsonData req)
         {
             string missionID = Str(req, "missionID");
-            JsonData[] m = Mission(Def("CampaignDefinitions.json"), missionID);
+            JsonData[] m = Mission(GameData("CampaignDefinitions.json"), missionID);
             if (m == null) return Error(404, "ERR_INVALID_MISSION", "No mission " + missionID);
             if (p.currentBattle == null || p.currentBattle.missionID != missionID) return Error(400, "ERR_NO_BATTLE", "No battle of " + missionID + " in progress");
             int stars = (int)req["stars"];
@@ -195,7 +184,7 @@ namespace GameServer
         // battles/auto: a mission of three stars completed `times` times at once, paid in energy and sim tickets.
         Reply AutoComplete(Player p, string missionID, int times)
         {
-            JsonData[] m = Mission(Def("CampaignDefinitions.json"), missionID);
+            JsonData[] m = Mission(GameData("CampaignDefinitions.json"), missionID);
             if (m == null) return Error(404, "ERR_INVALID_MISSION", "No mission " + missionID);
             MissionState state = p.missions.FirstOrDefault(s => s.missionDefID == missionID);
             if (times < 1 || state == null || state.stars < 3) return Error(400, "ERR_MISSION_NOT_MASTERED", "Only a mission of three stars is simulated");
@@ -218,7 +207,7 @@ namespace GameServer
             List<object> rewards = new List<object>(), unlocked = new List<object>();
             HashSet<string> changed = new HashSet<string>();
             JsonData scale = null;
-            foreach (JsonData s in Def("GameRules.json")["scales"]) if (Str(s, "campaign") == Str(m[2], "id")) scale = s;
+            foreach (JsonData s in GameData("GameRules.json")["scales"]) if (Str(s, "campaign") == Str(m[2], "id")) scale = s;
             foreach (string table in tables)
                 foreach (JsonData group in m[0][table]["entries"])
                 {
@@ -237,13 +226,13 @@ namespace GameServer
                         quantity = 1;
                     }
                     string held = name == "Gem" ? "GemEarned" : name;
-                    Item(p, held).itemQuantity += quantity;
+                    GameState.Add(p, held, quantity);
                     changed.Add(held);
                     rewards.Add(new Dictionary<string, object> { { "itemName", name }, { "itemQuantity", quantity } });
                 }
             if (tables.Count > 0 && m[2].Keys.Contains("attemptTicket"))
             {
-                InventoryItem ticket = Item(p, AttemptTicketName(m));
+                InventoryItem ticket = GameState.Add(p, AttemptTicketName(m), 0);
                 ticket.itemQuantity = AttemptTickets(p, m) - times;
                 ticket.lastRechargeTime = GameState.Now();
                 changed.Add(ticket.itemName);
@@ -257,7 +246,7 @@ namespace GameServer
         // A new card of the definition: level 1, its skills at level 1, no equipment.
         Card NewCard(string cardID)
         {
-            JsonData def = Find(Def("CardDefinitions.json")["cardDefinitions"], "cardDefinitionID", cardID);
+            JsonData def = Find(GameData("CardDefinitions.json")["cardDefinitions"], "cardDefinitionID", cardID);
             Dictionary<string, int> skills = new Dictionary<string, int>();
             if (def != null) foreach (JsonData s in def["skillsList"]) skills[Str(s, "skillId")] = 1;
             return new Card { cardID = cardID, xp = 0, evoLevel = def == null ? 1 : (int)def["firstEvoLevel"], skillLevels = skills, equipmentLevel = 1, equipmentAtSlots = new List<bool> { false, false } };
@@ -288,7 +277,7 @@ namespace GameServer
         // players/mission/reset: the attempt tickets full again, for the reset cost scaled by today's resets.
         Reply ResetAttempts(Player p, string missionID)
         {
-            JsonData[] m = Mission(Def("CampaignDefinitions.json"), missionID);
+            JsonData[] m = Mission(GameData("CampaignDefinitions.json"), missionID);
             if (m == null) return Error(404, "ERR_INVALID_MISSION", "No mission " + missionID);
             if (!m[2].Keys.Contains("attemptTicket")) return Error(400, "ERR_NOT_LIMITED", "The mission's attempts are not limited");
             JsonData ticket = m[2]["attemptTicket"];
@@ -304,7 +293,7 @@ namespace GameServer
                 multiplier = (int)ticket["resetCostDailyMultiplierPerPurchase"][Math.Min(done, ticket["resetCostDailyMultiplierPerPurchase"].Count - 1)];
             HashSet<string> changed = new HashSet<string>();
             if (!Pay(p, ticket["resetCost"].Cast<JsonData>(), multiplier, changed)) return Error(400, "ERR_NOT_ENOUGH_CURRENCY", "Cannot pay the attempts reset");
-            InventoryItem item = Item(p, AttemptTicketName(m));
+            InventoryItem item = GameState.Add(p, AttemptTicketName(m), 0);
             item.itemQuantity = (int)ticket["maxDaily"];
             item.lastRechargeTime = GameState.Now();
             changed.Add(item.itemName);

@@ -43,20 +43,24 @@ namespace Monocle.Tests
 
         static int Amount(Player p, string name) { return p.inventory.Where(i => i.itemName == name).Sum(i => i.itemQuantity); }
 
+        // The view of that type once it is shown.
+        static T Shown<T>(RunningGame game) where T : UnityEngine.Object
+        {
+            if (!game.RunUntil(() => game.View<T>() != null, 5)) throw new TimeoutException(typeof(T).Name + " not shown\n" + string.Join("\n", game.Exceptions));
+            return game.View<T>();
+        }
+
         static SectorItemOrg OpenCampaign(RunningGame game)
         {
-            game.View<MainMenuView>().OnShowCampaignButton();
-            game.RunUntil(() => game.View<SectorItemOrg>() != null, 2);
-            return game.View<SectorItemOrg>();
+            Shown<MainMenuView>(game).OnShowCampaignButton();
+            return Shown<SectorItemOrg>(game);
         }
 
         static EventMissionItemOrg OpenDailyEvent(RunningGame game)
         {
-            game.View<MainMenuView>().OnShowDailyEventsButton();
-            game.RunUntil(() => game.View<EventItemOrg>() != null, 2);
-            game.View<EventItemOrg>().selectButton.onClick.Invoke();
-            game.RunUntil(() => game.View<EventMissionItemOrg>() != null, 2);
-            return game.View<EventMissionItemOrg>();
+            Shown<MainMenuView>(game).OnShowDailyEventsButton();
+            Shown<EventItemOrg>(game).selectButton.onClick.Invoke();
+            return Shown<EventMissionItemOrg>(game);
         }
 
         // The campaign's battle button on the selected mission, then the squad's battle button.
@@ -64,7 +68,7 @@ namespace Monocle.Tests
         {
             OpenCampaign(game).OnBattleButton();
             PlayerLoop.RunFrames(2);
-            game.View<SquadSelectionView>().OnBattle();
+            Shown<SquadSelectionView>(game).OnBattle();
             return game.Await("POST", "battles/start");
         }
 
@@ -173,10 +177,12 @@ namespace Monocle.Tests
             // Once the client holds the definitions, the server's copy breaks: its next battles/end fails.
             string definitions = Path.Combine(TestEnvironment.Root, "GameData", "CampaignDefinitions.json");
             string text = File.ReadAllText(definitions);
+            DateTime written = File.GetLastWriteTimeUtc(definitions);
+            Action<string> write = t => { File.WriteAllText(definitions, t); File.SetLastWriteTimeUtc(definitions, written); };
             game.RunUntil(() => game.Requests.Any(r => r.Path == "players"), 30);
-            File.WriteAllText(definitions, "{");
+            write("X" + text.Substring(1));
             try { game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/end"), 10); }
-            finally { File.WriteAllText(definitions, text); }
+            finally { write(text); }
             game.RunUntil(() => game.Requests.Count(r => r.Path == "battles/end") == 2, 5);
 
             Assert.Equal(new[] { 500, 200 }, game.Requests.Where(r => r.Path == "battles/end").Select(r => r.Status));
@@ -216,7 +222,7 @@ namespace Monocle.Tests
             EventMissionItemOrg mission = OpenDailyEvent(game);
 
             mission.OnBattleButton();
-            game.View<Panel2ChoiceOrganizer>().OnOption2Button();
+            Shown<Panel2ChoiceOrganizer>(game).OnOption2Button();
             ReceivedRequest reset = game.Await("POST", "players/mission/reset");
 
             Assert.Equal(200, reset.Status);
@@ -236,7 +242,7 @@ namespace Monocle.Tests
             EventMissionItemOrg mission = OpenDailyEvent(game);
             mission.OnBattleButton();
             game.Await("GET", "battles/borrow");
-            game.View<SquadSelectionView>().OnBattle();
+            Shown<SquadSelectionView>(game).OnBattle();
             ReceivedRequest start = game.Await("POST", "battles/start");
 
             Assert.Equal("e1s1m1", (string)JsonMapper.ToObject(start.Body)["missionID"]);
@@ -258,13 +264,13 @@ namespace Monocle.Tests
             BorrowHeroInfoPanelOrg[] rows = Field<Transform>(panel, "contentParent").GetComponentsInChildren<BorrowHeroInfoPanelOrg>();
             Assert.Equal(2, rows.Length);   // the reset offer, the featured hero; no guildmate left today
             rows[0].buyGuildRefreshButton.onClick.Invoke();
-            game.View<Panel2ChoiceOrganizer>().OnOption2Button();
+            Shown<Panel2ChoiceOrganizer>(game).OnOption2Button();
             Assert.Equal(200, game.Await("POST", "battles/borrow/reset").Status);
             game.Await("GET", "battles/borrow");
             rows = Field<Transform>(panel, "contentParent").GetComponentsInChildren<BorrowHeroInfoPanelOrg>();
             BorrowHeroInfoPanelOrg guildmate = rows.Single(r => r.guildPlayerNameLabel.text == "Captain Vell");
             guildmate.selectButton.onClick.Invoke();
-            game.View<SquadSelectionView>().OnBattle();
+            Shown<SquadSelectionView>(game).OnBattle();
             ReceivedRequest start = game.Await("POST", "battles/start");
 
             Assert.Equal(80, game.Get<PlayerService>().GetGems());
