@@ -1,7 +1,8 @@
 // Stand-in for Unity: UnityEngine.AssetBundle, written here beside the AssetBundleManager stand-in (the Unity
 // stand-in has no asset bundles). A bundle is empty: each asset asked for is a blank placeholder of the asked
 // type, made once per name and type and kept (a GameObject or component is an inactive prefab-like asset,
-// made as Resources makes a prefab that is not written; a Sprite, Texture2D, TextAsset, ... a new blank one).
+// made as Resources makes a prefab that is not written; a Sprite, Texture2D, TextAsset, ... a new blank one;
+// a .asset named after a ScriptableObject class, a blank one of it whose prefab fields are such assets).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -21,7 +22,8 @@ namespace UnityEngine
         /// <summary>
         /// With no type asked, the file extension tells it (.prefab or none: GameObject, .png/.jpg: Texture2D,
         /// .txt/.json/.bytes: TextAsset, .controller: RuntimeAnimatorController, .mat: Material); a .asset is a
-        /// ScriptableObject of a class the name does not tell, so it is not found (null), nor is any other kind.
+        /// ScriptableObject of the class it is named after (CharacterAssetDefinition.asset), else not found (null),
+        /// nor is any other kind.
         /// </summary>
         public Object LoadAsset(string assetName)
         {
@@ -37,6 +39,9 @@ namespace UnityEngine
                 case ".bytes": return LoadAsset(assetName, typeof(TextAsset));
                 case ".controller": return LoadAsset(assetName, typeof(RuntimeAnimatorController));
                 case ".mat": return LoadAsset(assetName, typeof(Material));
+                case ".asset":
+                    Type type = ScriptableObjectType(System.IO.Path.GetFileNameWithoutExtension(assetName));
+                    return type == null ? null : LoadAsset(assetName, type);
                 default: return null;
             }
         }
@@ -125,7 +130,32 @@ namespace UnityEngine
             // A new blank Sprite, Texture2D, Material, RuntimeAnimatorController, ... made as the engine makes one.
             Object asset = (Object)Activator.CreateInstance(type, true);
             asset.name = assetName;
+            if (asset is ScriptableObject)
+            {
+                // Its prefab fields (a component or GameObject it instantiates) hold blank prefab assets.
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    bool prefab = field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType);
+                    if (prefab && !field.FieldType.IsAbstract && field.GetValue(asset) == null)
+                        field.SetValue(asset, Placeholder(assetName.Replace('.', '_') + "_" + field.Name, field.FieldType));
+                }
+            }
             return asset;
+        }
+
+        private static Type ScriptableObjectType(string typeName)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (Type t in types)
+                {
+                    if (t != null && t.Name == typeName && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract) return t;
+                }
+            }
+            return null;
         }
 
         private class DoneAssetBundleRequest : AssetBundleRequest

@@ -1,0 +1,51 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using jalvabex.prirovex.monocle;
+using UnityEngine;
+using Xunit;
+
+namespace Monocle.Tests
+{
+    /// <summary>The main scene's screens opened from the main menu by their views' own handlers.</summary>
+    public class SceneTests : UnityTest
+    {
+        [Fact]
+        public void Campaign_missions_card_details_and_inbox_open_from_the_main_menu()
+        {
+            RunningGame game = RunningGame.AtMainMenu();
+            MainMenuView menu = game.View<MainMenuView>();
+
+            menu.OnShowCampaignButton();
+            PlayerLoop.RunFrames(2);
+            var sectors = Field<IDictionary>(game.View<CampaignView>(), "sectorItemsQuickRef");
+            var missions = Field<IDictionary>(sectors["c1s1"], "missionItemOrgQuickRef");
+            Assert.Equal(new[] { "c1s1m1", "c1s1m2", "c1s1m3" }, missions.Keys.Cast<string>().OrderBy(k => k));
+
+            menu.OnShowCollectionButton();
+            PlayerLoop.RunFrames(2);
+            string card = game.Get<PlayerService>().GetCardList()[1].cardDefinitionID;
+            game.View<CollectionView>().OnCardButton(card);
+            PlayerLoop.RunFrames(2);
+            CardDetailsView details = game.View<CardDetailsView>();
+            Assert.Equal(card, Field<List<string>>(details, "filteredCardList")[Field<int>(details, "filteredCardListIndex")]);
+
+            menu.OnShowInboxButton();
+            game.RunUntil(() => Field<IDictionary>(game.View<InboxView>(), "inboxItemOrgList").Count > 0);
+            Assert.Equal(game.ServerPlayer(p => p.inbox.Select(i => i.itemID).ToList()),
+                Field<IDictionary>(game.View<InboxView>(), "inboxItemOrgList").Keys.Cast<string>());
+            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            for (System.Type t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null) return (T)f.GetValue(owner);
+            }
+            throw new KeyNotFoundException(name);
+        }
+    }
+}
