@@ -206,9 +206,18 @@ public static class Program
     }
 
     // The slots a scene or prefab lays out in a list, by the owner's type and field: a sector's mission buttons
-    // and their places (the hard campaign's missions start at the third).
+    // and their places (the hard campaign's missions start at the third), the ten equipment level cells, a card's
+    // equipment slots and skills, an inbox message's reward slots.
     static readonly Dictionary<string, int> Slots = new Dictionary<string, int>
     {
+        ["CardMainPanelOrg.equipmentButtons"] = 6,
+        ["CardMainPanelOrg.equipmentItemOrgs"] = 6,
+        ["CardSkillDetailsPanelOrg.cardSkillListItems"] = 3,
+        ["CardSkillUpgradePanelOrg.skillUpgradeCostItems"] = 4,
+        ["InboxView.battleRewardsItems"] = 4,
+        ["InboxView.characterCarouselItems"] = 4,
+        ["CardEquipmentLevelOrg.levelLayoutElements"] = 10,
+        ["CardEquipmentLevelOrg.levelLayoutLabels"] = 10,
         ["SectorItemOrg.missionItemOrgs"] = 6,
         ["SectorItemOrg.missionsLocations"] = 6,
     };
