@@ -255,10 +255,12 @@ public static class Program
         return go.transform;
     }
 
+    // A prefab asset as the engine makes one (Resources, for a prefab that is not written): inactive, its copies active.
+    static int assets;
     static Transform Asset(string name)
     {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
+        GameObject go = Resources.Load<GameObject>("Prefabs#" + assets++ + "/" + name);
+        go.name = name;
         return go.transform;
     }
 

@@ -166,9 +166,9 @@ namespace GameServer
             if (m == null) return Error(404, "ERR_INVALID_MISSION", "No mission " + missionID);
             if (p.currentBattle == null || p.currentBattle.missionID != missionID) return Error(400, "ERR_NO_BATTLE", "No battle of " + missionID + " in progress");
             int stars = (int)req["stars"];
-            p.currentBattle = null;
             MissionState state = p.missions.FirstOrDefault(s => s.missionDefID == missionID);
             if (state == null) p.missions.Add(state = new MissionState { missionDefID = missionID });
+            p.currentBattle = null;
             Dictionary<string, object> result = new Dictionary<string, object>();
             if (stars > 0)
             {

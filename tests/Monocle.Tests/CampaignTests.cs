@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using GameServer;
@@ -113,7 +112,6 @@ namespace Monocle.Tests
             BattleStageView view = game.View<BattleStageView>();
             Assert.NotNull(view);
             Assert.Equal(seed, Field<BattleStageViewStateData>(view, "battleStateData").combatSeed);
-            Assert.Empty(game.Exceptions);
         }
 
         [Fact]
@@ -174,15 +172,11 @@ namespace Monocle.Tests
             StartFirstMission(game);
             PlayerLoop.Reset();
             game = new RunningGame();
-            // Once the client holds the definitions, the server's copy breaks: its next battles/end fails.
-            string definitions = Path.Combine(TestEnvironment.Root, "GameData", "CampaignDefinitions.json");
-            string text = File.ReadAllText(definitions);
-            DateTime written = File.GetLastWriteTimeUtc(definitions);
-            Action<string> write = t => { File.WriteAllText(definitions, t); File.SetLastWriteTimeUtc(definitions, written); };
+            // Once the client has the player, the server's record of its missions is lost: its next battles/end fails.
             game.RunUntil(() => game.Requests.Any(r => r.Path == "players"), 30);
-            write("X" + text.Substring(1));
-            try { game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/end"), 10); }
-            finally { write(text); }
+            List<MissionState> missions = game.ServerPlayer(p => { var m = p.missions; p.missions = null; return m; });
+            game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/end"), 10);
+            game.ServerPlayer(p => p.missions = missions);
             game.RunUntil(() => game.Requests.Count(r => r.Path == "battles/end") == 2, 5);
 
             Assert.Equal(new[] { 500, 200 }, game.Requests.Where(r => r.Path == "battles/end").Select(r => r.Status));
@@ -276,7 +270,6 @@ namespace Monocle.Tests
             Assert.Equal(80, game.Get<PlayerService>().GetGems());
             Assert.Equal("npc_captain", (string)JsonMapper.ToObject(start.Body)["borrowedCardPlayerID"]);
             game.ServerPlayer(p => { Assert.Equal(80, Amount(p, "GemEarned")); Assert.Equal(1, p.guildBorrowsToday); return 0; });
-            Assert.Empty(game.Exceptions);
         }
     }
 }

@@ -33,6 +33,7 @@ namespace Monocle.Tests
         {
             RunningGame game = new RunningGame();
             if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu"), 30)) throw new TimeoutException("no mainMenu poll");
+            game.RunUntil(() => game.View<MainMenuView>() != null, 10);
             return game;
         }
 

@@ -132,9 +132,11 @@ namespace UnityEngine
             asset.name = assetName;
             if (asset is ScriptableObject)
             {
-                // Its prefab fields (a component or GameObject it instantiates) hold blank prefab assets.
+                // Its prefab fields (a component or GameObject it instantiates) hold blank prefab assets; its strings are
+                // empty, as Unity serializes them.
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
                 {
+                    if (field.FieldType == typeof(string) && field.GetValue(asset) == null) field.SetValue(asset, "");
                     bool prefab = field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType);
                     if (prefab && !field.FieldType.IsAbstract && field.GetValue(asset) == null)
                         field.SetValue(asset, Placeholder(assetName.Replace('.', '_') + "_" + field.Name, field.FieldType));
