@@ -14,7 +14,7 @@ namespace jalvabex.prirovex.monocle
 		{
 		}
 
-		protected EventDefinitionModel eventDefintionModel
+		public EventDefinitionModel eventDefintionModel
 		{
 			get;
 			set;

@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Text;
+using LitJson;
 using strange.extensions.command.impl;
 using jalvabex.prirovex.sharedcomponents.core;
 
@@ -33,11 +36,16 @@ namespace jalvabex.prirovex.monocle
         #endregion
 
         /// <summary>
-        /// Execute only invokes the caller-supplied callback; a null callback throws a
-        /// NullReferenceException here.
+        /// Writes the event schedule to eventDefinitionsFile, then invokes the caller-supplied callback;
+        /// a null callback throws a NullReferenceException here.
         /// </summary>
         public override void Execute()
         {
+			StringBuilder builder = new StringBuilder();
+			JsonWriter writer = new JsonWriter(builder);
+			writer.PrettyPrint = true;
+			JsonMapper.ToJson(eventDefinitionsService.eventDefintionModel, writer);
+			File.WriteAllText(eventDefinitionsFile, builder.ToString());
 			parameters.callback();
         }
     }

@@ -307,7 +307,10 @@ namespace jalvabex.prirovex.monocle.tools
                 {
                     newMissionInfo.firstTimeRewardsLootTable = new LootTableInfo(last.firstTimeRewardsLootTable);
                 }
-                newMissionInfo.rewardsLootTable = new LootTableInfo(last.rewardsLootTable);
+                if (last.rewardsLootTable != null)
+                {
+                    newMissionInfo.rewardsLootTable = new LootTableInfo(last.rewardsLootTable);
+                }
             }
 
             //default 1 enemy wave
@@ -488,6 +491,7 @@ namespace jalvabex.prirovex.monocle.tools
 
         public void ShowEditMissionRequirements(MissionDefinitionInfo mdi)
         {
+            this.editMissionRequirementsPanelOrg.Show(mdi, this.tagRulesService);
         }
 
         public void ShowBorrowHeroSelector(List<String> currentList, Action<List<String>> callback)

@@ -171,7 +171,7 @@ namespace jalvabex.prirovex.monocle.tools
         {
             if (missionDefinitionInfo.firstTimeRewardsLootTable == null)
             {
-                missionDefinitionInfo.firstTimeRewardsLootTable = new LootTableInfo();
+                missionDefinitionInfo.firstTimeRewardsLootTable = new LootTableInfo() { entries = new List<List<LootTableEntryInfo>>() };
             }
 
             CT_GroupedListOrg newGroup = Instantiate(missionLootListPrefab, contentParent);
@@ -183,7 +183,7 @@ namespace jalvabex.prirovex.monocle.tools
 
             List<LootTableEntryInfo> itemOption = new List<LootTableEntryInfo>();
 
-            LootTableEntryInfo newWatchedRule = new LootTableEntryInfo();
+            LootTableEntryInfo newWatchedRule = new LootTableEntryInfo() { itemName = "None", itemQuantity = 1, weight = 1 };
             itemOption.Add(newWatchedRule);
 
             missionDefinitionInfo.firstTimeRewardsLootTable.entries.Add(itemOption);
@@ -195,7 +195,7 @@ namespace jalvabex.prirovex.monocle.tools
         {
             if (missionDefinitionInfo.rewardsLootTable == null)
             {
-                missionDefinitionInfo.rewardsLootTable = new LootTableInfo();
+                missionDefinitionInfo.rewardsLootTable = new LootTableInfo() { entries = new List<List<LootTableEntryInfo>>() };
             }
 
             CT_GroupedListOrg newGroup = Instantiate(missionLootListPrefab, contentParent);
@@ -203,7 +203,7 @@ namespace jalvabex.prirovex.monocle.tools
 
             List<LootTableEntryInfo> itemOption = new List<LootTableEntryInfo>();
 
-            LootTableEntryInfo newWatchedRule = new LootTableEntryInfo();
+            LootTableEntryInfo newWatchedRule = new LootTableEntryInfo() { itemName = "None", itemQuantity = 1, weight = 1 };
             itemOption.Add(newWatchedRule);
 
             missionDefinitionInfo.rewardsLootTable.entries.Add(itemOption);

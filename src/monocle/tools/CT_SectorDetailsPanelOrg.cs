@@ -100,7 +100,6 @@ namespace jalvabex.prirovex.monocle.tools
 				return;
 			}
 			currentSector.id = idInputField.text;
-			currentSector.campaignID = campaignID;
 			// int.Parse throws on blank or non-numeric text, so nothing after this line runs for
 			// that edit.
 			currentSector.requiredPlayerLevel = int.Parse(levelRequirementInputField.text);

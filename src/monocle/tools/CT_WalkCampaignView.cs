@@ -707,7 +707,15 @@ namespace jalvabex.prirovex.monocle.tools
 			ProcessStartInfo info = new ProcessStartInfo(input);
 			info.UseShellExecute = true;
 			info.ErrorDialog = true;
-			Process.Start(info);
+			// With no application to open it, the failure is reported instead of ending the process.
+			try
+			{
+				Process.Start(info);
+			}
+			catch (System.ComponentModel.Win32Exception e)
+			{
+				UnityEngine.Debug.LogError("Cannot open " + input + ": " + e.Message);
+			}
 		}
 
 		public void OnStartWalking()
@@ -721,7 +729,8 @@ namespace jalvabex.prirovex.monocle.tools
 			PlayerPrefs.SetInt(GetStartUsingEquipmentKey(), int.Parse(startUsingEquipmentLevel.text));
 			PlayerPrefs.SetInt(GetStartUsingSkillsKey(), int.Parse(startUsingSkillsLevel.text));
 			PlayerPrefs.SetInt(GetMinimumEvoKey(), int.Parse(minimumEvoInput.text));
-			PlayerPrefs.SetInt(GetStartingLevelKey(), int.Parse(startingLevelInput.text));
+			if (int.TryParse(startingLevelInput.text, out level))
+				PlayerPrefs.SetInt(GetStartingLevelKey(), level);
 
 			PlayerPrefs.SetInt(GetCheckEasyMissionsKey(), checkEasyMissionsToggle.isOn ? 1 : 0);
 

@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using jalvabex.prirovex.monocle;
+using jalvabex.prirovex.monocle.server.Requests;
+using jalvabex.prirovex.monocle.tools;
+using strange.extensions.context.impl;
+using strange.extensions.injector.api;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Monocle.Tests
+{
+    /// <summary>The tools' editing jobs, pressed through their views' handlers on the booted tool scene.</summary>
+    public class ToolsEditTests : UnityTest
+    {
+        readonly List<string> exceptions = new List<string>();
+
+        IInjectionBinder Boot(Type bootstrap, params Type[] views)
+        {
+            Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message + "\n" + stack); };
+            Component root = Program.LoadScene(bootstrap, views.ToList());
+            PlayerLoop.RunFrames(3);
+            return ((MVCSContext)((ContextView)root).context).injectionBinder;
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        [Fact]
+        public void CampaignTool_adds_a_sector_two_missions_loot_and_requirements_and_renames_the_campaign()
+        {
+            IInjectionBinder binder = Boot(typeof(CampaignToolBootstrap), typeof(CT_TopMenuView));
+            CampaignsService campaigns = binder.GetInstance<CampaignsService>();
+            CT_TopMenuView menu = UnityEngine.Object.FindObjectOfType<CT_TopMenuView>();
+            menu.OnEditButton();
+            CT_EditCampaignView edit = Field<CT_EditCampaignView>(menu, "editCampaignView");
+            string campaign = campaigns.GetCampaigns().First().id;
+            int sectors = campaigns.GetSectors(campaign).Count();
+
+            // "Add New..." in the sector dropdown (which adds its first mission), then in the mission dropdown.
+            Dropdown sectorDropdown = Field<Dropdown>(edit, "sectorSelectDropdown");
+            sectorDropdown.value = sectors;
+            edit.OnSectorChanged(true);
+            string sector = campaign + "s" + (sectors + 1);
+            Assert.Equal(10, campaigns.GetSectors(campaign).Single(s => s.id == sector).cost.Single().quantity);
+            Dropdown missionDropdown = Field<Dropdown>(edit, "missionSelectDropdown");
+            missionDropdown.value = 1;
+            edit.OnMissionChanged(true);
+            Assert.Equal(new[] { sector + "m1", sector + "m2" }, campaigns.GetMissions(sector).Select(m => m.id));
+
+            CT_MissionDetailsPanelOrg missionPanel = Field<CT_MissionDetailsPanelOrg>(edit, "missionDetailsPanelOrg");
+            missionPanel.OnEditMissionRequirements();
+            Assert.True(Field<CT_EditMissionRequirementsPanelOrg>(edit, "editMissionRequirementsPanelOrg").gameObject.activeSelf);
+            missionPanel.OnEditMissionLoot();
+            CT_EditMissionLootPanel loot = Field<CT_EditMissionLootPanel>(edit, "editMissionLootPanel");
+            loot.OnAddLootGroupButton();
+            loot.OnAddFirstTimeLootGroupButton();
+            MissionDefinitionInfo mission = campaigns.GetMissionInfo(sector + "m2");
+            Assert.Equal("None", mission.rewardsLootTable.entries.Single().Single().itemName);
+            Assert.Equal("None", mission.firstTimeRewardsLootTable.entries.Single().Single().itemName);
+
+            // Renaming the campaign moves its sectors; editing a sector then keeps the new id.
+            CT_CampaignDetailsPanelOrg campaignPanel = Field<CT_CampaignDetailsPanelOrg>(edit, "campaignDetailsPanelOrg");
+            Field<TMPro.TMP_InputField>(campaignPanel, "idInputField").text = "renamed";
+            campaignPanel.OnAnyValueChanged();
+            Field<CT_SectorDetailsPanelOrg>(edit, "sectorDetailsPanelOrg").OnAnyValueChanged();
+            Assert.Equal(sectors + 1, campaigns.GetSectors("renamed").Count());
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void CampaignWalker_with_an_empty_starting_level_walks_from_level_1_and_opens_its_results()
+        {
+            // The machine's opener (xdg-open) is a script here that notes the file it is asked to open.
+            string dir = Path.Combine(TestEnvironment.Root, "walker-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string opened = Path.Combine(dir, "opened.txt");
+            File.WriteAllText(Path.Combine(dir, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + "\n");
+            File.SetUnixFileMode(Path.Combine(dir, "xdg-open"), UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            string path = Environment.GetEnvironmentVariable("PATH"), cwd = Directory.GetCurrentDirectory();
+            Environment.SetEnvironmentVariable("PATH", dir + Path.PathSeparator + path);
+            Directory.SetCurrentDirectory(dir);
+            try
+            {
+                Boot(typeof(CampaignToolBootstrap), typeof(CT_TopMenuView));
+                CT_TopMenuView menu = UnityEngine.Object.FindObjectOfType<CT_TopMenuView>();
+                menu.OnWalkButton();
+                CT_WalkCampaignView walk = Field<CT_WalkCampaignView>(menu, "walkCampaignView");
+                Field<InputField>(walk, "numTimesPerMissionInput").text = "1";
+                Field<InputField>(walk, "startingLevelInput").text = "";
+                Field<InputField>(walk, "winRateInput").text = "0";
+                walk.OnStartWalking();
+                Assert.True(PlayerLoop.RunUntil(() => File.Exists(opened), 30), "results not opened");
+                string results = File.ReadAllText(opened).Trim();
+                Assert.StartsWith("WalkerResults_", results);
+                string[] rows = File.ReadAllLines(Path.Combine(dir, results));
+                Assert.Contains(rows, r => r.StartsWith("MissionID"));
+                Assert.Empty(exceptions);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.SetCurrentDirectory(cwd);
+            }
+        }
+    }
+}
