@@ -117,6 +117,8 @@ namespace jalvabex.prirovex.monocle.tools
 		public void OnExportSuccess()
 		{
 			Debug.Log("OnExportSuccess");
+			// Reloads the written schedule, as the campaign tool's export does.
+			setupSignal.Dispatch();
 		}
 	}
 }
