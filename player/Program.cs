@@ -188,12 +188,23 @@ public static class Program
         ["PackDetailsOrg.itemPrefab"] = new[] { typeof(StoreRewardsItemOrg) },
     };
 
-    // An array of components holds as many as its class counts (a static int named ...Count), else none.
+    // How many parts the scene gives an array whose class does not count them, by the owner's type and field: a
+    // week's day toggles, a squad's slots (PlayerRules' maxSquadSize), the remove button and one per difficulty.
+    static readonly Dictionary<string, int> SceneCounts = new Dictionary<string, int>
+    {
+        ["ST_EventDetailsPanelOrg.dayToggles"] = 7,
+        ["CT_WalkCampaignView.walkingCharacterOrgs"] = 5,
+        ["IE_MainView.difficultyButtonImages"] = 3,
+    };
+
+    // An array of components holds as many as its class counts (a static int named ...Count) or the scene gives it,
+    // else none.
     static Array Items(Component owner, Type element, string name, int depth)
     {
         FieldInfo count = owner.GetType().GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(f => f.FieldType == typeof(int) && f.Name.EndsWith("Count", StringComparison.Ordinal));
-        int n = count != null && typeof(Component).IsAssignableFrom(element) ? (int)count.GetValue(null) : 0;
+        int n = count != null ? (int)count.GetValue(null) : SceneCounts.GetValueOrDefault(owner.GetType().Name + "." + name);
+        if (!typeof(Component).IsAssignableFrom(element)) n = 0;
         Array items = Array.CreateInstance(element, Math.Max(n, 0));
         for (int i = 0; i < items.Length; i++) items.SetValue(Placeholder(owner, element, name + i, depth), i);
         return items;

@@ -6,6 +6,7 @@ using System.Reflection;
 using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.monocle.tools;
+using LitJson;
 using strange.extensions.context.impl;
 using strange.extensions.injector.api;
 using UnityEngine;
@@ -88,19 +89,22 @@ namespace Monocle.Tests
             Directory.SetCurrentDirectory(dir);
             try
             {
-                Boot(typeof(CampaignToolBootstrap), typeof(CT_TopMenuView));
+                IInjectionBinder binder = Boot(typeof(CampaignToolBootstrap), typeof(CT_TopMenuView));
                 CT_TopMenuView menu = UnityEngine.Object.FindObjectOfType<CT_TopMenuView>();
                 menu.OnWalkButton();
                 CT_WalkCampaignView walk = Field<CT_WalkCampaignView>(menu, "walkCampaignView");
                 Field<InputField>(walk, "numTimesPerMissionInput").text = "1";
                 Field<InputField>(walk, "startingLevelInput").text = "";
-                Field<InputField>(walk, "winRateInput").text = "0";
+                string campaign = binder.GetInstance<CampaignsService>().GetCampaigns().First().id;
                 walk.OnStartWalking();
                 Assert.True(PlayerLoop.RunUntil(() => File.Exists(opened), 30), "results not opened");
                 string results = File.ReadAllText(opened).Trim();
                 Assert.StartsWith("WalkerResults_", results);
-                string[] rows = File.ReadAllLines(Path.Combine(dir, results));
-                Assert.Contains(rows, r => r.StartsWith("MissionID"));
+                // The squad, then one row per mission of the campaign with the level it was won at.
+                List<string> rows = File.ReadAllLines(Path.Combine(dir, results)).ToList();
+                List<string> missions = rows.Skip(rows.FindIndex(r => r.StartsWith("MissionID")) + 1).ToList();
+                Assert.Equal(binder.GetInstance<CampaignsService>().GetAllMissions(campaign).Select(m => m.id), missions.Select(r => r.Split(',')[0]));
+                Assert.All(missions, r => Assert.True(int.Parse(r.Split(',')[2]) >= 1));
                 Assert.Empty(exceptions);
             }
             finally
@@ -108,6 +112,30 @@ namespace Monocle.Tests
                 Environment.SetEnvironmentVariable("PATH", path);
                 Directory.SetCurrentDirectory(cwd);
             }
+        }
+
+        [Fact]
+        public void ScheduleTool_edits_an_events_weekdays_and_exports_them()
+        {
+            IInjectionBinder binder = Boot(typeof(ST_Bootstrap), typeof(ST_MainView));
+            ST_MainView view = UnityEngine.Object.FindObjectOfType<ST_MainView>();
+            ST_EventDetailsPanelOrg details = Field<ST_EventDetailsPanelOrg>(view, "eventDetailsPanelOrg");
+            Toggle[] days = Field<Toggle[]>(details, "dayToggles");
+            Assert.All(days, d => Assert.True(d.isOn));
+
+            // Monday and Sunday off, then export: the file holds the days left, and the tool reads it back.
+            string file = Path.Combine(TestEnvironment.Root, "GameData", "EventDefinitions.json"), before = File.ReadAllText(file);
+            days[0].isOn = false;
+            days[6].isOn = false;
+            details.OnAnyValueChanged();
+            view.OnExportButton();
+            PlayerLoop.RunFrames(2);
+
+            JsonData written = TestEnvironment.GameData("EventDefinitions.json")["eventSchedule"][0];
+            Assert.Equal(new[] { 2, 3, 4, 5, 6 }, written["activeOnWeekdays"].Cast<JsonData>().Select(d => (int)d));
+            Assert.Equal(new[] { 2, 3, 4, 5, 6 }, binder.GetInstance<EventDefinitionsService>().GetEventDefinition((string)written["eventID"]).activeOnWeekdays);
+            Assert.Empty(exceptions);
+            File.WriteAllText(file, before);   // the event stays daily for the game's tests
         }
     }
 }
