@@ -32,6 +32,9 @@ public static class Program
             "InventoryItemDetailsPopupView", "CardLevelUpPopupView", "CardEquipmentLevelUpPopupView",
             "SkillUpgradePopupView",
         },
+        // The tools' scenes: a bootstrap and its main view, which holds the tool's panels.
+        ["CampaignToolScene"] = new List<string> { "CampaignToolBootstrap", "CT_TopMenuView" },
+        ["ScheduleToolScene"] = new List<string> { "ST_Bootstrap", "ST_MainView" },
     };
 
     public static int Main(string[] args)

@@ -20,10 +20,10 @@ namespace Monocle.Tests
     {
         readonly List<string> exceptions = new List<string>();
 
-        IInjectionBinder Boot(Type bootstrap, params Type[] views)
+        IInjectionBinder Boot(string scene)
         {
             Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message + "\n" + stack); };
-            Component root = Program.LoadScene(bootstrap, views.ToList());
+            Component root = Program.LoadScene(scene);
             PlayerLoop.RunFrames(3);
             return ((MVCSContext)((ContextView)root).context).injectionBinder;
         }
@@ -36,7 +36,7 @@ namespace Monocle.Tests
         [Fact]
         public void CampaignTool_adds_a_sector_two_missions_loot_and_requirements_and_renames_the_campaign()
         {
-            IInjectionBinder binder = Boot(typeof(CampaignToolBootstrap), typeof(CT_TopMenuView));
+            IInjectionBinder binder = Boot("CampaignToolScene");
             CampaignsService campaigns = binder.GetInstance<CampaignsService>();
             CT_TopMenuView menu = UnityEngine.Object.FindObjectOfType<CT_TopMenuView>();
             menu.OnEditButton();
@@ -89,7 +89,7 @@ namespace Monocle.Tests
             Directory.SetCurrentDirectory(dir);
             try
             {
-                IInjectionBinder binder = Boot(typeof(CampaignToolBootstrap), typeof(CT_TopMenuView));
+                IInjectionBinder binder = Boot("CampaignToolScene");
                 CT_TopMenuView menu = UnityEngine.Object.FindObjectOfType<CT_TopMenuView>();
                 menu.OnWalkButton();
                 CT_WalkCampaignView walk = Field<CT_WalkCampaignView>(menu, "walkCampaignView");
@@ -117,7 +117,7 @@ namespace Monocle.Tests
         [Fact]
         public void ScheduleTool_edits_an_events_weekdays_and_exports_them()
         {
-            IInjectionBinder binder = Boot(typeof(ST_Bootstrap), typeof(ST_MainView));
+            IInjectionBinder binder = Boot("ScheduleToolScene");
             ST_MainView view = UnityEngine.Object.FindObjectOfType<ST_MainView>();
             ST_EventDetailsPanelOrg details = Field<ST_EventDetailsPanelOrg>(view, "eventDetailsPanelOrg");
             Toggle[] days = Field<Toggle[]>(details, "dayToggles");
