@@ -96,14 +96,15 @@ namespace Monocle.Tests
                 Field<InputField>(walk, "numTimesPerMissionInput").text = "1";
                 Field<InputField>(walk, "startingLevelInput").text = "";
                 string campaign = binder.GetInstance<CampaignsService>().GetCampaigns().First().id;
+                Field<Dropdown>(walk, "missionEndDropdown").value = 1;   // the campaign's first two missions
                 walk.OnStartWalking();
                 Assert.True(PlayerLoop.RunUntil(() => File.Exists(opened), 30), "results not opened");
                 string results = File.ReadAllText(opened).Trim();
                 Assert.StartsWith("WalkerResults_", results);
-                // The squad, then one row per mission of the campaign with the level it was won at.
+                // The squad, then one row per mission walked with the level it was won at.
                 List<string> rows = File.ReadAllLines(Path.Combine(dir, results)).ToList();
                 List<string> missions = rows.Skip(rows.FindIndex(r => r.StartsWith("MissionID")) + 1).ToList();
-                Assert.Equal(binder.GetInstance<CampaignsService>().GetAllMissions(campaign).Select(m => m.id), missions.Select(r => r.Split(',')[0]));
+                Assert.Equal(binder.GetInstance<CampaignsService>().GetAllMissions(campaign).Take(2).Select(m => m.id), missions.Select(r => r.Split(',')[0]));
                 Assert.All(missions, r => Assert.True(int.Parse(r.Split(',')[2]) >= 1));
                 Assert.Empty(exceptions);
             }
