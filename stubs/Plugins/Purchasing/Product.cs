@@ -1,5 +1,5 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a listed product; it has no receipt, as no purchase is
-// ever paid here.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a listed product; it has a receipt only once a test's own
+// call has had a purchase of it answered paid (UnityPurchasing.testPaidReceipt).
 namespace UnityEngine.Purchasing
 {
     public class Product
@@ -7,7 +7,7 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get; private set; }
-        public string receipt { get; private set; }
+        public string receipt { get; internal set; }
 
         internal Product(ProductDefinition definition, ProductMetadata metadata)
         {

@@ -1,11 +1,15 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): initializes at once and lists the configured products;
-// every purchase is answered unpaid (OnPurchaseFailed, PaymentDeclined): no store is reachable here.
+// every purchase is answered unpaid (OnPurchaseFailed, PaymentDeclined): no store is reachable here. Only a test's
+// own call may set testPaidReceipt (internal, visible to the test assembly alone): the next purchase is then
+// answered paid with that receipt (ProcessPurchase), once.
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
     public static class UnityPurchasing
     {
+        internal static string testPaidReceipt;
+
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             List<Product> products = new List<Product>();
@@ -30,10 +34,18 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                string receipt = testPaidReceipt;
+                testPaidReceipt = null;
+                if (receipt == null)
+                {
+                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    return;
+                }
+                product.receipt = receipt;
+                listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
 
-            /// <summary>No purchase is ever paid here, so none is pending.</summary>
+            /// <summary>Nothing is kept pending here.</summary>
             public void ConfirmPendingPurchase(Product product)
             {
             }
