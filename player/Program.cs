@@ -150,13 +150,14 @@ public static class Program
         }
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
         if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= MaxDepth) return null;
+        // A Transform field names a part of its own (every object above has a Transform).
+        if (type == typeof(Transform) || type == typeof(RectTransform)) return prefab ? Asset(name) : Child(owner, name);
         for (Transform t = owner.transform; t != null && !prefab; t = t.parent)
         {
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
             if (above != null) return above;
         }
         Transform child = prefab ? Asset(name) : Child(owner, name);
-        if (type == typeof(Transform) || type == typeof(RectTransform)) return child;
         return Add(child, type, owner.GetType(), depth + 1);
     }
 
