@@ -68,6 +68,7 @@ namespace Monocle.Tests
             added.rewardsLootTable = new LootTableInfo { entries = new List<List<LootTableEntryInfo>> { new List<LootTableEntryInfo> { new LootTableEntryInfo { itemName = "Gold", itemQuantity = 7, weight = 1 } } } };
             edited.missions.Add(added);
             string reports = Path.Combine(TestEnvironment.Root, "Tools", "CampaignReports");
+            string file = Path.Combine(TestEnvironment.Root, "GameData", "CampaignDefinitions.json"), before = File.ReadAllText(file);
             bool exported = false;
 
             // As CT_ExportView.OnExportWithLootTableButton: its callback re-dispatches SetupSignal (re-import).
@@ -93,6 +94,7 @@ namespace Monocle.Tests
             Assert.Equal(missions.Count(m => m.GetPotentialItemRewardQty("Gold") > 0).ToString(), gold[2]);
             int column = System.Array.IndexOf(rows[0], added.id + " qty");
             Assert.Equal(new[] { "7", "1", "7" }, gold.Skip(column).Take(3));
+            File.WriteAllText(file, before);   // the other tests' campaigns stay as GameData holds them
         }
 
         [Fact]
