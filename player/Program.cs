@@ -32,6 +32,9 @@ public static class Program
             "InventoryItemDetailsPopupView", "CardLevelUpPopupView", "CardEquipmentLevelUpPopupView",
             "SkillUpgradePopupView",
         },
+        // The tools' scenes: a bootstrap and its main view, which holds the tool's panels.
+        ["CampaignToolScene"] = new List<string> { "CampaignToolBootstrap", "CT_TopMenuView" },
+        ["ScheduleToolScene"] = new List<string> { "ST_Bootstrap", "ST_MainView" },
     };
 
     public static int Main(string[] args)
@@ -149,13 +152,14 @@ public static class Program
         }
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
         if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= MaxDepth) return null;
+        // A Transform field names a part of its own (every object above has a Transform).
+        if (type == typeof(Transform) || type == typeof(RectTransform)) return prefab ? Asset(name) : Child(owner, name);
         for (Transform t = owner.transform; t != null && !prefab; t = t.parent)
         {
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
             if (above != null) return above;
         }
         Transform child = prefab ? Asset(name) : Child(owner, name);
-        if (type == typeof(Transform) || type == typeof(RectTransform)) return child;
         return Add(child, type, owner.GetType(), depth + 1);
     }
 
@@ -220,6 +224,9 @@ public static class Program
         ["CardEquipmentLevelOrg.levelLayoutLabels"] = 10,
         ["SectorItemOrg.missionItemOrgs"] = 6,
         ["SectorItemOrg.missionsLocations"] = 6,
+        ["ST_EventDetailsPanelOrg.dayToggles"] = 7,                 // a week
+        ["CT_WalkCampaignView.walkingCharacterOrgs"] = 5,           // a squad (PlayerRules' maxSquadSize)
+        ["IE_MainView.difficultyButtonImages"] = 3,                 // the remove button, then one per difficulty
     };
 
     // The engine components a class's code takes with GetComponent<T>() from its own object or the objects it

@@ -77,6 +77,7 @@ namespace Monocle.Tests
         static void Export(IInjectionBinder binder, CampaignsService campaigns, CampaignDefinitionInfo campaign, SectorDefinitionInfo sector, CampaignsModel edited, MissionDefinitionInfo added)
         {
             string reports = Path.Combine(TestEnvironment.Root, "Tools", "CampaignReports");
+            string file = Path.Combine(TestEnvironment.Root, "GameData", "CampaignDefinitions.json"), before = File.ReadAllText(file);
             bool exported = false;
 
             // As CT_ExportView.OnExportWithLootTableButton: its callback re-dispatches SetupSignal (re-import).
@@ -102,6 +103,7 @@ namespace Monocle.Tests
             Assert.Equal(missions.Count(m => m.GetPotentialItemRewardQty("Gold") > 0).ToString(), gold[2]);
             int column = System.Array.IndexOf(rows[0], added.id + " qty");
             Assert.Equal(new[] { "7", "1", "7" }, gold.Skip(column).Take(3));
+            File.WriteAllText(file, before);   // the other tests' campaigns stay as GameData holds them
         }
 
         [Fact]
