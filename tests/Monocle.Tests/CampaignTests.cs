@@ -30,7 +30,7 @@ namespace Monocle.Tests
         static RunningGame Restart(RunningGame game, Action<Player> change)
         {
             game.ServerPlayer(p => { change(p); return 0; });
-            PlayerLoop.Reset();
+            TestEnvironment.ResetEngine();
             return RunningGame.AtMainMenu();
         }
 
@@ -170,14 +170,14 @@ namespace Monocle.Tests
         {
             var game = RunningGame.AtMainMenu();
             StartFirstMission(game);
-            PlayerLoop.Reset();
+            TestEnvironment.ResetEngine();
             game = new RunningGame();
             // Once the client has the player, the server's record of its missions is lost: its next battles/end fails.
             game.RunUntil(() => game.Requests.Any(r => r.Path == "players"), 30);
             List<MissionState> missions = game.ServerPlayer(p => { var m = p.missions; p.missions = null; return m; });
             game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/end"), 10);
             game.ServerPlayer(p => p.missions = missions);
-            game.RunUntil(() => game.Requests.Count(r => r.Path == "battles/end") == 2, 5);
+            game.RunUntil(() => game.Get<PlayerService>().GetPlayerPreviousBattleInfo() == null, 5);
 
             Assert.Equal(new[] { 500, 200 }, game.Requests.Where(r => r.Path == "battles/end").Select(r => r.Status));
             Assert.Null(game.ServerPlayer(p => p.currentBattle));

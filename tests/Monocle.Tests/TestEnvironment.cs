@@ -71,7 +71,14 @@ namespace Monocle.Tests
         {
             string persistent = Path.Combine(Root, "persistent-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("MONOCLE_PERSISTENT", persistent);
+            ResetEngine();
+        }
+
+        /// <summary>Clean engine state, and no asset bundle loaded (their placeholder objects went with the engine's).</summary>
+        public static void ResetEngine()
+        {
             PlayerLoop.Reset();
+            AssetBundles.AssetBundleManager.Destroy();
         }
 
         /// <summary>Puts the bootstrap on a new GameObject, as the scene does, and returns its context's binder.</summary>
