@@ -57,6 +57,7 @@ namespace jalvabex.prirovex.sharedcomponents.popupmanager
 
 			// Cleared on each Populate so a reopened prompt does not show the earlier entry.
 			input.text = string.Empty;
+			input.characterLimit = data.maxLength;
 			input.contentType = TMP_InputField.ContentType.Autocorrected;
 			input.keyboardType = TouchScreenKeyboardType.Default;
 		}

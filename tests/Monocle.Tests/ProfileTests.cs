@@ -1,0 +1,91 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using jalvabex.prirovex.monocle;
+using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.sharedcomponents.popupmanager;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Monocle.Tests
+{
+    /// <summary>The player's name and profile, and binding a platform account.</summary>
+    public class ProfileTests : UnityTest
+    {
+        // The HUD's player button, the name button of the details popup, the text typed into the input popup, confirmed.
+        static void Rename(RunningGame game, string typed)
+        {
+            game.View<PlayerHudOrganizer>().OnPlayerInfoButton();
+            game.View<PlayerDetailsPopupView>().OnPlayerNameButton();
+            PanelTextInputOrg input = game.View<PanelTextInputOrg>();
+            ((TMP_InputField)typeof(PanelTextInputOrg).GetField("input", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(input)).text = typed;
+            input.OnConfirmButton();
+            game.Await("POST", "players");
+        }
+
+        [Fact]
+        public void A_new_name_is_typed_into_the_name_popup_and_kept_by_the_server_and_the_client()
+        {
+            RunningGame game = RunningGame.AtMainMenu();
+            Rename(game, "Renamed Commander And Some More");   // cut at the rules' maximum, 16
+            Assert.Equal("Renamed Commande", game.Get<PlayerService>().GetPlayerName());
+            Assert.Equal("Renamed Commande", game.ServerPlayer(p => p.name));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void An_empty_name_is_refused_and_the_failure_popup_shows()
+        {
+            RunningGame game = RunningGame.AtMainMenu();
+            string name = game.Get<PlayerService>().GetPlayerName();
+            string popup = null;
+            game.Get<ShowPopup1ChoiceSignal<Panel1ChoiceInfo>>().AddListener(info => popup = info.descriptionText);
+            Rename(game, "");
+            Assert.Equal(400, game.Requests.Last(r => r.Path == "players" && r.Method == "POST").Status);
+            Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_PlayerDetails.ChangeNameFailureBody"), popup);
+            Assert.Equal(name, game.Get<PlayerService>().GetPlayerName());
+        }
+
+        [Fact]
+        public void A_facebook_account_bound_to_another_player_is_rebound_to_the_chosen_one_and_the_client_restarts()
+        {
+            RunningGame game = RunningGame.AtMainMenu();
+            string me = game.Get<PlayerService>().GetPlayerID();
+            GameServer.Player other;
+            lock (TestEnvironment.Server.StateLock)
+            {
+                other = TestEnvironment.Server.State.NewPlayer("Other Device", "en");
+                TestEnvironment.Server.State.Accounts["FACEBOOK:fb-user-1"] = other.id;
+            }
+            // The test signs in to the Facebook stand-in itself.
+            var token = (Facebook.Unity.AccessToken)Activator.CreateInstance(typeof(Facebook.Unity.AccessToken));
+            typeof(Facebook.Unity.AccessToken).GetProperty("TokenString").SetValue(token, "fb-token");
+            typeof(Facebook.Unity.AccessToken).GetProperty("UserId").SetValue(token, "fb-user-1");
+            typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, token);
+            bool restarted = false;
+            game.Get<RestartClientSignal>().AddListener(() => restarted = true);
+            try
+            {
+                game.View<MainMenuView>().OnFacebookButton();
+                game.Await("POST", "auth/bind");
+                PanelAccountConflictOrg conflict = game.View<PanelAccountConflictOrg>();
+                conflict.OnButton1Selected();   // the other device's account is kept
+                conflict.OnConfirmButton();
+                Assert.Equal(200, game.Await("POST", "auth/rebind").Status);
+            }
+            finally
+            {
+                Facebook.Unity.FB.LogOut();
+            }
+
+            Assert.True(restarted, "no restart after changing accounts" + string.Join("\n", game.Exceptions));
+            lock (TestEnvironment.Server.StateLock)
+            {
+                Assert.False(TestEnvironment.Server.State.Players.ContainsKey(me));
+                Assert.Equal(other.id, TestEnvironment.Server.State.Accounts["ANONYMOUS:" + game.Get<IServerService>().GetServerManager().AnonymousID]);
+                Assert.Contains("ANONYMOUS", other.boundAccounts);
+            }
+        }
+    }
+}
