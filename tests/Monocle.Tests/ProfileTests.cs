@@ -18,6 +18,7 @@ namespace Monocle.Tests
         {
             game.View<PlayerHudOrganizer>().OnPlayerInfoButton();
             game.View<PlayerDetailsPopupView>().OnPlayerNameButton();
+            PlayerLoop.RunFrames(1);
             PanelTextInputOrg input = game.View<PanelTextInputOrg>();
             ((TMP_InputField)typeof(PanelTextInputOrg).GetField("input", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(input)).text = typed;
             input.OnConfirmButton();
@@ -73,13 +74,13 @@ namespace Monocle.Tests
                 conflict.OnButton1Selected();   // the other device's account is kept
                 conflict.OnConfirmButton();
                 Assert.Equal(200, game.Await("POST", "auth/rebind").Status);
+                Assert.True(game.RunUntil(() => restarted), "no restart after changing accounts");
             }
             finally
             {
                 Facebook.Unity.FB.LogOut();
             }
 
-            Assert.True(restarted, "no restart after changing accounts" + string.Join("\n", game.Exceptions));
             lock (TestEnvironment.Server.StateLock)
             {
                 Assert.False(TestEnvironment.Server.State.Players.ContainsKey(me));
