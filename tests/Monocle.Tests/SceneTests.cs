@@ -21,7 +21,9 @@ namespace Monocle.Tests
             PlayerLoop.RunFrames(2);
             var sectors = Field<IDictionary>(game.View<CampaignView>(), "sectorItemsQuickRef");
             var missions = Field<IDictionary>(sectors["c1s1"], "missionItemOrgQuickRef");
-            Assert.Equal(new[] { "c1s1m1", "c1s1m2", "c1s1m3" }, missions.Keys.Cast<string>().OrderBy(k => k));
+            var served = TestEnvironment.GameData("CampaignDefinitions.json")["missions"].Cast<LitJson.JsonData>()
+                .Where(m => (string)m["sectorID"] == "c1s1").Select(m => (string)m["id"]);
+            Assert.Equal(served.OrderBy(k => k), missions.Keys.Cast<string>().OrderBy(k => k));
 
             menu.OnShowCollectionButton();
             PlayerLoop.RunFrames(2);
