@@ -67,15 +67,6 @@ namespace Monocle.Tests
             var added = new MissionDefinitionInfo { id = sector.id + "m" + (campaigns.GetMissions(sector.id).Count() + 1), sectorID = sector.id, missionSetPiece = "nostromo1" };
             added.rewardsLootTable = new LootTableInfo { entries = new List<List<LootTableEntryInfo>> { new List<LootTableEntryInfo> { new LootTableEntryInfo { itemName = "Gold", itemQuantity = 7, weight = 1 } } } };
             edited.missions.Add(added);
-            // The test root's definitions are given back afterwards: the other tests read them.
-            string definitions = Path.Combine(TestEnvironment.Root, "GameData", "CampaignDefinitions.json");
-            string original = File.ReadAllText(definitions);
-            try { Export(binder, campaigns, campaign, sector, edited, added); }
-            finally { File.WriteAllText(definitions, original); }
-        }
-
-        static void Export(IInjectionBinder binder, CampaignsService campaigns, CampaignDefinitionInfo campaign, SectorDefinitionInfo sector, CampaignsModel edited, MissionDefinitionInfo added)
-        {
             string reports = Path.Combine(TestEnvironment.Root, "Tools", "CampaignReports");
             string file = Path.Combine(TestEnvironment.Root, "GameData", "CampaignDefinitions.json"), before = File.ReadAllText(file);
             bool exported = false;
