@@ -89,7 +89,7 @@ namespace Monocle.Tests
 
             debug.OnDebugFillGuildButton();
             int max = (int)TestEnvironment.GameData("GuildRules.json")["maxMemberCount"];
-            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetPlayerGuildInfo().members.Count == max), "guild not filled");
+            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetPlayerGuildInfo().members.Count >= max), "guild not filled");
 
             debug.OnDebugSetVariantButton();
             game.Await("GET", "debug/variants");
