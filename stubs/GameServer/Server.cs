@@ -399,19 +399,14 @@ namespace GameServer
                 { "id", g.id }, { "name", g.name }, { "motto", g.motto }, { "accessType", g.accessType },
                 { "owner", State.Players.ContainsKey(g.ownerID) ? PlayerInfo(State.Players[g.ownerID]) : null },
                 { "admins", infos(g.adminIDs) }, { "members", infos(g.memberIDs) }, { "memberCount", g.memberIDs.Count },
-                { "invitations", new List<object>() }, { "requests", new List<object>() },
+                { "invitations", Invites(g.invitations) }, { "requests", Invites(g.requests) },
             };
         }
 
         // GetGuildResponse
         Dictionary<string, object> GuildResponse(Guild g)
         {
-            Dictionary<string, object> entry = g == null ? null : new Dictionary<string, object>
-            {
-                { "guildID", g.id }, { "guildName", g.name }, { "rank", State.GuildRank(g) }, { "score", g.score },
-                { "memberCount", g.memberIDs.Count },
-            };
-            return new Dictionary<string, object> { { "guild", GuildInfo(g) }, { "guildCurrentLeaderboardEntry", entry } };
+            return new Dictionary<string, object> { { "guild", GuildInfo(g) }, { "guildCurrentLeaderboardEntry", g == null ? null : LeaderboardEntry(g) } };
         }
 
         // GetPlayerResponse
