@@ -1,5 +1,5 @@
 // Stand-in for the game server: the guild state it keeps beside Records.cs (invitations and join requests,
-// disbanded guilds, each member's guild points, the invite action of an inbox item) and the membership moves.
+// disbanded guilds, each member's guild points) and the membership moves.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -22,18 +22,6 @@ namespace GameServer
     {
         // Points earned for the guild: the member leaderboard's score.
         public long guildScore;
-    }
-
-    // InboxActionAttachmentInfo: e.g. GUILD_INVITE with {"guildID": ...}.
-    public class InboxActionAttachment
-    {
-        public string actionType;
-        public Dictionary<string, string> actionParams;
-    }
-
-    public partial class InboxItem
-    {
-        public List<InboxActionAttachment> actionAttachments = new List<InboxActionAttachment>();
     }
 
     public partial class GameState

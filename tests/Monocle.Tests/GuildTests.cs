@@ -25,8 +25,9 @@ namespace Monocle.Tests
                 GameState state = TestEnvironment.Server.State;
                 Player p = state.Authenticate(new List<string[]> { new[] { "ANONYMOUS", anonID } }, "Tester", "en");
                 p.level = 3;
-                p.inventory.Add(new InventoryItem { itemName = "GemEarned", itemQuantity = 150 });
-                p.inventory.Add(new InventoryItem { itemName = "PvPAttempt", itemQuantity = 5 });
+                p.inventory.RemoveAll(i => i.itemName.StartsWith("Gem"));
+                GameState.Add(p, "GemEarned", 150);
+                GameState.Add(p, "PvPAttempt", 5);
                 state.RemoveMember(state.GuildOf(p), p);
                 setup?.Invoke(p);
             }
@@ -38,14 +39,22 @@ namespace Monocle.Tests
         {
             GuildView view = game.View<GameUIManager>().GuildView;
             game.View<GameUIManager>().mainMenuView.OnShowGuildButton();
-            Assert.NotNull(game.Await("GET", "guilds"));
+            var got = game.Await("GET", "guilds");
+            Assert.True(got != null, "menu " + game.View<GameUIManager>().mainMenuView.gameObject.activeInHierarchy + " ftue " + game.Get<FtueManagerService>().IsInMandatoryFlowPhase() + " view " + view.gameObject.activeSelf + " reqs " + string.Join(",", game.Requests.Select(r => r.Path)) + string.Join("\n", game.Exceptions));
             return view;
         }
 
         // The guild items the panel lists, by name.
-        static GuildSelectItemOrg Listed(Component panel, string name)
+        static GuildSelectItemOrg Listed(RunningGame game, Component panel, string name)
         {
-            return panel.GetComponentsInChildren<GuildSelectItemOrg>(true).Single(i => F<GuildInfo>(i, "guildInfo").name == name);
+            Func<GuildSelectItemOrg> item = () => panel.GetComponentsInChildren<GuildSelectItemOrg>(true).LastOrDefault(i => i != null && F<GuildInfo>(i, "guildInfo").name == name);
+            Sees(game, () => item() != null, name + " listed");
+            return item();
+        }
+
+        static void Sees(RunningGame game, Func<bool> condition, string what)
+        {
+            Assert.True(game.RunUntil(condition), what);
         }
 
         // Answers the two-choice popup shown with its confirm button.
@@ -74,25 +83,59 @@ namespace Monocle.Tests
             lock (TestEnvironment.Server.StateLock) return read(TestEnvironment.Server.State);
         }
 
+        // Makes the player the owner of a new open guild with that many other new members; returns them.
+        static List<Player> Own(Player p, int others)
+        {
+            GameState state = TestEnvironment.Server.State;
+            Guild g = new Guild { id = Guid.NewGuid().ToString(), name = "Own " + p.id.Substring(0, 8), accessType = "OPEN", ownerID = p.id, adminIDs = new List<string>(), memberIDs = new List<string>() };
+            state.Guilds[g.id] = g;
+            state.AddMember(g, p);
+            List<Player> mates = Enumerable.Range(1, others).Select(i => state.NewPlayer("Mate " + i, "en")).ToList();
+            mates.ForEach(m => state.AddMember(g, m));
+            return mates;
+        }
+
+        static Guild GuildOf(RunningGame game)
+        {
+            return Server(s => s.GuildOf(s.Players[game.Get<PlayerService>().GetPlayerID()]));
+        }
+
+        // The members tab, shown and loaded.
+        static GuildMembersPanelOrg MembersTab(RunningGame game, GuildView view)
+        {
+            F<InGuildPanelOrg>(view, "inGuildPanel").OnGuildMembersButton();
+            Assert.NotNull(game.Await("GET", "guilds/" + GuildOf(game).id + "/leaderboard"));
+            return F<GuildMembersPanelOrg>(F<InGuildPanelOrg>(view, "inGuildPanel"), "guildMembersPanelOrg");
+        }
+
+        // The live row of the panel that shows the player.
+        static T Row<T>(RunningGame game, Component panel, string playerID) where T : Component
+        {
+            Func<T> row = () => panel.GetComponentsInChildren<T>(true).LastOrDefault(i => i != null && F<PlayerInfo>(i, "playerInfo").id == playerID);
+            Sees(game, () => row() != null, playerID + " shown");
+            return row();
+        }
+
         [Fact]
         public void Browse_search_and_details_of_guilds()
         {
             var game = Returning();
             GuildView view = OpenGuild(game);
-            Assert.NotNull(game.Await("GET", "guilds/available"));
+            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "guilds/available")));
+            PlayerLoop.RunFrames(2);
             NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(view, "noGuildPanel");
             Assert.True(noGuild.gameObject.activeSelf);
-            Listed(F<JoinGuildPanelOrg>(noGuild, "guildsJoinPanel"), "Silent Keel");
+            Listed(game, F<JoinGuildPanelOrg>(noGuild, "guildsJoinPanel"), "Silent Keel");
 
             noGuild.OnSearchPanelButton();
             SearchGuildPanelOrg search = F<SearchGuildPanelOrg>(noGuild, "searchGuildPanelOrg");
             F<TMPro.TMP_InputField>(search, "searchInputField").text = "tide";
             search.OnSearchButton();
             Assert.Equal("tide", game.Await("GET", "guilds/search").Query["partialName"]);
-            Listed(search, "Iron Tide").OnInfoButton();
+            Listed(game, search, "Iron Tide").OnInfoButton();
             Assert.NotNull(game.Await("GET", "guilds/guild_tide"));
             GuildDetailsPopupView details = game.View<GuildDetailsPopupView>();
-            Assert.Equal("Iron Tide", F<TMPro.TMP_Text>(details, "nameLabel").text);
+            Sees(game, () => F<TMPro.TMP_Text>(details, "nameLabel").text == "Iron Tide", "details");
             Assert.Empty(game.Exceptions);
         }
 
@@ -110,18 +153,17 @@ namespace Monocle.Tests
             Assert.Equal(200, game.Await("POST", "guilds").Status);
 
             PlayerService player = game.Get<PlayerService>();
-            Assert.Equal(name, player.GetPlayerGuildInfo().name);
-            Assert.Equal(50, player.GetGems());
+            Sees(game, () => player.HasGuild() && player.GetPlayerGuildInfo().name == name && player.GetGems() == 50, "guild made, 100 gems paid");
             Assert.Equal(50, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "GemEarned").itemQuantity));
             Assert.Equal(name, Server(s => s.GuildOf(s.Players[player.GetPlayerID()]).name));
-            Assert.True(F<InGuildPanelOrg>(view, "inGuildPanel").gameObject.activeSelf);
+            Sees(game, () => F<InGuildPanelOrg>(view, "inGuildPanel").gameObject.activeSelf, "in-guild page");
 
             view.OnManageGuildPanelButton();
             ManageGuildPanelOrg manage = F<ManageGuildPanelOrg>(game.View<ManageGuildPopupView>(), "manageGuildPanelOrg");
             F<TMPro.TMP_InputField>(manage, "guildMottoInput").text = "All hands";
             manage.OnAcceptButton();
             Assert.Equal(200, game.Await("POST", "guilds/updates").Status);
-            Assert.Equal("All hands", player.GetPlayerGuildInfo().motto);
+            Sees(game, () => player.GetPlayerGuildInfo().motto == "All hands", "motto");
             Assert.Equal("All hands", Server(s => s.GuildOf(s.Players[player.GetPlayerID()]).motto));
             Assert.Empty(game.Exceptions);
         }
@@ -137,9 +179,180 @@ namespace Monocle.Tests
             create.OnConfirmCreateGuildButton();
 
             Assert.Equal(400, game.Await("POST", "guilds").Status);
-            Assert.Equal(Text("kLang_Guild.GuildNameTaken"), Popup1(game));
+            Sees(game, () => Popup1(game) == Text("kLang_Guild.GuildNameTaken"), "name taken popup");
             Assert.False(game.Get<PlayerService>().HasGuild());
             Assert.Equal(150, game.Get<PlayerService>().GetGems());
+        }
+            [Fact]
+        public void Join_an_open_guild_then_leave_it()
+        {
+            var game = Returning();
+            GuildView view = OpenGuild(game);
+            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "guilds/available")));
+            PlayerLoop.RunFrames(2);
+            Listed(game, F<JoinGuildPanelOrg>(F<NoGuildPanelOrg>(view, "noGuildPanel"), "guildsJoinPanel"), "Windward Company").OnItemButton();
+            Confirm(game);
+            Assert.Equal(200, game.Await("POST", "guilds/guild_wind/members").Status);
+            Sees(game, () => game.Get<PlayerService>().GetPlayerGuildInfo()?.id == "guild_wind", "joined");
+            Assert.Equal("guild_wind", GuildOf(game).id);
+            Sees(game, () => F<InGuildPanelOrg>(view, "inGuildPanel").gameObject.activeSelf, "in-guild page");
+
+            MembersTab(game, view).OnLeaveOrDisbandButton();
+            Confirm(game);
+            Assert.Equal(200, game.Await("POST", "guilds/members/leave").Status);
+            Sees(game, () => !game.Get<PlayerService>().HasGuild() && F<NoGuildPanelOrg>(view, "noGuildPanel").gameObject.activeSelf, "left");
+            Assert.Null(GuildOf(game));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void Request_to_join_a_closed_guild()
+        {
+            var game = Returning();
+            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(OpenGuild(game), "noGuildPanel");
+            noGuild.OnSearchPanelButton();
+            SearchGuildPanelOrg search = F<SearchGuildPanelOrg>(noGuild, "searchGuildPanelOrg");
+            F<TMPro.TMP_InputField>(search, "searchInputField").text = "Silent";
+            search.OnSearchButton();
+            Listed(game, search, "Silent Keel").OnItemButton();
+            Confirm(game);
+
+            Assert.Equal(200, game.Await("POST", "guilds/guild_keel/requests").Status);
+            Sees(game, () => Popup1(game) == Text("kLang_Guild.InviteRequestedBody"), "requested popup");
+            string id = game.Get<PlayerService>().GetPlayerID();
+            Assert.Contains(Server(s => s.Guilds["guild_keel"].requests), i => i.playerID == id);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void Disband_the_guild_one_owns_alone()
+        {
+            var game = Returning(p => Own(p, 0));
+            GuildView view = OpenGuild(game);
+            string guildID = GuildOf(game).id;
+            MembersTab(game, view).OnLeaveOrDisbandButton();
+            Confirm(game);
+
+            Assert.Equal(200, game.Await("POST", "guilds/disband").Status);
+            Sees(game, () => !game.Get<PlayerService>().HasGuild() && F<NoGuildPanelOrg>(view, "noGuildPanel").gameObject.activeSelf, "disbanded");
+            Assert.False(Server(s => s.Guilds.ContainsKey(guildID)));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void Join_a_full_guild_shows_GUILD_FULL()
+        {
+            var game = Returning();
+            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(OpenGuild(game), "noGuildPanel");
+            noGuild.OnSearchPanelButton();
+            SearchGuildPanelOrg search = F<SearchGuildPanelOrg>(noGuild, "searchGuildPanelOrg");
+            F<TMPro.TMP_InputField>(search, "searchInputField").text = "Iron";
+            search.OnSearchButton();
+            Listed(game, search, "Iron Tide").OnItemButton();
+            Confirm(game);
+
+            Assert.Equal(400, game.Await("POST", "guilds/guild_tide/members").Status);
+            Sees(game, () => Popup1(game) == Text("kLang_Guild.GuildIsFull"), "full popup");
+            Assert.False(game.Get<PlayerService>().HasGuild());
+            Assert.Equal(20, Server(s => s.Guilds["guild_tide"].memberIDs.Count));
+        }
+
+        [Fact]
+        public void Disband_after_someone_joined_shows_GUILD_NOT_EMPTY()
+        {
+            var game = Returning(p => Own(p, 0));
+            GuildView view = OpenGuild(game);
+            lock (TestEnvironment.Server.StateLock)
+                TestEnvironment.Server.State.AddMember(GuildOf(game), TestEnvironment.Server.State.NewPlayer("Latecomer", "en"));
+            MembersTab(game, view).OnLeaveOrDisbandButton();
+            Confirm(game);
+
+            Assert.Equal(400, game.Await("POST", "guilds/disband").Status);
+            Sees(game, () => Popup1(game) == Text("kLang_Guild.GuildNotEmpty"), "not empty popup");
+            Assert.True(game.Get<PlayerService>().HasGuild());
+            Assert.Equal(2, GuildOf(game).memberIDs.Count);
+        }
+
+        [Fact]
+        public void Promote_demote_kick_and_hand_over_the_guild()
+        {
+            List<Player> mates = null;
+            var game = Returning(p => mates = Own(p, 2));
+            GuildView view = OpenGuild(game);
+            PlayerService player = game.Get<PlayerService>();
+            GuildMembersPanelOrg members = MembersTab(game, view);
+
+            Row<GuildMemberItemOrg>(game, members, mates[0].id).OnPromoteButton();
+            Confirm(game);
+            Assert.Equal(200, game.Await("POST", "guilds/members/" + mates[0].id + "/promote").Status);
+            Sees(game, () => player.GetPlayerGuildInfo().admins.Any(a => a.id == mates[0].id), "promoted");
+            Assert.Contains(mates[0].id, GuildOf(game).adminIDs);
+
+            Row<GuildMemberItemOrg>(game, members, mates[0].id).OnDemoteButton();
+            Confirm(game);
+            Assert.Equal(200, game.Await("POST", "guilds/members/" + mates[0].id + "/demote").Status);
+            Assert.Empty(GuildOf(game).adminIDs);
+
+            Row<GuildMemberItemOrg>(game, members, mates[1].id).OnRemoveButton();
+            Confirm(game);
+            Assert.Equal(200, game.Await("POST", "guilds/members/" + mates[1].id + "/kick").Status);
+            Assert.DoesNotContain(mates[1].id, GuildOf(game).memberIDs);
+            Sees(game, () => player.GetNumPlayersInGuild() == 2, "kicked");
+
+            members.OnLeaveOrDisbandButton();
+            Row<GuildMemberItemOrg>(game, members, mates[0].id).OnAssignNewOwnerButton();
+            Confirm(game);
+            Assert.Equal(200, game.Await("POST", "guilds/members/" + mates[0].id + "/transferGuild").Status);
+            Assert.Equal(mates[0].id, GuildOf(game).ownerID);
+            Sees(game, () => !player.IsGuildOwner(), "handed over");
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void Invite_revoke_approve_and_deny()
+        {
+            List<Player> askers = new List<Player>();
+            var game = Returning(p =>
+            {
+                Own(p, 0);
+                GameState state = TestEnvironment.Server.State;
+                askers = new List<Player> { state.NewPlayer("Asker A", "en"), state.NewPlayer("Asker B", "en") };
+                askers.ForEach(a => state.GuildOf(p).requests.Add(new GuildInvite { playerID = a.id, date = GameState.Now() }));
+            });
+            GuildView view = OpenGuild(game);
+            InGuildPanelOrg inGuild = F<InGuildPanelOrg>(view, "inGuildPanel");
+            inGuild.OnGuildInvitesButton();
+            GuildInvitesPanelOrg invites = F<GuildInvitesPanelOrg>(inGuild, "guildInvitesPanelOrg");
+
+            F<TMPro.TMP_InputField>(invites, "searchInputField").text = "Mara";
+            invites.OnPlayerSearchRequested();
+            Assert.Equal("Mara", game.Await("GET", "players/search/names").Query["partialName"]);
+            SearchResultsPanelOrg results = F<SearchResultsPanelOrg>(view, "playerSearchPanel");
+            Sees(game, () => results.GetComponentsInChildren<GuildPlayerSearchItem>(true).Any(i => i.playerInfo.id == "npc_mara"), "Mara found");
+            results.GetComponentsInChildren<GuildPlayerSearchItem>(true).Last(i => i.playerInfo.id == "npc_mara").OnInviteButton();
+            Confirm(game);
+            Assert.Equal(200, game.Await("POST", "guilds/members/npc_mara/invite").Status);
+            string guildID = GuildOf(game).id;
+            Sees(game, () => game.Get<PlayerService>().GetPlayerGuildInfo().invitations.Any(i => i.invitee.id == "npc_mara"), "invited");
+            Assert.Contains(Server(s => s.Players["npc_mara"].inbox), m => m.actionAttachments.Any(a => a.actionType == "GUILD_INVITE" && a.actionParams["guildID"] == guildID));
+
+            results.OnCloseButton();
+            Row<GuildInvitesItemOrg>(game, invites, "npc_mara").OnUninviteButton();
+            Confirm(game);
+            Assert.Equal(200, game.Await("POST", "guilds/members/npc_mara/disinvite").Status);
+            Assert.Empty(GuildOf(game).invitations);
+
+            Row<GuildInviteRequestItemOrg>(game, invites, askers[0].id).OnAcceptButton();
+            Confirm(game);
+            Assert.Equal(200, game.Await("POST", "guilds/members/" + askers[0].id + "/approve").Status);
+            Assert.Contains(askers[0].id, GuildOf(game).memberIDs);
+
+            Row<GuildInviteRequestItemOrg>(game, invites, askers[1].id).OnDenyButton();
+            Confirm(game);
+            Assert.Equal(200, game.Await("POST", "guilds/members/" + askers[1].id + "/reject").Status);
+            Assert.Empty(GuildOf(game).requests);
+            Sees(game, () => game.Get<PlayerService>().GetNumPlayersInGuild() == 2, "approved");
+            Assert.Empty(game.Exceptions);
         }
     }
 }
