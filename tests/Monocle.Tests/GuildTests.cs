@@ -116,23 +116,43 @@ namespace Monocle.Tests
             return row();
         }
 
+        // The guild of that name in the open guilds the no-guild page lists.
+        static GuildSelectItemOrg Available(RunningGame game, GuildView view, string name)
+        {
+            return Listed(game, F<JoinGuildPanelOrg>(F<NoGuildPanelOrg>(view, "noGuildPanel"), "guildsJoinPanel"), name);
+        }
+
+        // The guild of that name in the results of a search for the text, on the no-guild page's search tab.
+        static GuildSelectItemOrg Search(RunningGame game, GuildView view, string text, string name)
+        {
+            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(view, "noGuildPanel");
+            noGuild.OnSearchPanelButton();
+            SearchGuildPanelOrg search = F<SearchGuildPanelOrg>(noGuild, "searchGuildPanelOrg");
+            F<TMPro.TMP_InputField>(search, "searchInputField").text = text;
+            search.OnSearchButton();
+            return Listed(game, search, name);
+        }
+
+        // Confirms the no-guild page's create tab with that name.
+        static void Create(GuildView view, string name)
+        {
+            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(view, "noGuildPanel");
+            noGuild.OnCreatePanelButton();
+            CreateGuildPanelOrg create = F<CreateGuildPanelOrg>(noGuild, "createGuildPanel");
+            F<TMPro.TMP_InputField>(create, "guildNameInput").text = name;
+            create.OnConfirmCreateGuildButton();
+        }
+
         [Fact]
         public void Browse_search_and_details_of_guilds()
         {
             var game = Returning();
             GuildView view = OpenGuild(game);
-            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "guilds/available")));
-            PlayerLoop.RunFrames(2);
-            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(view, "noGuildPanel");
-            Assert.True(noGuild.gameObject.activeSelf);
-            Listed(game, F<JoinGuildPanelOrg>(noGuild, "guildsJoinPanel"), "Silent Keel");
+            Available(game, view, "Silent Keel");
+            Assert.Contains(game.Requests, r => r.Path == "guilds/available");
 
-            noGuild.OnSearchPanelButton();
-            SearchGuildPanelOrg search = F<SearchGuildPanelOrg>(noGuild, "searchGuildPanelOrg");
-            F<TMPro.TMP_InputField>(search, "searchInputField").text = "tide";
-            search.OnSearchButton();
-            Assert.Equal("tide", game.Await("GET", "guilds/search").Query["partialName"]);
-            Listed(game, search, "Iron Tide").OnInfoButton();
+            Search(game, view, "tide", "Iron Tide").OnInfoButton();
+            Assert.Equal("tide", game.Requests.Last(r => r.Path == "guilds/search").Query["partialName"]);
             Assert.NotNull(game.Await("GET", "guilds/guild_tide"));
             GuildDetailsPopupView details = game.View<GuildDetailsPopupView>();
             Sees(game, () => F<TMPro.TMP_Text>(details, "nameLabel").text == "Iron Tide", "details");
@@ -144,12 +164,8 @@ namespace Monocle.Tests
         {
             var game = Returning();
             GuildView view = OpenGuild(game);
-            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(view, "noGuildPanel");
-            noGuild.OnCreatePanelButton();
-            CreateGuildPanelOrg create = F<CreateGuildPanelOrg>(noGuild, "createGuildPanel");
             string name = "Crew " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            F<TMPro.TMP_InputField>(create, "guildNameInput").text = name;
-            create.OnConfirmCreateGuildButton();
+            Create(view, name);
             Assert.Equal(200, game.Await("POST", "guilds").Status);
 
             PlayerService player = game.Get<PlayerService>();
@@ -172,25 +188,19 @@ namespace Monocle.Tests
         public void Create_with_a_taken_name_shows_GUILD_NAME_TAKEN()
         {
             var game = Returning();
-            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(OpenGuild(game), "noGuildPanel");
-            noGuild.OnCreatePanelButton();
-            CreateGuildPanelOrg create = F<CreateGuildPanelOrg>(noGuild, "createGuildPanel");
-            F<TMPro.TMP_InputField>(create, "guildNameInput").text = "iron tide";
-            create.OnConfirmCreateGuildButton();
+            Create(OpenGuild(game), "iron tide");
 
             Assert.Equal(400, game.Await("POST", "guilds").Status);
             Sees(game, () => Popup1(game) == Text("kLang_Guild.GuildNameTaken"), "name taken popup");
             Assert.False(game.Get<PlayerService>().HasGuild());
             Assert.Equal(150, game.Get<PlayerService>().GetGems());
         }
-            [Fact]
+        [Fact]
         public void Join_an_open_guild_then_leave_it()
         {
             var game = Returning();
             GuildView view = OpenGuild(game);
-            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "guilds/available")));
-            PlayerLoop.RunFrames(2);
-            Listed(game, F<JoinGuildPanelOrg>(F<NoGuildPanelOrg>(view, "noGuildPanel"), "guildsJoinPanel"), "Windward Company").OnItemButton();
+            Available(game, view, "Windward Company").OnItemButton();
             Confirm(game);
             Assert.Equal(200, game.Await("POST", "guilds/guild_wind/members").Status);
             Sees(game, () => game.Get<PlayerService>().GetPlayerGuildInfo()?.id == "guild_wind", "joined");
@@ -209,12 +219,7 @@ namespace Monocle.Tests
         public void Request_to_join_a_closed_guild()
         {
             var game = Returning();
-            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(OpenGuild(game), "noGuildPanel");
-            noGuild.OnSearchPanelButton();
-            SearchGuildPanelOrg search = F<SearchGuildPanelOrg>(noGuild, "searchGuildPanelOrg");
-            F<TMPro.TMP_InputField>(search, "searchInputField").text = "Silent";
-            search.OnSearchButton();
-            Listed(game, search, "Silent Keel").OnItemButton();
+            Search(game, OpenGuild(game), "Silent", "Silent Keel").OnItemButton();
             Confirm(game);
 
             Assert.Equal(200, game.Await("POST", "guilds/guild_keel/requests").Status);
@@ -243,12 +248,7 @@ namespace Monocle.Tests
         public void Join_a_full_guild_shows_GUILD_FULL()
         {
             var game = Returning();
-            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(OpenGuild(game), "noGuildPanel");
-            noGuild.OnSearchPanelButton();
-            SearchGuildPanelOrg search = F<SearchGuildPanelOrg>(noGuild, "searchGuildPanelOrg");
-            F<TMPro.TMP_InputField>(search, "searchInputField").text = "Iron";
-            search.OnSearchButton();
-            Listed(game, search, "Iron Tide").OnItemButton();
+            Search(game, OpenGuild(game), "Iron", "Iron Tide").OnItemButton();
             Confirm(game);
 
             Assert.Equal(400, game.Await("POST", "guilds/guild_tide/members").Status);
@@ -354,5 +354,19 @@ namespace Monocle.Tests
             Sees(game, () => game.Get<PlayerService>().GetNumPlayersInGuild() == 2, "approved");
             Assert.Empty(game.Exceptions);
         }
-    }
+    
+        [Fact]
+        public void Guild_tasks_list_the_task_quests()
+        {
+            var game = Returning(p => Own(p, 0));
+            GuildView view = OpenGuild(game);
+            GuildTasksPanelOrg tasks = F<GuildTasksPanelOrg>(F<InGuildPanelOrg>(view, "inGuildPanel"), "guildTasksPanelOrg");
+            Sees(game, () => tasks.gameObject.activeSelf, "tasks tab");
+            QuestDefinitionService quests = game.Get<QuestDefinitionService>();
+            string description = quests.GetLocalizedDescription(quests.GetQuestDefinition("quest_win_first_mission"));
+            Assert.Contains(F<List<GuildTaskItemOrg>>(tasks, "tasks"), t => F<TMPro.TMP_Text>(t, "descriptionLabel").text == description);
+            Assert.DoesNotContain(F<List<GuildTaskItemOrg>>(tasks, "tasks"), t => F<TMPro.TMP_Text>(t, "descriptionLabel").text == quests.GetLocalizedDescription(quests.GetQuestDefinition("quest_reach_level_3")));
+            Assert.Empty(game.Exceptions);
+        }
+}
 }
