@@ -39,8 +39,7 @@ namespace Monocle.Tests
         {
             GuildView view = game.View<GameUIManager>().GuildView;
             game.View<GameUIManager>().mainMenuView.OnShowGuildButton();
-            var got = game.Await("GET", "guilds");
-            Assert.True(got != null, "menu " + game.View<GameUIManager>().mainMenuView.gameObject.activeInHierarchy + " ftue " + game.Get<FtueManagerService>().IsInMandatoryFlowPhase() + " view " + view.gameObject.activeSelf + " reqs " + string.Join(",", game.Requests.Select(r => r.Path)) + string.Join("\n", game.Exceptions));
+            Assert.NotNull(game.Await("GET", "guilds"));
             return view;
         }
 
