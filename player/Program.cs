@@ -113,13 +113,15 @@ public static class Program
         if (type == typeof(GameObject)) return (prefab ? Asset(name) : Child(owner, name)).gameObject;
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
         if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= 4) return null;
-        for (Transform t = owner.transform; t != null && !prefab; t = t.parent)
+        // A transform field names an object of its own (a button's rect), never the owner's or one above it.
+        bool transform = type == typeof(Transform) || type == typeof(RectTransform);
+        for (Transform t = owner.transform; t != null && !prefab && !transform; t = t.parent)
         {
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
             if (above != null) return above;
         }
         Transform child = prefab ? Asset(name) : Child(owner, name);
-        if (type == typeof(Transform) || type == typeof(RectTransform)) return child;
+        if (transform) return child;
         Component made = child.gameObject.AddComponent(type);
         foreach (Type asked in Asked(owner.GetType()).Concat(Asked(type)))
             if (!child.GetComponents<Component>().Any(c => asked.IsInstanceOfType(c))) child.gameObject.AddComponent(asked);

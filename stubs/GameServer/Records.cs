@@ -45,6 +45,13 @@ namespace GameServer
         public string lastCompletedStep;
     }
 
+    // An action attached to an inbox item (InboxActionAttachmentInfo): its type's name (GUILD_INVITE) and parameters.
+    public class InboxActionAttachment
+    {
+        public string actionType;
+        public Dictionary<string, string> actionParams;
+    }
+
     public partial class InboxItem
     {
         public string itemID;
@@ -56,6 +63,7 @@ namespace GameServer
         public List<string> senderLocParams;
         public List<InventoryItem> attachments;
         public List<string> cardAttachments;
+        public List<InboxActionAttachment> actionAttachments = new List<InboxActionAttachment>();
         public long datePosted;
         public long? dateExpires;
     }
