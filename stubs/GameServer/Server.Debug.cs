@@ -116,19 +116,9 @@ namespace GameServer
         // evolution, equipment level 1 and no equipment.
         Reply DebugAddCard(Player p, string cardID)
         {
-            JsonData def = null;
-            foreach (JsonData d in GameData("CardDefinitions.json")["cardDefinitions"])
-                if ((string)d["cardDefinitionID"] == cardID) def = d;
-            if (def == null) return Error(400, "NO_SUCH_CARD", "No card definition " + cardID);
+            Card card = NewCard(cardID);
+            if (card == null) return Error(400, "NO_SUCH_CARD", "No card definition " + cardID);
             if (p.cards.Any(c => c.cardID == cardID)) return Error(400, "CARD_ALREADY_OWNED", cardID);
-
-            Card card = new Card
-            {
-                cardID = cardID, xp = 0, evoLevel = (int)def["firstEvoLevel"], equipmentLevel = 1,
-                skillLevels = new Dictionary<string, int>(), equipmentAtSlots = Enumerable.Repeat(false, 6).ToList(),
-            };
-            if (def.Keys.Contains("skillsList"))
-                foreach (JsonData skill in def["skillsList"]) card.skillLevels[(string)skill["skillId"]] = 1;
             p.cards.Add(card);
             GameState.Add(p, "CARD:" + cardID, 1);
             return Json(new Dictionary<string, object>());

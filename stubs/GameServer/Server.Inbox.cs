@@ -41,8 +41,8 @@ namespace GameServer
                     string error = action.actionType == "GUILD_INVITE" ? State.JoinGuild(p, action.actionParams["guildID"], MaxGuildMembers()) : "UNKNOWN_ACTION";
                     if (error == null) done.Add(action.actionType); else errors.Add(error);
                 }
-                List<InventoryItem> given = (item.attachments ?? new List<InventoryItem>()).Concat((item.cardAttachments ?? new List<string>()).Select(c => new InventoryItem { itemName = GameState.CardItem(c), itemQuantity = 1 })).ToList();
-                cards.AddRange(GameState.Give(p, given));
+                List<InventoryItem> given = (item.attachments ?? new List<InventoryItem>()).Concat((item.cardAttachments ?? new List<string>()).Select(c => new InventoryItem { itemName = CardPrefix + c, itemQuantity = 1 })).ToList();
+                cards.AddRange(Give(p, given));
                 items.AddRange(given);
             }
             Dictionary<string, object> response = new Dictionary<string, object> { { "actionsProcessedSuccessfully", done }, { "errorsProcessingActions", errors } };
@@ -56,7 +56,7 @@ namespace GameServer
 
         int MaxGuildMembers()
         {
-            return (int)GameDef("GUILD_RULES")["maxMemberCount"];
+            return (int)GameData(GameDefFiles["GUILD_RULES"])["maxMemberCount"];
         }
     }
 }

@@ -31,17 +31,17 @@ namespace GameServer
 
             q.isClaimed = true;
             q.lastUpdatedDate = GameState.Now();
-            List<InventoryItem> items = GameState.LootItems(def.Keys.Contains("rewards") ? def["rewards"] : null);
+            List<InventoryItem> items = LootItems(def.Keys.Contains("rewards") ? def["rewards"] : null);
             return Json(new Dictionary<string, object>
             {
-                { "claimedQuest", q }, { "itemsAwarded", items }, { "cardsAwarded", GameState.Give(p, items) },
+                { "claimedQuest", q }, { "itemsAwarded", items }, { "cardsAwarded", Give(p, items) },
                 { "updatedQuests", new List<QuestProgress> { q } },
             });
         }
 
         List<JsonData> QuestDefinitions()
         {
-            JsonData quests = GameDef("QUEST_CATALOG")["quests"];
+            JsonData quests = GameData(GameDefFiles["QUEST_CATALOG"])["quests"];
             return Enumerable.Range(0, quests.Count).Select(i => quests[i]).ToList();
         }
 

@@ -51,8 +51,10 @@ namespace Monocle.Tests
             return game.Requests.Last(r => r.Method == method && r.Path == path);
         }
 
+        // Once the main menu's poll has filled the inbox.
         static InboxView OpenInbox(RunningGame game)
         {
+            game.RunUntil(() => game.Get<InboxService>().GetInboxItems() != null);
             game.View<MainMenuView>().OnShowInboxButton();
             game.RunUntil(() => game.View<InboxView>() != null);
             return game.View<InboxView>();
@@ -65,7 +67,8 @@ namespace Monocle.Tests
             return shown;
         }
 
-        // A player of the guilds' level, in none, invited to guild_starter `invites` times (items invite0, invite1...).
+        // A player of the guilds' level, in none, invited `invites` times (items invite0, invite1...) to a guild of its
+        // own id (no other player joins it).
         static RunningGame Invited(int invites)
         {
             return Returning(p =>
@@ -73,14 +76,34 @@ namespace Monocle.Tests
                 p.level = 3;
                 TestEnvironment.Server.State.GuildOf(p).memberIDs.Remove(p.id);
                 p.guildID = null;
+                TestEnvironment.Server.State.Guilds[p.id] = new Guild
+                {
+                    id = p.id, name = "Inviters", accessType = "INVITE_ONLY", ownerID = "npc_captain",
+                    adminIDs = new List<string>(), memberIDs = new List<string> { "npc_captain" },
+                };
                 for (int n = 0; n < invites; n++)
                     p.inbox.Add(new InboxItem
                     {
                         itemID = "invite" + n, titleTextLocKey = "kLang_Inbox.GuildInvite.Title", bodyTextLocKey = "kLang_Inbox.GuildInvite.Body",
                         attachments = new List<InventoryItem>(), cardAttachments = new List<string>(), datePosted = GameState.Now(),
-                        actionAttachments = { new InboxActionAttachment { actionType = "GUILD_INVITE", actionParams = new Dictionary<string, string> { { "guildID", "guild_starter" } } } },
+                        actionAttachments = { new InboxActionAttachment { actionType = "GUILD_INVITE", actionParams = new Dictionary<string, string> { { "guildID", p.id } } } },
                     });
             });
+        }
+
+        [Fact]
+        public void Main_menu_levels_up_the_player_whose_XP_reaches_the_next_level()
+        {
+            var game = Returning(p => SetXP(p, 1, 50));
+            Assert.True(game.RunUntil(() => game.View<PlayerLevelUpPopupView>() != null), "no level-up popup");
+            var players = game.Get<PlayerService>();
+
+            Assert.Equal(2, players.GetPlayerLevel());
+            Assert.Equal(2, game.ServerPlayer(p => p.level));
+            Assert.Equal(60, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "Energy").itemQuantity));
+            Assert.Equal(2, players.GetQuestProgressInfo("quest_reach_level_3").progress);
+            game.View<PlayerLevelUpPopupView>().OnOkButton();
+            Assert.Empty(game.Exceptions);
         }
 
         [Fact]
@@ -111,6 +134,28 @@ namespace Monocle.Tests
         }
 
         [Fact]
+        public void The_daily_reward_is_claimed_once_a_day_from_its_popup()
+        {
+            var game = Returning(p => { });
+            var players = game.Get<PlayerService>();
+            Assert.True(game.RunUntil(() => game.View<DailyRewardsPopupView>() != null), "no daily rewards popup");
+            var popup = game.View<DailyRewardsPopupView>();
+            int gold = players.GetGold();
+
+            Assert.Equal(200, Press(game, popup.OnClaimButton, "POST", "players/dailyRewards").Status);
+            Assert.Equal(gold + 500, players.GetGold());
+            Assert.Equal(1, players.GetNumberOfDailyRewardsClaimed());
+            Assert.False(players.HasDailyRewardToClaim());
+            Assert.False(popup.gameObject.activeSelf);
+            Assert.Equal(1, game.ServerPlayer(p => p.numDailyRewardsClaimed));
+
+            var popups = Popups(game);
+            Assert.Equal(400, Press(game, popup.OnClaimButton, "POST", "players/dailyRewards").Status);
+            Assert.NotEmpty(popups);
+            Assert.Equal(gold + 500, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "Gold").itemQuantity));
+        }
+
+        [Fact]
         public void Inbox_items_are_claimed_and_a_guild_invite_accepted_joins_the_guild_and_discards_the_others()
         {
             var game = Invited(3);
@@ -128,11 +173,12 @@ namespace Monocle.Tests
             view.OnItemSelected(Row<InboxItemOrg>(view, o => o.GetInboxItemInfo().itemID == "invite0"));
             Assert.Equal(200, Press(game, view.OnDeclineInviteButton, "POST", "inboxItems/discard").Status);
             view.OnItemSelected(Row<InboxItemOrg>(view, o => o.GetInboxItemInfo().itemID == "invite1"));
-            Assert.Equal(200, Press(game, view.OnAcceptInviteButton, "GET", "guilds/guild_starter").Status);
+            string guild = game.ServerPlayer(p => p.id);
+            Assert.Equal(200, Press(game, view.OnAcceptInviteButton, "GET", "guilds/" + guild).Status);
             Assert.True(game.RunUntil(() => inbox.GetInboxItems().Count == 0), "invites left in the inbox");
 
             Assert.True(players.HasGuild());
-            Assert.Equal("guild_starter", game.ServerPlayer(p => p.guildID));
+            Assert.Equal(guild, game.ServerPlayer(p => p.guildID));
             Assert.Empty(game.ServerPlayer(p => p.inbox));
             Assert.Empty(game.Exceptions);
         }
