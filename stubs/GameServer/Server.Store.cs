@@ -131,23 +131,6 @@ namespace GameServer
             return items;
         }
 
-        // Adds the items to the inventory; a card item of a card the player lacks also adds the card. Returns the
-        // new cards.
-        static List<Card> StoreGrant(Player p, List<InventoryItem> items)
-        {
-            List<Card> cards = new List<Card>();
-            foreach (InventoryItem item in items)
-            {
-                StoreHeld(p, item.itemName).itemQuantity += item.itemQuantity;
-                string cardID = item.itemName.StartsWith("CARD:") ? item.itemName.Substring(5) : null;
-                if (cardID == null || p.cards.Any(c => c.cardID == cardID)) continue;
-                Card card = new Card { cardID = cardID, evoLevel = 1, equipmentLevel = 1, skillLevels = new Dictionary<string, int>(), equipmentAtSlots = new List<bool>() };
-                p.cards.Add(card);
-                cards.Add(card);
-            }
-            return cards;
-        }
-
         static Reply NotEnough(string currency, int quantity)
         {
             return Error(400, "ERR_INSUFFICIENT_CURRENCY", "Not enough " + currency + " for " + quantity);
@@ -180,7 +163,7 @@ namespace GameServer
             if (paid == null) return NotEnough(currency, price.Value);
 
             List<InventoryItem> awarded = StoreRoll(item["lootTable"], StoreCount(p.lifetimePurchaseCounts, key));
-            List<Card> cards = StoreGrant(p, awarded);
+            List<Card> cards = Give(p, awarded);
             p.dailyPurchaseCounts[key] = StoreCount(p.dailyPurchaseCounts, key) + 1;
             p.lifetimePurchaseCounts[key] = StoreCount(p.lifetimePurchaseCounts, key) + 1;
             return Purchased(p, awarded, cards, paid);
@@ -199,7 +182,7 @@ namespace GameServer
 
             string key = "storeItem:" + Str(item, "productID");
             List<InventoryItem> granted = StoreRoll(item["lootTable"], StoreCount(p.lifetimePurchaseCounts, key));
-            List<Card> cards = StoreGrant(p, granted);
+            List<Card> cards = Give(p, granted);
             p.lifetimePurchaseCounts[key] = StoreCount(p.lifetimePurchaseCounts, key) + 1;
             return Json(new Dictionary<string, object>
             {
@@ -289,7 +272,7 @@ namespace GameServer
 
             JsonData goods = ShipmentGoods(item, s.version);
             List<InventoryItem> awarded = new List<InventoryItem> { new InventoryItem { itemName = Str(goods, "itemName"), itemQuantity = StoreInt(goods["itemQuantity"]) } };
-            List<Card> cards = StoreGrant(p, awarded);
+            List<Card> cards = Give(p, awarded);
             s.purchased.Add(productID);
             return Purchased(p, awarded, cards, paid);
         }
