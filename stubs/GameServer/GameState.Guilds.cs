@@ -1,5 +1,5 @@
 // Stand-in for the game server: the guild state it keeps beside Records.cs (invitations and join requests,
-// disbanded guilds, each member's guild points) and the membership moves.
+// each member's guild points) and the membership moves.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -26,8 +26,6 @@ namespace GameServer
 
     public partial class GameState
     {
-        public readonly HashSet<string> DisbandedGuildIDs = new HashSet<string>();
-
         public Guild FindGuild(string id)
         {
             Guild g;
@@ -57,7 +55,6 @@ namespace GameServer
         {
             foreach (string id in g.memberIDs.Where(Players.ContainsKey)) Players[id].guildID = null;
             Guilds.Remove(g.id);
-            DisbandedGuildIDs.Add(g.id);
         }
     }
 }

@@ -3,7 +3,6 @@
 // invitations and join requests, answered from the guilds kept in memory and GameData/GuildRules.json.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using LitJson;
 
@@ -27,7 +26,7 @@ namespace GameServer
             if (r.Method == "GET")
             {
                 if (r.Path == "guilds/available")
-                    return Json(GuildList(State.Guilds.Values.Where(g => g.id != p.guildID && g.memberIDs.Count < GuildRule("maxMemberCount"))
+                    return Json(GuildList(State.Guilds.Values.Where(g => g.id != p.guildID && g.memberIDs.Count < MaxGuildMembers())
                         .OrderBy(State.GuildRank).Take(GUILD_PAGE_SIZE)));
                 if (r.Path == "guilds/search")
                     return Json(GuildList(Named(State.Guilds.Values, g => g.name, r.Query)));
@@ -78,7 +77,7 @@ namespace GameServer
             Guild target = State.FindGuild(seg[1]);
             if (seg.Length == 3 && seg[2] == "members")
             {
-                string err = JoinGuild(p, seg[1], target != null && target.accessType == "OPEN");
+                string err = State.JoinGuild(p, seg[1], MaxGuildMembers());
                 return err != null ? Error(400, err, err) : UpdatedGuild(target);
             }
             if (seg.Length == 3 && seg[2] == "requests")
@@ -89,21 +88,6 @@ namespace GameServer
                 target.requests.Add(new GuildInvite { playerID = p.id, date = GameState.Now() });
                 return UpdatedGuild(target);
             }
-            return null;
-        }
-
-        // Joins the guild (invited: by an invitation or into an open guild): the error key, or null once joined.
-        // The inbox's GUILD_INVITE claim joins through here too.
-        internal string JoinGuild(Player p, string guildID, bool invited)
-        {
-            Guild g = State.FindGuild(guildID);
-            if (g == null) return State.DisbandedGuildIDs.Contains(guildID) ? "GUILD_DISBANDED" : "NOT_FOUND";
-            if (g.memberIDs.Contains(p.id)) return "GUILD_MEMBERSHIP_EXISTS";
-            if (!invited && !g.invitations.Any(i => i.playerID == p.id)) return "GUILD_INVITE_REVOKED";
-            if (g.memberIDs.Count >= GuildRule("maxMemberCount")) return "GUILD_FULL";
-            Guild old = State.GuildOf(p);
-            if (old != null && old.ownerID == p.id && old.memberIDs.Count > 1) return "ILLEGAL_ACCESS";
-            State.AddMember(g, p);
             return null;
         }
 
@@ -196,7 +180,7 @@ namespace GameServer
                     break;
                 case "approve":
                     if (!g.requests.Any(i => i.playerID == other.id)) return Error(400, "GUILD_MEMBER_LEFT", other.name + " has no request");
-                    string err = JoinGuild(other, g.id, true);
+                    string err = State.JoinGuild(other, g.id, MaxGuildMembers(), true);
                     if (err != null) return Error(400, err, err);
                     break;
                 case "reject":
@@ -275,7 +259,7 @@ namespace GameServer
 
         JsonData GuildRules()
         {
-            return JsonMapper.ToObject(File.ReadAllText(Path.Combine(GameDataDir, "GuildRules.json")));
+            return GameData(GameDefFiles["GUILD_RULES"]);
         }
 
         int GuildRule(string name)

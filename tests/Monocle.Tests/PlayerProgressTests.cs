@@ -80,6 +80,7 @@ namespace Monocle.Tests
                 {
                     id = p.id, name = "Inviters", accessType = "INVITE_ONLY", ownerID = "npc_captain",
                     adminIDs = new List<string>(), memberIDs = new List<string> { "npc_captain" },
+                    invitations = { new GuildInvite { playerID = p.id, date = GameState.Now() } },
                 };
                 for (int n = 0; n < invites; n++)
                     p.inbox.Add(new InboxItem
