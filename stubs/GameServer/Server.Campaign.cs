@@ -221,6 +221,7 @@ namespace GameServer
                     if (name.StartsWith("CARD:"))
                     {
                         Card card = NewCard(name.Substring(5));
+                        if (card == null) continue;
                         p.cards.Add(card);
                         unlocked.Add(card);
                         quantity = 1;
@@ -241,15 +242,6 @@ namespace GameServer
             {
                 { "inventoryRewards", rewards }, { "unlockedCards", unlocked }, { "resultInventory", Inventory(p, changed) },
             };
-        }
-
-        // A new card of the definition: level 1, its skills at level 1, no equipment.
-        Card NewCard(string cardID)
-        {
-            JsonData def = Find(GameData("CardDefinitions.json")["cardDefinitions"], "cardDefinitionID", cardID);
-            Dictionary<string, int> skills = new Dictionary<string, int>();
-            if (def != null) foreach (JsonData s in def["skillsList"]) skills[Str(s, "skillId")] = 1;
-            return new Card { cardID = cardID, xp = 0, evoLevel = def == null ? 1 : (int)def["firstEvoLevel"], skillLevels = skills, equipmentLevel = 1, equipmentAtSlots = new List<bool> { false, false } };
         }
 
         // The campaign's attempt ticket item: one per campaign when its tickets are shared, else one per mission.
