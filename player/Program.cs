@@ -112,7 +112,7 @@ public static class Program
         bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
         if (type == typeof(GameObject)) return (prefab ? Asset(name) : Child(owner, name)).gameObject;
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
-        if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= 4) return null;
+        if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= 6) return null;
         for (Transform t = owner.transform; t != null && !prefab; t = t.parent)
         {
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
@@ -127,12 +127,25 @@ public static class Program
         return made;
     }
 
-    // An array of components holds as many as its class counts (a static int named ...Count), else none.
+    // The arrays whose length the prefab sets and no class counts, by the owner's type and field: the cells of the
+    // equipment level row (ten), the equipment slots of a card (two, as each set of GameData's equipment progression), the stars of the evolution levels (five) and
+    // the cost items of a skill upgrade (three).
+    static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
+    {
+        ["CardEquipmentLevelOrg.levelLayoutElements"] = 10, ["CardEquipmentLevelOrg.levelLayoutLabels"] = 10,
+        ["CardMainPanelOrg.equipmentButtons"] = 2, ["CardMainPanelOrg.equipmentItemOrgs"] = 2,
+        ["CollectionItemOrg.equipmentItemOrgs"] = 2, ["CollectionCardStarOrg.starImages"] = 5,
+        ["CardSkillUpgradePanelOrg.skillUpgradeCostItems"] = 3,
+    };
+
+    // An array of components holds as many as its class counts (a static int named ...Count) or its prefab
+    // sets (ArrayLengths), else none.
     static Array Items(Component owner, Type element, string name, int depth)
     {
         FieldInfo count = owner.GetType().GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(f => f.FieldType == typeof(int) && f.Name.EndsWith("Count", StringComparison.Ordinal));
         int n = count != null && typeof(Component).IsAssignableFrom(element) ? (int)count.GetValue(null) : 0;
+        if (ArrayLengths.TryGetValue(owner.GetType().Name + "." + name, out int length)) n = length;
         Array items = Array.CreateInstance(element, Math.Max(n, 0));
         for (int i = 0; i < items.Length; i++) items.SetValue(Placeholder(owner, element, name + i, depth), i);
         return items;
