@@ -155,6 +155,10 @@ public static class Program
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
             if (above != null) return above;
         }
+        // A prefab holds no scene view: its link to the view that uses it (a row's parent view) is set in code.
+        Transform top = owner.transform;
+        while (top.parent != null) top = top.parent;
+        if (!prefab && typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type) && !top.gameObject.activeSelf) return null;
         Transform child = prefab ? Asset(name) : Child(owner, name);
         if (type == typeof(Transform) || type == typeof(RectTransform)) return child;
         return Add(child, type, owner.GetType(), depth + 1);
@@ -190,13 +194,15 @@ public static class Program
 
     // The arrays whose length the prefab sets and no class counts, by the owner's type and field: the cells of the
     // equipment level row (ten), the equipment slots of a card (two, as each set of GameData's equipment
-    // progression), the stars of the evolution levels (five) and the cost items of a skill upgrade (three).
+    // progression), the stars of the evolution levels (five), the skill rows of a card (six, one per skill type), the
+    // cost items of a skill upgrade (three) and the material slots of a crafting mandala (four).
     static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
     {
         ["CardEquipmentLevelOrg.levelLayoutElements"] = 10, ["CardEquipmentLevelOrg.levelLayoutLabels"] = 10,
         ["CardMainPanelOrg.equipmentButtons"] = 2, ["CardMainPanelOrg.equipmentItemOrgs"] = 2,
         ["CollectionItemOrg.equipmentItemOrgs"] = 2, ["CollectionCardStarOrg.starImages"] = 5,
-        ["CardSkillUpgradePanelOrg.skillUpgradeCostItems"] = 3,
+        ["CardSkillDetailsPanelOrg.cardSkillListItems"] = 6, ["CardSkillUpgradePanelOrg.skillUpgradeCostItems"] = 3,
+        ["MandalaCraftingPanelOrg.mandalaMaterialSlots"] = 4,
     };
 
     // An array of components holds as many as its class counts (a static int named ...Count) or its prefab
@@ -245,11 +251,10 @@ public static class Program
         return go.transform;
     }
 
+    // As a prefab that Resources hands out: inactive, its clones start active.
     static Transform Asset(string name)
     {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        return go.transform;
+        return Resources.Load<GameObject>(name).transform;
     }
 
     // A serialized field that the scene links to a component on the same object.

@@ -4,25 +4,30 @@ using System.Linq;
 using System.Reflection;
 using GameServer;
 using jalvabex.prirovex.monocle;
+using jalvabex.prirovex.monocle.combat;
+using jalvabex.prirovex.sharedcomponents.popupmanager;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Monocle.Tests
 {
+    /// <summary>The card jobs from the collection: train, unlock, upgrade a skill, craft and equip, raise the equipment level.</summary>
     public class CardTests : UnityTest
     {
-        readonly ITestOutputHelper output;
-        public CardTests(ITestOutputHelper o) { output = o; }
+        readonly List<string> errors = new List<string>();
+        readonly List<Panel1ChoiceInfo> popups = new List<Panel1ChoiceInfo>();
+        RunningGame game;
 
-        // A player whose anonymous account the game signs in with, made by the stand-in and then changed by the test.
-        static RunningGame WithPlayer(Action<Player> seed)
+        // The game signed in with the anonymous account of a new player that the test has changed first.
+        void Start(Action<Player> seed)
         {
             string anonID = Guid.NewGuid().ToString();
             PlayerPrefs.SetString("jalvabex.prirovex.monocle.server.AnonymousID", anonID);
             lock (TestEnvironment.Server.StateLock)
                 seed(TestEnvironment.Server.State.Authenticate(new List<string[]> { new[] { "ANONYMOUS", anonID } }, null, "en"));
-            return RunningGame.AtMainMenu();
+            Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
+            game = RunningGame.AtMainMenu();
+            game.Get<ShowPopup1ChoiceSignal<Panel1ChoiceInfo>>().AddListener(popups.Add);
         }
 
         static void Set(Player p, string item, int quantity)
@@ -33,31 +38,174 @@ namespace Monocle.Tests
 
         static T Field<T>(object o, string name)
         {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f != null) return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
         }
 
-        static CardDetailsView CardDetails(RunningGame game, string cardID)
+        // The collection from the main menu, then the card's details.
+        CardDetailsView Details(string cardID)
         {
             game.View<MainMenuView>().OnShowCollectionButton();
             game.View<CollectionView>().OnCardButton(cardID);
             return game.View<CardDetailsView>();
         }
 
+        int Count(Player p, string item) { return p.inventory.Where(i => i.itemName == item).Sum(i => i.itemQuantity); }
+
+        PlayerService Client { get { return game.Get<PlayerService>(); } }
+
+        // The path logged no exception but the character render's, whose art (an asset bundle) is not here, and the
+        // client's local change matched the stand-in's answer.
+        void AssertClean()
+        {
+            Assert.Empty(game.Exceptions.Where(e => !e.Contains("Asset definition returned null")));
+            Assert.Empty(errors.Where(e => e.Contains("localChangesList")));
+        }
+
         [Fact]
         public void Training_a_card_spends_the_items_and_gold_and_raises_its_level()
         {
-            var game = WithPlayer(p => { p.level = 2; Set(p, "TRAINING:0", 2); });
-            int gold = game.Get<PlayerService>().GetGold();
-            CardDetails(game, "knight").OnTrainButton();
+            Start(p => { p.level = 2; Set(p, "TRAINING:0", 2); });
+            Details("knight").OnTrainButton();
+            var panel = Field<CardTrainingPanelOrg>(game.View<TrainingView>(), "cardTrainingPanelOrg");
+            panel.OnAssignAllButton();   // one item: 100 XP, the cap of a level 2 player's cards
+            panel.OnTrainButton();
+            Assert.NotNull(game.Await("POST", "cards/training"));
+
+            Assert.Equal(2, Client.GetCardStateInfo("knight").level);
+            Assert.Equal(950, Client.GetGold());
+            Assert.Equal(1, Client.GetNumTrainingItemsForTier(0));
+            Assert.True(game.View<CardLevelUpPopupView>().gameObject.activeSelf);
+            Assert.Equal((100, 950, 1), game.ServerPlayer(p => (p.cards.Single(c => c.cardID == "knight").xp, Count(p, "Gold"), Count(p, "TRAINING:0"))));
+            AssertClean();
+        }
+
+        [Fact]
+        public void Training_with_too_little_gold_shows_the_missing_gold_popup_and_sends_nothing()
+        {
+            Start(p => { p.level = 2; Set(p, "TRAINING:0", 2); Set(p, "Gold", 10); });
+            Details("knight").OnTrainButton();
             var panel = Field<CardTrainingPanelOrg>(game.View<TrainingView>(), "cardTrainingPanelOrg");
             panel.OnAssignAllButton();
             panel.OnTrainButton();
-            Assert.NotNull(game.Await("POST", "cards/training"));
-            foreach (var e in game.Exceptions) output.WriteLine("EXC " + e);
+            game.RunUntil(() => false, 0.5);
 
-            var card = game.Get<PlayerService>().GetCardStateInfo("knight");
-            output.WriteLine("xp " + card.xp + " level " + card.level + " gold " + game.Get<PlayerService>().GetGold());
-            Assert.Equal(2, card.level);
+            Assert.Equal("You don't have enough gold.", Assert.Single(popups).descriptionText);
+            Assert.DoesNotContain(game.Requests, r => r.Path == "cards/training");
+            Assert.Equal((0, 10, 2), (Client.GetCardStateInfo("knight").xp, Client.GetGold(), Client.GetNumTrainingItemsForTier(0)));
+            AssertClean();
+        }
+
+        [Fact]
+        public void Unlocking_a_card_pays_its_shards_and_gold_and_adds_it()
+        {
+            Start(p => Set(p, "SHARDS:mage", 35));
+            Details("mage").OnShardButton();
+            Assert.NotNull(game.Await("POST", "store/unlocks"));
+
+            var mage = Client.GetCardStateInfo("mage");
+            Assert.Equal(2, mage.evoLevel);   // the mage's first evolution level: 30 shards, 500 gold
+            Assert.Equal((5, 500), (Client.GetNumShardsForCard("mage"), Client.GetGold()));
+            Assert.True(game.View<CardInfoView>().gameObject.activeSelf);
+            Assert.Equal((2, 5, 500), game.ServerPlayer(p => (p.cards.Single(c => c.cardID == "mage").evoLevel, Count(p, "SHARDS:mage"), Count(p, "Gold"))));
+            AssertClean();
+        }
+
+        [Fact]
+        public void An_unlock_the_stand_in_refuses_for_too_few_shards_changes_nothing_and_asks_to_restart()
+        {
+            Start(p => Set(p, "SHARDS:mage", 30));
+            game.ServerPlayer(p => { Set(p, "SHARDS:mage", 10); return 0; });   // spent on another device
+            bool restart = false;
+            game.Get<RestartClientSignal>().AddListener(() => restart = true);
+            Details("mage").OnShardButton();
+            Assert.Equal(400, game.Await("POST", "store/unlocks").Status);
+
+            Assert.False(Client.PlayerHasCard("mage"));
+            Assert.Equal((30, 1000), (Client.GetNumShardsForCard("mage"), Client.GetGold()));
+            Assert.Equal((false, 10, 1000), game.ServerPlayer(p => (p.cards.Any(c => c.cardID == "mage"), Count(p, "SHARDS:mage"), Count(p, "Gold"))));
+            Assert.Single(popups).callback();   // the client reloads the player from the stand-in
+            Assert.True(restart);
+        }
+
+        [Fact]
+        public void Upgrading_a_skill_pays_its_costs_and_raises_its_level()
+        {
+            Start(p => Set(p, "SKILL:1", 1));
+            Details("knight");
+            var item = game.View<CardSkillDetailsPanelOrg>().GetComponentsInChildren<CardSkillListItemOrg>().First(i => i.GetSkillDefinitionInfo()?.skillId == "knight_basic");
+            item.OnSkillButton();
+            var popup = game.View<SkillUpgradePopupView>();
+            Assert.True(popup.gameObject.activeSelf);
+            Field<CardSkillUpgradePanelOrg>(popup, "cardSkillUpgradePanelOrg").OnUpgradeButton();
+            Assert.NotNull(game.Await("POST", "cards/skills"));
+
+            Assert.Equal(2, Client.GetCardStateInfo("knight").skillLevels["knight_basic"]);
+            Assert.Equal((800, 0), (Client.GetGold(), Client.GetNumSkillItems("SKILL:1")));
+            Assert.Equal((2, 800, 0), game.ServerPlayer(p => (p.cards.Single(c => c.cardID == "knight").skillLevels["knight_basic"], Count(p, "Gold"), Count(p, "SKILL:1"))));
+            AssertClean();
+        }
+
+        [Fact]
+        public void Crafting_and_equipping_pays_the_recipe_fills_the_slot_and_adds_its_stats()
+        {
+            Start(p =>
+            {
+                Card knight = p.cards.Single(c => c.cardID == "knight");
+                knight.xp = 1900;   // level 8, which eq_blade2 requires
+                knight.equipmentLevel = 2;
+                Set(p, "EQUIPMENT:eq_blade1", 2);
+            });
+            Details("knight");
+            float attack = Client.GetCardStateInfo("knight").statModifiersFromEquipment[(int)SkillAction.Stats.NormAttack];
+            Field<CardDetailsPanelOrg>(game.View<CardDetailsView>(), "cardDetailsPanelOrg").OnApplyEquipmentButton(0);
+            game.View<EquipmentDetailsView>().OnCraftButton();   // eq_blade2: two eq_blade1
+            Assert.NotNull(game.Await("POST", "store/equipment"));
+
+            var knight = Client.GetCardStateInfo("knight");
+            Assert.True(knight.HasEquipmentAtSlot(0));
+            Assert.Equal(attack + 25, knight.statModifiersFromEquipment[(int)SkillAction.Stats.NormAttack]);
+            Assert.Equal(0, Client.GetEquipmentItemAmount("eq_blade1"));
+            Assert.Equal((true, 0), game.ServerPlayer(p => (p.cards.Single(c => c.cardID == "knight").equipmentAtSlots[0], Count(p, "EQUIPMENT:eq_blade1"))));
+            AssertClean();
+        }
+
+        [Fact]
+        public void Raising_the_equipment_level_of_a_fully_equipped_card_empties_its_slots()
+        {
+            Start(p => p.cards.Single(c => c.cardID == "knight").equipmentAtSlots = new List<bool> { true, true });
+            Details("knight");
+            Field<CardDetailsPanelOrg>(game.View<CardDetailsView>(), "cardDetailsPanelOrg").OnIncreaseEquipmentLevelButton();
+            Assert.Equal(200, game.Await("POST", "cards/knight/equipmentLevel").Status);
+
+            var knight = Client.GetCardStateInfo("knight");
+            Assert.Equal((2, false, false), (knight.equipmentLevel, knight.HasEquipmentAtSlot(0), knight.HasEquipmentAtSlot(1)));
+            Assert.True(game.View<CardEquipmentLevelUpPopupView>().gameObject.activeSelf);
+            Assert.Equal((2, "False,False"), game.ServerPlayer(p => (p.cards.Single(c => c.cardID == "knight").equipmentLevel, string.Join(",", p.cards.Single(c => c.cardID == "knight").equipmentAtSlots))));
+            AssertClean();
+        }
+
+        [Fact]
+        public void The_collection_shows_the_cards_their_details_and_where_a_shard_is_found()
+        {
+            Start(p => { });
+            game.View<MainMenuView>().OnShowCollectionButton();
+            var shown = game.View<CollectionView>().GetComponentsInChildren<CollectionItemOrg>().Select(i => i.currentCardDefinitionID).ToList();
+            Assert.Subset(new HashSet<string>(shown), new HashSet<string> { "knight", "archer", "cleric", "wolf" });
+
+            game.View<CollectionView>().OnCardButton("wolf");
+            game.View<CardDetailsView>().OnShardButton();   // no wolf shards: where they are found, a mission's reward
+            var find = game.View<InventoryItemFindView>();
+            Assert.NotEmpty(Field<Transform>(find, "contentParent").GetComponentsInChildren<ItemLocationOrg>());
+
+            game.View<HUDView>().OnNavBackButton();
+            game.View<CardDetailsView>().OnInfoButton();
+            Assert.True(game.View<CardInfoView>().gameObject.activeSelf);
+            AssertClean();
         }
     }
 }

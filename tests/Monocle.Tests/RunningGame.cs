@@ -28,11 +28,14 @@ namespace Monocle.Tests
             Binder = ((MVCSContext)Bootstrap.context).injectionBinder;
         }
 
-        /// <summary>Starts the game and runs it until the main menu has polled.</summary>
+        /// <summary>Starts the game and runs it until the main menu has polled with its session (not a late request of an earlier game's).</summary>
         public static RunningGame AtMainMenu()
         {
             RunningGame game = new RunningGame();
-            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu"), 30)) throw new TimeoutException("no mainMenu poll");
+            var server = game.Get<jalvabex.prirovex.sharedcomponents.core.IServerService>().GetServerManager();
+            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu" && r.Headers.TryGetValue("X-PRIROVEX-Session", out string s) && s == server.SessionID.ToString()), 30))
+                throw new TimeoutException("no mainMenu poll");
+            PlayerLoop.RunFrames(2);
             return game;
         }
 

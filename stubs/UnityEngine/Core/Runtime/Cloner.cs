@@ -33,6 +33,14 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
+                        if (f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()) && f.GetValue(c) is Array a)
+                        {
+                            // an array of references is the copy's own, its items pointing into the copy as well
+                            Array items = (Array)a.Clone();
+                            for (int i = 0; i < items.Length; i++)
+                                if (items.GetValue(i) is Object item && map.TryGetValue(item, out Object mappedItem)) items.SetValue(mappedItem, i);
+                            f.SetValue(c, items);
+                        }
                         if (!typeof(Object).IsAssignableFrom(f.FieldType)) continue;
                         if (f.GetValue(c) is Object v && map.TryGetValue(v, out Object mapped)) f.SetValue(c, mapped);
                     }
