@@ -135,8 +135,7 @@ public static class Program
     static object Placeholder(Component owner, Type type, string name, int depth)
     {
         if (type == typeof(string)) return "";
-        if (type.IsArray) return Items(owner, type.GetElementType(), name, depth);
-        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+        if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))) return Items(owner, type, name, depth);
         // Unity serializes no interface-typed field: it stays null.
         if (type.IsInterface) return null;
         // A prefab (a field named so, for Instantiate and pools) is an asset: an inactive object outside the scene.
@@ -150,6 +149,8 @@ public static class Program
         }
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
         if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= MaxDepth) return null;
+        // A Transform field names a part of its own (every object above has a Transform).
+        if (type == typeof(Transform) || type == typeof(RectTransform)) return prefab ? Asset(name) : Child(owner, name);
         for (Transform t = owner.transform; t != null && !prefab; t = t.parent)
         {
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
@@ -160,7 +161,6 @@ public static class Program
         while (top.parent != null) top = top.parent;
         if (!prefab && typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type) && !top.gameObject.activeSelf) return null;
         Transform child = prefab ? Asset(name) : Child(owner, name);
-        if (type == typeof(Transform) || type == typeof(RectTransform)) return child;
         return Add(child, type, owner.GetType(), depth + 1);
     }
 
@@ -192,31 +192,45 @@ public static class Program
         ["PackDetailsOrg.itemPrefab"] = new[] { typeof(StoreRewardsItemOrg) },
     };
 
-    // The arrays whose length the prefab sets and no class counts, by the owner's type and field: the cells of the
-    // equipment level row (ten), the equipment slots of a card (two, as each set of GameData's equipment
-    // progression), the stars of the evolution levels (five), the skill rows of a card (six, one per skill type), the
-    // cost items of a skill upgrade (three) and the material slots of a crafting mandala (four).
-    static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
+    // An array or list holds as many parts as the scene lays out (Slots), else an array of components as many as
+    // its class counts (a static int named ...Count), else none.
+    static object Items(Component owner, Type type, string name, int depth)
     {
-        ["CardEquipmentLevelOrg.levelLayoutElements"] = 10, ["CardEquipmentLevelOrg.levelLayoutLabels"] = 10,
-        ["CardMainPanelOrg.equipmentButtons"] = 2, ["CardMainPanelOrg.equipmentItemOrgs"] = 2,
-        ["CollectionItemOrg.equipmentItemOrgs"] = 2, ["CollectionCardStarOrg.starImages"] = 5,
-        ["CardSkillDetailsPanelOrg.cardSkillListItems"] = 6, ["CardSkillUpgradePanelOrg.skillUpgradeCostItems"] = 3,
-        ["MandalaCraftingPanelOrg.mandalaMaterialSlots"] = 4,
-    };
-
-    // An array of components holds as many as its class counts (a static int named ...Count) or its prefab
-    // sets (ArrayLengths), else none.
-    static Array Items(Component owner, Type element, string name, int depth)
-    {
+        Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
         FieldInfo count = owner.GetType().GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(f => f.FieldType == typeof(int) && f.Name.EndsWith("Count", StringComparison.Ordinal));
-        int n = count != null && typeof(Component).IsAssignableFrom(element) ? (int)count.GetValue(null) : 0;
-        if (ArrayLengths.TryGetValue(owner.GetType().Name + "." + name, out int length)) n = length;
+        int n = Slots.TryGetValue(owner.GetType().Name + "." + name, out int slots) ? slots
+            : type.IsArray && count != null && typeof(Component).IsAssignableFrom(element) ? (int)count.GetValue(null) : 0;
         Array items = Array.CreateInstance(element, Math.Max(n, 0));
-        for (int i = 0; i < items.Length; i++) items.SetValue(Placeholder(owner, element, name + i, depth), i);
-        return items;
+        for (int i = 0; i < items.Length; i++)
+        {
+            object item = Placeholder(owner, element, name + i, depth);
+            if (item != null) items.SetValue(item, i);
+        }
+        return type.IsArray ? items : Activator.CreateInstance(type, items);
     }
+
+    // The slots a scene or prefab lays out in a list, by the owner's type and field: a sector's mission buttons
+    // and their places (the hard campaign's missions start at the third), the ten equipment level cells, a card's
+    // equipment slots and skills, an inbox message's reward slots, a collection card's equipment (as many as a set
+    // of GameData's equipment progression holds), the stars of the five evolution levels, a crafting mandala's
+    // material slots.
+    static readonly Dictionary<string, int> Slots = new Dictionary<string, int>
+    {
+        ["CardMainPanelOrg.equipmentButtons"] = 6,
+        ["CardMainPanelOrg.equipmentItemOrgs"] = 6,
+        ["CardSkillDetailsPanelOrg.cardSkillListItems"] = 3,
+        ["CardSkillUpgradePanelOrg.skillUpgradeCostItems"] = 4,
+        ["InboxView.battleRewardsItems"] = 4,
+        ["InboxView.characterCarouselItems"] = 4,
+        ["CardEquipmentLevelOrg.levelLayoutElements"] = 10,
+        ["CardEquipmentLevelOrg.levelLayoutLabels"] = 10,
+        ["SectorItemOrg.missionItemOrgs"] = 6,
+        ["SectorItemOrg.missionsLocations"] = 6,
+        ["CollectionItemOrg.equipmentItemOrgs"] = 2,
+        ["CollectionCardStarOrg.starImages"] = 5,
+        ["MandalaCraftingPanelOrg.mandalaMaterialSlots"] = 4,
+    };
 
     // The engine components a class's code takes with GetComponent<T>() from its own object or the objects it
     // is linked to (an image effect's Camera, a tile's Button): found in its methods' calls, as the scene's
