@@ -212,9 +212,8 @@ public static class Program
 
     // The slots a scene or prefab lays out in a list, by the owner's type and field: a sector's mission buttons
     // and their places (the hard campaign's missions start at the third), the ten equipment level cells, a card's
-    // equipment slots and skills, an inbox message's reward slots, a collection card's equipment (as many as a set
-    // of GameData's equipment progression holds), the stars of the five evolution levels, a crafting mandala's
-    // material slots.
+    // equipment slots and skills, an inbox message's reward slots, a collection card's equipment, the stars of the
+    // five evolution levels, a crafting mandala's material slots.
     static readonly Dictionary<string, int> Slots = new Dictionary<string, int>
     {
         ["CardMainPanelOrg.equipmentButtons"] = 6,
@@ -227,7 +226,7 @@ public static class Program
         ["CardEquipmentLevelOrg.levelLayoutLabels"] = 10,
         ["SectorItemOrg.missionItemOrgs"] = 6,
         ["SectorItemOrg.missionsLocations"] = 6,
-        ["CollectionItemOrg.equipmentItemOrgs"] = 2,
+        ["CollectionItemOrg.equipmentItemOrgs"] = 6,
         ["CollectionCardStarOrg.starImages"] = 5,
         ["MandalaCraftingPanelOrg.mandalaMaterialSlots"] = 4,
     };

@@ -177,15 +177,15 @@ namespace Monocle.Tests
         [Fact]
         public void Raising_the_equipment_level_of_a_fully_equipped_card_empties_its_slots()
         {
-            Start(p => p.cards.Single(c => c.cardID == "knight").equipmentAtSlots = new List<bool> { true, true });
+            Start(p => p.cards.Single(c => c.cardID == "knight").equipmentAtSlots = Enumerable.Repeat(true, 6).ToList());
             Details("knight");
             Field<CardDetailsPanelOrg>(game.View<CardDetailsView>(), "cardDetailsPanelOrg").OnIncreaseEquipmentLevelButton();
             Assert.Equal(200, game.Await("POST", "cards/knight/equipmentLevel").Status);
 
             var knight = Client.GetCardStateInfo("knight");
-            Assert.Equal((2, false, false), (knight.equipmentLevel, knight.HasEquipmentAtSlot(0), knight.HasEquipmentAtSlot(1)));
+            Assert.Equal((2, false), (knight.equipmentLevel, Enumerable.Range(0, 6).Any(knight.HasEquipmentAtSlot)));
             Assert.True(game.View<CardEquipmentLevelUpPopupView>().gameObject.activeSelf);
-            Assert.Equal((2, "False,False"), game.ServerPlayer(p => (p.cards.Single(c => c.cardID == "knight").equipmentLevel, string.Join(",", p.cards.Single(c => c.cardID == "knight").equipmentAtSlots))));
+            Assert.Equal((2, false), game.ServerPlayer(p => (p.cards.Single(c => c.cardID == "knight").equipmentLevel, p.cards.Single(c => c.cardID == "knight").equipmentAtSlots.Contains(true))));
             AssertClean();
         }
 

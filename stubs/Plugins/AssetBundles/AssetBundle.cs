@@ -55,7 +55,7 @@ namespace UnityEngine
         {
             if (assetName == null) return null;
             Object asset;
-            if (assetsByKey.TryGetValue((assetName, type), out asset) && asset) return asset;
+            if (assetsByKey.TryGetValue((assetName, type), out asset) && asset && !HasDestroyedPrefab(asset)) return asset;
             asset = Placeholder(assetName, type);
             if (asset == null) return null;
             assetsByKey[(assetName, type)] = asset;
@@ -141,6 +141,16 @@ namespace UnityEngine
                 }
             }
             return asset;
+        }
+
+        // A kept ScriptableObject whose prefab asset was destroyed (the engine reset between runs in one process) is
+        // made again.
+        private static bool HasDestroyedPrefab(Object asset)
+        {
+            if (!(asset is ScriptableObject)) return false;
+            foreach (FieldInfo field in asset.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (field.GetValue(asset) is Object prefab && !prefab) return true;
+            return false;
         }
 
         private static Type ScriptableObjectType(string typeName)
