@@ -4,7 +4,6 @@
 // them, moved in the player's inventory, and answered as the deltas or the result inventory the client parses.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using LitJson;
 
@@ -24,11 +23,6 @@ namespace GameServer
             return null;
         }
 
-        JsonData GameDef(string file)
-        {
-            return JsonMapper.ToObject(File.ReadAllText(Path.Combine(GameDataDir, file)));
-        }
-
         static int Count(Player p, string itemName)
         {
             InventoryItem item = p.inventory.FirstOrDefault(i => i.itemName == itemName);
@@ -42,16 +36,8 @@ namespace GameServer
                 if (Count(p, c.Key) < c.Value)
                     return Error(400, c.Key.StartsWith("SHARDS:") ? "ERR_NOT_ENOUGH_SHARDS" : c.Key == "Gold" ? "ERR_NOT_ENOUGH_GOLD" : "ERR_NOT_ENOUGH_ITEMS",
                         "Not enough " + c.Key + ": " + Count(p, c.Key) + " of " + c.Value);
-            foreach (KeyValuePair<string, int> c in costs) Give(p, c.Key, -c.Value);
+            foreach (KeyValuePair<string, int> c in costs) GameState.Add(p, c.Key, -c.Value);
             return null;
-        }
-
-        static InventoryItem Give(Player p, string itemName, int quantity)
-        {
-            InventoryItem item = p.inventory.FirstOrDefault(i => i.itemName == itemName);
-            if (item == null) p.inventory.Add(item = new InventoryItem { itemName = itemName });
-            item.itemQuantity += quantity;
-            return item;
         }
 
         // The deltas the client matched its local change against: every cost as a negative quantity.
@@ -72,7 +58,7 @@ namespace GameServer
         {
             Card card = p.cards.FirstOrDefault(c => c.cardID == cardID);
             if (card == null) return NoCard(cardID);
-            JsonData training = GameDef("CardRules.json")["trainingRules"];
+            JsonData training = GameData("CardRules.json")["trainingRules"];
             JsonData xpPerLevel = training["xpPerCardLevel"], xpPerItem = training["xpPerTrainingItem"];
 
             Dictionary<string, int> costs = new Dictionary<string, int>();
@@ -103,7 +89,7 @@ namespace GameServer
             if (skill == null) return Error(400, "ERR_NO_SKILL", "Card " + cardID + " has no skill " + skillID);
             int level;
             if (!card.skillLevels.TryGetValue(skillID, out level)) level = 1;
-            JsonData rules = GameDef("CardRules.json")["skillRules"].Cast<JsonData>().First(s => Str(s, "skillType") == Str(skill, "skillType"));
+            JsonData rules = GameData("CardRules.json")["skillRules"].Cast<JsonData>().First(s => Str(s, "skillType") == Str(skill, "skillType"));
             if (level - 1 >= rules["skillUpgrade"].Count) return Error(400, "ERR_MAX_SKILL_LEVEL", skillID + " is at its max level");
 
             Dictionary<string, int> costs = new Dictionary<string, int>();
@@ -117,13 +103,13 @@ namespace GameServer
 
         JsonData CardDefinition(string cardID)
         {
-            return GameDef("CardDefinitions.json")["cardDefinitions"].Cast<JsonData>().FirstOrDefault(c => Str(c, "cardDefinitionID") == cardID);
+            return GameData("CardDefinitions.json")["cardDefinitions"].Cast<JsonData>().FirstOrDefault(c => Str(c, "cardDefinitionID") == cardID);
         }
 
         // The card's equipment progression's sets of equipment ids, one set per equipment level.
         JsonData EquipmentSets(string cardID)
         {
-            JsonData rules = GameDef("EquipmentRules.json");
+            JsonData rules = GameData("EquipmentRules.json");
             string id = Str(CardDefinition(cardID), "equipmentProgressionDefID") ?? Str(rules, "defaultProgressionDefID");
             return rules["progressionDefs"].Cast<JsonData>().First(d => Str(d, "id") == id)["setsPerLevel"];
         }
@@ -135,7 +121,7 @@ namespace GameServer
         {
             JsonData definition = CardDefinition(cardID);
             if (definition == null) return Error(400, "ERR_NO_CARD", "No card definition " + cardID);
-            JsonData evo = GameDef("CardRules.json")["evoRules"];
+            JsonData evo = GameData("CardRules.json")["evoRules"];
             Card card = p.cards.FirstOrDefault(c => c.cardID == cardID);
             int index = (card == null ? (int)definition["firstEvoLevel"] : card.evoLevel) - 1;
             if (card != null && card.evoLevel >= (int)evo["maxEvoLevel"]) return Error(400, "ERR_MAX_EVO_LEVEL", cardID + " is at its max evolution");
@@ -147,7 +133,7 @@ namespace GameServer
             };
             Reply refused = Pay(p, costs);
             if (refused != null) return refused;
-            List<InventoryItem> result = costs.Keys.Select(name => Give(p, name, 0)).ToList();
+            List<InventoryItem> result = costs.Keys.Select(name => GameState.Add(p, name, 0)).ToList();
             if (card != null) card.evoLevel++;
             else
             {
@@ -158,7 +144,7 @@ namespace GameServer
                     equipmentAtSlots = Enumerable.Repeat(false, EquipmentSets(cardID)[0].Count).ToList(),
                 };
                 p.cards.Add(card);
-                result.Add(Give(p, "CARD:" + cardID, 1));
+                result.Add(GameState.Add(p, "CARD:" + cardID, 1));
             }
             return Json(new Dictionary<string, object> { { "unlockedCard", card }, { "resultInventory", result } });
         }
@@ -169,7 +155,7 @@ namespace GameServer
         Reply CraftEquipment(Player p, JsonData req)
         {
             string equipmentID = Str(req, "equipmentItemName"), cardID = Str(req, "equipToCardDefID");
-            Dictionary<string, JsonData> defs = GameDef("EquipmentRules.json")["equipmentDefs"].Cast<JsonData>().ToDictionary(d => Str(d, "id"));
+            Dictionary<string, JsonData> defs = GameData("EquipmentRules.json")["equipmentDefs"].Cast<JsonData>().ToDictionary(d => Str(d, "id"));
             if (equipmentID == null || !defs.ContainsKey(equipmentID) || defs[equipmentID]["recipeCosts"].Count == 0)
                 return Error(400, "ERR_NOT_CRAFTABLE", "No recipe for " + equipmentID);
             Card card = cardID == null ? null : p.cards.FirstOrDefault(c => c.cardID == cardID);
@@ -199,7 +185,7 @@ namespace GameServer
             Reply refused = Pay(p, costs);
             if (refused != null) return refused;
             if (card != null) card.equipmentAtSlots[slot] = true;
-            else Give(p, "EQUIPMENT:" + equipmentID, 1);
+            else GameState.Add(p, "EQUIPMENT:" + equipmentID, 1);
             return Json(new Dictionary<string, object> { { "inventoryDeltas", Deltas(costs) }, { "modifiedCard", card } });
         }
 
