@@ -32,6 +32,9 @@ public static class Program
             "InventoryItemDetailsPopupView", "CardLevelUpPopupView", "CardEquipmentLevelUpPopupView",
             "SkillUpgradePopupView",
         },
+        // The tools' scenes: a bootstrap and its main view, which holds the tool's panels.
+        ["CampaignToolScene"] = new List<string> { "CampaignToolBootstrap", "CT_TopMenuView" },
+        ["ScheduleToolScene"] = new List<string> { "ST_Bootstrap", "ST_MainView" },
     };
 
     public static int Main(string[] args)
@@ -226,6 +229,9 @@ public static class Program
         ["CardEquipmentLevelOrg.levelLayoutLabels"] = 10,
         ["SectorItemOrg.missionItemOrgs"] = 6,
         ["SectorItemOrg.missionsLocations"] = 6,
+        ["ST_EventDetailsPanelOrg.dayToggles"] = 7,                 // a week
+        ["CT_WalkCampaignView.walkingCharacterOrgs"] = 5,           // a squad (PlayerRules' maxSquadSize)
+        ["IE_MainView.difficultyButtonImages"] = 3,                 // the remove button, then one per difficulty
         ["CollectionItemOrg.equipmentItemOrgs"] = 6,
         ["CollectionCardStarOrg.starImages"] = 5,
         ["MandalaCraftingPanelOrg.mandalaMaterialSlots"] = 4,
