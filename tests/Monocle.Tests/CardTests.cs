@@ -74,7 +74,7 @@ namespace Monocle.Tests
             var panel = Field<CardTrainingPanelOrg>(game.View<TrainingView>(), "cardTrainingPanelOrg");
             panel.OnAssignAllButton();   // one item: 100 XP, the cap of a level 2 player's cards
             panel.OnTrainButton();
-            Assert.NotNull(game.Await("POST", "cards/training"));
+            Assert.NotNull(game.Await("POST", "cards/training", 30));
 
             Assert.Equal(2, Client.GetCardStateInfo("knight").level);
             Assert.Equal(950, Client.GetGold());
@@ -105,7 +105,7 @@ namespace Monocle.Tests
         {
             Start(p => Set(p, "SHARDS:mage", 35));
             Details("mage").OnShardButton();
-            Assert.NotNull(game.Await("POST", "store/unlocks"));
+            Assert.NotNull(game.Await("POST", "store/unlocks", 30));
 
             var mage = Client.GetCardStateInfo("mage");
             Assert.Equal(2, mage.evoLevel);   // the mage's first evolution level: 30 shards, 500 gold
@@ -123,7 +123,7 @@ namespace Monocle.Tests
             bool restart = false;
             game.Get<RestartClientSignal>().AddListener(() => restart = true);
             Details("mage").OnShardButton();
-            Assert.Equal(400, game.Await("POST", "store/unlocks").Status);
+            Assert.Equal(400, game.Await("POST", "store/unlocks", 30).Status);
 
             Assert.False(Client.PlayerHasCard("mage"));
             Assert.Equal((30, 1000), (Client.GetNumShardsForCard("mage"), Client.GetGold()));
@@ -142,7 +142,7 @@ namespace Monocle.Tests
             var popup = game.View<SkillUpgradePopupView>();
             Assert.True(popup.gameObject.activeSelf);
             Field<CardSkillUpgradePanelOrg>(popup, "cardSkillUpgradePanelOrg").OnUpgradeButton();
-            Assert.NotNull(game.Await("POST", "cards/skills"));
+            Assert.NotNull(game.Await("POST", "cards/skills", 30));
 
             Assert.Equal(2, Client.GetCardStateInfo("knight").skillLevels["knight_basic"]);
             Assert.Equal((800, 0), (Client.GetGold(), Client.GetNumSkillItems("SKILL:1")));
@@ -164,7 +164,7 @@ namespace Monocle.Tests
             float attack = Client.GetCardStateInfo("knight").statModifiersFromEquipment[(int)SkillAction.Stats.NormAttack];
             Field<CardDetailsPanelOrg>(game.View<CardDetailsView>(), "cardDetailsPanelOrg").OnApplyEquipmentButton(0);
             game.View<EquipmentDetailsView>().OnCraftButton();   // eq_blade2: two eq_blade1
-            Assert.NotNull(game.Await("POST", "store/equipment"));
+            Assert.NotNull(game.Await("POST", "store/equipment", 30));
 
             var knight = Client.GetCardStateInfo("knight");
             Assert.True(knight.HasEquipmentAtSlot(0));
@@ -180,7 +180,7 @@ namespace Monocle.Tests
             Start(p => p.cards.Single(c => c.cardID == "knight").equipmentAtSlots = Enumerable.Repeat(true, 6).ToList());
             Details("knight");
             Field<CardDetailsPanelOrg>(game.View<CardDetailsView>(), "cardDetailsPanelOrg").OnIncreaseEquipmentLevelButton();
-            Assert.Equal(200, game.Await("POST", "cards/knight/equipmentLevel").Status);
+            Assert.Equal(200, game.Await("POST", "cards/knight/equipmentLevel", 30).Status);
 
             var knight = Client.GetCardStateInfo("knight");
             Assert.Equal((2, false), (knight.equipmentLevel, Enumerable.Range(0, 6).Any(knight.HasEquipmentAtSlot)));
