@@ -76,8 +76,17 @@ namespace GameServer
 
             Reply refused = Pay(p, costs);
             if (refused != null) return refused;
+            // Quests counting levels gained and cards at a level (QuestTriggerType Cards_LevelUp, Cards_CollectAtLevel).
+            Func<int, int> level = x => xpPerLevel.Cast<JsonData>().Count(t => x >= (int)t);
+            int before = level(card.xp);
             card.xp = xp;
-            return Json(new Dictionary<string, object> { { "trainedCard", card }, { "inventoryDeltas", Deltas(costs) } });
+            Dictionary<string, object> response = new Dictionary<string, object> { { "trainedCard", card }, { "inventoryDeltas", Deltas(costs) } };
+            if (level(xp) > before)
+            {
+                CountQuests(response, p, "Cards_LevelUp", level(xp) - before);
+                CountQuests(response, p, "Cards_CollectAtLevel", 1, new Dictionary<string, string> { { "cardLevel", level(xp).ToString() } });
+            }
+            return Json(response);
         }
 
         // TrainCardResponse: the costs of the skill type's upgrade from the skill's level, then the level + 1.
@@ -134,7 +143,8 @@ namespace GameServer
             Reply refused = Pay(p, costs);
             if (refused != null) return refused;
             List<InventoryItem> result = costs.Keys.Select(name => GameState.Add(p, name, 0)).ToList();
-            if (card != null) card.evoLevel++;
+            bool unlocked = card == null;
+            if (!unlocked) card.evoLevel++;
             else
             {
                 card = new Card
@@ -146,7 +156,10 @@ namespace GameServer
                 p.cards.Add(card);
                 result.Add(GameState.Add(p, "CARD:" + cardID, 1));
             }
-            return Json(new Dictionary<string, object> { { "unlockedCard", card }, { "resultInventory", result } });
+            // Quests counting cards collected and cards at an evolution level (Cards_CollectOfType, Cards_CollectAtEvoLevel).
+            Dictionary<string, object> response = new Dictionary<string, object> { { "unlockedCard", card }, { "resultInventory", result } };
+            if (unlocked) CountQuests(response, p, "Cards_CollectOfType");
+            return Json(CountQuests(response, p, "Cards_CollectAtEvoLevel", 1, new Dictionary<string, string> { { "cardEvoLevel", card.evoLevel.ToString() } }));
         }
 
         // CraftEquipmentResponse: the piece's shopping list paid (PlayerService.CraftSubEquipmentShoppingList: each
@@ -186,7 +199,11 @@ namespace GameServer
             if (refused != null) return refused;
             if (card != null) card.equipmentAtSlots[slot] = true;
             else GameState.Add(p, "EQUIPMENT:" + equipmentID, 1);
-            return Json(new Dictionary<string, object> { { "inventoryDeltas", Deltas(costs) }, { "modifiedCard", card } });
+            // Quests counting pieces equipped and cards fully equipped (Equipment_Any, Equipment_Full).
+            Dictionary<string, object> response = new Dictionary<string, object> { { "inventoryDeltas", Deltas(costs) }, { "modifiedCard", card } };
+            if (card == null) return Json(response);
+            CountQuests(response, p, "Equipment_Any");
+            return Json(card.equipmentAtSlots.Contains(false) ? response : CountQuests(response, p, "Equipment_Full"));
         }
 
         // IncreaseEquipmentLevelResponse: a card with every slot filled, below its progression's last level, goes
