@@ -270,10 +270,12 @@ public static class Program
         return go.transform;
     }
 
-    // As a prefab that Resources hands out: inactive, its clones start active.
+    // As a prefab that Resources hands out: inactive, its clones start active; one of its own for each field (a
+    // path of its own, as Resources keeps what it has handed out by path).
+    static int assets;
     static Transform Asset(string name)
     {
-        return Resources.Load<GameObject>(name).transform;
+        return Resources.Load<GameObject>("HostPrefabs/" + ++assets + "/" + name).transform;
     }
 
     // A serialized field that the scene links to a component on the same object.
