@@ -137,14 +137,15 @@ namespace GameServer
         }
 
         // PurchaseResponse
-        static Reply Purchased(Player p, List<InventoryItem> awarded, List<Card> cards, List<InventoryItem> paid)
+        // The price paid counts for the quests of spending its currency.
+        Reply Purchased(Player p, List<InventoryItem> awarded, List<Card> cards, List<InventoryItem> paid, string currency, int price)
         {
-            return Json(new Dictionary<string, object>
+            return Json(CountQuests(new Dictionary<string, object>
             {
                 { "itemsAwarded", awarded }, { "cardsAwarded", cards }, { "resultInventory", paid },
                 { "dailyPurchaseCounts", p.dailyPurchaseCounts }, { "lastDailyPurchaseCountResetDate", p.lastDailyPurchaseCountResetDate },
                 { "lifetimePurchaseCounts", p.lifetimePurchaseCounts },
-            });
+            }, p, "Inv_SpendCurrency", price, new Dictionary<string, string> { { "currency", currency } }));
         }
 
         // PurchaseRequest {itemID, purchaseCurrency}: the price paid, the item's loot given, today's and the
@@ -166,7 +167,7 @@ namespace GameServer
             List<Card> cards = Give(p, awarded);
             p.dailyPurchaseCounts[key] = StoreCount(p.dailyPurchaseCounts, key) + 1;
             p.lifetimePurchaseCounts[key] = StoreCount(p.lifetimePurchaseCounts, key) + 1;
-            return Purchased(p, awarded, cards, paid);
+            return Purchased(p, awarded, cards, paid, currency, price.Value);
         }
 
         // InAppPurchaseRequest: receiptData is the store's payload, {"json": purchase data, "signature"}; the purchase
@@ -274,7 +275,7 @@ namespace GameServer
             List<InventoryItem> awarded = new List<InventoryItem> { new InventoryItem { itemName = Str(goods, "itemName"), itemQuantity = StoreInt(goods["itemQuantity"]) } };
             List<Card> cards = Give(p, awarded);
             s.purchased.Add(productID);
-            return Purchased(p, awarded, cards, paid);
+            return Purchased(p, awarded, cards, paid, currency, price.Value);
         }
     }
 }

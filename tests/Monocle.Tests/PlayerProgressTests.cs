@@ -107,7 +107,7 @@ namespace Monocle.Tests
         }
 
         [Fact]
-        public void A_quest_completed_by_a_level_up_is_claimed_from_the_quests_view()
+        public void A_quest_completed_by_a_level_up_is_claimed_from_the_quests_view_and_a_quest_links_to_the_campaign()
         {
             var game = Returning(p => SetXP(p, 2, 120));
             var players = game.Get<PlayerService>();
@@ -119,6 +119,9 @@ namespace Monocle.Tests
             Assert.True(players.HasClaimedQuest("quest_reach_level_3"));
             Assert.True(game.ServerPlayer(p => p.quests.Single(q => q.questID == "quest_reach_level_3").isClaimed));
             Assert.Equal(gold + 500, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "Gold").itemQuantity));
+
+            Row<QuestItemOrg>(game.View<QuestsView>(), q => q.GetQuestInfo().id == "quest_win_first_mission").OnGoButton();
+            Assert.True(game.RunUntil(() => game.View<CampaignView>() != null), "the deep link opened no campaign");
             Assert.Empty(game.Exceptions);
         }
 
