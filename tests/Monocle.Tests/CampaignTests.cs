@@ -155,7 +155,8 @@ namespace Monocle.Tests
             Assert.NotNull(game.ServerPlayer(p => p.currentBattle));
 
             game = Restart(game, p => { });
-            ReceivedRequest end = game.Await("POST", "battles/end");
+            game.RunUntil(() => game.Get<PlayerService>().GetPlayerPreviousBattleInfo() == null, 10);
+            ReceivedRequest end = game.Requests.Single(r => r.Path == "battles/end");
 
             Assert.Equal(200, end.Status);
             Assert.Equal(-2, (int)JsonMapper.ToObject(end.Body)["stars"]);

@@ -35,7 +35,7 @@ namespace Monocle.Tests
             var server = game.Get<jalvabex.prirovex.sharedcomponents.core.IServerService>().GetServerManager();
             if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu" && r.Headers.TryGetValue("X-PRIROVEX-Session", out string s) && s == server.SessionID.ToString()), 30))
                 throw new TimeoutException("no mainMenu poll");
-            game.RunUntil(() => game.View<MainMenuView>() != null, 10);
+            PlayerLoop.RunFrames(2);
             return game;
         }
 
