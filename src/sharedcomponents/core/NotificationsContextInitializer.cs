@@ -31,6 +31,7 @@ namespace jalvabex.prirovex.sharedcomponents.core
             // These signals must be bound before the service is built, since it injects both.
             injectionBinder.Bind<NotificationRegistrationCompletedSignal>().ToSingleton().CrossContext();
             injectionBinder.Bind<NotificationReceivedSignal>().ToSingleton().CrossContext();
+            commandBinder.Bind<NotificationReceivedSignal>().To<jalvabex.prirovex.monocle.RecordPushNotificationCommand>();
         }
 
         //IContextInitializer: method
