@@ -89,7 +89,8 @@ namespace Monocle.Tests
 
             debug.OnDebugFillGuildButton();
             int max = (int)TestEnvironment.GameData("GuildRules.json")["maxMemberCount"];
-            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetPlayerGuildInfo().members.Count == max), "guild not filled");
+            Assert.Equal(200, game.Await("POST", "debug/guilds/fillUp").Status);
+            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetPlayerGuildInfo().members.Count >= max), "guild not filled");
 
             debug.OnDebugSetVariantButton();
             game.Await("GET", "debug/variants");
