@@ -114,8 +114,10 @@ namespace Monocle.Tests
             var players = game.Get<PlayerService>();
             Assert.True(game.RunUntil(() => players.CanClaimQuest("quest_reach_level_3")), "quest not completed");
             int gold = players.GetGold();
+            var row = Row<QuestItemOrg>(game.View<QuestsView>(), q => q.GetQuestInfo().id == "quest_reach_level_3");
+            Assert.True(row.claimButton.gameObject.activeSelf);   // the view was rebuilt on QuestsUpdatedSignal
 
-            Assert.Equal(200, Press(game, Row<QuestItemOrg>(game.View<QuestsView>(), q => q.GetQuestInfo().id == "quest_reach_level_3").OnClaimButton, "POST", "quests/quest_reach_level_3/claim").Status);
+            Assert.Equal(200, Press(game, row.OnClaimButton, "POST", "quests/quest_reach_level_3/claim").Status);
             Assert.Equal(gold + 500, players.GetGold());
             Assert.True(players.HasClaimedQuest("quest_reach_level_3"));
             Assert.True(game.ServerPlayer(p => p.quests.Single(q => q.questID == "quest_reach_level_3").isClaimed));
