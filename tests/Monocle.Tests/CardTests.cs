@@ -58,6 +58,12 @@ namespace Monocle.Tests
 
         PlayerService Client { get { return game.Get<PlayerService>(); } }
 
+        // Runs until the game has had the stand-in's answer to its optimistic change (PlayerService validated it).
+        void Validated()
+        {
+            Assert.True(game.RunUntil(() => Field<System.Collections.IDictionary>(Client, "localChangesList").Count == 0, 30));
+        }
+
         // The path logged no exception but the character render's, whose art (an asset bundle) is not here, and the
         // client's local change matched the stand-in's answer.
         void AssertClean()
@@ -75,6 +81,7 @@ namespace Monocle.Tests
             panel.OnAssignAllButton();   // one item: 100 XP, the cap of a level 2 player's cards
             panel.OnTrainButton();
             Assert.NotNull(game.Await("POST", "cards/training", 30));
+            Validated();
 
             Assert.Equal(2, Client.GetCardStateInfo("knight").level);
             Assert.Equal(950, Client.GetGold());
@@ -101,17 +108,25 @@ namespace Monocle.Tests
         }
 
         [Fact]
-        public void Unlocking_a_card_pays_its_shards_and_gold_and_adds_it()
+        public void Unlocking_and_evolving_cards_pay_their_shards_and_gold()
         {
-            Start(p => Set(p, "SHARDS:mage", 35));
+            Start(p => { Set(p, "SHARDS:mage", 35); Set(p, "SHARDS:knight", 20); Set(p, "Gold", 2000); });
             Details("mage").OnShardButton();
-            Assert.NotNull(game.Await("POST", "store/unlocks", 30));
+            Assert.True(game.RunUntil(() => Client.PlayerHasCard("mage"), 30));
 
-            var mage = Client.GetCardStateInfo("mage");
-            Assert.Equal(2, mage.evoLevel);   // the mage's first evolution level: 30 shards, 500 gold
-            Assert.Equal((5, 500), (Client.GetNumShardsForCard("mage"), Client.GetGold()));
+            Assert.Equal(2, Client.GetCardStateInfo("mage").evoLevel);   // the mage's first evolution level: 30 shards, 500 gold
+            Assert.Equal((5, 1500), (Client.GetNumShardsForCard("mage"), Client.GetGold()));
             Assert.True(game.View<CardInfoView>().gameObject.activeSelf);
-            Assert.Equal((2, 5, 500), game.ServerPlayer(p => (p.cards.Single(c => c.cardID == "mage").evoLevel, Count(p, "SHARDS:mage"), Count(p, "Gold"))));
+
+            Field<CardInfoPanelOrg>(game.View<CardInfoView>(), "cardInfoPanelOrg").OnCloseButton();
+            game.View<CardDetailsView>().OnScrollCharButton("knight");
+            game.View<CardDetailsView>().OnShardButton();   // evolution 1 to 2: 20 shards, 1000 gold
+            Assert.True(game.RunUntil(() => Client.GetCardStateInfo("knight").evoLevel == 2, 30));
+            Assert.Equal((2, 0, 500), (Client.GetCardStateInfo("knight").evoLevel, Client.GetNumShardsForCard("knight"), Client.GetGold()));
+            Assert.True(game.View<CardLevelUpPopupView>().gameObject.activeSelf);
+
+            Assert.Equal((2, 2, 5, 0, 500), game.ServerPlayer(p => (p.cards.Single(c => c.cardID == "mage").evoLevel, p.cards.Single(c => c.cardID == "knight").evoLevel,
+                Count(p, "SHARDS:mage"), Count(p, "SHARDS:knight"), Count(p, "Gold"))));
             AssertClean();
         }
 
@@ -124,6 +139,7 @@ namespace Monocle.Tests
             game.Get<RestartClientSignal>().AddListener(() => restart = true);
             Details("mage").OnShardButton();
             Assert.Equal(400, game.Await("POST", "store/unlocks", 30).Status);
+            Assert.True(game.RunUntil(() => popups.Count > 0, 30));
 
             Assert.False(Client.PlayerHasCard("mage"));
             Assert.Equal((30, 1000), (Client.GetNumShardsForCard("mage"), Client.GetGold()));
@@ -143,6 +159,7 @@ namespace Monocle.Tests
             Assert.True(popup.gameObject.activeSelf);
             Field<CardSkillUpgradePanelOrg>(popup, "cardSkillUpgradePanelOrg").OnUpgradeButton();
             Assert.NotNull(game.Await("POST", "cards/skills", 30));
+            Validated();
 
             Assert.Equal(2, Client.GetCardStateInfo("knight").skillLevels["knight_basic"]);
             Assert.Equal((800, 0), (Client.GetGold(), Client.GetNumSkillItems("SKILL:1")));
@@ -165,6 +182,7 @@ namespace Monocle.Tests
             Field<CardDetailsPanelOrg>(game.View<CardDetailsView>(), "cardDetailsPanelOrg").OnApplyEquipmentButton(0);
             game.View<EquipmentDetailsView>().OnCraftButton();   // eq_blade2: two eq_blade1
             Assert.NotNull(game.Await("POST", "store/equipment", 30));
+            Validated();
 
             var knight = Client.GetCardStateInfo("knight");
             Assert.True(knight.HasEquipmentAtSlot(0));
