@@ -12,7 +12,7 @@ namespace Monocle.Tests
     /// <summary>The debug panel, opened from the HUD's settings: each button's route applied to the stand-in's state.</summary>
     public class DebugTests : UnityTest
     {
-        static DebugCommandsView OpenDebugPanel(RunningGame game)
+        internal static DebugCommandsView OpenDebugPanel(RunningGame game)
         {
             game.View<HUDView>().OnSettingsButton();
             PlayerLoop.RunFrames(2);

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using jalvabex.prirovex.monocle;
+using jalvabex.prirovex.monocle.server;
+using jalvabex.prirovex.monocle.server.Requests;
+using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using UnityEngine;
 using Xunit;
@@ -137,6 +140,79 @@ namespace Monocle.Tests
             Assert.Equal(200, game.Get<PlayerService>().GetGems());
             Assert.Equal(1, game.Get<PlayerService>().GetNumberOfLifetimePurchases(game.Get<StoreDefinitionService>().GetStoreDefinitionInfoForProductID("gems_small")));
             Assert.Equal(Tuple.Create(200, 1), game.ServerPlayer(p => Tuple.Create(Gems(p), p.lifetimePurchaseCounts["storeItem:gems_small"])));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void The_video_offer_with_no_ad_to_show_runs_the_no_ad_path_and_buys_nothing()
+        {
+            var game = RunningGame.AtMainMenu();
+            StoreView store = OpenStore(game);
+            StoreDefinitionInfo video = game.Get<StoreDefinitionService>().GetStoreDefinitionInfoForProductID("video_gold");
+            var waits = new List<bool>();
+            game.Get<ShowServerSyncPopupSignal<bool>>().AddListener(waits.Add);
+
+            store.OnConfirmPurchaseOption(video, video.costOptions[0]);
+            game.RunUntil(() => false, 0.5);
+
+            // The wait for the ad is shown, then the ad stand-in's no-fill ends it: nothing is bought, nothing recorded.
+            Assert.Equal(new[] { true, false }, waits);
+            Assert.DoesNotContain(game.Requests, r => r.Path == "store/purchases" || r.Body.Contains("rewardedVideoStart"));
+            var queued = (IEnumerable<AnalyticsRequest>)typeof(ServerManager).GetField("analyticsQueue", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(game.Get<IServerService>().GetServerManager());
+            Assert.DoesNotContain(queued, a => a.eventName == "rewardedVideoStart");
+            Assert.Equal(1000, game.Get<PlayerService>().GetGold());
+            Assert.Equal(1, game.Get<PlayerService>().GetAmount("AVAILABILITY:video_gold"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void The_HUD_gold_button_opens_the_quick_purchase_of_the_gold_product_and_buys_it()
+        {
+            var game = RunningGame.AtMainMenu();
+            game.RunUntil(() => game.View<HUDView>() != null);
+
+            game.View<HUDView>().OnGetMoreGold();
+            game.RunUntil(() => game.View<QuickPurchasePopupView>() != null);
+            game.View<QuickPurchasePopupView>().OnPurchaseButton();
+
+            Assert.Equal(200, game.Await("POST", "store/purchases").Status);
+            Assert.Contains("\"itemID\":\"gold_small\"", game.Requests.Last(r => r.Path == "store/purchases").Body);
+            Assert.Equal(2000, game.Get<PlayerService>().GetGold());
+            Assert.Equal(80, game.Get<PlayerService>().GetGems());
+            Assert.Equal(Tuple.Create(80, 2000), game.ServerPlayer(p => Tuple.Create(Gems(p), p.inventory.Single(i => i.itemName == "Gold").itemQuantity)));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void The_store_variant_chosen_in_the_debug_panel_is_registered_at_the_next_start_and_sets_the_store()
+        {
+            var first = RunningGame.AtMainMenu();
+            DebugCommandsView debug = DebugTests.OpenDebugPanel(first);
+            debug.OnDebugSetVariantButton();
+            first.Await("GET", "debug/variants");
+            DebugSetVariantPanelOrg panel = first.View<DebugSetVariantPanelOrg>();
+            panel.storeVariantDropdown.value = panel.storeVariantDropdown.options.FindIndex(o => o.text == "storeSale");
+            panel.OnConfirmButton();
+            Assert.Equal("storeSale", PlayerPrefs.GetString("STORE_VARIANT_OVERRIDE_KEY"));
+            // The restart the panel asks for.
+            first.Get<RestartClientSignal>().Dispatch();
+            PlayerLoop.RunFrames(1);
+
+            var game = RunningGame.AtMainMenu();
+            Assert.Contains(game.Requests, r => r.Path == "players/variants/store" && r.Query["variantID"] == "storeSale");
+            Assert.Equal("storeSale", game.ServerPlayer(p => p.storeVariant));
+            StoreView store = OpenStore(game);
+            StoreDefinitionService stores = game.Get<StoreDefinitionService>();
+            Assert.True(stores.GetStoreDefinitionListInfoForStoreID("specialItems").storeVisible);
+            StoreDefinitionInfo gold = stores.GetStoreDefinitionInfoForProductID("gold_small");
+            Assert.Equal(10, gold.costOptions.Single().quantity);
+
+            store.OnConfirmPurchaseOption(gold, gold.costOptions[0]);
+
+            Assert.Equal(200, game.Await("POST", "store/purchases").Status);
+            Assert.Equal(Tuple.Create(90, 2500), game.ServerPlayer(p => Tuple.Create(Gems(p), p.inventory.Single(i => i.itemName == "Gold").itemQuantity)));
+            Assert.Equal(2500, game.Get<PlayerService>().GetGold());
             Assert.Empty(game.Exceptions);
         }
     }
