@@ -215,5 +215,39 @@ namespace Monocle.Tests
             Assert.Equal(2500, game.Get<PlayerService>().GetGold());
             Assert.Empty(game.Exceptions);
         }
+
+        [Fact]
+        public void Shipments_are_fetched_by_the_main_menu_refreshed_for_their_cost_and_bought()
+        {
+            var game = RunningGame.AtMainMenu();
+            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Method == "GET" && r.Path == "store/shipments")), "no shipments fetch");
+            StoreDefinitionService stores = game.Get<StoreDefinitionService>();
+            Assert.True(game.RunUntil(() => !stores.AnyShipmentsNeedRefresh()), "shipments not updated");
+            Assert.Equal(new[] { "SHARDS:knight", "TRAINING:1" }, stores.GetShipments("store:shipmentsMain").itemsList.Select(i => i.itemName));
+
+            game.View<MainMenuView>().OnShowMainShipments();
+            ShipmentsView view = game.View<ShipmentsView>();
+            view.OnPurchaseTimerRefresh();
+            PlayerLoop.RunFrames(2);
+            game.View<Panel2ChoiceOrganizer>().OnOption2Button();
+
+            Assert.Equal(200, game.Await("POST", "store/shipments/store%3AshipmentsMain/refreshes").Status);
+            Assert.True(game.RunUntil(() => stores.GetShipments("store:shipmentsMain").GetStoreVersion() == 2), "no new shipment");
+            StoreDefinitionListInfo shipment = stores.GetShipments("store:shipmentsMain");
+            Assert.Equal(new[] { "SHARDS:archer", "SHARDS:mage" }, shipment.itemsList.Select(i => i.itemName));
+            Assert.Equal(90, game.Get<PlayerService>().GetGems());
+
+            StoreDefinitionInfo shards = shipment.itemsList[0];
+            view.OnConfirmPurchaseOption(shards, null, null);
+
+            Assert.Equal(200, game.Await("POST", "store/shipments/store%3AshipmentsMain/purchases").Status);
+            Assert.True(game.RunUntil(() => shards.isAlreadyPurchased == true), "not marked bought");
+            Assert.Equal(10, game.Get<PlayerService>().GetAmount("SHARDS:archer"));
+            Assert.Equal(700, game.Get<PlayerService>().GetGold());
+            Assert.Equal(Tuple.Create(90, 700, 10), game.ServerPlayer(p => Tuple.Create(Gems(p),
+                p.inventory.Single(i => i.itemName == "Gold").itemQuantity, p.inventory.Single(i => i.itemName == "SHARDS:archer").itemQuantity)));
+            Assert.Contains("shipment_shards", game.ServerPlayer(p => p.shipmentStores["store:shipmentsMain"].purchased));
+            Assert.Empty(game.Exceptions);
+        }
     }
 }
