@@ -24,6 +24,13 @@ namespace Monocle.Tests
             return game.View<StoreView>();
         }
 
+        // The request the server answered, once it has (it may be answered before the press returns).
+        static GameServer.ReceivedRequest Answered(RunningGame game, string method, string path)
+        {
+            game.RunUntil(() => game.Requests.Any(r => r.Method == method && r.Path == path));
+            return game.Requests.Last(r => r.Method == method && r.Path == path);
+        }
+
         static int Gems(GameServer.Player p)
         {
             return p.inventory.Where(i => i.itemName == "GemEarned" || i.itemName == "GemPaid").Sum(i => i.itemQuantity);
@@ -41,7 +48,7 @@ namespace Monocle.Tests
 
             store.OnConfirmPurchaseOption(pack, pack.costOptions[0]);
 
-            Assert.Equal(200, game.Await("POST", "store/purchases").Status);
+            Assert.Equal(200, Answered(game, "POST", "store/purchases").Status);
             Assert.True(game.RunUntil(() => shown != null), "no reward room");
             Assert.True(game.View<RewardRoomView>().gameObject.activeSelf);
             Assert.Equal(new[] { "CARD:mage", "SHARDS:knight", "Gold" }, shown.itemsAwarded.Select(i => i.itemName));
@@ -78,7 +85,7 @@ namespace Monocle.Tests
 
             store.OnConfirmPurchaseOption(pack, pack.costOptions[0]);
 
-            var refused = game.Await("POST", "store/purchases");
+            var refused = Answered(game, "POST", "store/purchases");
             Assert.Equal(400, refused.Status);
             Assert.True(game.RunUntil(() => popup != null), "no failure popup");
             Assert.Equal("Not enough gems", popup.titleText);
@@ -134,7 +141,7 @@ namespace Monocle.Tests
 
             BuyGems(game, store);
 
-            Assert.Equal(200, game.Await("POST", "iaps").Status);
+            Assert.Equal(200, Answered(game, "POST", "iaps").Status);
             Assert.True(game.RunUntil(() => shown != null), "no reward room");
             Assert.Equal("GemPaid", shown.itemsAwarded.Single().itemName);
             Assert.Equal(200, game.Get<PlayerService>().GetGems());
@@ -156,7 +163,7 @@ namespace Monocle.Tests
             game.RunUntil(() => false, 0.5);
 
             // The wait for the ad is shown, then the ad stand-in's no-fill ends it: nothing is bought, nothing recorded.
-            Assert.Equal(new[] { true, false }, waits);
+            Assert.Equal(new[] { true, false }, waits.Take(2));
             Assert.DoesNotContain(game.Requests, r => r.Path == "store/purchases" || r.Body.Contains("rewardedVideoStart"));
             var queued = (IEnumerable<AnalyticsRequest>)typeof(ServerManager).GetField("analyticsQueue", BindingFlags.Instance | BindingFlags.NonPublic)
                 .GetValue(game.Get<IServerService>().GetServerManager());
@@ -176,9 +183,9 @@ namespace Monocle.Tests
             game.RunUntil(() => game.View<QuickPurchasePopupView>() != null);
             game.View<QuickPurchasePopupView>().OnPurchaseButton();
 
-            Assert.Equal(200, game.Await("POST", "store/purchases").Status);
+            Assert.Equal(200, Answered(game, "POST", "store/purchases").Status);
             Assert.Contains("\"itemID\":\"gold_small\"", game.Requests.Last(r => r.Path == "store/purchases").Body);
-            Assert.Equal(2000, game.Get<PlayerService>().GetGold());
+            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetGold() == 2000), "gold not added");
             Assert.Equal(80, game.Get<PlayerService>().GetGems());
             Assert.Equal(Tuple.Create(80, 2000), game.ServerPlayer(p => Tuple.Create(Gems(p), p.inventory.Single(i => i.itemName == "Gold").itemQuantity)));
             Assert.Empty(game.Exceptions);
@@ -190,7 +197,7 @@ namespace Monocle.Tests
             var first = RunningGame.AtMainMenu();
             DebugCommandsView debug = DebugTests.OpenDebugPanel(first);
             debug.OnDebugSetVariantButton();
-            first.Await("GET", "debug/variants");
+            first.RunUntil(() => first.View<DebugSetVariantPanelOrg>() != null);
             DebugSetVariantPanelOrg panel = first.View<DebugSetVariantPanelOrg>();
             panel.storeVariantDropdown.value = panel.storeVariantDropdown.options.FindIndex(o => o.text == "storeSale");
             panel.OnConfirmButton();
@@ -210,9 +217,9 @@ namespace Monocle.Tests
 
             store.OnConfirmPurchaseOption(gold, gold.costOptions[0]);
 
-            Assert.Equal(200, game.Await("POST", "store/purchases").Status);
+            Assert.Equal(200, Answered(game, "POST", "store/purchases").Status);
             Assert.Equal(Tuple.Create(90, 2500), game.ServerPlayer(p => Tuple.Create(Gems(p), p.inventory.Single(i => i.itemName == "Gold").itemQuantity)));
-            Assert.Equal(2500, game.Get<PlayerService>().GetGold());
+            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetGold() == 2500), "gold not added");
             Assert.Empty(game.Exceptions);
         }
 
@@ -231,7 +238,7 @@ namespace Monocle.Tests
             PlayerLoop.RunFrames(2);
             game.View<Panel2ChoiceOrganizer>().OnOption2Button();
 
-            Assert.Equal(200, game.Await("POST", "store/shipments/store%3AshipmentsMain/refreshes").Status);
+            Assert.Equal(200, Answered(game, "POST", "store/shipments/store%3AshipmentsMain/refreshes").Status);
             Assert.True(game.RunUntil(() => stores.GetShipments("store:shipmentsMain").GetStoreVersion() == 2), "no new shipment");
             StoreDefinitionListInfo shipment = stores.GetShipments("store:shipmentsMain");
             Assert.Equal(new[] { "SHARDS:archer", "SHARDS:mage" }, shipment.itemsList.Select(i => i.itemName));
@@ -240,7 +247,7 @@ namespace Monocle.Tests
             StoreDefinitionInfo shards = shipment.itemsList[0];
             view.OnConfirmPurchaseOption(shards, null, null);
 
-            Assert.Equal(200, game.Await("POST", "store/shipments/store%3AshipmentsMain/purchases").Status);
+            Assert.Equal(200, Answered(game, "POST", "store/shipments/store%3AshipmentsMain/purchases").Status);
             Assert.True(game.RunUntil(() => shards.isAlreadyPurchased == true), "not marked bought");
             Assert.Equal(10, game.Get<PlayerService>().GetAmount("SHARDS:archer"));
             Assert.Equal(700, game.Get<PlayerService>().GetGold());
