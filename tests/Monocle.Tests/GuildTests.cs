@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -115,6 +116,16 @@ namespace Monocle.Tests
             return row();
         }
 
+        // The chat channels the player's connections to the chat server stand-in have joined.
+        static List<string> Chat(RunningGame game)
+        {
+            string id = game.Get<PlayerService>().GetPlayerID();
+            FieldInfo clients = typeof(ChatServer).GetField("clients", BindingFlags.Instance | BindingFlags.NonPublic);
+            lock (TestEnvironment.Server.StateLock)
+                return ((IEnumerable)clients.GetValue(TestEnvironment.Server.Chat)).Cast<object>().Where(c => F<Player>(c, "player")?.id == id)
+                    .SelectMany(c => F<HashSet<string>>(c, "channels")).ToList();
+        }
+
         // The guild of that name in the open guilds the no-guild page lists.
         static GuildSelectItemOrg Available(RunningGame game, GuildView view, string name)
         {
@@ -170,7 +181,9 @@ namespace Monocle.Tests
             PlayerService player = game.Get<PlayerService>();
             Sees(game, () => player.HasGuild() && player.GetPlayerGuildInfo().name == name && player.GetGems() == 50, "guild made, 100 gems paid");
             Assert.Equal(50, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "GemEarned").itemQuantity));
-            Assert.Equal(name, Server(s => s.GuildOf(s.Players[player.GetPlayerID()]).name));
+            string guildID = GuildOf(game).id;
+            Assert.Equal(name, Server(s => s.Guilds[guildID].name));
+            Sees(game, () => Chat(game).Contains("guildMembers_" + guildID) && Chat(game).Contains("guildAdmins_" + guildID), "guild chats joined");
             Sees(game, () => F<InGuildPanelOrg>(view, "inGuildPanel").gameObject.activeSelf, "in-guild page");
 
             view.OnManageGuildPanelButton();
@@ -179,7 +192,7 @@ namespace Monocle.Tests
             manage.OnAcceptButton();
             Assert.Equal(200, game.Await("POST", "guilds/updates").Status);
             Sees(game, () => player.GetPlayerGuildInfo().motto == "All hands", "motto");
-            Assert.Equal("All hands", Server(s => s.GuildOf(s.Players[player.GetPlayerID()]).motto));
+            Assert.Equal("All hands", Server(s => s.Guilds[guildID].motto));
             Assert.Empty(game.Exceptions);
         }
 
@@ -204,6 +217,7 @@ namespace Monocle.Tests
             Assert.Equal(200, game.Await("POST", "guilds/guild_wind/members").Status);
             Sees(game, () => game.Get<PlayerService>().GetPlayerGuildInfo()?.id == "guild_wind", "joined");
             Assert.Equal("guild_wind", GuildOf(game).id);
+            Sees(game, () => Chat(game).Contains("guildMembers_guild_wind"), "guild chat joined");
             Sees(game, () => F<InGuildPanelOrg>(view, "inGuildPanel").gameObject.activeSelf, "in-guild page");
 
             MembersTab(game, view).OnLeaveOrDisbandButton();
@@ -211,6 +225,7 @@ namespace Monocle.Tests
             Assert.Equal(200, game.Await("POST", "guilds/members/leave").Status);
             Sees(game, () => !game.Get<PlayerService>().HasGuild() && F<NoGuildPanelOrg>(view, "noGuildPanel").gameObject.activeSelf, "left");
             Assert.Null(GuildOf(game));
+            Sees(game, () => !Chat(game).Any(c => c.StartsWith("guild")), "guild chat left");
             Assert.Empty(game.Exceptions);
         }
 
