@@ -370,16 +370,26 @@ namespace Monocle.Tests
         }
     
         [Fact]
-        public void Guild_tasks_list_the_task_quests()
+        public void Guild_tasks_list_the_task_quests_and_the_completed_guild_reward_is_claimed()
         {
-            var game = Returning(p => Own(p, 0));
+            var game = Returning(p =>
+            {
+                Own(p, 0);
+                p.quests.Add(new QuestProgress { questID = "guild_task_reward", progress = 10, isCompleted = true, lastUpdatedDate = GameState.Now() });
+            });
             GuildView view = OpenGuild(game);
             GuildTasksPanelOrg tasks = F<GuildTasksPanelOrg>(F<InGuildPanelOrg>(view, "inGuildPanel"), "guildTasksPanelOrg");
             Sees(game, () => tasks.gameObject.activeSelf, "tasks tab");
             QuestDefinitionService quests = game.Get<QuestDefinitionService>();
             string description = quests.GetLocalizedDescription(quests.GetQuestDefinition("quest_win_first_mission"));
-            Assert.Contains(F<List<GuildTaskItemOrg>>(tasks, "tasks"), t => F<TMPro.TMP_Text>(t, "descriptionLabel").text == description);
+            Assert.Contains(F<List<GuildTaskItemOrg>>(tasks, "tasks"), t => F<TMPro.TMP_Text>(t, "descriptionLabel").text == description
+                && F<TMPro.TMP_Text>(t, "pointLabel").text == LocalizationManager.GetInstance().GetString("kLang_Guild.Points", "10"));
             Assert.DoesNotContain(F<List<GuildTaskItemOrg>>(tasks, "tasks"), t => F<TMPro.TMP_Text>(t, "descriptionLabel").text == quests.GetLocalizedDescription(quests.GetQuestDefinition("quest_reach_level_3")));
+
+            F<InGuildPanelOrg>(view, "inGuildPanel").OnTaskClaimButton();
+            Assert.Equal(200, game.Await("POST", "quests/guild_task_reward/claim").Status);
+            Sees(game, () => game.Get<PlayerService>().HasClaimedQuest("guild_task_reward") && game.Get<PlayerService>().GetAmount("GuildCurrency") == 50, "guild reward claimed");
+            Assert.Equal(50, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "GuildCurrency").itemQuantity));
             Assert.Empty(game.Exceptions);
         }
 }
