@@ -39,15 +39,14 @@ namespace Monocle.Tests
         static GuildView OpenGuild(RunningGame game)
         {
             GuildView view = game.View<GameUIManager>().GuildView;
-            game.View<GameUIManager>().mainMenuView.OnShowGuildButton();
-            Assert.NotNull(game.Await("GET", "guilds"));
+            Assert.NotNull(game.Press(game.View<GameUIManager>().mainMenuView.OnShowGuildButton, "GET", "guilds"));
             return view;
         }
 
         // The guild items the panel lists, by name.
         static GuildSelectItemOrg Listed(RunningGame game, Component panel, string name)
         {
-            Func<GuildSelectItemOrg> item = () => panel.GetComponentsInChildren<GuildSelectItemOrg>(true).LastOrDefault(i => i != null && F<GuildInfo>(i, "guildInfo").name == name);
+            Func<GuildSelectItemOrg> item = () => panel.GetComponentsInChildren<GuildSelectItemOrg>(true).LastOrDefault(i => i != null && F<GuildInfo>(i, "guildInfo")?.name == name);
             Sees(game, () => item() != null, name + " listed");
             return item();
         }
@@ -103,15 +102,14 @@ namespace Monocle.Tests
         // The members tab, shown and loaded.
         static GuildMembersPanelOrg MembersTab(RunningGame game, GuildView view)
         {
-            F<InGuildPanelOrg>(view, "inGuildPanel").OnGuildMembersButton();
-            Assert.NotNull(game.Await("GET", "guilds/" + GuildOf(game).id + "/leaderboard"));
+            Assert.NotNull(game.Press(F<InGuildPanelOrg>(view, "inGuildPanel").OnGuildMembersButton, "GET", "guilds/" + GuildOf(game).id + "/leaderboard"));
             return F<GuildMembersPanelOrg>(F<InGuildPanelOrg>(view, "inGuildPanel"), "guildMembersPanelOrg");
         }
 
         // The live row of the panel that shows the player.
         static T Row<T>(RunningGame game, Component panel, string playerID) where T : Component
         {
-            Func<T> row = () => panel.GetComponentsInChildren<T>(true).LastOrDefault(i => i != null && F<PlayerInfo>(i, "playerInfo").id == playerID);
+            Func<T> row = () => panel.GetComponentsInChildren<T>(true).LastOrDefault(i => i != null && F<PlayerInfo>(i, "playerInfo")?.id == playerID);
             Sees(game, () => row() != null, playerID + " shown");
             return row();
         }
@@ -161,9 +159,8 @@ namespace Monocle.Tests
             Available(game, view, "Silent Keel");
             Assert.Contains(game.Requests, r => r.Path == "guilds/available");
 
-            Search(game, view, "tide", "Iron Tide").OnInfoButton();
+            Assert.NotNull(game.Press(Search(game, view, "tide", "Iron Tide").OnInfoButton, "GET", "guilds/guild_tide"));
             Assert.Equal("tide", game.Requests.Last(r => r.Path == "guilds/search").Query["partialName"]);
-            Assert.NotNull(game.Await("GET", "guilds/guild_tide"));
             GuildDetailsPopupView details = game.View<GuildDetailsPopupView>();
             Sees(game, () => F<TMPro.TMP_Text>(details, "nameLabel").text == "Iron Tide", "details");
             Assert.Empty(game.Exceptions);
@@ -175,8 +172,7 @@ namespace Monocle.Tests
             var game = Returning();
             GuildView view = OpenGuild(game);
             string name = "Crew " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Create(view, name);
-            Assert.Equal(200, game.Await("POST", "guilds").Status);
+            Assert.Equal(200, game.Press(() => Create(view, name), "POST", "guilds").Status);
 
             PlayerService player = game.Get<PlayerService>();
             Sees(game, () => player.HasGuild() && player.GetPlayerGuildInfo().name == name && player.GetGems() == 50, "guild made, 100 gems paid");
@@ -189,8 +185,7 @@ namespace Monocle.Tests
             view.OnManageGuildPanelButton();
             ManageGuildPanelOrg manage = F<ManageGuildPanelOrg>(game.View<ManageGuildPopupView>(), "manageGuildPanelOrg");
             F<TMPro.TMP_InputField>(manage, "guildMottoInput").text = "All hands";
-            manage.OnAcceptButton();
-            Assert.Equal(200, game.Await("POST", "guilds/updates").Status);
+            Assert.Equal(200, game.Press(manage.OnAcceptButton, "POST", "guilds/updates").Status);
             Sees(game, () => player.GetPlayerGuildInfo().motto == "All hands", "motto");
             Assert.Equal("All hands", Server(s => s.Guilds[guildID].motto));
             Assert.Empty(game.Exceptions);
@@ -200,9 +195,8 @@ namespace Monocle.Tests
         public void Create_with_a_taken_name_shows_GUILD_NAME_TAKEN()
         {
             var game = Returning();
-            Create(OpenGuild(game), "iron tide");
 
-            Assert.Equal(400, game.Await("POST", "guilds").Status);
+            Assert.Equal(400, game.Press(() => Create(OpenGuild(game), "iron tide"), "POST", "guilds").Status);
             Sees(game, () => Popup1(game) == Text("kLang_Guild.GuildNameTaken"), "name taken popup");
             Assert.False(game.Get<PlayerService>().HasGuild());
             Assert.Equal(150, game.Get<PlayerService>().GetGems());
@@ -213,16 +207,14 @@ namespace Monocle.Tests
             var game = Returning();
             GuildView view = OpenGuild(game);
             Available(game, view, "Windward Company").OnItemButton();
-            Confirm(game);
-            Assert.Equal(200, game.Await("POST", "guilds/guild_wind/members").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/guild_wind/members").Status);
             Sees(game, () => game.Get<PlayerService>().GetPlayerGuildInfo()?.id == "guild_wind", "joined");
             Assert.Equal("guild_wind", GuildOf(game).id);
             Sees(game, () => Chat(game).Contains("guildMembers_guild_wind"), "guild chat joined");
             Sees(game, () => F<InGuildPanelOrg>(view, "inGuildPanel").gameObject.activeSelf, "in-guild page");
 
             MembersTab(game, view).OnLeaveOrDisbandButton();
-            Confirm(game);
-            Assert.Equal(200, game.Await("POST", "guilds/members/leave").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/leave").Status);
             Sees(game, () => !game.Get<PlayerService>().HasGuild() && F<NoGuildPanelOrg>(view, "noGuildPanel").gameObject.activeSelf, "left");
             Assert.Null(GuildOf(game));
             Sees(game, () => !Chat(game).Any(c => c.StartsWith("guild")), "guild chat left");
@@ -234,9 +226,8 @@ namespace Monocle.Tests
         {
             var game = Returning();
             Search(game, OpenGuild(game), "Silent", "Silent Keel").OnItemButton();
-            Confirm(game);
 
-            Assert.Equal(200, game.Await("POST", "guilds/guild_keel/requests").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/guild_keel/requests").Status);
             Sees(game, () => Popup1(game) == Text("kLang_Guild.InviteRequestedBody"), "requested popup");
             string id = game.Get<PlayerService>().GetPlayerID();
             Assert.Contains(Server(s => s.Guilds["guild_keel"].requests), i => i.playerID == id);
@@ -250,9 +241,8 @@ namespace Monocle.Tests
             GuildView view = OpenGuild(game);
             string guildID = GuildOf(game).id;
             MembersTab(game, view).OnLeaveOrDisbandButton();
-            Confirm(game);
 
-            Assert.Equal(200, game.Await("POST", "guilds/disband").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/disband").Status);
             Sees(game, () => !game.Get<PlayerService>().HasGuild() && F<NoGuildPanelOrg>(view, "noGuildPanel").gameObject.activeSelf, "disbanded");
             Assert.False(Server(s => s.Guilds.ContainsKey(guildID)));
             Assert.Empty(game.Exceptions);
@@ -263,9 +253,8 @@ namespace Monocle.Tests
         {
             var game = Returning();
             Search(game, OpenGuild(game), "Iron", "Iron Tide").OnItemButton();
-            Confirm(game);
 
-            Assert.Equal(400, game.Await("POST", "guilds/guild_tide/members").Status);
+            Assert.Equal(400, game.Press(() => Confirm(game), "POST", "guilds/guild_tide/members").Status);
             Sees(game, () => Popup1(game) == Text("kLang_Guild.GuildIsFull"), "full popup");
             Assert.False(game.Get<PlayerService>().HasGuild());
             Assert.Equal(20, Server(s => s.Guilds["guild_tide"].memberIDs.Count));
@@ -279,9 +268,8 @@ namespace Monocle.Tests
             lock (TestEnvironment.Server.StateLock)
                 TestEnvironment.Server.State.AddMember(GuildOf(game), TestEnvironment.Server.State.NewPlayer("Latecomer", "en"));
             MembersTab(game, view).OnLeaveOrDisbandButton();
-            Confirm(game);
 
-            Assert.Equal(400, game.Await("POST", "guilds/disband").Status);
+            Assert.Equal(400, game.Press(() => Confirm(game), "POST", "guilds/disband").Status);
             Sees(game, () => Popup1(game) == Text("kLang_Guild.GuildNotEmpty"), "not empty popup");
             Assert.True(game.Get<PlayerService>().HasGuild());
             Assert.Equal(2, GuildOf(game).memberIDs.Count);
@@ -297,26 +285,22 @@ namespace Monocle.Tests
             GuildMembersPanelOrg members = MembersTab(game, view);
 
             Row<GuildMemberItemOrg>(game, members, mates[0].id).OnPromoteButton();
-            Confirm(game);
-            Assert.Equal(200, game.Await("POST", "guilds/members/" + mates[0].id + "/promote").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/" + mates[0].id + "/promote").Status);
             Sees(game, () => player.GetPlayerGuildInfo().admins.Any(a => a.id == mates[0].id), "promoted");
             Assert.Contains(mates[0].id, GuildOf(game).adminIDs);
 
             Row<GuildMemberItemOrg>(game, members, mates[0].id).OnDemoteButton();
-            Confirm(game);
-            Assert.Equal(200, game.Await("POST", "guilds/members/" + mates[0].id + "/demote").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/" + mates[0].id + "/demote").Status);
             Assert.Empty(GuildOf(game).adminIDs);
 
             Row<GuildMemberItemOrg>(game, members, mates[1].id).OnRemoveButton();
-            Confirm(game);
-            Assert.Equal(200, game.Await("POST", "guilds/members/" + mates[1].id + "/kick").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/" + mates[1].id + "/kick").Status);
             Assert.DoesNotContain(mates[1].id, GuildOf(game).memberIDs);
             Sees(game, () => player.GetNumPlayersInGuild() == 2, "kicked");
 
             members.OnLeaveOrDisbandButton();
             Row<GuildMemberItemOrg>(game, members, mates[0].id).OnAssignNewOwnerButton();
-            Confirm(game);
-            Assert.Equal(200, game.Await("POST", "guilds/members/" + mates[0].id + "/transferGuild").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/" + mates[0].id + "/transferGuild").Status);
             Assert.Equal(mates[0].id, GuildOf(game).ownerID);
             Sees(game, () => !player.IsGuildOwner(), "handed over");
             Assert.Empty(game.Exceptions);
@@ -339,31 +323,26 @@ namespace Monocle.Tests
             GuildInvitesPanelOrg invites = F<GuildInvitesPanelOrg>(inGuild, "guildInvitesPanelOrg");
 
             F<TMPro.TMP_InputField>(invites, "searchInputField").text = "Mara";
-            invites.OnPlayerSearchRequested();
-            Assert.Equal("Mara", game.Await("GET", "players/search/names").Query["partialName"]);
+            Assert.Equal("Mara", game.Press(invites.OnPlayerSearchRequested, "GET", "players/search/names").Query["partialName"]);
             SearchResultsPanelOrg results = F<SearchResultsPanelOrg>(view, "playerSearchPanel");
-            Sees(game, () => results.GetComponentsInChildren<GuildPlayerSearchItem>(true).Any(i => i.playerInfo.id == "npc_mara"), "Mara found");
-            results.GetComponentsInChildren<GuildPlayerSearchItem>(true).Last(i => i.playerInfo.id == "npc_mara").OnInviteButton();
-            Confirm(game);
-            Assert.Equal(200, game.Await("POST", "guilds/members/npc_mara/invite").Status);
+            Sees(game, () => results.GetComponentsInChildren<GuildPlayerSearchItem>(true).Any(i => i.playerInfo?.id == "npc_mara"), "Mara found");
+            results.GetComponentsInChildren<GuildPlayerSearchItem>(true).Last(i => i.playerInfo?.id == "npc_mara").OnInviteButton();
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/npc_mara/invite").Status);
             string guildID = GuildOf(game).id;
             Sees(game, () => game.Get<PlayerService>().GetPlayerGuildInfo().invitations.Any(i => i.invitee.id == "npc_mara"), "invited");
             Assert.Contains(Server(s => s.Players["npc_mara"].inbox), m => m.actionAttachments.Any(a => a.actionType == "GUILD_INVITE" && a.actionParams["guildID"] == guildID));
 
             results.OnCloseButton();
             Row<GuildInvitesItemOrg>(game, invites, "npc_mara").OnUninviteButton();
-            Confirm(game);
-            Assert.Equal(200, game.Await("POST", "guilds/members/npc_mara/disinvite").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/npc_mara/disinvite").Status);
             Assert.Empty(GuildOf(game).invitations);
 
             Row<GuildInviteRequestItemOrg>(game, invites, askers[0].id).OnAcceptButton();
-            Confirm(game);
-            Assert.Equal(200, game.Await("POST", "guilds/members/" + askers[0].id + "/approve").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/" + askers[0].id + "/approve").Status);
             Assert.Contains(askers[0].id, GuildOf(game).memberIDs);
 
             Row<GuildInviteRequestItemOrg>(game, invites, askers[1].id).OnDenyButton();
-            Confirm(game);
-            Assert.Equal(200, game.Await("POST", "guilds/members/" + askers[1].id + "/reject").Status);
+            Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/" + askers[1].id + "/reject").Status);
             Assert.Empty(GuildOf(game).requests);
             Sees(game, () => game.Get<PlayerService>().GetNumPlayersInGuild() == 2, "approved");
             Assert.Empty(game.Exceptions);
@@ -386,8 +365,7 @@ namespace Monocle.Tests
                 && F<TMPro.TMP_Text>(t, "pointLabel").text == LocalizationManager.GetInstance().GetString("kLang_Guild.Points", "10"));
             Assert.DoesNotContain(F<List<GuildTaskItemOrg>>(tasks, "tasks"), t => F<TMPro.TMP_Text>(t, "descriptionLabel").text == quests.GetLocalizedDescription(quests.GetQuestDefinition("quest_reach_level_3")));
 
-            F<InGuildPanelOrg>(view, "inGuildPanel").OnTaskClaimButton();
-            Assert.Equal(200, game.Await("POST", "quests/guild_task_reward/claim").Status);
+            Assert.Equal(200, game.Press(F<InGuildPanelOrg>(view, "inGuildPanel").OnTaskClaimButton, "POST", "quests/guild_task_reward/claim").Status);
             Sees(game, () => game.Get<PlayerService>().HasClaimedQuest("guild_task_reward") && game.Get<PlayerService>().GetAmount("GuildCurrency") == 50, "guild reward claimed");
             Assert.Equal(50, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "GuildCurrency").itemQuantity));
             Assert.Empty(game.Exceptions);

@@ -43,12 +43,7 @@ namespace Monocle.Tests
         // Presses, then runs until the stand-in has answered the request on the path, and returns it.
         static ReceivedRequest Press(RunningGame game, Action press, string method, string path)
         {
-            Func<int> count = () => game.Requests.Count(r => r.Method == method && r.Path == path);
-            int before = count();
-            press();
-            game.RunUntil(() => count() > before);
-            PlayerLoop.RunFrames(2);
-            return game.Requests.Last(r => r.Method == method && r.Path == path);
+            return game.Press(press, method, path);
         }
 
         // Once the main menu's poll has filled the inbox.

@@ -55,6 +55,18 @@ namespace Monocle.Tests
             return Requests.Skip(before).FirstOrDefault(r => r.Method == method && r.Path == path);
         }
 
+        /// <summary>Presses (a view's handler) and runs until the server has answered the request on the path that the press
+        /// made, which may be answered before the press returns; returns it.</summary>
+        public ReceivedRequest Press(Action press, string method, string path, double seconds = 10)
+        {
+            Func<int> count = () => Requests.Count(r => r.Method == method && r.Path == path);
+            int before = count();
+            press();
+            RunUntil(() => count() > before, seconds);
+            PlayerLoop.RunFrames(2);
+            return Requests.LastOrDefault(r => r.Method == method && r.Path == path);
+        }
+
         /// <summary>Reads the player as the server stand-in keeps it, under its lock.</summary>
         public R ServerPlayer<R>(Func<Player, R> read)
         {
