@@ -95,8 +95,7 @@ namespace Monocle.Tests
             game.Await("GET", "debug/variants");
             Assert.Contains(game.View<DebugSetVariantPanelOrg>().configVariantDropdown.options, o => o.text == "variant_b");
 
-            debug.TestCauseServerError();
-            Assert.Equal(500, game.Await("GET", "debug/error").Status);
+            Assert.Equal(500, game.Press(debug.TestCauseServerError, "GET", "debug/error").Status);
             Assert.Empty(game.Exceptions);
         }
     }
