@@ -68,7 +68,21 @@ namespace Monocle.Tests
             OpenCampaign(game).OnBattleButton();
             PlayerLoop.RunFrames(2);
             Shown<SquadSelectionView>(game).OnBattle();
-            return game.Await("POST", "battles/start");
+            ReceivedRequest start = game.Await("POST", "battles/start");
+            if (start == null) throw new TimeoutException("no battles/start\n" + string.Join("\n", game.Requests.Select(r => r.Path)) + string.Join("\n", game.Exceptions));
+            return start;
+        }
+
+        // Presses, then answers the two-choice popup that the press asked for with its option 2 button.
+        static void PressAndConfirm(RunningGame game, Action press)
+        {
+            Panel2ChoiceInfo asked = null;
+            game.Get<ShowPopup2ChoiceSignal<Panel2ChoiceInfo>>().AddListener(i => asked = i);
+            press();
+            Func<Panel2ChoiceOrganizer> shown = () => asked == null ? null : game.View<Panel2ChoiceOrganizer>();
+            if (!game.RunUntil(() => shown() != null && Field<Action>(shown(), "option2Callback") == asked.option2ButtonCallback, 5))
+                throw new TimeoutException("popup not shown\n" + string.Join("\n", game.Exceptions));
+            shown().OnOption2Button();
         }
 
         List<object> Popups(RunningGame game)
@@ -174,7 +188,7 @@ namespace Monocle.Tests
             TestEnvironment.ResetEngine();
             game = new RunningGame();
             // Once the client has the player, the server's record of its missions is lost: its next battles/end fails.
-            game.RunUntil(() => game.Requests.Any(r => r.Path == "players"), 30);
+            game.RunUntil(() => game.Get<PlayerService>().GetPlayerID() != null, 30);
             List<MissionState> missions = game.ServerPlayer(p => { var m = p.missions; p.missions = null; return m; });
             game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/end"), 10);
             game.ServerPlayer(p => p.missions = missions);
@@ -216,8 +230,7 @@ namespace Monocle.Tests
             game = Restart(game, p => Item(p, "MISSION_ATTEMPT:e1s1m1", 0, GameState.Now()));
             EventMissionItemOrg mission = OpenDailyEvent(game);
 
-            mission.OnBattleButton();
-            Shown<Panel2ChoiceOrganizer>(game).OnOption2Button();
+            PressAndConfirm(game, mission.OnBattleButton);
             ReceivedRequest reset = game.Await("POST", "players/mission/reset");
 
             Assert.Equal(200, reset.Status);
@@ -258,8 +271,7 @@ namespace Monocle.Tests
             BorrowHeroPanelOrg panel = game.View<BorrowHeroPanelOrg>();
             BorrowHeroInfoPanelOrg[] rows = Field<Transform>(panel, "contentParent").GetComponentsInChildren<BorrowHeroInfoPanelOrg>();
             Assert.Equal(2, rows.Length);   // the reset offer, the featured hero; no guildmate left today
-            rows[0].buyGuildRefreshButton.onClick.Invoke();
-            Shown<Panel2ChoiceOrganizer>(game).OnOption2Button();
+            PressAndConfirm(game, rows[0].buyGuildRefreshButton.onClick.Invoke);
             Assert.Equal(200, game.Await("POST", "battles/borrow/reset").Status);
             game.Await("GET", "battles/borrow");
             rows = Field<Transform>(panel, "contentParent").GetComponentsInChildren<BorrowHeroInfoPanelOrg>();
