@@ -35,6 +35,7 @@ public static class Program
         // The tools' scenes: a bootstrap and its main view, which holds the tool's panels.
         ["CampaignToolScene"] = new List<string> { "CampaignToolBootstrap", "CT_TopMenuView" },
         ["ScheduleToolScene"] = new List<string> { "ST_Bootstrap", "ST_MainView" },
+        ["AdminToolScene"] = new List<string> { "AT_Bootstrap", "AT_ScreenMaster", "AT_MainView" },
     };
 
     public static int Main(string[] args)
@@ -81,17 +82,24 @@ public static class Program
         return LoadScene(types[0], types.Skip(1).ToList());
     }
 
+    // The scene being loaded and its objects' components, which the serialized fields of the objects after them link to.
+    static Transform sceneRoot;
+    static readonly List<Component> sceneHeld = new List<Component>();
+
     // As the scene loads, every object wakes before the first frame: the scene's views, which live under the
     // bootstrap's object (the context view), wake first; the context mediates them when it is made.
     public static Component LoadScene(Type type, List<Type> sceneObjects)
     {
         GameObject go = new GameObject(type.Name);
+        sceneRoot = go.transform;
+        sceneHeld.Clear();
         foreach (Type sceneType in sceneObjects)
         {
             GameObject sceneGo = new GameObject(sceneType.Name);
             sceneGo.SetActive(false);
             sceneGo.transform.SetParent(go.transform, false);
-            Fill(sceneGo.AddComponent(sceneType), 0);
+            sceneHeld.Add(sceneGo.AddComponent(sceneType));
+            Fill(sceneHeld[sceneHeld.Count - 1], 0);
             sceneGo.SetActive(true);
         }
 
@@ -125,6 +133,10 @@ public static class Program
             foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
+                // An array the class sizes itself (new Image[3]) holds as many parts in the scene.
+                if (serialized && field.GetValue(owner) is Component[] sized)
+                    for (int i = 0; i < sized.Length && depth < MaxDepth; i++)
+                        if (sized[i] == null) sized[i] = (Component)Placeholder(owner, field.FieldType.GetElementType(), field.Name + i, depth);
                 if (!serialized || field.IsNotSerialized || field.IsInitOnly || field.GetValue(owner) != null) continue;
                 object value = Placeholder(owner, field.FieldType, field.Name, depth);
                 if (value != null) field.SetValue(owner, value);
@@ -159,6 +171,11 @@ public static class Program
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
             if (above != null) return above;
         }
+        // Or the one the scene holds among its objects (the admin tool's screen master).
+        Transform root = owner.transform;
+        while (root.parent != null) root = root.parent;
+        Component inScene = prefab || root != sceneRoot ? null : sceneHeld.FirstOrDefault(c => type.IsInstanceOfType(c));
+        if (inScene != null) return inScene;
         Transform child = prefab ? Asset(name) : Child(owner, name);
         return Add(child, type, owner.GetType(), depth + 1);
     }

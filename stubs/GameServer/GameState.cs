@@ -34,6 +34,7 @@ namespace GameServer
             newPlayerJson = File.ReadAllText(Path.Combine(dataDir, "newPlayer.json"));
             newPlayerInboxJson = File.ReadAllText(Path.Combine(dataDir, "inbox.json"));
             ConfigVariants = JsonMapper.ToObject<List<string>>(File.ReadAllText(Path.Combine(dataDir, "configVariants.json")));
+            Admins = JsonMapper.ToObject<List<AdminLogin>>(File.ReadAllText(Path.Combine(dataDir, "admins.json")));
 
             foreach (Player p in JsonMapper.ToObject<List<Player>>(File.ReadAllText(Path.Combine(dataDir, "players.json"))))
             {

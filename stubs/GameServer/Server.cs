@@ -221,6 +221,7 @@ namespace GameServer
             if (get && seg.Length == 2 && seg[0] == "gamedata") return TextFile(GameDataDir, seg[1]);
             if (get && seg.Length == 2 && seg[0] == "localization") return TextFile(Path.Combine(GameDataDir, "localization"), seg[1]);
             if (get && r.Path == "server/time") return Time(r);
+            if (seg[0] == "admin") return AdminRoute(r, seg);   // an admin session, not a player's (Server.Admin.cs)
 
             // Routes of a player.
             bool known =

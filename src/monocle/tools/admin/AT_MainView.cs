@@ -22,6 +22,7 @@ namespace jalvabex.prirovex.monocle.tools.admin
 		[SerializeField] private AT_PlayerDetailsOrg playerDetails;
 		[SerializeField] private AT_GuildDetailsOrg guildDetails;
 		[SerializeField] private AT_InboxOrg inboxOrg;
+		[SerializeField] private AT_InventoryPickerOrg inventoryPicker;
 		[SerializeField] private AT_PlayerOrg playerProto;
 		[SerializeField] private AT_GuildOrg guildProto;
 		[SerializeField] private Transform resultsParent;
@@ -107,12 +108,74 @@ namespace jalvabex.prirovex.monocle.tools.admin
 		/// </summary>
 		public void OnSearchPlayers()
 		{
+			SearchPlayers(server.GetServerManager().AdminGetPlayersByName);
+		}
+
+		/// <summary>
+		/// Search buttons: the player of the friend code, account id, or external id ("provider:id" or the id alone)
+		/// in the search text.
+		/// </summary>
+		public void OnSearchPlayersByFriendCode()
+		{
+			SearchPlayers(server.GetServerManager().AdminGetPlayersByFriendCode);
+		}
+
+		public void OnSearchPlayersByAccountID()
+		{
+			SearchPlayers(server.GetServerManager().AdminGetPlayersByAccountID);
+		}
+
+		public void OnSearchPlayersByExternalID()
+		{
+			string[] external = searchInput.text.Split(new[] { ':' }, 2);
+			if (external.Length == 2)
+				SearchPlayers((id, ok, failed) => server.GetServerManager().AdminGetPlayersByExternalID(external[0], external[1], ok, failed));
+			else
+				SearchPlayers(server.GetServerManager().AdminGetPlayersByExternalID);
+		}
+
+		private void SearchPlayers(Action<string, Action<AdminPlayerSearchResponse>, jalvabex.prirovex.monocle.server.ServerManager.ErrorResponseHandler> search)
+		{
 			SetBusy(true);
-			server.GetServerManager().AdminGetPlayersByName(searchInput.text, response =>
+			search(searchInput.text, response =>
 			{
 				OnServerFinished(null, null);
 				UpdatePlayersDisplayed(response.results, true);
 			}, OnServerFinished);
+		}
+
+		/// <summary>
+		/// Ban button: bans the checked players that are not banned and lifts the ban of those that are.
+		/// </summary>
+		public void OnToggleBan()
+		{
+			SetBusy(true);
+			server.GetServerManager().AdminToggleBan(playerRows.Where(r => r.check.isOn).ToDictionary(r => r.player.id, r => r.player.banned), response =>
+			{
+				OnServerFinished(null, null);
+				UpdatePlayersDisplayed(response.results, false);
+			}, OnServerFinished);
+		}
+
+		/// <summary>
+		/// Inventory button: the item and quantity picked are added to each checked player (a negative quantity
+		/// takes them).
+		/// </summary>
+		public void OnAdjustInventory()
+		{
+			List<AdminPlayerInfo> players = playerRows.Where(r => r.check.isOn).Select(r => r.player).ToList();
+			inventoryPicker.Show(locToCurrency.Keys.OrderBy(k => k), picked =>
+			{
+				foreach (AdminPlayerInfo player in players)
+				{
+					SetBusy(true);
+					server.GetServerManager().AdminAdjustPlayerInventory(player.id, locToCurrency[picked.Keys.First()], picked.Values.First(), response =>
+					{
+						OnServerFinished(null, null);
+						UpdatePlayersDisplayed(response.results, false);
+					}, OnServerFinished);
+				}
+			});
 		}
 
 		/// <summary>
