@@ -172,10 +172,12 @@ public static class Program
             if (above != null) return above;
         }
         // Or the one the scene holds among its objects (the admin tool's screen master).
-        Transform root = owner.transform;
-        while (root.parent != null) root = root.parent;
-        Component inScene = prefab || root != sceneRoot ? null : sceneHeld.FirstOrDefault(c => type.IsInstanceOfType(c));
+        Transform top = owner.transform;
+        while (top.parent != null) top = top.parent;
+        Component inScene = prefab || top != sceneRoot ? null : sceneHeld.FirstOrDefault(c => type.IsInstanceOfType(c));
         if (inScene != null) return inScene;
+        // A prefab holds no scene view: its link to the view that uses it (a row's parent view) is set in code.
+        if (!prefab && typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type) && !top.gameObject.activeSelf) return null;
         Transform child = prefab ? Asset(name) : Child(owner, name);
         return Add(child, type, owner.GetType(), depth + 1);
     }
@@ -228,7 +230,8 @@ public static class Program
 
     // The slots a scene or prefab lays out in a list, by the owner's type and field: a sector's mission buttons
     // and their places (the hard campaign's missions start at the third), the ten equipment level cells, a card's
-    // equipment slots and skills, an inbox message's reward slots.
+    // equipment slots and skills, an inbox message's reward slots, a collection card's equipment, the stars of the
+    // five evolution levels, a crafting mandala's material slots.
     static readonly Dictionary<string, int> Slots = new Dictionary<string, int>
     {
         ["CardMainPanelOrg.equipmentButtons"] = 6,
@@ -244,6 +247,9 @@ public static class Program
         ["ST_EventDetailsPanelOrg.dayToggles"] = 7,                 // a week
         ["CT_WalkCampaignView.walkingCharacterOrgs"] = 5,           // a squad (PlayerRules' maxSquadSize)
         ["IE_MainView.difficultyButtonImages"] = 3,                 // the remove button, then one per difficulty
+        ["CollectionItemOrg.equipmentItemOrgs"] = 6,
+        ["CollectionCardStarOrg.starImages"] = 5,
+        ["MandalaCraftingPanelOrg.mandalaMaterialSlots"] = 4,
     };
 
     // The engine components a class's code takes with GetComponent<T>() from its own object or the objects it
@@ -279,11 +285,12 @@ public static class Program
         return go.transform;
     }
 
+    // As a prefab that Resources hands out: inactive, its clones start active; one of its own for each field (a
+    // path of its own, as Resources keeps what it has handed out by path).
+    static int assets;
     static Transform Asset(string name)
     {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        return go.transform;
+        return Resources.Load<GameObject>("HostPrefabs/" + ++assets + "/" + name).transform;
     }
 
     // A serialized field that the scene links to a component on the same object.
