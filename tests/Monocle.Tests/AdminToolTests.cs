@@ -28,13 +28,15 @@ namespace Monocle.Tests
 
         List<ReceivedRequest> Since(int before) { return TestEnvironment.Server.Received.Skip(before).ToList(); }
 
-        // Presses a handler and runs until the stand-in has answered the admin route, which it returns.
+        // Presses a handler and runs until the stand-in has answered the admin route and the view has the answer
+        // (its busy panel hidden); returns the request.
         ReceivedRequest Press(Action handler, string path)
         {
             int before = TestEnvironment.Server.Received.Count;
             handler();
-            PlayerLoop.RunUntil(() => Since(before).Any(r => r.Path == path), 10);
-            PlayerLoop.RunFrames(2);
+            GameObject busy = Field<GameObject>(view, "busyPanel");
+            PlayerLoop.RunUntil(() => Since(before).Any(r => r.Path == path) && !busy.activeSelf, 20);
+            PlayerLoop.RunFrames(1);
             return Since(before).FirstOrDefault(r => r.Path == path);
         }
 
