@@ -66,6 +66,7 @@ namespace Monocle.Tests
             AT_LoginOrg login = Start();
             JsonData admin = JsonMapper.ToObject(File.ReadAllText(Path.Combine(TestEnvironment.RepoRoot, "stubs", "GameServer", "Data", "admins.json")))[0];
             Assert.Equal(200, LogIn(login, (string)admin["adminUserName"], (string)admin["authCredentials"]).Status);
+            Assert.True(PlayerLoop.RunUntil(() => view.locToCurrency.Count > 0, 20), "game configuration not loaded");
             TMP_InputField search = Field<TMP_InputField>(view, "searchInput");
 
             // The seed player by friend code; a right click on its row opens its details with its inbox.
