@@ -100,5 +100,26 @@ namespace Monocle.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("PLAYER_NATIVE_NOTIFICATIONS_RESOLVED"));
             Assert.DoesNotContain(game.Requests, r => r.Path == "players/gcmTokens");
         }
+    
+        [Fact]
+        public void Deep_links_open_their_views()
+        {
+            RunningGame game = RunningGame.AtMainMenu();
+            var deepLink = game.Get<NavigateDeepLinkSignal<string, IViewParams>>();
+            string card = game.Get<PlayerService>().GetCardList()[0].cardDefinitionID;
+            var links = new List<(string, IViewParams, Func<bool>)>
+            {
+                ("campaign", new CampaignViewParams { campaignID = "c1" }, () => game.View<CampaignView>()), ("guild", null, () => game.View<GuildView>()),
+                ("collection", null, () => game.View<CollectionView>()), ("events.daily", null, () => game.View<EventsView>()),
+                ("cardDetails", new CardDetailsViewParams { filteredCardList = new List<string> { card } }, () => game.View<CardDetailsView>()),
+                ("store", null, () => game.View<StoreView>()), ("store:shipmentsMain", null, () => game.View<ShipmentsView>()),
+            };
+            foreach ((string target, IViewParams viewParams, Func<bool> opened) in links)
+            {
+                deepLink.Dispatch(target, viewParams);
+                Assert.True(game.RunUntil(opened, 5), target + " did not open");
+            }
+            Assert.Empty(game.Exceptions);
+        }
     }
 }
