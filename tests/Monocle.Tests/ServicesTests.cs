@@ -44,7 +44,7 @@ namespace Monocle.Tests
         }
 
         [Fact]
-        public void Settings_show_the_version_keep_the_music_choice_open_the_EULA_and_restart_on_a_new_language()
+        public void Settings_show_the_version_keep_the_music_choice_open_the_EULA_and_FAQ_and_restart_on_a_new_language()
         {
             var logs = new List<string>();
             Application.logMessageReceived += (message, stack, type) => logs.Add(message);
@@ -63,6 +63,9 @@ namespace Monocle.Tests
 
             settings.OnEulaButton();
             Assert.Contains("Application.OpenURL: " + TestEnvironment.GameData("GameRules.json")["urlForEulaAndroid"], logs);
+
+            settings.OnHelpButton();   // the customer service's FAQ
+            Assert.Contains("HelpShift FAQ requested", logs);
 
             TMP_Dropdown languages = Field<TMP_Dropdown>(settings, "languageDropdown");
             languages.value = languages.options.FindIndex(o => o.text == "NONE");   // the debug language, listed with the debug panel
