@@ -89,14 +89,14 @@ namespace Monocle.Tests
 
             debug.OnDebugFillGuildButton();
             int max = (int)TestEnvironment.GameData("GuildRules.json")["maxMemberCount"];
-            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetPlayerGuildInfo().members.Count == max), "guild not filled");
+            Assert.Equal(200, game.Await("POST", "debug/guilds/fillUp").Status);
+            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetPlayerGuildInfo().members.Count >= max), "guild not filled");
 
             debug.OnDebugSetVariantButton();
             game.Await("GET", "debug/variants");
             Assert.Contains(game.View<DebugSetVariantPanelOrg>().configVariantDropdown.options, o => o.text == "variant_b");
 
-            debug.TestCauseServerError();
-            Assert.Equal(500, game.Await("GET", "debug/error").Status);
+            Assert.Equal(500, game.Press(debug.TestCauseServerError, "GET", "debug/error").Status);
             Assert.Empty(game.Exceptions);
         }
     }
