@@ -177,6 +177,9 @@ public static class Program
         foreach (Type t in asked)
             if (!child.GetComponents<Component>().Any(c => t.IsInstanceOfType(c))) child.gameObject.AddComponent(t);
         Fill(made, depth);
+        // The own components it requires (RequireComponent) are on the prefab too, their fields filled.
+        foreach (MonoBehaviour required in child.GetComponents<MonoBehaviour>().Where(c => c != made && c.GetType().Assembly == type.Assembly))
+            Fill(required, depth);
         return made;
     }
 

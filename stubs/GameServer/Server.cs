@@ -439,15 +439,7 @@ namespace GameServer
         {
             Dictionary<string, object> pvp = null;
             if (p.isRegisteredForIslandPvP)
-            {
-                InventoryItem trophies = p.inventory.FirstOrDefault(i => i.itemName == "PvPTrophy");
-                pvp = new Dictionary<string, object> { { "rewardState", new Dictionary<string, object>
-                {
-                    { "availableToCollectAmount", 0 }, { "numTrophies", trophies == null ? 0 : trophies.itemQuantity },
-                    { "currentIslandTierNumber", p.islandPvpTierNumber ?? 0 }, { "currentIslandTierVersion", p.islandPvpTierVersion },
-                    { "currentIslandShardID", p.islandPvpShardID ?? 0 },
-                } } };
-            }
+                pvp = new Dictionary<string, object> { { "rewardState", IslandRewardState(p) } };
             return new Dictionary<string, object>
             {
                 { "getGuildResponse", GuildResponse(State.GuildOf(p)) },

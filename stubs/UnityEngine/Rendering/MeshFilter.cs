@@ -18,6 +18,8 @@ namespace UnityEngine
                     copy.name = sharedMesh.name + " Instance";
                     sharedMesh = copy;
                 }
+                // With no mesh assigned, a new one is made and assigned, as in Unity.
+                if (sharedMesh == null) sharedMesh = new Mesh();
                 _ownMesh = true;
                 return sharedMesh;
             }
