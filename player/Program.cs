@@ -219,7 +219,7 @@ public static class Program
     // The slots a scene or prefab lays out in a list, by the owner's type and field: a sector's mission buttons
     // and their places (the hard campaign's missions start at the third), the ten equipment level cells, a card's
     // equipment slots and skills, an inbox message's reward slots, a collection card's equipment, the stars of the
-    // five evolution levels, a crafting mandala's material slots.
+    // five evolution levels, a crafting mandala's material slots, an island territory's opponent rows (its most players).
     static readonly Dictionary<string, int> Slots = new Dictionary<string, int>
     {
         ["CardMainPanelOrg.equipmentButtons"] = 6,
@@ -231,6 +231,7 @@ public static class Program
         ["CardEquipmentLevelOrg.levelLayoutElements"] = 10,
         ["CardEquipmentLevelOrg.levelLayoutLabels"] = 10,
         ["SectorItemOrg.missionItemOrgs"] = 6,
+        ["PvP3DViewTerritoryDetailsPanel.territoryOpponentItems"] = 4,
         ["SectorItemOrg.missionsLocations"] = 6,
         ["ST_EventDetailsPanelOrg.dayToggles"] = 7,                 // a week
         ["CT_WalkCampaignView.walkingCharacterOrgs"] = 5,           // a squad (PlayerRules' maxSquadSize)
@@ -240,9 +241,9 @@ public static class Program
         ["MandalaCraftingPanelOrg.mandalaMaterialSlots"] = 4,
     };
 
-    // The engine components a class's code takes with GetComponent<T>() from its own object or the objects it
-    // is linked to (an image effect's Camera, a tile's Button): found in its methods' calls, as the scene's
-    // objects would hold them.
+    // The engine components a class's code takes with GetComponent<T>() or GetComponentInChildren<T>() from its own
+    // object or the objects it is linked to (an image effect's Camera, a tile's Button, a 3D view's Canvas): found in
+    // its methods' calls, as the scene's objects would hold them.
     static readonly Dictionary<Type, List<Type>> askedBy = new Dictionary<Type, List<Type>>();
     static List<Type> Asked(Type owner)
     {
@@ -258,7 +259,7 @@ public static class Program
                 MethodBase called;
                 try { called = m.Module.ResolveMethod(token); }
                 catch (ArgumentException) { continue; }   // the bytes were not an instruction's token
-                Type t = called.Name == "GetComponent" ? called.GetGenericArguments()[0] : null;
+                Type t = called.Name == "GetComponent" || called.Name == "GetComponentInChildren" ? called.GetGenericArguments()[0] : null;
                 if (t != null && t.Assembly == typeof(Component).Assembly && !t.IsAbstract && !found.Contains(t)) found.Add(t);
             }
         }

@@ -83,9 +83,9 @@ namespace GameServer
                     p.islandRewardAmount = 0;
                     return Json(new Dictionary<string, object> { { "itemsAwarded", items }, { "newRewardsState", IslandRewardState(p) } });
                 case "POST islands/battles/start":
-                    return StartBattle(p, body, island);
+                    return StartPvpBattle(p, body, island);
                 case "POST islands/battles/end":
-                    return EndBattle(p, body);
+                    return EndPvpBattle(p, body);
                 case "GET islands/battles/status":
                     return Json(new Dictionary<string, object> { { "battlesWon", p.pvpBattlesWon }, { "battlesDefended", p.pvpBattlesDefended } });
                 case "POST debug/islands/setLog":
@@ -104,7 +104,7 @@ namespace GameServer
             return null;
         }
 
-        Reply StartBattle(Player p, JsonData body, List<Player> island)
+        Reply StartPvpBattle(Player p, JsonData body, List<Player> island)
         {
             string opponentID = Str(body, "opponentID");
             Player o = island.FirstOrDefault(x => x.id == opponentID && x != p);
@@ -127,7 +127,7 @@ namespace GameServer
             });
         }
 
-        Reply EndBattle(Player p, JsonData body)
+        Reply EndPvpBattle(Player p, JsonData body)
         {
             string opponentID = Str(body, "opponentID");
             long now = GameState.Now();

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using GameServer;
 using jalvabex.prirovex.monocle;
+using jalvabex.prirovex.monocle.server.Requests;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,30 @@ namespace Monocle.Tests
             return view;
         }
 
+        // A registered player with a rival ranked first on a new island of their own; returns the rival's id.
+        static string WithRival(Player p, Server server)
+        {
+            long shard = DateTime.UtcNow.Ticks;
+            server.JoinIsland(p, 1, shard);
+            Player rival = server.State.Players[server.JoinIsland(server.State.NewPlayer("Rival", "en"), 1, shard)];
+            rival.islandPvpRank = 1;
+            rival.islandPvpTerritory = "t_ruins";
+            return rival.id;
+        }
+
+        // From the island: the rival's territory, its attack button, the squad's battle button; runs until the battle starts.
+        static ReceivedRequest Attack(RunningGame game, string rivalID)
+        {
+            PvP3DView island = game.View<PvP3DView>();
+            IslandPvPRulesService rules = game.Get<IslandPvPRulesService>();
+            PlayerService ps = game.Get<PlayerService>();
+            island.OnTerritorySelected(rules.GetTerritory(rules.GetActiveIslandTopologyID(ps.GetPlayerIslandPvPTierVersion(), ps.GetPlayerIslandPvPTier()), "t_ruins"));
+            PlayerLoop.RunFrames(2);
+            game.View<PvPViewPopups>().GetComponentsInChildren<PvP3DViewTerritoryOpponentItem>().Single(i => F<PvpLeaderboardEntryInfo>(i, "playerEntryInfo").playerInfo.id == rivalID).OnButton();
+            PlayerLoop.RunFrames(2);
+            return game.Press(game.View<SquadSelectionView>().OnBattle, "POST", "islands/battles/start");
+        }
+
         static T F<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
@@ -52,6 +77,21 @@ namespace Monocle.Tests
             Assert.Equal(game.ServerPlayer(p => p.islandPvpTerritory), ps.GetPlayerIslandPvPTerritoryName());
             Assert.Equal(game.ServerPlayer(p => p.islandPvpRank), ps.GetPlayerIslandPvPRank());
             Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+        }
+        [Fact]
+        public void AttackingARivalStartsThePvPBattleAgainstTheirSquad()
+        {
+            string rivalID = null;
+            RunningGame game = Returning((p, server) => rivalID = WithRival(p, server));
+            EnterPvP(game);
+
+            Assert.Equal(200, Attack(game, rivalID).Status);
+            BattleStageViewStateData battle = F<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData");
+            Assert.Equal(rivalID, battle.pvpOpponentID);
+            Assert.Equal(new[] { "knight", "archer", "cleric" }, battle.viewParams.pvpEnemyList.Select(c => c.cardDefinitionID));
+            Assert.Equal(4, game.Get<PlayerService>().GetAmount("PvPAttempt"));
+            Assert.Equal(rivalID, game.ServerPlayer(p => p.pvpBattleOpponentID));
+            Assert.DoesNotContain(game.Exceptions, e => e.Contains("PvP"));
         }
     }
 }
