@@ -60,6 +60,11 @@ namespace jalvabex.prirovex.monocle
             }
         }
 
+        public void Update()
+        {
+            playerService.RefreshPvpActivityLog();
+        }
+
         public void OnPvpLogUpdated()
         {
             PvpActivityLogEntryInfo entry = playerService.GetLastPvpLogEntry();

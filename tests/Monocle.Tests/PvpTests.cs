@@ -5,6 +5,8 @@ using System.Reflection;
 using GameServer;
 using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.monocle.server.Requests;
+using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.sharedcomponents.popupmanager;
 using UnityEngine;
 using Xunit;
 
@@ -60,6 +62,16 @@ namespace Monocle.Tests
             return game.Press(game.View<SquadSelectionView>().OnBattle, "POST", "islands/battles/start");
         }
 
+        // Sets the player's PvP attempts (none held, regenerating since now) and gems.
+        static void Attempts(Player p, int regenerated, int gems)
+        {
+            p.inventory.RemoveAll(i => i.itemName == "PvPAttempt" || i.itemName.StartsWith("Gem"));
+            p.inventory.Add(new GameServer.InventoryItem { itemName = "PvPAttempt", itemQuantity = 0, lastRechargeTime = GameState.Now(), regeneratedSinceLastReset = regenerated });
+            GameState.Add(p, "GemEarned", gems);
+        }
+
+        static int Amount(Player p, string name) { return p.inventory.Where(i => i.itemName == name).Sum(i => i.itemQuantity); }
+
         static T F<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
@@ -73,10 +85,10 @@ namespace Monocle.Tests
             PlayerService ps = game.Get<PlayerService>();
             Assert.True(ps.IsPlayerRegisteredForIslandPvP());
             Assert.Equal(new[] { "islands/registrations", "islands/opponents", "islands/rewards" },
-                game.Requests.Where(r => r.Path.StartsWith("islands/")).Select(r => r.Path));
+                game.Requests.Where(r => r.Path.StartsWith("islands/") && r.Path != "islands/activity").Select(r => r.Path));
             Assert.Equal(game.ServerPlayer(p => p.islandPvpTerritory), ps.GetPlayerIslandPvPTerritoryName());
             Assert.Equal(game.ServerPlayer(p => p.islandPvpRank), ps.GetPlayerIslandPvPRank());
-            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+            Assert.Empty(game.Exceptions);
         }
         [Fact]
         public void AttackingARivalStartsThePvPBattleAgainstTheirSquad()
@@ -92,6 +104,162 @@ namespace Monocle.Tests
             Assert.Equal(4, game.Get<PlayerService>().GetAmount("PvPAttempt"));
             Assert.Equal(rivalID, game.ServerPlayer(p => p.pvpBattleOpponentID));
             Assert.DoesNotContain(game.Exceptions, e => e.Contains("PvP"));
+        }
+        [Fact]
+        public void WinningThePvPBattleTakesTheRivalsRankAndTerritory()
+        {
+            string rivalID = null;
+            RunningGame game = Returning((p, server) => rivalID = WithRival(p, server));
+            EnterPvP(game);
+            Attack(game, rivalID);
+
+            ReceivedRequest end = game.Press(game.View<BattleStageView>().OnDebugWinBattleButton, "POST", "islands/battles/end");
+            Assert.Equal(200, end.Status);
+            Assert.Equal("t_ruins", PlayerPrefs.GetString(MonocleGameConstants.GetPvPPrevTerritoryKey(game.Get<PlayerService>().GetPlayerID())));
+            Assert.Equal((1L, "t_ruins", 1), game.ServerPlayer(p => (p.islandPvpRank.Value, p.islandPvpTerritory, p.pvpBattlesWon)));
+            Assert.Equal(3L, TestEnvironment.Server.State.Players[rivalID].islandPvpRank);
+            Assert.DoesNotContain(game.Exceptions, e => e.Contains("PvP"));
+        }
+
+        [Fact]
+        public void AnExpiredPvPBattleEndsOutOfTime()
+        {
+            string rivalID = null;
+            RunningGame game = Returning((p, server) => rivalID = WithRival(p, server));
+            EnterPvP(game);
+            Attack(game, rivalID);
+            game.ServerPlayer(p => p.pvpBattleExpiry = 0);
+
+            Assert.Equal(400, game.Press(game.View<BattleStageView>().OnDebugWinBattleButton, "POST", "islands/battles/end").Status);
+            Assert.True(F<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData").ranOutOfPvPTime);
+            Assert.Equal(3L, game.ServerPlayer(p => p.islandPvpRank));
+        }
+
+        [Fact]
+        public void AnEngagedOpponentGivesItsPopupAtBattleStart()
+        {
+            string rivalID = null;
+            RunningGame game = Returning((p, server) =>
+            {
+                rivalID = WithRival(p, server);
+                Player attacker = server.State.NewPlayer("Attacker", "en");
+                attacker.pvpBattleOpponentID = rivalID;
+                attacker.pvpBattleExpiry = GameState.Now() + 600000;
+            });
+            EnterPvP(game);
+            Panel1ChoiceInfo popup = null;
+            game.Get<ShowPopup1ChoiceSignal<Panel1ChoiceInfo>>().AddListener(i => popup = i);
+
+            Assert.Equal(400, Attack(game, rivalID).Status);
+            Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_PvP.OpponentEngaged"), popup.descriptionText);
+            Assert.Equal(5, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "PvPAttempt").itemQuantity));
+            Assert.Null(game.View<BattleStageView>());
+        }
+        [Fact]
+        public void HurryingAnAttemptPaysItsGems()
+        {
+            RunningGame game = Returning((p, server) => { server.JoinIsland(p); Attempts(p, 3, 100); });
+            PvPView view = EnterPvP(game);
+
+            view.OnRushButton();
+            Assert.Equal(200, game.Press(game.View<Panel2ChoiceOrganizer>().OnOption2Button, "POST", "players/pvp/hurry").Status);
+            Assert.Equal(90, game.Get<PlayerService>().GetGems());
+            Assert.True(game.Get<PlayerService>().HasAvailablePvPAttempt());
+            Assert.Equal((90, 1, 1), game.ServerPlayer(p => (Amount(p, "GemEarned"), Amount(p, "PvPAttempt"), p.dailyPurchaseCounts["pvpHurry"])));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void ResettingTheDaysAttemptsPaysItsGems()
+        {
+            RunningGame game = Returning((p, server) => { server.JoinIsland(p); Attempts(p, 9, 100); });
+            PvPView view = EnterPvP(game);
+
+            view.OnRefreshButton();
+            Assert.Equal(200, game.Press(game.View<Panel2ChoiceOrganizer>().OnOption2Button, "POST", "players/pvp/reset").Status);
+            Assert.Equal(50, game.Get<PlayerService>().GetGems());
+            Assert.False(game.Get<PlayerService>().HasReachedDailyPvPAttemptLimit());
+            Assert.Equal((50, 5, 0), game.ServerPlayer(p => (Amount(p, "GemEarned"), Amount(p, "PvPAttempt"), p.inventory.Single(i => i.itemName == "PvPAttempt").regeneratedSinceLastReset)));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void AHurryWithTooFewGemsOffersTheStore()
+        {
+            RunningGame game = Returning((p, server) => { server.JoinIsland(p); Attempts(p, 3, 5); });
+            PvPView view = EnterPvP(game);
+            Panel2ChoiceInfo popup = null;
+            game.Get<ShowPopup2ChoiceSignal<Panel2ChoiceInfo>>().AddListener(i => popup = i);
+
+            view.OnRushButton();
+            Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Button.Store"), popup.option2ButtonText);
+            Assert.Equal("GoToGemStore", popup.option2ButtonCallback.Method.Name);
+            Assert.DoesNotContain(game.Requests, r => r.Path == "players/pvp/hurry");
+            Assert.Equal(5, game.ServerPlayer(p => Amount(p, "GemEarned")));
+        }
+
+        [Fact]
+        public void CollectingTheIslandRewardAddsItsCurrencyAndTrophies()
+        {
+            RunningGame game = Returning((p, server) => { server.JoinIsland(p); p.islandRewardAmount = 30; });
+            PvPView view = EnterPvP(game);
+            PlayerService ps = game.Get<PlayerService>();
+            int points = ps.GetPvPPoints();
+
+            Assert.Equal(200, game.Press(view.OnCollectRewardsButton, "POST", "islands/rewards/claim").Status);
+            Assert.Equal((points + 30, 30), (ps.GetPvPPoints(), ps.GetPvPTrophies()));
+            Assert.Equal((0, 30), game.ServerPlayer(p => (p.islandRewardAmount, Amount(p, "PvPTrophy"))));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void EnoughTrophiesPromoteToTheNextIslandTier()
+        {
+            RunningGame game = Returning((p, server) => { server.JoinIsland(p); GameState.Add(p, "PvPTrophy", 100); });
+            game.View<GameUIManager>().mainMenuView.OnShowPvPButton();
+            game.Await("POST", "islands/promotions");
+            game.View<Panel1ChoiceOrganizer>().OnOkButton();
+            Assert.True(game.RunUntil(() => F<PvPIslandOpponentsPanelOrg>(game.View<GameUIManager>().PvPView, "islandOpponentsPanelOrg").gameObject.activeSelf), "island panel shown");
+
+            Assert.Equal(2, game.Get<PlayerService>().GetPlayerIslandPvPTier());
+            Assert.Equal(2, game.ServerPlayer(p => p.islandPvpTierNumber));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void TheTrophyLeaderboardAndTheActivityLogShowTheIsland()
+        {
+            string rivalID = null;
+            RunningGame game = Returning((p, server) => { rivalID = WithRival(p, server); GameState.Add(server.State.Players[rivalID], "PvPTrophy", 40); });
+            PvPView view = EnterPvP(game);
+
+            // The chat bar shown with the island polls its log.
+            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetLastPvpLogEntry() != null), "activity log polled");
+            Assert.Equal(PvpActivityLogEntryType.JOINED, game.Get<PlayerService>().GetLastPvpLogEntry().type);
+            Assert.Equal(rivalID, game.Get<PlayerService>().GetLastPvpLogEntry().actorPlayer.id);
+
+            Assert.Equal(200, game.Press(view.OnLeaderboardButton, "GET", "islands/trophies").Status);
+            PvPLeaderboardPanelOrg board = game.View<PvPLeaderboardPanelOrg>();
+            Assert.Equal((2L, 0L), (board.playerCurrentRank, board.playerCurrentTrophyCount));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void DebugPanelFillsTheIslandCurrencyAndPopulatesTheIsland()
+        {
+            RunningGame game = Returning((p, server) => server.JoinIsland(p, 1, DateTime.UtcNow.Ticks));
+            DebugCommandsView debug = DebugTests.OpenDebugPanel(game);
+
+            Assert.Equal(200, game.Press(debug.OnFillPvPIslandCurrency, "POST", "debug/islands/setLog").Status);
+            Assert.Equal(200, game.Press(debug.OnPopulatePvpIsland, "POST", "debug/islands/playergen").Status);
+            Assert.Equal(200, game.Press(debug.OnDebugGetPvPWDStatus, "GET", "islands/battles/status").Status);
+            Assert.Equal(4999, game.ServerPlayer(p => p.islandRewardAmount));
+            Assert.Equal(8, TestEnvironment.Server.State.Players.Values.Count(o => o.islandPvpShardID == game.ServerPlayer(p => p.islandPvpShardID)));
+            game.View<GameUIManager>().mainMenuView.DoMainMenuPoll(false);
+            game.Await("GET", "mainMenu");
+            // The main menu's reward state is the one the route set: one period short of full.
+            double untilFull = (game.Get<PlayerService>().GetPlayerIslandPvPCollectionFullAtTime().Value - DateTime.UtcNow).TotalMinutes;
+            Assert.InRange(untilFull, 0, 61);
         }
     }
 }
