@@ -145,7 +145,13 @@ namespace GameServer
                 { "itemsAwarded", awarded }, { "cardsAwarded", cards }, { "resultInventory", paid },
                 { "dailyPurchaseCounts", p.dailyPurchaseCounts }, { "lastDailyPurchaseCountResetDate", p.lastDailyPurchaseCountResetDate },
                 { "lifetimePurchaseCounts", p.lifetimePurchaseCounts },
-            }, p, "Inv_SpendCurrency", price, new Dictionary<string, string> { { "currency", currency } }));
+            }, p, "Inv_SpendCurrency", price, SpentCurrency(currency)));
+        }
+
+        // The trigger parameters of the quests of spending a currency (QuestDefinitionService reads currencyName).
+        static Dictionary<string, string> SpentCurrency(string currency)
+        {
+            return new Dictionary<string, string> { { "currencyName", currency } };
         }
 
         // PurchaseRequest {itemID, purchaseCurrency}: the price paid, the item's loot given, today's and the
@@ -240,7 +246,8 @@ namespace GameServer
         }
 
         // RefreshShipmentStoreRequest {purchaseCurrency, storeVersion}: the refresh cost paid (scaled by today's
-        // refreshes of the store), new goods (the next version), today's refresh count raised.
+        // refreshes of the store; it counts for the quests of spending its currency), new goods (the next version),
+        // today's refresh count raised.
         Reply RefreshShipments(Player p, JsonData def, JsonData req)
         {
             string currency = Str(req, "purchaseCurrency"), key = "shipments:" + Str(def, "id");
@@ -254,7 +261,8 @@ namespace GameServer
             s.version++;
             s.purchased.Clear();
             p.dailyPurchaseCounts[key] = StoreCount(p.dailyPurchaseCounts, key) + 1;
-            return Json(new Dictionary<string, object> { { "newStore", ShipmentStore(p, def) }, { "resultInventory", paid } });
+            return Json(CountQuests(new Dictionary<string, object> { { "newStore", ShipmentStore(p, def) }, { "resultInventory", paid } },
+                p, "Inv_SpendCurrency", price.Value, SpentCurrency(currency)));
         }
 
         // PurchaseRequest {itemID, purchaseCurrency} on a shipment store: the price paid, the item's goods given, the
