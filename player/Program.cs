@@ -14,6 +14,7 @@ using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using jalvabex.prirovex.monocle;
+using jalvabex.prirovex.sharedcomponents.core;
 
 public static class Program
 {
@@ -125,6 +126,9 @@ public static class Program
             foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
+                if (serialized && field.GetValue(owner) is StringGameObjectDictionary panels && StorePanels.TryGetValue(owner.GetType().Name, out var byStore))
+                    foreach (KeyValuePair<string, Type> panel in byStore)
+                        panels.dictionary[panel.Key] = Add(Asset(field.Name + panels.dictionary.Count), panel.Value, owner.GetType(), depth + 1).gameObject;
                 if (!serialized || field.IsNotSerialized || field.IsInitOnly || field.GetValue(owner) != null) continue;
                 object value = Placeholder(owner, field.FieldType, field.Name, depth);
                 if (value != null) field.SetValue(owner, value);
@@ -146,15 +150,18 @@ public static class Program
         if (type == typeof(GameObject))
         {
             Transform made = prefab ? Asset(name) : Child(owner, name);
-            if (prefab && depth < MaxDepth && PrefabHolds.TryGetValue(owner.GetType().Name + "." + name, out Type[] held))
+            Type[] held = null;
+            for (Type o = owner.GetType(); o != null && held == null; o = o.BaseType) PrefabHolds.TryGetValue(o.Name + "." + name, out held);
+            if (prefab && depth < MaxDepth && held != null)
                 foreach (Type heldType in held) Add(made, heldType, owner.GetType(), depth + 1);
             return made.gameObject;
         }
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
         if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= MaxDepth) return null;
-        // A Transform field names a part of its own (every object above has a Transform).
+        // A Transform, graphic or button field names a part of its own (the objects above have theirs).
         if (type == typeof(Transform) || type == typeof(RectTransform)) return prefab ? Asset(name) : Child(owner, name);
-        for (Transform t = owner.transform; t != null && !prefab; t = t.parent)
+        bool part = typeof(Graphic).IsAssignableFrom(type) || typeof(Selectable).IsAssignableFrom(type);
+        for (Transform t = owner.transform; t != null && !prefab && !part; t = t.parent)
         {
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
             if (above != null) return above;
@@ -193,6 +200,17 @@ public static class Program
         ["ShipmentsStoreOrg.storeItemPrefab"] = new[] { typeof(DualStoreItemOrg) },
         ["BaseStoresContainerOrg.tabPrefab"] = new[] { typeof(MonocleButtonGroupItem) },
         ["PackDetailsOrg.itemPrefab"] = new[] { typeof(StoreRewardsItemOrg) },
+    };
+
+    // The store panels a store container lists by store id (storePanelsPrefabs), as the scene maps the catalog's
+    // stores (GameData/StoreDefinitions.json) to their panel prefabs.
+    static readonly Dictionary<string, Dictionary<string, Type>> StorePanels = new Dictionary<string, Dictionary<string, Type>>
+    {
+        ["StoresContainerOrg"] = new Dictionary<string, Type>
+        {
+            ["packStore"] = typeof(CardPacksOrg), ["gemStore"] = typeof(GemsPacksOrg), ["specialItems"] = typeof(SingleItemStoreOrg),
+        },
+        ["ShipmentsContainerOrg"] = new Dictionary<string, Type> { ["store:shipmentsMain"] = typeof(ShipmentsStoreOrg) },
     };
 
     // An array or list holds as many parts as the scene lays out (Slots), else an array of components as many as

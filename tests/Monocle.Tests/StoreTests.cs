@@ -224,36 +224,41 @@ namespace Monocle.Tests
         }
 
         [Fact]
-        public void Shipments_are_fetched_by_the_main_menu_refreshed_for_their_cost_and_bought()
+        public void Shipments_are_fetched_by_the_main_menu_and_their_view_refreshed_for_their_cost_and_bought()
         {
+            const string id = "store:shipmentsMain", route = "store/shipments/store%3AshipmentsMain";
             var game = RunningGame.AtMainMenu();
-            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Method == "GET" && r.Path == "store/shipments")), "no shipments fetch");
             StoreDefinitionService stores = game.Get<StoreDefinitionService>();
+            Assert.Equal(200, Answered(game, "GET", "store/shipments").Status);
             Assert.True(game.RunUntil(() => !stores.AnyShipmentsNeedRefresh()), "shipments not updated");
-            Assert.Equal(new[] { "SHARDS:knight", "TRAINING:1" }, stores.GetShipments("store:shipmentsMain").itemsList.Select(i => i.itemName));
+            Assert.Equal(new[] { "SHARDS:knight", "TRAINING:1" }, stores.GetShipments(id).itemsList.Select(i => i.itemName));
 
+            // The reset time comes (set back on both sides): the shipments view's store fetches the new goods.
+            stores.GetShipments(id).nextResetTimestamp = DateTime.UtcNow.AddSeconds(-1);
+            game.ServerPlayer(p => p.shipmentStores[id].nextResetTimestamp = 0);
             game.View<MainMenuView>().OnShowMainShipments();
-            ShipmentsView view = game.View<ShipmentsView>();
-            view.OnPurchaseTimerRefresh();
+            Assert.Equal(200, Answered(game, "GET", route).Status);
+            Assert.True(game.RunUntil(() => stores.GetShipments(id).GetStoreVersion() == 2), "no new goods");
+
+            // The refresh button, answered yes in its popup: paid, the next goods.
+            game.View<RefreshTimerOrg>().OnRefreshButton();
             PlayerLoop.RunFrames(2);
             game.View<Panel2ChoiceOrganizer>().OnOption2Button();
-
-            Assert.Equal(200, Answered(game, "POST", "store/shipments/store%3AshipmentsMain/refreshes").Status);
-            Assert.True(game.RunUntil(() => stores.GetShipments("store:shipmentsMain").GetStoreVersion() == 2), "no new shipment");
-            StoreDefinitionListInfo shipment = stores.GetShipments("store:shipmentsMain");
-            Assert.Equal(new[] { "SHARDS:archer", "SHARDS:mage" }, shipment.itemsList.Select(i => i.itemName));
+            Assert.Equal(200, Answered(game, "POST", route + "/refreshes").Status);
+            Assert.True(game.RunUntil(() => stores.GetShipments(id).GetStoreVersion() == 3), "not refreshed");
+            Assert.Equal(new[] { "SHARDS:cleric", "TRAINING:1" }, stores.GetShipments(id).itemsList.Select(i => i.itemName));
             Assert.Equal(90, game.Get<PlayerService>().GetGems());
 
-            StoreDefinitionInfo shards = shipment.itemsList[0];
-            view.OnConfirmPurchaseOption(shards, null, null);
-
-            Assert.Equal(200, Answered(game, "POST", "store/shipments/store%3AshipmentsMain/purchases").Status);
-            Assert.True(game.RunUntil(() => shards.isAlreadyPurchased == true), "not marked bought");
-            Assert.Equal(10, game.Get<PlayerService>().GetAmount("SHARDS:archer"));
-            Assert.Equal(700, game.Get<PlayerService>().GetGold());
-            Assert.Equal(Tuple.Create(90, 700, 10), game.ServerPlayer(p => Tuple.Create(Gems(p),
-                p.inventory.Single(i => i.itemName == "Gold").itemQuantity, p.inventory.Single(i => i.itemName == "SHARDS:archer").itemQuantity)));
-            Assert.Contains("shipment_shards", game.ServerPlayer(p => p.shipmentStores["store:shipmentsMain"].purchased));
+            // The training item's button, then the confirm panel's buy.
+            PlayerLoop.RunFrames(2);
+            game.View<ShipmentsView>().GetComponentsInChildren<HalfStoreItemOrg>().Single(i => i.sdi.itemName == "TRAINING:1").OnButton();
+            game.View<ConfirmInGamePurchaseOrg>().OnPurchase();
+            Assert.Equal(200, Answered(game, "POST", route + "/purchases").Status);
+            Assert.True(game.RunUntil(() => stores.GetShipments(id).itemsList[1].isAlreadyPurchased == true), "not marked bought");
+            Assert.Equal(3, game.Get<PlayerService>().GetAmount("TRAINING:1"));
+            Assert.Equal(75, game.Get<PlayerService>().GetGems());
+            Assert.Equal(Tuple.Create(75, 3), game.ServerPlayer(p => Tuple.Create(Gems(p), p.inventory.Single(i => i.itemName == "TRAINING:1").itemQuantity)));
+            Assert.Contains("shipment_training", game.ServerPlayer(p => p.shipmentStores[id].purchased));
             Assert.Empty(game.Exceptions);
         }
     }
