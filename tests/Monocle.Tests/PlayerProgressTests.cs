@@ -43,12 +43,7 @@ namespace Monocle.Tests
         // Presses, then runs until the stand-in has answered the request on the path, and returns it.
         static ReceivedRequest Press(RunningGame game, Action press, string method, string path)
         {
-            Func<int> count = () => game.Requests.Count(r => r.Method == method && r.Path == path);
-            int before = count();
-            press();
-            game.RunUntil(() => count() > before);
-            PlayerLoop.RunFrames(2);
-            return game.Requests.Last(r => r.Method == method && r.Path == path);
+            return game.Press(press, method, path);
         }
 
         // Once the main menu's poll has filled the inbox.
@@ -114,8 +109,10 @@ namespace Monocle.Tests
             var players = game.Get<PlayerService>();
             Assert.True(game.RunUntil(() => players.CanClaimQuest("quest_reach_level_3")), "quest not completed");
             int gold = players.GetGold();
+            var row = Row<QuestItemOrg>(game.View<QuestsView>(), q => q.GetQuestInfo().id == "quest_reach_level_3");
+            Assert.True(row.claimButton.gameObject.activeSelf);   // the view was rebuilt on QuestsUpdatedSignal
 
-            Assert.Equal(200, Press(game, Row<QuestItemOrg>(game.View<QuestsView>(), q => q.GetQuestInfo().id == "quest_reach_level_3").OnClaimButton, "POST", "quests/quest_reach_level_3/claim").Status);
+            Assert.Equal(200, Press(game, row.OnClaimButton, "POST", "quests/quest_reach_level_3/claim").Status);
             Assert.Equal(gold + 500, players.GetGold());
             Assert.True(players.HasClaimedQuest("quest_reach_level_3"));
             Assert.True(game.ServerPlayer(p => p.quests.Single(q => q.questID == "quest_reach_level_3").isClaimed));
