@@ -218,7 +218,8 @@ namespace Monocle.Tests
             game.View<CollectionView>().OnCardButton("wolf");
             game.View<CardDetailsView>().OnShardButton();   // no wolf shards: where they are found, a mission's reward
             var find = game.View<InventoryItemFindView>();
-            Assert.NotEmpty(Field<Transform>(find, "contentParent").GetComponentsInChildren<ItemLocationOrg>());
+            // The view lists the locations once the shipment stores are fetched (when they need it).
+            Assert.True(game.RunUntil(() => Field<Transform>(find, "contentParent").GetComponentsInChildren<ItemLocationOrg>().Any()), "no location listed");
 
             game.View<HUDView>().OnNavBackButton();
             game.View<CardDetailsView>().OnInfoButton();
