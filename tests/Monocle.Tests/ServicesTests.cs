@@ -44,7 +44,7 @@ namespace Monocle.Tests
         }
 
         [Fact]
-        public void Settings_show_the_version_keep_the_music_choice_open_the_EULA_and_restart_on_a_new_language()
+        public void Settings_show_the_version_keep_the_music_choice_open_the_EULA_and_FAQ_and_restart_on_a_new_language()
         {
             var logs = new List<string>();
             Application.logMessageReceived += (message, stack, type) => logs.Add(message);
@@ -63,6 +63,9 @@ namespace Monocle.Tests
 
             settings.OnEulaButton();
             Assert.Contains("Application.OpenURL: " + TestEnvironment.GameData("GameRules.json")["urlForEulaAndroid"], logs);
+
+            settings.OnHelpButton();   // the customer service's FAQ
+            Assert.Contains("HelpShift FAQ requested", logs);
 
             TMP_Dropdown languages = Field<TMP_Dropdown>(settings, "languageDropdown");
             languages.value = languages.options.FindIndex(o => o.text == "NONE");   // the debug language, listed with the debug panel
@@ -99,6 +102,27 @@ namespace Monocle.Tests
             PlayerLoop.RunFrames(3);
             Assert.Equal(1, PlayerPrefs.GetInt("PLAYER_NATIVE_NOTIFICATIONS_RESOLVED"));
             Assert.DoesNotContain(game.Requests, r => r.Path == "players/gcmTokens");
+        }
+    
+        [Fact]
+        public void Deep_links_open_their_views()
+        {
+            RunningGame game = RunningGame.AtMainMenu();
+            var deepLink = game.Get<NavigateDeepLinkSignal<string, IViewParams>>();
+            string card = game.Get<PlayerService>().GetCardList()[0].cardDefinitionID;
+            var links = new List<(string, IViewParams, Func<bool>)>
+            {
+                ("campaign", new CampaignViewParams { campaignID = "c1" }, () => game.View<CampaignView>()), ("guild", null, () => game.View<GuildView>()),
+                ("collection", null, () => game.View<CollectionView>()), ("events.daily", null, () => game.View<EventsView>()),
+                ("cardDetails", new CardDetailsViewParams { filteredCardList = new List<string> { card } }, () => game.View<CardDetailsView>()),
+                ("store", null, () => game.View<StoreView>()), ("store:shipmentsMain", null, () => game.View<ShipmentsView>()),
+            };
+            foreach ((string target, IViewParams viewParams, Func<bool> opened) in links)
+            {
+                deepLink.Dispatch(target, viewParams);
+                Assert.True(game.RunUntil(opened, 5), target + " did not open");
+            }
+            Assert.Empty(game.Exceptions);
         }
     }
 }
