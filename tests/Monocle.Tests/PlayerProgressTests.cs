@@ -152,7 +152,7 @@ namespace Monocle.Tests
 
             var popups = Popups(game);
             Assert.Equal(400, Press(game, popup.OnClaimButton, "POST", "players/dailyRewards").Status);
-            Assert.NotEmpty(popups);
+            Assert.True(game.RunUntil(() => popups.Count > 0), "no error popup");
             Assert.Equal(gold + 500, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "Gold").itemQuantity));
         }
 
