@@ -265,8 +265,7 @@ namespace Monocle.Tests
             rows = Field<Transform>(panel, "contentParent").GetComponentsInChildren<BorrowHeroInfoPanelOrg>();
             BorrowHeroInfoPanelOrg guildmate = rows.Single(r => r.guildPlayerNameLabel.text == "Captain Vell");
             guildmate.selectButton.onClick.Invoke();
-            Shown<SquadSelectionView>(game).OnBattle();
-            ReceivedRequest start = game.Await("POST", "battles/start");
+            ReceivedRequest start = game.Press(Shown<SquadSelectionView>(game).OnBattle, "POST", "battles/start");
 
             Assert.Equal(80, game.Get<PlayerService>().GetGems());
             Assert.Equal("npc_captain", (string)JsonMapper.ToObject(start.Body)["borrowedCardPlayerID"]);
