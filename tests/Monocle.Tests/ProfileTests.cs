@@ -88,5 +88,22 @@ namespace Monocle.Tests
                 Assert.Contains("ANONYMOUS", other.boundAccounts);
             }
         }
+    
+        [Fact]
+        public void A_new_player_is_welcomed_by_the_tutorial_and_taken_into_its_first_battle()
+        {
+            RunningGame game = RunningGame.AtMainMenu();
+            // The new player's intro phase, begun with the account, shows its welcome at the main menu.
+            FtuePopupView popup = null;
+            Assert.True(game.RunUntil(() => (popup = game.View<FtuePopupView>()) != null), "no welcome");
+
+            popup.OnConversationContinue();   // the welcome's two lines
+            popup.OnConversationContinue();
+            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "players/ftue/step" && r.Status == 200 && r.Body.Contains("intro_welcome"))), "welcome not completed");
+
+            // The next sequence's battle step starts its mission through the campaign path.
+            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/start" && r.Body.Contains("c1s1m1"))), "no first battle");
+            Assert.Empty(game.Exceptions);
+        }
     }
 }

@@ -3,9 +3,12 @@
 // type, made once per name and type and kept (a GameObject or component is an inactive prefab-like asset,
 // made as Resources makes a prefab that is not written; a Sprite, Texture2D, TextAsset, ... a new blank one;
 // a .asset named after a ScriptableObject class, a blank one of it whose prefab fields are such assets).
+// The data assets a bundle holds are written in Resources/AssetBundles/<bundle>.json (see LoadWrittenAssets).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -17,6 +20,59 @@ namespace UnityEngine
         internal AssetBundle(string bundleName)
         {
             name = bundleName;
+            LoadWrittenAssets();
+        }
+
+        /// <summary>
+        /// The bundle's data assets, from Resources/AssetBundles/<bundle>.json when there is one: an object whose
+        /// keys are the assets' names and whose values are ScriptableObjects, "class" naming the class and the other
+        /// keys its serialized fields (enums by name; a field holding an asset names another asset of the file).
+        /// </summary>
+        private void LoadWrittenAssets()
+        {
+            string file = Path.Combine(Application.dataPath, "Resources", "AssetBundles", name + ".json");
+            if (!File.Exists(file)) return;
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+            {
+                Dictionary<string, Object> written = new Dictionary<string, Object>();
+                foreach (JsonProperty asset in doc.RootElement.EnumerateObject())
+                {
+                    Object made = (Object)Activator.CreateInstance(ScriptableObjectType(asset.Value.GetProperty("class").GetString()), true);
+                    made.name = asset.Name;
+                    written[asset.Name] = made;
+                    assetsByKey[(asset.Name, made.GetType())] = made;
+                    assets.Add(made);
+                }
+                foreach (JsonProperty asset in doc.RootElement.EnumerateObject()) Fill(written[asset.Name], asset.Value, written);
+            }
+        }
+
+        private static void Fill(object target, JsonElement json, Dictionary<string, Object> written)
+        {
+            foreach (JsonProperty value in json.EnumerateObject())
+            {
+                FieldInfo field = target.GetType().GetField(value.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field != null) field.SetValue(target, Value(field.FieldType, value.Value, written));
+            }
+        }
+
+        private static object Value(Type type, JsonElement json, Dictionary<string, Object> written)
+        {
+            if (typeof(Object).IsAssignableFrom(type)) return written.TryGetValue(json.GetString(), out Object asset) ? asset : null;
+            if (type == typeof(string)) return json.GetString();
+            if (type.IsEnum) return Enum.Parse(type, json.GetString());
+            if (type == typeof(bool)) return json.GetBoolean();
+            if (type.IsPrimitive) return Convert.ChangeType(json.GetDouble(), type);
+            if (type.IsArray)
+            {
+                Array items = Array.CreateInstance(type.GetElementType(), json.GetArrayLength());
+                int i = 0;
+                foreach (JsonElement item in json.EnumerateArray()) items.SetValue(Value(type.GetElementType(), item, written), i++);
+                return items;
+            }
+            object made = Activator.CreateInstance(type);
+            Fill(made, json, written);
+            return made;
         }
 
         /// <summary>
