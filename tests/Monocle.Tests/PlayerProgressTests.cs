@@ -22,7 +22,7 @@ namespace Monocle.Tests
             lock (TestEnvironment.Server.StateLock)
             {
                 Player p = TestEnvironment.Server.State.Authenticate(new List<string[]> { new[] { "ANONYMOUS", anonID } }, null, null);
-                p.ftueProgress.Add(new FtueProgress { phaseID = "intro", version = "1", variant = "default", lastCompletedStep = "intro_first_battle" });
+                p.ftueProgress.Single(f => f.phaseID == "intro").lastCompletedStep = "intro_first_battle";
                 before(p);
             }
             return RunningGame.AtMainMenu();
