@@ -214,6 +214,8 @@ namespace GameServer
         {
             string[] seg = r.Path.Split('/');
             bool get = r.Method == "GET", post = r.Method == "POST";
+            Reply refused = Refusal(r);
+            if (refused != null) return refused;
 
             // Routes without a session.
             if (post && r.Path == "auth") return Auth(r);

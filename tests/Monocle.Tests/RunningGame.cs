@@ -24,7 +24,7 @@ namespace Monocle.Tests
         {
             Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) Exceptions.Add(message + "\n" + stack); };
             RequestsBefore = TestEnvironment.Server.Received.Count;
-            Bootstrap = (GameBootstrap)Program.LoadScene(typeof(GameBootstrap), new List<Type> { typeof(GameUIManager) });
+            Bootstrap = (GameBootstrap)Program.LoadScene(typeof(GameBootstrap), new List<Type> { typeof(GameUIManager), typeof(jalvabex.prirovex.sharedcomponents.popupmanager.PopupManagerView), typeof(jalvabex.prirovex.sharedcomponents.core.ConnectionErrorView), typeof(PlayerBannedPopupView) });
             Binder = ((MVCSContext)Bootstrap.context).injectionBinder;
         }
 

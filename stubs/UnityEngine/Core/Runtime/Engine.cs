@@ -285,6 +285,7 @@ namespace UnityEngine
                 if (mb.started && Alive(mb) && mb.isActiveAndEnabled) Call(mb, "LateUpdate");
             RunCoroutines(Phase.EndOfFrame);
             ProcessDestroys();
+            SceneManagement.SceneManager.LoadPending();
         }
 
         internal static void ProcessDestroys()
@@ -315,6 +316,7 @@ namespace UnityEngine
             invokes.Clear();
             frame = 0;
             quitRequested = false;
+            SceneManagement.SceneManager.Reset();
         }
     }
 }

@@ -44,6 +44,9 @@ namespace UnityEngine
 
         public static bool quitRequested => Engine.quitRequested;
 
+        // As Unity when the application goes to the background (true) and comes back (false).
+        public static void Pause(bool paused) => Engine.SendToAll("OnApplicationPause", paused);
+
         // Destroys every object and clears all engine state (for tests).
         public static void Reset()
         {
