@@ -3,7 +3,8 @@
 // The scene's other objects named after it (e.g. GameUIManager) are made first, under the bootstrap's object, their
 // serialized fields filled with blank placeholders, as the scene (which is not in the repository) would hold them;
 // every object wakes before the first frame, as when a scene loads.
-// A scene named on the command line (Scenes: MonocleMainScene, ...) loads its objects, the bootstrap first.
+// A scene named on the command line (Scenes: MonocleMainScene, ...) loads its objects, the bootstrap first; so does
+// each scene the game loads (SceneManager.LoadScene hands its name here).
 // Usage: player <Scene> | <Bootstrap> [SceneObject ...] [--frames N] [--seconds S]
 using System;
 using System.Collections;
@@ -32,6 +33,9 @@ public static class Program
             "InventoryItemDetailsPopupView", "CardLevelUpPopupView", "CardEquipmentLevelUpPopupView",
             "SkillUpgradePopupView",
         },
+        // The client's restart (RestartClientCommand) goes through these two on its way back to MonocleMainScene.
+        ["RestartScene"] = new List<string> { "TransitionToTitleScene" },
+        ["TitleScene"] = new List<string> { "TransitionToMainScene" },
     };
 
     public static int Main(string[] args)
@@ -53,6 +57,7 @@ public static class Program
             else return Unknown(args[i]);
         }
 
+        UnityEngine.SceneManagement.SceneManager.sceneLoader = name => LoadScene(name);
         if (Scenes.ContainsKey(args[0])) LoadScene(args[0]);
         else if (FindType(args[0]) == null) return Unknown(args[0]);
         else LoadScene(FindType(args[0]), sceneObjects);
@@ -74,6 +79,11 @@ public static class Program
     /// <summary>Loads a scene of the table by its name and returns its bootstrap.</summary>
     public static Component LoadScene(string scene)
     {
+        if (!Scenes.ContainsKey(scene))
+        {
+            Debug.LogError("Scene '" + scene + "' couldn't be loaded: it is not in the host's table of scenes");
+            return null;
+        }
         List<Type> types = Scenes[scene].Select(FindType).ToList();
         return LoadScene(types[0], types.Skip(1).ToList());
     }

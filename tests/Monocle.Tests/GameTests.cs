@@ -34,20 +34,5 @@ namespace Monocle.Tests
             Assert.Equal(served.id, playerService.GetPlayerID());
             Assert.Equal(served.inventory.Single(i => i.itemName == "Gold").itemQuantity, playerService.GetGold());
         }
-
-        [Fact]
-        public void RestartClientSignal_destroys_the_context_view_and_loads_the_restart_scene()
-        {
-            var logs = new List<string>();
-            Application.logMessageReceived += (message, stack, type) => logs.Add(message);
-            IInjectionBinder binder = TestEnvironment.Boot<GameBootstrap>();
-            GameObject contextView = UnityEngine.Object.FindObjectOfType<GameBootstrap>().gameObject;
-
-            binder.GetInstance<RestartClientSignal>().Dispatch();
-            PlayerLoop.RunFrames(1);
-
-            Assert.True(contextView == null, "the context view was not destroyed");
-            Assert.Contains("SceneManager.LoadScene: RestartScene", logs);
-        }
     }
 }

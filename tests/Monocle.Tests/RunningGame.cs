@@ -6,27 +6,30 @@ using jalvabex.prirovex.monocle;
 using strange.extensions.context.impl;
 using strange.extensions.injector.api;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Monocle.Tests
 {
     /// <summary>
-    /// The game as the host starts it (Program.LoadScene of MonocleMainScene), run to its main menu against the test server:
+    /// The game as the host starts it (Program.LoadScene of MonocleMainScene, and of the scenes it loads), run to its main menu against the test server:
     /// its context's binder, the exceptions it logged, and the player as the server stand-in keeps it.
     /// </summary>
     public class RunningGame
     {
         public readonly List<string> Exceptions = new List<string>();
-        public readonly GameBootstrap Bootstrap;
-        public readonly IInjectionBinder Binder;
         public readonly int RequestsBefore;
 
         public RunningGame()
         {
             Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) Exceptions.Add(message + "\n" + stack); };
             RequestsBefore = TestEnvironment.Server.Received.Count;
-            Bootstrap = (GameBootstrap)Program.LoadScene("MonocleMainScene");
-            Binder = ((MVCSContext)Bootstrap.context).injectionBinder;
+            SceneManager.sceneLoader = name => Program.LoadScene(name);
+            Program.LoadScene("MonocleMainScene");
         }
+
+        /// <summary>The game's bootstrap and its context's binder (after a restart, the new game's).</summary>
+        public GameBootstrap Bootstrap { get { return View<GameBootstrap>(); } }
+        public IInjectionBinder Binder { get { return ((MVCSContext)Bootstrap.context).injectionBinder; } }
 
         /// <summary>Starts the game and runs it until the main menu has polled.</summary>
         public static RunningGame AtMainMenu()

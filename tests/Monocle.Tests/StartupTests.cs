@@ -37,10 +37,58 @@ namespace Monocle.Tests
         }
 
         static GameServer.Server Server => TestEnvironment.Server;
+        const string ANONYMOUS_ID_KEY = "jalvabex.prirovex.monocle.server.AnonymousID";
 
-        static string Label(ConnectionErrorView view, string field)
+        static string Label(ConnectionErrorView view)
         {
-            return ((TMPro.TMP_Text)typeof(ConnectionErrorView).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).text;
+            return ((TMPro.TMP_Text)typeof(ConnectionErrorView).GetField("descriptionLabel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).text;
+        }
+
+        // Runs the restart (RestartScene, TitleScene, MonocleMainScene) until the game made anew has polled its main
+        // menu, and checks that it is the same player's, logged in with the same anonymous id.
+        static void AssertRestartedAsTheSamePlayer(RunningGame game, int requestsBefore, string playerID)
+        {
+            Assert.True(game.RunUntil(() => game.Requests.Skip(requestsBefore).Any(r => r.Path == "mainMenu"), 30), "the restarted game did not reach its main menu");
+            Assert.Contains(PlayerPrefs.GetString(ANONYMOUS_ID_KEY), game.Requests.Skip(requestsBefore).Single(r => r.Path == "auth").Body);
+            Assert.Equal(playerID, game.Get<PlayerService>().GetPlayerID());
+        }
+
+        [Fact]
+        public void Restart_goes_through_the_restart_and_title_scenes_back_to_the_main_menu_as_the_same_player()
+        {
+            var game = RunningGame.AtMainMenu();
+            GameBootstrap first = game.Bootstrap;
+            string player = game.Get<PlayerService>().GetPlayerID();
+            var scenes = new List<string>();
+            Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("SceneManager.LoadScene: ")) scenes.Add(message.Substring(24)); };
+            int before = game.Requests.Count;
+
+            game.View<GameUIManager>().OnRestartMessageComplete();
+            PlayerLoop.RunFrames(1);
+            Assert.True(first == null, "the context view was not destroyed");
+            Assert.NotNull(game.View<TransitionToTitleScene>());
+            AssertRestartedAsTheSamePlayer(game, before, player);
+            Assert.Equal(new[] { "RestartScene", "TitleScene", "MonocleMainScene" }, scenes);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void A_banned_player_gets_the_ban_popup_whose_close_restarts()
+        {
+            string device = Guid.NewGuid().ToString();
+            PlayerPrefs.SetString(ANONYMOUS_ID_KEY, device);
+            lock (Server.StateLock)
+                Server.State.Authenticate(new List<string[]> { new[] { "ANONYMOUS", device } }, "Banned", "en").banned = true;
+
+            var game = new RunningGame();
+            Assert.Equal(403, game.Await("POST", "auth", 30).Status);
+            int before = game.Requests.Count;
+            game.View<PlayerBannedPopupView>().OnOkButton();
+            // The restarted game logs in again, and is refused again.
+            Assert.Equal(403, game.Await("POST", "auth", 30).Status);
+            Assert.NotNull(game.View<PlayerBannedPopupView>());
+            Assert.DoesNotContain(game.Requests, r => r.Path == "players");
+            Assert.Empty(game.Exceptions);
         }
 
         [Fact]
@@ -51,7 +99,7 @@ namespace Monocle.Tests
             {
                 var game = new RunningGame();
                 Assert.Equal(403, game.Await("POST", "auth", 30).Status);
-                Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Admin.Maint"), Label(game.View<ConnectionErrorView>(), "descriptionLabel"));
+                Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Admin.Maint"), Label(game.View<ConnectionErrorView>()));
                 game.RunUntil(() => false, 1);
                 Assert.DoesNotContain(game.Requests, r => r.Path == "configuration" || r.Path == "players");
                 Assert.Empty(game.Exceptions);
@@ -74,11 +122,11 @@ namespace Monocle.Tests
                 game.View<MainMenuView>().DoMainMenuPoll(false);
                 Assert.Equal(412, game.Await("GET", "mainMenu").Status);
                 ConnectionErrorView popup = game.View<ConnectionErrorView>();
-                Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Error.NewVersionRequired.Text"), Label(popup, "descriptionLabel"));
+                Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Error.NewVersionRequired.Text"), Label(popup));
                 popup.OnRetryButton();
                 Assert.Contains(logs, l => l.StartsWith("Application.OpenURL: https://play.google.com/store/apps/details"));
                 PlayerLoop.RunFrames(2);
-                Assert.NotNull(game.View<GameBootstrap>());   // no restart
+                Assert.DoesNotContain(logs, l => l.StartsWith("SceneManager.LoadScene"));
                 Assert.Empty(game.Exceptions);
             }
             finally
@@ -87,31 +135,78 @@ namespace Monocle.Tests
             }
         }
 
+        // Runs the action with GameRules.json (of the test root's GameData) changed, so the configuration's version changes.
+        static void WithChangedGameRules(Action action)
+        {
+            string rules = Path.Combine(TestEnvironment.Root, "GameData", "GameRules.json");
+            string text = File.ReadAllText(rules);
+            File.WriteAllText(rules, text + " ");
+            try { action(); }
+            finally { File.WriteAllText(rules, text); }
+        }
+
+        static void PressPopupOk()
+        {
+            UnityEngine.Object.FindObjectOfType<jalvabex.prirovex.sharedcomponents.popupmanager.Panel1ChoiceOrganizer>().OnOkButton();
+        }
+
         [Fact]
-        public void Expired_session_shows_the_session_expired_popup_and_retry_restarts()
+        public void A_new_configuration_brings_the_restart_prompt_and_after_the_restart_only_the_changed_definitions_are_downloaded()
         {
             var game = RunningGame.AtMainMenu();
-            lock (Server.StateLock) Server.State.Sessions.Clear();
-            game.View<MainMenuView>().DoMainMenuPoll(false);
-            Assert.Equal(401, game.Await("GET", "mainMenu").Status);
-            ConnectionErrorView popup = game.View<ConnectionErrorView>();
-            Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Error.SessionExpired"), Label(popup, "descriptionLabel"));
-            popup.OnRetryButton();
+            string player = game.Get<PlayerService>().GetPlayerID();
+            WithChangedGameRules(() =>
+            {
+                game.View<MainMenuView>().DoMainMenuPoll(false);
+                Assert.Equal(200, game.Await("GET", "mainMenu").Status);
+                int before = game.Requests.Count;
+                PressPopupOk();
+                AssertRestartedAsTheSamePlayer(game, before, player);
+                Assert.Equal(new[] { "gamedata/GameRules.json" }, game.Requests.Skip(before).Where(r => r.Path.StartsWith("gamedata/")).Select(r => r.Path));
+                Assert.Equal(File.ReadAllText(Path.Combine(TestEnvironment.Root, "GameData", "GameRules.json")),
+                    File.ReadAllText(Path.Combine(Application.persistentDataPath, "GameRules.json")));
+            });
             Assert.Empty(game.Exceptions);
         }
 
         [Fact]
-        public void A_banned_player_gets_the_ban_popup_whose_close_restarts()
+        public void Configuration_upgrade_required_shows_the_restart_popup_and_the_restarted_game_plays_on()
         {
-            string device = Guid.NewGuid().ToString();
-            PlayerPrefs.SetString("jalvabex.prirovex.monocle.server.AnonymousID", device);
-            lock (Server.StateLock)
-                Server.State.Authenticate(new List<string[]> { new[] { "ANONYMOUS", device } }, "Banned", "en").banned = true;
+            var game = RunningGame.AtMainMenu();
+            string player = game.Get<PlayerService>().GetPlayerID();
+            WithChangedGameRules(() =>
+            {
+                lock (Server.StateLock) Server.State.currentConfigurationRequired = true;
+                try
+                {
+                    game.View<MainMenuView>().DoMainMenuPoll(false);
+                    Assert.Equal(412, game.Await("GET", "mainMenu").Status);
+                    int before = game.Requests.Count;
+                    PressPopupOk();
+                    AssertRestartedAsTheSamePlayer(game, before, player);
+                    Assert.All(game.Requests.Skip(before), r => Assert.Equal(200, r.Status));
+                }
+                finally
+                {
+                    lock (Server.StateLock) Server.State.currentConfigurationRequired = false;
+                }
+            });
+            Assert.Empty(game.Exceptions);
+        }
 
-            var game = new RunningGame();
-            Assert.True(game.RunUntil(() => game.View<PlayerBannedPopupView>() != null, 30), "no ban popup");
-            Assert.Equal(403, game.Requests.Single(r => r.Path == "auth").Status);
-            game.View<PlayerBannedPopupView>().OnOkButton();
+        [Fact]
+        public void Expired_session_shows_the_session_expired_popup_and_retry_restarts()
+        {
+            var game = RunningGame.AtMainMenu();
+            string player = game.Get<PlayerService>().GetPlayerID();
+            lock (Server.StateLock) Server.State.Sessions.Clear();
+            game.View<MainMenuView>().DoMainMenuPoll(false);
+            Assert.Equal(401, game.Await("GET", "mainMenu").Status);
+            ConnectionErrorView popup = game.View<ConnectionErrorView>();
+            Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Error.SessionExpired"), Label(popup));
+            int before = game.Requests.Count;
+            popup.OnRetryButton();
+            AssertRestartedAsTheSamePlayer(game, before, player);
             Assert.Empty(game.Exceptions);
         }
 
@@ -123,8 +218,8 @@ namespace Monocle.Tests
             try
             {
                 game = new RunningGame();
-                Assert.True(game.RunUntil(() => Label(game.View<ConnectionErrorView>(), "descriptionLabel") != "", 30), "no connection error");
-                Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Error.Connection"), Label(game.View<ConnectionErrorView>(), "descriptionLabel"));
+                Assert.True(game.RunUntil(() => Label(game.View<ConnectionErrorView>()) != "", 30), "no connection error");
+                Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Error.Connection"), Label(game.View<ConnectionErrorView>()));
                 Assert.Empty(game.Requests);
             }
             finally
@@ -132,31 +227,9 @@ namespace Monocle.Tests
                 Server.SetReachable(true);
             }
             game.View<ConnectionErrorView>().OnRetryButton();
+            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu"), 30), "the restarted game did not reach its main menu");
+            Assert.Equal(game.ServerPlayer(p => p.id), game.Get<PlayerService>().GetPlayerID());
             Assert.Empty(game.Exceptions);
-        }
-
-        [Fact]
-        public void Configuration_upgrade_required_shows_the_restart_popup()
-        {
-            var game = RunningGame.AtMainMenu();
-            string rules = Path.Combine(TestEnvironment.Root, "GameData", "GameRules.json");
-            string text = File.ReadAllText(rules);
-            File.WriteAllText(rules, text + " ");
-            lock (Server.StateLock) Server.State.currentConfigurationRequired = true;
-            try
-            {
-                game.View<MainMenuView>().DoMainMenuPoll(false);
-                Assert.Equal(412, game.Await("GET", "mainMenu").Status);
-                var popup = UnityEngine.Object.FindObjectOfType<jalvabex.prirovex.sharedcomponents.popupmanager.Panel1ChoiceOrganizer>();
-                Assert.NotNull(popup);
-                popup.OnOkButton();
-                Assert.Empty(game.Exceptions);
-            }
-            finally
-            {
-                lock (Server.StateLock) Server.State.currentConfigurationRequired = false;
-                File.WriteAllText(rules, text);
-            }
         }
     }
 }
