@@ -27,8 +27,9 @@ namespace Monocle.Tests
             Program.LoadScene("MonocleMainScene");
         }
 
-        /// <summary>The game's bootstrap and its context's binder (after a restart, the new game's).</summary>
-        public GameBootstrap Bootstrap { get { return View<GameBootstrap>(); } }
+        /// <summary>The game's bootstrap and its context's binder: after a restart the new game's, during it the last game's.</summary>
+        public GameBootstrap Bootstrap { get { return bootstrap = View<GameBootstrap>() ?? bootstrap; } }
+        GameBootstrap bootstrap;
         public IInjectionBinder Binder { get { return ((MVCSContext)Bootstrap.context).injectionBinder; } }
 
         /// <summary>Starts the game and runs it until the main menu has polled.</summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.sharedcomponents.popupmanager;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -39,16 +40,28 @@ namespace Monocle.Tests
         static GameServer.Server Server => TestEnvironment.Server;
         const string ANONYMOUS_ID_KEY = "jalvabex.prirovex.monocle.server.AnonymousID";
 
-        static string Label(ConnectionErrorView view)
+        // Runs until the connection error view shows the text of the key, and returns the view.
+        static ConnectionErrorView ErrorPopup(RunningGame game, string textKey)
         {
-            return ((TMPro.TMP_Text)typeof(ConnectionErrorView).GetField("descriptionLabel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).text;
+            FieldInfo label = typeof(ConnectionErrorView).GetField("descriptionLabel", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True(game.RunUntil(() => game.View<ConnectionErrorView>() != null &&
+                ((TMPro.TMP_Text)label.GetValue(game.View<ConnectionErrorView>())).text == LocalizationManager.GetInstance().GetString(textKey), 30), "no popup saying " + textKey);
+            return game.View<ConnectionErrorView>();
+        }
+
+        // Runs until the popup shows, and returns it.
+        static T Shown<T>(RunningGame game) where T : UnityEngine.Object
+        {
+            Assert.True(game.RunUntil(() => game.View<T>() != null, 30), "no " + typeof(T).Name);
+            return game.View<T>();
         }
 
         // Runs the restart (RestartScene, TitleScene, MonocleMainScene) until the game made anew has polled its main
         // menu, and checks that it is the same player's, logged in with the same anonymous id.
         static void AssertRestartedAsTheSamePlayer(RunningGame game, int requestsBefore, string playerID)
         {
-            Assert.True(game.RunUntil(() => game.Requests.Skip(requestsBefore).Any(r => r.Path == "mainMenu"), 30), "the restarted game did not reach its main menu");
+            Assert.True(game.RunUntil(() => game.Requests.Skip(requestsBefore).SkipWhile(r => r.Path != "auth").Any(r => r.Path == "mainMenu" && r.Status == 200), 30),
+                "the restarted game did not reach its main menu");
             Assert.Contains(PlayerPrefs.GetString(ANONYMOUS_ID_KEY), game.Requests.Skip(requestsBefore).Single(r => r.Path == "auth").Body);
             Assert.Equal(playerID, game.Get<PlayerService>().GetPlayerID());
         }
@@ -81,12 +94,11 @@ namespace Monocle.Tests
                 Server.State.Authenticate(new List<string[]> { new[] { "ANONYMOUS", device } }, "Banned", "en").banned = true;
 
             var game = new RunningGame();
-            Assert.Equal(403, game.Await("POST", "auth", 30).Status);
-            int before = game.Requests.Count;
-            game.View<PlayerBannedPopupView>().OnOkButton();
+            Shown<PlayerBannedPopupView>(game).OnOkButton();
             // The restarted game logs in again, and is refused again.
             Assert.Equal(403, game.Await("POST", "auth", 30).Status);
-            Assert.NotNull(game.View<PlayerBannedPopupView>());
+            Shown<PlayerBannedPopupView>(game);
+            Assert.Equal(new[] { 403, 403 }, game.Requests.Where(r => r.Path == "auth").Select(r => r.Status));
             Assert.DoesNotContain(game.Requests, r => r.Path == "players");
             Assert.Empty(game.Exceptions);
         }
@@ -98,9 +110,9 @@ namespace Monocle.Tests
             try
             {
                 var game = new RunningGame();
-                Assert.Equal(403, game.Await("POST", "auth", 30).Status);
-                Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Admin.Maint"), Label(game.View<ConnectionErrorView>()));
+                ErrorPopup(game, "kLang_Admin.Maint");
                 game.RunUntil(() => false, 1);
+                Assert.Equal(403, game.Requests.Single(r => r.Path == "auth").Status);
                 Assert.DoesNotContain(game.Requests, r => r.Path == "configuration" || r.Path == "players");
                 Assert.Empty(game.Exceptions);
             }
@@ -116,14 +128,13 @@ namespace Monocle.Tests
             var game = RunningGame.AtMainMenu();
             var logs = new List<string>();
             Application.logMessageReceived += (message, stack, type) => logs.Add(message);
+            int before = game.Requests.Count;
             lock (Server.StateLock) Server.State.minimumClientVersion = "99.0";
             try
             {
                 game.View<MainMenuView>().DoMainMenuPoll(false);
-                Assert.Equal(412, game.Await("GET", "mainMenu").Status);
-                ConnectionErrorView popup = game.View<ConnectionErrorView>();
-                Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Error.NewVersionRequired.Text"), Label(popup));
-                popup.OnRetryButton();
+                ErrorPopup(game, "kLang_Error.NewVersionRequired.Text").OnRetryButton();
+                Assert.Contains(game.Requests.Skip(before), r => r.Status == 412);
                 Assert.Contains(logs, l => l.StartsWith("Application.OpenURL: https://play.google.com/store/apps/details"));
                 PlayerLoop.RunFrames(2);
                 Assert.DoesNotContain(logs, l => l.StartsWith("SceneManager.LoadScene"));
@@ -145,11 +156,6 @@ namespace Monocle.Tests
             finally { File.WriteAllText(rules, text); }
         }
 
-        static void PressPopupOk()
-        {
-            UnityEngine.Object.FindObjectOfType<jalvabex.prirovex.sharedcomponents.popupmanager.Panel1ChoiceOrganizer>().OnOkButton();
-        }
-
         [Fact]
         public void A_new_configuration_brings_the_restart_prompt_and_after_the_restart_only_the_changed_definitions_are_downloaded()
         {
@@ -160,7 +166,7 @@ namespace Monocle.Tests
                 game.View<MainMenuView>().DoMainMenuPoll(false);
                 Assert.Equal(200, game.Await("GET", "mainMenu").Status);
                 int before = game.Requests.Count;
-                PressPopupOk();
+                Shown<Panel1ChoiceOrganizer>(game).OnOkButton();
                 AssertRestartedAsTheSamePlayer(game, before, player);
                 Assert.Equal(new[] { "gamedata/GameRules.json" }, game.Requests.Skip(before).Where(r => r.Path.StartsWith("gamedata/")).Select(r => r.Path));
                 Assert.Equal(File.ReadAllText(Path.Combine(TestEnvironment.Root, "GameData", "GameRules.json")),
@@ -182,7 +188,7 @@ namespace Monocle.Tests
                     game.View<MainMenuView>().DoMainMenuPoll(false);
                     Assert.Equal(412, game.Await("GET", "mainMenu").Status);
                     int before = game.Requests.Count;
-                    PressPopupOk();
+                    Shown<Panel1ChoiceOrganizer>(game).OnOkButton();
                     AssertRestartedAsTheSamePlayer(game, before, player);
                     Assert.All(game.Requests.Skip(before), r => Assert.Equal(200, r.Status));
                 }
@@ -199,12 +205,12 @@ namespace Monocle.Tests
         {
             var game = RunningGame.AtMainMenu();
             string player = game.Get<PlayerService>().GetPlayerID();
+            int before = game.Requests.Count;
             lock (Server.StateLock) Server.State.Sessions.Clear();
             game.View<MainMenuView>().DoMainMenuPoll(false);
-            Assert.Equal(401, game.Await("GET", "mainMenu").Status);
-            ConnectionErrorView popup = game.View<ConnectionErrorView>();
-            Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Error.SessionExpired"), Label(popup));
-            int before = game.Requests.Count;
+            ConnectionErrorView popup = ErrorPopup(game, "kLang_Error.SessionExpired");
+            Assert.Contains(game.Requests.Skip(before), r => r.Status == 401);
+            before = game.Requests.Count;
             popup.OnRetryButton();
             AssertRestartedAsTheSamePlayer(game, before, player);
             Assert.Empty(game.Exceptions);
@@ -218,8 +224,7 @@ namespace Monocle.Tests
             try
             {
                 game = new RunningGame();
-                Assert.True(game.RunUntil(() => Label(game.View<ConnectionErrorView>()) != "", 30), "no connection error");
-                Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_Error.Connection"), Label(game.View<ConnectionErrorView>()));
+                ErrorPopup(game, "kLang_Error.Connection");
                 Assert.Empty(game.Requests);
             }
             finally
