@@ -32,11 +32,14 @@ namespace Monocle.Tests
         GameBootstrap bootstrap;
         public IInjectionBinder Binder { get { return ((MVCSContext)Bootstrap.context).injectionBinder; } }
 
-        /// <summary>Starts the game and runs it until the main menu has polled.</summary>
+        /// <summary>Starts the game and runs it until the main menu has polled with its session (not a late request of an earlier game's).</summary>
         public static RunningGame AtMainMenu()
         {
             RunningGame game = new RunningGame();
-            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu"), 30)) throw new TimeoutException("no mainMenu poll");
+            var server = game.Get<jalvabex.prirovex.sharedcomponents.core.IServerService>().GetServerManager();
+            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu" && r.Headers.TryGetValue("X-PRIROVEX-Session", out string s) && s == server.SessionID.ToString()), 30))
+                throw new TimeoutException("no mainMenu poll");
+            PlayerLoop.RunFrames(2);
             return game;
         }
 
@@ -54,6 +57,18 @@ namespace Monocle.Tests
             RunUntil(() => Requests.Skip(before).Any(r => r.Method == method && r.Path == path), seconds);
             PlayerLoop.RunFrames(2);
             return Requests.Skip(before).FirstOrDefault(r => r.Method == method && r.Path == path);
+        }
+
+        /// <summary>Presses (a view's handler) and runs until the server has answered the request on the path that the press
+        /// made, which may be answered before the press returns; returns it.</summary>
+        public ReceivedRequest Press(Action press, string method, string path, double seconds = 10)
+        {
+            Func<int> count = () => Requests.Count(r => r.Method == method && r.Path == path);
+            int before = count();
+            press();
+            RunUntil(() => count() > before, seconds);
+            PlayerLoop.RunFrames(2);
+            return Requests.LastOrDefault(r => r.Method == method && r.Path == path);
         }
 
         /// <summary>Reads the player as the server stand-in keeps it, under its lock.</summary>

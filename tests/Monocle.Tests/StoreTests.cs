@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using jalvabex.prirovex.monocle;
+using jalvabex.prirovex.monocle.server;
+using jalvabex.prirovex.monocle.server.Requests;
+using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
 using UnityEngine;
 using Xunit;
@@ -19,6 +22,13 @@ namespace Monocle.Tests
             game.RunUntil(() => game.View<MainMenuView>() != null);
             game.View<MainMenuView>().OnShowStoreButton();
             return game.View<StoreView>();
+        }
+
+        // The request the server answered, once it has (it may be answered before the press returns).
+        static GameServer.ReceivedRequest Answered(RunningGame game, string method, string path)
+        {
+            game.RunUntil(() => game.Requests.Any(r => r.Method == method && r.Path == path));
+            return game.Requests.Last(r => r.Method == method && r.Path == path);
         }
 
         static int Gems(GameServer.Player p)
@@ -38,7 +48,7 @@ namespace Monocle.Tests
 
             store.OnConfirmPurchaseOption(pack, pack.costOptions[0]);
 
-            Assert.Equal(200, game.Await("POST", "store/purchases").Status);
+            Assert.Equal(200, Answered(game, "POST", "store/purchases").Status);
             Assert.True(game.RunUntil(() => shown != null), "no reward room");
             Assert.True(game.View<RewardRoomView>().gameObject.activeSelf);
             Assert.Equal(new[] { "CARD:mage", "SHARDS:knight", "Gold" }, shown.itemsAwarded.Select(i => i.itemName));
@@ -75,7 +85,7 @@ namespace Monocle.Tests
 
             store.OnConfirmPurchaseOption(pack, pack.costOptions[0]);
 
-            var refused = game.Await("POST", "store/purchases");
+            var refused = Answered(game, "POST", "store/purchases");
             Assert.Equal(400, refused.Status);
             Assert.True(game.RunUntil(() => popup != null), "no failure popup");
             Assert.Equal("Not enough gems", popup.titleText);
@@ -131,12 +141,119 @@ namespace Monocle.Tests
 
             BuyGems(game, store);
 
-            Assert.Equal(200, game.Await("POST", "iaps").Status);
+            Assert.Equal(200, Answered(game, "POST", "iaps").Status);
             Assert.True(game.RunUntil(() => shown != null), "no reward room");
             Assert.Equal("GemPaid", shown.itemsAwarded.Single().itemName);
             Assert.Equal(200, game.Get<PlayerService>().GetGems());
             Assert.Equal(1, game.Get<PlayerService>().GetNumberOfLifetimePurchases(game.Get<StoreDefinitionService>().GetStoreDefinitionInfoForProductID("gems_small")));
             Assert.Equal(Tuple.Create(200, 1), game.ServerPlayer(p => Tuple.Create(Gems(p), p.lifetimePurchaseCounts["storeItem:gems_small"])));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void The_video_offer_with_no_ad_to_show_runs_the_no_ad_path_and_buys_nothing()
+        {
+            var game = RunningGame.AtMainMenu();
+            StoreView store = OpenStore(game);
+            StoreDefinitionInfo video = game.Get<StoreDefinitionService>().GetStoreDefinitionInfoForProductID("video_gold");
+            var waits = new List<bool>();
+            game.Get<ShowServerSyncPopupSignal<bool>>().AddListener(waits.Add);
+
+            store.OnConfirmPurchaseOption(video, video.costOptions[0]);
+            game.RunUntil(() => false, 0.5);
+
+            // The wait for the ad is shown, then the ad stand-in's no-fill ends it: nothing is bought, nothing recorded.
+            Assert.Equal(new[] { true, false }, waits.Take(2));
+            Assert.DoesNotContain(game.Requests, r => r.Path == "store/purchases" || r.Body.Contains("rewardedVideoStart"));
+            var queued = (IEnumerable<AnalyticsRequest>)typeof(ServerManager).GetField("analyticsQueue", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(game.Get<IServerService>().GetServerManager());
+            Assert.DoesNotContain(queued, a => a.eventName == "rewardedVideoStart");
+            Assert.Equal(1000, game.Get<PlayerService>().GetGold());
+            Assert.Equal(1, game.Get<PlayerService>().GetAmount("AVAILABILITY:video_gold"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void The_HUD_gold_button_opens_the_quick_purchase_of_the_gold_product_and_buys_it()
+        {
+            var game = RunningGame.AtMainMenu();
+            game.RunUntil(() => game.View<HUDView>() != null);
+
+            game.View<HUDView>().OnGetMoreGold();
+            game.RunUntil(() => game.View<QuickPurchasePopupView>() != null);
+            game.View<QuickPurchasePopupView>().OnPurchaseButton();
+
+            Assert.Equal(200, Answered(game, "POST", "store/purchases").Status);
+            Assert.Contains("\"itemID\":\"gold_small\"", game.Requests.Last(r => r.Path == "store/purchases").Body);
+            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetGold() == 2000), "gold not added");
+            Assert.Equal(80, game.Get<PlayerService>().GetGems());
+            Assert.Equal(Tuple.Create(80, 2000), game.ServerPlayer(p => Tuple.Create(Gems(p), p.inventory.Single(i => i.itemName == "Gold").itemQuantity)));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void The_store_variant_chosen_in_the_debug_panel_is_registered_at_the_next_start_and_sets_the_store()
+        {
+            var first = RunningGame.AtMainMenu();
+            DebugCommandsView debug = DebugTests.OpenDebugPanel(first);
+            debug.OnDebugSetVariantButton();
+            first.RunUntil(() => first.View<DebugSetVariantPanelOrg>() != null);
+            DebugSetVariantPanelOrg panel = first.View<DebugSetVariantPanelOrg>();
+            panel.storeVariantDropdown.value = panel.storeVariantDropdown.options.FindIndex(o => o.text == "storeSale");
+            panel.OnConfirmButton();
+            Assert.Equal("storeSale", PlayerPrefs.GetString("STORE_VARIANT_OVERRIDE_KEY"));
+            // The restart the panel asks for.
+            first.Get<RestartClientSignal>().Dispatch();
+            PlayerLoop.RunFrames(1);
+
+            var game = RunningGame.AtMainMenu();
+            Assert.Contains(game.Requests, r => r.Path == "players/variants/store" && r.Query["variantID"] == "storeSale");
+            Assert.Equal("storeSale", game.ServerPlayer(p => p.storeVariant));
+            StoreView store = OpenStore(game);
+            StoreDefinitionService stores = game.Get<StoreDefinitionService>();
+            Assert.True(stores.GetStoreDefinitionListInfoForStoreID("specialItems").storeVisible);
+            StoreDefinitionInfo gold = stores.GetStoreDefinitionInfoForProductID("gold_small");
+            Assert.Equal(10, gold.costOptions.Single().quantity);
+
+            store.OnConfirmPurchaseOption(gold, gold.costOptions[0]);
+
+            Assert.Equal(200, Answered(game, "POST", "store/purchases").Status);
+            Assert.Equal(Tuple.Create(90, 2500), game.ServerPlayer(p => Tuple.Create(Gems(p), p.inventory.Single(i => i.itemName == "Gold").itemQuantity)));
+            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetGold() == 2500), "gold not added");
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void Shipments_are_fetched_by_the_main_menu_refreshed_for_their_cost_and_bought()
+        {
+            var game = RunningGame.AtMainMenu();
+            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Method == "GET" && r.Path == "store/shipments")), "no shipments fetch");
+            StoreDefinitionService stores = game.Get<StoreDefinitionService>();
+            Assert.True(game.RunUntil(() => !stores.AnyShipmentsNeedRefresh()), "shipments not updated");
+            Assert.Equal(new[] { "SHARDS:knight", "TRAINING:1" }, stores.GetShipments("store:shipmentsMain").itemsList.Select(i => i.itemName));
+
+            game.View<MainMenuView>().OnShowMainShipments();
+            ShipmentsView view = game.View<ShipmentsView>();
+            view.OnPurchaseTimerRefresh();
+            PlayerLoop.RunFrames(2);
+            game.View<Panel2ChoiceOrganizer>().OnOption2Button();
+
+            Assert.Equal(200, Answered(game, "POST", "store/shipments/store%3AshipmentsMain/refreshes").Status);
+            Assert.True(game.RunUntil(() => stores.GetShipments("store:shipmentsMain").GetStoreVersion() == 2), "no new shipment");
+            StoreDefinitionListInfo shipment = stores.GetShipments("store:shipmentsMain");
+            Assert.Equal(new[] { "SHARDS:archer", "SHARDS:mage" }, shipment.itemsList.Select(i => i.itemName));
+            Assert.Equal(90, game.Get<PlayerService>().GetGems());
+
+            StoreDefinitionInfo shards = shipment.itemsList[0];
+            view.OnConfirmPurchaseOption(shards, null, null);
+
+            Assert.Equal(200, Answered(game, "POST", "store/shipments/store%3AshipmentsMain/purchases").Status);
+            Assert.True(game.RunUntil(() => shards.isAlreadyPurchased == true), "not marked bought");
+            Assert.Equal(10, game.Get<PlayerService>().GetAmount("SHARDS:archer"));
+            Assert.Equal(700, game.Get<PlayerService>().GetGold());
+            Assert.Equal(Tuple.Create(90, 700, 10), game.ServerPlayer(p => Tuple.Create(Gems(p),
+                p.inventory.Single(i => i.itemName == "Gold").itemQuantity, p.inventory.Single(i => i.itemName == "SHARDS:archer").itemQuantity)));
+            Assert.Contains("shipment_shards", game.ServerPlayer(p => p.shipmentStores["store:shipmentsMain"].purchased));
             Assert.Empty(game.Exceptions);
         }
     }
