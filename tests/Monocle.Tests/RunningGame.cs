@@ -71,6 +71,16 @@ namespace Monocle.Tests
             return Requests.LastOrDefault(r => r.Method == method && r.Path == path);
         }
 
+        /// <summary>After a press that restarts the client: runs the restart (RestartScene, TitleScene, MonocleMainScene)
+        /// until the game made anew has logged in and polled its main menu.</summary>
+        public void RunRestart()
+        {
+            int before = Requests.Count;
+            if (!RunUntil(() => Requests.Skip(before).SkipWhile(r => r.Path != "auth").Any(r => r.Path == "mainMenu" && r.Status == 200), 30))
+                throw new TimeoutException("the restarted game did not poll its main menu");
+            PlayerLoop.RunFrames(2);
+        }
+
         /// <summary>Reads the player as the server stand-in keeps it, under its lock.</summary>
         public R ServerPlayer<R>(Func<Player, R> read)
         {

@@ -56,12 +56,11 @@ namespace Monocle.Tests
             return game.View<T>();
         }
 
-        // Runs the restart (RestartScene, TitleScene, MonocleMainScene) until the game made anew has polled its main
-        // menu, and checks that it is the same player's, logged in with the same anonymous id.
+        // Runs the restart until the game made anew has polled its main menu, and checks that it is the same player's,
+        // logged in with the same anonymous id.
         static void AssertRestartedAsTheSamePlayer(RunningGame game, int requestsBefore, string playerID)
         {
-            Assert.True(game.RunUntil(() => game.Requests.Skip(requestsBefore).SkipWhile(r => r.Path != "auth").Any(r => r.Path == "mainMenu" && r.Status == 200), 30),
-                "the restarted game did not reach its main menu");
+            game.RunRestart();
             Assert.Contains(PlayerPrefs.GetString(ANONYMOUS_ID_KEY), game.Requests.Skip(requestsBefore).Single(r => r.Path == "auth").Body);
             Assert.Equal(playerID, game.Get<PlayerService>().GetPlayerID());
         }
@@ -232,7 +231,7 @@ namespace Monocle.Tests
                 Server.SetReachable(true);
             }
             game.View<ConnectionErrorView>().OnRetryButton();
-            Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu"), 30), "the restarted game did not reach its main menu");
+            game.RunRestart();
             Assert.Equal(game.ServerPlayer(p => p.id), game.Get<PlayerService>().GetPlayerID());
             Assert.Empty(game.Exceptions);
         }

@@ -204,9 +204,9 @@ namespace Monocle.Tests
             Assert.Equal("storeSale", PlayerPrefs.GetString("STORE_VARIANT_OVERRIDE_KEY"));
             // The restart the panel asks for.
             first.Get<RestartClientSignal>().Dispatch();
-            PlayerLoop.RunFrames(1);
+            first.RunRestart();
 
-            var game = RunningGame.AtMainMenu();
+            var game = first;
             Assert.Contains(game.Requests, r => r.Path == "players/variants/store" && r.Query["variantID"] == "storeSale");
             Assert.Equal("storeSale", game.ServerPlayer(p => p.storeVariant));
             StoreView store = OpenStore(game);
