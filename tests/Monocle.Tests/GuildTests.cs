@@ -330,7 +330,7 @@ namespace Monocle.Tests
             Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/npc_mara/invite").Status);
             string guildID = GuildOf(game).id;
             Sees(game, () => game.Get<PlayerService>().GetPlayerGuildInfo().invitations.Any(i => i.invitee.id == "npc_mara"), "invited");
-            Assert.Contains(Server(s => s.Players["npc_mara"].inbox), m => m.actionAttachments.Any(a => a.actionType == "GUILD_INVITE" && a.actionParams["guildID"] == guildID));
+            Assert.Contains(Server(s => s.Players["npc_mara"].inbox), m => m.actionAttachments != null && m.actionAttachments.Any(a => a.actionType == "GUILD_INVITE" && a.actionParams["guildID"] == guildID));
 
             results.OnCloseButton();
             Row<GuildInvitesItemOrg>(game, invites, "npc_mara").OnUninviteButton();
