@@ -44,8 +44,6 @@ namespace jalvabex.prirovex.monocle
 				// Runs only after loading, building and effect prewarming have all finished.
 				view.ChangeBattleState(view.initFirstWaveBattleState);
 			};
-			StartCoroutine(InitializeBattle(onInitBattleCompletedCallback));
-
 			view.debugRoundInfo.text = "InitBattleState";
 
 			// Manage character spawn location.
@@ -57,6 +55,7 @@ namespace jalvabex.prirovex.monocle
 				// wave setup stages them. The anchor is created once and reused by later battles.
 				spawningLocation.transform.position = new Vector3(0, 100000f, 0);
 			}
+			StartCoroutine(InitializeBattle(onInitBattleCompletedCallback));
 
 
 			return true;

@@ -125,7 +125,10 @@ namespace Monocle.Tests
             long seed = game.ServerPlayer(p => { Assert.Equal(24, Amount(p, "Energy")); Assert.Equal(3, p.priorSquads["c1"].Count); return p.currentBattle.seed; });
             BattleStageView view = game.View<BattleStageView>();
             Assert.NotNull(view);
-            Assert.Equal(seed, Field<BattleStageViewStateData>(view, "battleStateData").combatSeed);
+            var battle = Field<BattleStageViewStateData>(view, "battleStateData");
+            Assert.Equal(seed, battle.combatSeed);
+            // The battle loads: the squad's three characters join the combat.
+            Assert.True(game.RunUntil(() => battle.playerCombatantsList.Count == 3, 10));
         }
 
         [Fact]
