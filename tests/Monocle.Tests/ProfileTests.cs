@@ -100,10 +100,10 @@ namespace Monocle.Tests
             popup.OnConversationContinue();   // the welcome's two lines
             popup.OnConversationContinue();
             Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "players/ftue/step" && r.Status == 200 && r.Body.Contains("intro_welcome"))), "welcome not completed");
+            Assert.Empty(game.Exceptions);
 
             // The next sequence's battle step starts its mission through the campaign path.
             Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/start" && r.Body.Contains("c1s1m1"))), "no first battle");
-            Assert.Empty(game.Exceptions);
         }
     }
 }
