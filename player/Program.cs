@@ -36,6 +36,7 @@ public static class Program
         ["CampaignToolScene"] = new List<string> { "CampaignToolBootstrap", "CT_TopMenuView" },
         ["ScheduleToolScene"] = new List<string> { "ST_Bootstrap", "ST_MainView" },
         ["AdminToolScene"] = new List<string> { "AT_Bootstrap", "AT_ScreenMaster", "AT_MainView" },
+        ["IslandEditorScene"] = new List<string> { "IE_Bootstrap", "IE_MainView" },
     };
 
     public static int Main(string[] args)
@@ -176,8 +177,10 @@ public static class Program
         while (top.parent != null) top = top.parent;
         Component inScene = prefab || top != sceneRoot ? null : sceneHeld.FirstOrDefault(c => type.IsInstanceOfType(c));
         if (inScene != null) return inScene;
-        // A prefab holds no scene view: its link to the view that uses it (a row's parent view) is set in code.
-        if (!prefab && typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type) && !top.gameObject.activeSelf) return null;
+        // A prefab holds no scene view, nor the user it is made for: its link to the view or organizer that uses it
+        // (a row's parent view, a wall button's island map) is set in code.
+        bool user = typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type) || PrefabHolds.Keys.Any(k => k.StartsWith(type.Name + ".", StringComparison.Ordinal));
+        if (!prefab && user && !top.gameObject.activeSelf) return null;
         Transform child = prefab ? Asset(name) : Child(owner, name);
         return Add(child, type, owner.GetType(), depth + 1);
     }
@@ -208,6 +211,8 @@ public static class Program
         ["ShipmentsStoreOrg.storeItemPrefab"] = new[] { typeof(DualStoreItemOrg) },
         ["BaseStoresContainerOrg.tabPrefab"] = new[] { typeof(MonocleButtonGroupItem) },
         ["PackDetailsOrg.itemPrefab"] = new[] { typeof(StoreRewardsItemOrg) },
+        ["IE_TerritoryMap.hexImagePrefab"] = new[] { typeof(PvPIslandHexOrg) },
+        ["IE_TerritoryMap.hexWallButtonsPrefab"] = new[] { typeof(PvPIslandWallButtonsOrg) },
     };
 
     // An array or list holds as many parts as the scene lays out (Slots), else an array of components as many as

@@ -260,14 +260,35 @@ namespace jalvabex.prirovex.monocle
 
         public void DisableTopAdjacency(PvPIslandHexOrg hexOrg)
         {
+            DisableAdjacency(hexOrg, territoryMapOrgParams.islandPvpRulesService.GetTerritoryUp);
         }
 
         public void DisableTopRAdjacency(PvPIslandHexOrg hexOrg)
         {
+            DisableAdjacency(hexOrg, territoryMapOrgParams.islandPvpRulesService.GetTerritoryUpRight);
         }
 
         public void DisableTopLAdjacency(PvPIslandHexOrg hexOrg)
         {
+            DisableAdjacency(hexOrg, territoryMapOrgParams.islandPvpRulesService.GetTerritoryUpLeft);
+        }
+
+        /// <summary>
+        /// Puts a wall between the hex's territory and its neighbour on that side: neither lists the other as
+        /// adjacent any more, and both hexes redraw their walls.
+        /// </summary>
+        private void DisableAdjacency(PvPIslandHexOrg hexOrg, Func<string, IslandTerritoryDefinition, IslandTerritoryDefinition> neighbourOf)
+        {
+            IslandTerritoryDefinition territory = hexOrg.currentHexDefinition;
+            IslandTerritoryDefinition neighbour = territory == null ? null : neighbourOf(territoryMapOrgParams.usedTopologyID, territory);
+            if (neighbour == null)
+            {
+                return;
+            }
+            territory.adjacentTerritories.Remove(neighbour.territoryName);
+            neighbour.adjacentTerritories.Remove(territory.territoryName);
+            hexOrg.Reset();
+            islandHexArray[neighbour.axialCoordinate.q][neighbour.axialCoordinate.r].Reset();
         }
 
         /// <summary>

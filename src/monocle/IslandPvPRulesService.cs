@@ -31,7 +31,7 @@ namespace jalvabex.prirovex.monocle
         //-----------------------------
         // Public methods
         //-----------------------------
-        protected IslandPvPRulesModel islandPvpRulesModel { get; set; }
+        public IslandPvPRulesModel islandPvpRulesModel { get; set; }
 
         public void Read(string json, string newVersion)
         {

@@ -14,8 +14,7 @@ namespace jalvabex.prirovex.monocle
 	}
 
 	/// <summary>
-	/// Only invokes the caller's callback; the injected service and the two path properties are not
-	/// read in Execute.
+	/// Writes the island rules to islandRulesDefinitionsFile, then invokes the caller's callback.
 	/// </summary>
 	public class IE_ExportIslandJsonCommand : Command
 	{
@@ -45,6 +44,11 @@ namespace jalvabex.prirovex.monocle
 
 		public override void Execute()
 		{
+			System.Text.StringBuilder builder = new System.Text.StringBuilder();
+			LitJson.JsonWriter writer = new LitJson.JsonWriter(builder);
+			writer.PrettyPrint = true;
+			LitJson.JsonMapper.ToJson(islandPvPRulesService.islandPvpRulesModel, writer);
+			System.IO.File.WriteAllText(islandRulesDefinitionsFile, builder.ToString());
 			// Throws if parameters or its callback is null.
 			parameters.callback();
 		}

@@ -138,5 +138,41 @@ namespace Monocle.Tests
             Assert.Empty(exceptions);
             File.WriteAllText(file, before);   // the event stays daily for the game's tests
         }
+
+        [Fact]
+        public void IslandEditor_paints_a_territory_walls_it_adds_a_tier_version_and_exports_the_rules()
+        {
+            IInjectionBinder binder = Boot("IslandEditorScene");
+            IE_MainView view = UnityEngine.Object.FindObjectOfType<IE_MainView>();
+            IE_TerritoryMap map = Field<IE_TerritoryMap>(view, "territoryMap");
+            Func<int, int, PvPIslandHexOrg> hexAt = (q, r) => map.GetIslandHexList().Single(h => h.axialCoordinates.q == q && h.axialCoordinates.r == r);
+            string file = Path.Combine(TestEnvironment.Root, "GameData", "IslandPvPRules.json"), before = File.ReadAllText(file);
+
+            // Difficulty 2 painted at (1,1): a territory beside (1,0) and (0,1); then a wall to the one above it.
+            view.OnChangeDifficultyToPaint(2);
+            hexAt(1, 1).OnHexSelected();
+            view.OnChangeToWallEditMode();
+            map.GetComponentsInChildren<PvPIslandWallButtonsOrg>().Single(w => w.myHexOrg == hexAt(1, 1)).OnTopButton();
+
+            // A new version of tier 1, editable, with 25 for its first difficulty's reward currency.
+            view.OnEditTiersButton();
+            Field<Dropdown>(view, "selectTierVersionDropdown").value = 1;
+            view.OnTierVersionDropdownChanged();
+            Field<InputField>(view, "rewardCurrencyInput").text = "25";
+            view.OnAnyValueChanged();
+            view.OnExportButton();
+            PlayerLoop.RunFrames(2);
+
+            JsonData written = TestEnvironment.GameData("IslandPvPRules.json");
+            File.WriteAllText(file, before);   // the game's tests keep GameData's island
+            JsonData painted = written["topologies"][0]["territoryDefinitions"].Cast<JsonData>().Single(t => (int)t["axialCoordinate"]["q"] == 1 && (int)t["axialCoordinate"]["r"] == 1);
+            Assert.Equal(2, (int)painted["difficulty"]);
+            Assert.Equal(new[] { "t_ruins" }, painted["adjacentTerritories"].Cast<JsonData>().Select(a => (string)a));
+            JsonData versions = written["islandTiers"][0]["tierVersions"];
+            Assert.Equal(new[] { "v1", "v2" }, versions.Cast<JsonData>().Select(v => (string)v["id"]));
+            Assert.Equal(25, (int)versions[1]["difficultyDailyRewards"][0]["rewardCurrencyPerPeriod"]);
+            Assert.Equal(10, (int)versions[0]["difficultyDailyRewards"][0]["rewardCurrencyPerPeriod"]);
+            Assert.True(exceptions.Count == 0, exceptions.FirstOrDefault());
+        }
     }
 }

@@ -119,12 +119,41 @@ namespace jalvabex.prirovex.monocle.tools
             return _territoryMapOrgParams;
         }
 
+        /// <summary>
+        /// Paints the hex's territory with the chosen difficulty; remove mode (0) takes it off the topology. A new
+        /// territory is adjacent to every territory beside it.
+        /// </summary>
         public void OnHexSelected(PvPIslandHexOrg hex)
         {
             if (wallEditMode)
             {
                 return;
             }
+
+            IslandTopologyDefinition topology = islandPvpRulesService.GetIslandTopologyDefinition(currentTopologyID);
+            IslandTerritoryDefinition territory = hex.currentHexDefinition;
+            if (currentDifficultyToPaint == 0 && territory != null)
+            {
+                topology.territoryDefinitions.Remove(territory);
+                topology.territoryDefinitions.ForEach(t => t.adjacentTerritories.Remove(territory.territoryName));
+            }
+            else if (currentDifficultyToPaint > 0 && territory == null)
+            {
+                territory = new IslandTerritoryDefinition();
+                territory.territoryName = "t_" + hex.axialCoordinates.q + "_" + hex.axialCoordinates.r;
+                territory.axialCoordinate = new HexAxialCoordinate(hex.axialCoordinates.q, hex.axialCoordinates.r);
+                foreach (IslandTerritoryDefinition beside in topology.territoryDefinitions.Where(t => HexCubeCoordinate.GetCubeCoordinateDistance(new HexCubeCoordinate(t.axialCoordinate), new HexCubeCoordinate(territory.axialCoordinate)) == 1))
+                {
+                    beside.adjacentTerritories.Add(territory.territoryName);
+                    territory.adjacentTerritories.Add(beside.territoryName);
+                }
+                topology.territoryDefinitions.Add(territory);
+            }
+            if (territory != null && currentDifficultyToPaint > 0)
+            {
+                territory.difficulty = currentDifficultyToPaint;
+            }
+            RebuildTopologyMap();
         }
 
         /// <summary>
@@ -398,12 +427,50 @@ namespace jalvabex.prirovex.monocle.tools
             listenForChanges = true;
         }
 
+        /// <summary>
+        /// "Add New Tier..." adds a copy of the last tier, numbered after it, which stays editable until the export.
+        /// </summary>
         public void OnTierDropdownChanged()
         {
+            if (!listenForChanges)
+            {
+                return;
+            }
+
+            int tiers = islandPvpRulesService.GetNumberOfIslandTiers();
+            if (selectTierDropdown.value >= tiers)
+            {
+                IslandTierDefinition newTier = new IslandTierDefinition(islandPvpRulesService.GetIslandTierByIndex(tiers - 1));
+                newTier.tierNumber++;
+                islandPvpRulesService.islandPvpRulesModel.islandTiers.Add(newTier);
+                changeableTierDefinitions.Add(newTier);
+                PopulateIslandTierDropdown();
+                selectTierDropdown.value = tiers;
+            }
+            PopulateIslandTierVersionDropdown();
         }
 
+        /// <summary>
+        /// "Add New Tier Version..." adds a copy of the tier's last version, which stays editable until the export.
+        /// </summary>
         public void OnTierVersionDropdownChanged()
         {
+            if (!listenForChanges)
+            {
+                return;
+            }
+
+            int versions = currentTierDefinition.tierVersions.Count;
+            if (selectTierVersionDropdown.value >= versions)
+            {
+                IslandTierVersionDefinition newVersion = new IslandTierVersionDefinition(currentTierDefinition.tierVersions[versions - 1]);
+                newVersion.id = "v" + (versions + 1);
+                currentTierDefinition.tierVersions.Add(newVersion);
+                changeableTierVersionDefinitions.Add(newVersion);
+                PopulateIslandTierVersionDropdown();
+                selectTierVersionDropdown.value = versions;
+            }
+            PopulateIslandTierVersionPanel();
         }
 
         /// <summary>
@@ -433,8 +500,22 @@ namespace jalvabex.prirovex.monocle.tools
             PopulateIslandTierVersionPanel();
         }
 
+        /// <summary>
+        /// Shows the chosen topology; "Add New Topology..." adds a copy of the current one under a new id.
+        /// </summary>
         public void OnTopologyDropdownChanged()
         {
+            int topologies = islandPvpRulesService.GetNumberOfIslandTopologies();
+            if (selectTopologyDropdown.value >= topologies)
+            {
+                IslandTopologyDefinition newTopology = new IslandTopologyDefinition(islandPvpRulesService.GetIslandTopologyDefinition(currentTopologyID));
+                newTopology.topologyID = "Topology" + (topologies + 1);
+                islandPvpRulesService.islandPvpRulesModel.topologies.Add(newTopology);
+                PopulateTopologyDropdownOptions();
+                selectTopologyDropdown.value = topologies;
+            }
+            currentTopologyID = selectTopologyDropdown.options[selectTopologyDropdown.value].text;
+            RebuildTopologyMap();
         }
 
         /// <summary>
@@ -550,11 +631,37 @@ namespace jalvabex.prirovex.monocle.tools
             }
         }
 
+        /// <summary>
+        /// Writes the edited fields into the rules: the painted difficulty's players per territory, and, where the
+        /// tier or its version may change, the trophy threshold, the version id, the active version and the
+        /// difficulty's reward currency.
+        /// </summary>
         public void OnAnyValueChanged()
         {
             if (!listenForChanges)
             {
                 return;
+            }
+
+            int value;
+            IslandDifficultyDefinition difficultyDef = islandPvpRulesService.GetIslandDifficultyDefinition(currentTopologyID, currentDifficultyToPaint - 1);
+            if (difficultyDef != null && int.TryParse(playerCountInput.text, out value))
+            {
+                difficultyDef.playersPerTerritory = value;
+            }
+            if (currentTierVersionDefinition == null || !AllowChanges())
+            {
+                return;
+            }
+            if (int.TryParse(promotionTrophyThresholdInput.text, out value))
+            {
+                currentTierDefinition.promotionTrophyThreshold = value;
+            }
+            currentTierDefinition.activeTierVersionID = activeTierVersionDropdown.options[activeTierVersionDropdown.value].text;
+            currentTierVersionDefinition.id = idInputField.text;
+            if (int.TryParse(rewardCurrencyInput.text, out value))
+            {
+                currentTierVersionDifficultyRewardsDefinition.rewardCurrencyPerPeriod = value;
             }
         }
 
