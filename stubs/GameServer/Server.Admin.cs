@@ -108,9 +108,9 @@ namespace GameServer
             bool global = (bool)body["isGlobalItem"];
             List<string> ids = global ? State.Players.Keys.ToList() : JsonMapper.ToObject<List<string>>(body["playerIDs"].ToJson());
             if (ids.Any(id => !State.Players.ContainsKey(id))) return Error(404, "PLAYER_NOT_FOUND", "No player among " + string.Join(",", ids));
-            // The client sends its own dates, which the server sets.
-            ((System.Collections.IDictionary)body["item"]).Remove("datePosted");
-            ((System.Collections.IDictionary)body["item"]).Remove("dateExpires");
+            // The client sends its own dates, which the server sets, and nulls for what the item does not hold.
+            System.Collections.IDictionary sent = body["item"];
+            foreach (string key in body["item"].Keys.Where(k => body["item"][k] == null || k.StartsWith("date", StringComparison.Ordinal)).ToList()) sent.Remove(key);
             string json = body["item"].ToJson();
             long now = GameState.Now();
             Func<InboxItem> made = () =>
