@@ -22,7 +22,7 @@ namespace Monocle.Tests
             lock (TestEnvironment.Server.StateLock)
             {
                 Player p = TestEnvironment.Server.State.Authenticate(new List<string[]> { new[] { "ANONYMOUS", anonID } }, null, null);
-                p.ftueProgress.Add(new FtueProgress { phaseID = "intro", version = "1", variant = "default", lastCompletedStep = "intro_first_battle" });
+                p.ftueProgress.Single(f => f.phaseID == "intro").lastCompletedStep = "intro_first_battle";
                 before(p);
             }
             return RunningGame.AtMainMenu();
@@ -152,7 +152,7 @@ namespace Monocle.Tests
 
             var popups = Popups(game);
             Assert.Equal(400, Press(game, popup.OnClaimButton, "POST", "players/dailyRewards").Status);
-            Assert.NotEmpty(popups);
+            Assert.True(game.RunUntil(() => popups.Count > 0), "no error popup");
             Assert.Equal(gold + 500, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "Gold").itemQuantity));
         }
 
