@@ -189,10 +189,11 @@ public static class Program
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
             if (above != null) return above;
         }
-        // Or the one the scene holds among its objects (the admin tool's screen master).
+        // Or the one the scene holds among its objects that are no view (the admin tool's screen master).
         Transform top = owner.transform;
         while (top.parent != null) top = top.parent;
-        Component inScene = prefab || top != sceneRoot ? null : sceneHeld.FirstOrDefault(c => type.IsInstanceOfType(c));
+        Component inScene = prefab || top != sceneRoot ? null
+            : sceneHeld.FirstOrDefault(c => type.IsInstanceOfType(c) && !(c is strange.extensions.mediation.impl.View));
         if (inScene != null) return inScene;
         // A prefab holds no scene view, nor the user it is made for: its link to the view or organizer that uses it
         // (a row's parent view, a wall button's island map) is set in code.
