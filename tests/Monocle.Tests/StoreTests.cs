@@ -31,6 +31,14 @@ namespace Monocle.Tests
             return game.Requests.Last(r => r.Method == method && r.Path == path);
         }
 
+        // The item's button in the store's open tab, then the buy button of its details.
+        static void Buy(RunningGame game, StoreView store, string productID)
+        {
+            PlayerLoop.RunFrames(2);
+            store.GetComponentsInChildren<LargeStoreItemOrg>().Single(i => i.sdi.productID == productID).OnButton();
+            game.View<PackDetailsOrg>().OnPurchase();
+        }
+
         static int Gems(GameServer.Player p)
         {
             return p.inventory.Where(i => i.itemName == "GemEarned" || i.itemName == "GemPaid").Sum(i => i.itemQuantity);
@@ -46,7 +54,7 @@ namespace Monocle.Tests
             RewardRoomViewParams shown = null;
             game.Get<ShowRewardRoomViewSignal<RewardRoomViewParams>>().AddListener(p => shown = p);
 
-            store.OnConfirmPurchaseOption(pack, pack.costOptions[0]);
+            Buy(game, store, "pack_basic");
 
             Assert.Equal(200, Answered(game, "POST", "store/purchases").Status);
             Assert.True(game.RunUntil(() => shown != null), "no reward room");
@@ -65,7 +73,8 @@ namespace Monocle.Tests
             Panel1ChoiceInfo popup = null;
             game.Get<ShowPopup1ChoiceSignal<Panel1ChoiceInfo>>().AddListener(p => popup = p);
             int requests = game.Requests.Count;
-            store.OnConfirmPurchaseOption(pack, pack.costOptions[0]);
+            game.View<RewardRoomView>().OnFinishedButton();
+            Buy(game, store, "pack_basic");
             game.RunUntil(() => false, 0.5);
             Assert.Equal("Not enough gems", popup.titleText);
             Assert.DoesNotContain(game.Requests.Skip(requests), r => r.Path == "store/purchases");
@@ -83,7 +92,7 @@ namespace Monocle.Tests
             // Spent elsewhere (another device): the server holds 40 of the 100 gems the client still shows.
             game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "GemEarned").itemQuantity = 40);
 
-            store.OnConfirmPurchaseOption(pack, pack.costOptions[0]);
+            Buy(game, store, "pack_basic");
 
             var refused = Answered(game, "POST", "store/purchases");
             Assert.Equal(400, refused.Status);
@@ -103,11 +112,12 @@ namespace Monocle.Tests
             return LitJson.JsonMapper.ToJson(new Dictionary<string, string> { { "Store", "MOCK" }, { "TransactionID", orderID }, { "Payload", payload } });
         }
 
-        // The gem pack's buy button in the store (StoreView.OnPurchaseItem, which its item organizer calls).
-        static void BuyGems(RunningGame game, StoreView store)
+        // The store's gems tab, then the gem pack's button.
+        static void BuyGems(StoreView store)
         {
-            var gems = new StoreItemDetailsOrgParams { storeInfo = game.Get<StoreDefinitionService>().GetStoreDefinitionInfoForProductID("gems_small") };
-            typeof(StoreView).GetMethod("OnPurchaseItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(store, new object[] { gems });
+            PlayerLoop.RunFrames(2);
+            store.storeOrg.OnTabSelected(1);
+            store.GetComponentsInChildren<LargeStoreIAPItemOrg>().Single(i => i.sdi.productID == "gems_small").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
         [Fact]
@@ -118,7 +128,7 @@ namespace Monocle.Tests
             Panel1ChoiceInfo popup = null;
             game.Get<ShowPopup1ChoiceSignal<Panel1ChoiceInfo>>().AddListener(p => popup = p);
 
-            BuyGems(game, store);
+            BuyGems(store);
 
             Assert.True(game.RunUntil(() => popup != null), "no failure popup");
             Assert.Equal("Purchase failed", popup.titleText);
@@ -139,7 +149,7 @@ namespace Monocle.Tests
             game.Get<ShowRewardRoomViewSignal<RewardRoomViewParams>>().AddListener(p => shown = p);
             UnityEngine.Purchasing.UnityPurchasing.testPaidReceipt = PaidReceipt("gems_small", "order-1");
 
-            BuyGems(game, store);
+            BuyGems(store);
 
             Assert.Equal(200, Answered(game, "POST", "iaps").Status);
             Assert.True(game.RunUntil(() => shown != null), "no reward room");
@@ -155,11 +165,10 @@ namespace Monocle.Tests
         {
             var game = RunningGame.AtMainMenu();
             StoreView store = OpenStore(game);
-            StoreDefinitionInfo video = game.Get<StoreDefinitionService>().GetStoreDefinitionInfoForProductID("video_gold");
             var waits = new List<bool>();
             game.Get<ShowServerSyncPopupSignal<bool>>().AddListener(waits.Add);
 
-            store.OnConfirmPurchaseOption(video, video.costOptions[0]);
+            Buy(game, store, "video_gold");
             game.RunUntil(() => false, 0.5);
 
             // The wait for the ad is shown, then the ad stand-in's no-fill ends it: nothing is bought, nothing recorded.
@@ -215,7 +224,8 @@ namespace Monocle.Tests
             StoreDefinitionInfo gold = stores.GetStoreDefinitionInfoForProductID("gold_small");
             Assert.Equal(10, gold.costOptions.Single().quantity);
 
-            store.OnConfirmPurchaseOption(gold, gold.costOptions[0]);
+            store.storeOrg.OnTabSelected(2);
+            Buy(game, store, "gold_small");
 
             Assert.Equal(200, Answered(game, "POST", "store/purchases").Status);
             Assert.Equal(Tuple.Create(90, 2500), game.ServerPlayer(p => Tuple.Create(Gems(p), p.inventory.Single(i => i.itemName == "Gold").itemQuantity)));
