@@ -6,27 +6,31 @@ using jalvabex.prirovex.monocle;
 using strange.extensions.context.impl;
 using strange.extensions.injector.api;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Monocle.Tests
 {
     /// <summary>
-    /// The game as the host starts it (Program.LoadScene of MonocleMainScene), run to its main menu against the test server:
+    /// The game as the host starts it (Program.LoadScene of MonocleMainScene, and of the scenes it loads), run to its main menu against the test server:
     /// its context's binder, the exceptions it logged, and the player as the server stand-in keeps it.
     /// </summary>
     public class RunningGame
     {
         public readonly List<string> Exceptions = new List<string>();
-        public readonly GameBootstrap Bootstrap;
-        public readonly IInjectionBinder Binder;
         public readonly int RequestsBefore;
 
         public RunningGame()
         {
             Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) Exceptions.Add(message + "\n" + stack); };
             RequestsBefore = TestEnvironment.Server.Received.Count;
-            Bootstrap = (GameBootstrap)Program.LoadScene("MonocleMainScene");
-            Binder = ((MVCSContext)Bootstrap.context).injectionBinder;
+            SceneManager.sceneLoader = name => Program.LoadScene(name);
+            Program.LoadScene("MonocleMainScene");
         }
+
+        /// <summary>The game's bootstrap and its context's binder: after a restart the new game's, during it the last game's.</summary>
+        public GameBootstrap Bootstrap { get { return bootstrap = View<GameBootstrap>() ?? bootstrap; } }
+        GameBootstrap bootstrap;
+        public IInjectionBinder Binder { get { return ((MVCSContext)Bootstrap.context).injectionBinder; } }
 
         /// <summary>Starts the game and runs it until the main menu has polled with its session (not a late request of an earlier game's).</summary>
         public static RunningGame AtMainMenu()
@@ -65,6 +69,16 @@ namespace Monocle.Tests
             RunUntil(() => count() > before, seconds);
             PlayerLoop.RunFrames(2);
             return Requests.LastOrDefault(r => r.Method == method && r.Path == path);
+        }
+
+        /// <summary>After a press that restarts the client: runs the restart (RestartScene, TitleScene, MonocleMainScene)
+        /// until the game made anew has logged in and polled its main menu.</summary>
+        public void RunRestart()
+        {
+            int before = Requests.Count;
+            if (!RunUntil(() => Requests.Skip(before).SkipWhile(r => r.Path != "auth").Any(r => r.Path == "mainMenu" && r.Status == 200), 30))
+                throw new TimeoutException("the restarted game did not poll its main menu");
+            PlayerLoop.RunFrames(2);
         }
 
         /// <summary>Reads the player as the server stand-in keeps it, under its lock.</summary>
