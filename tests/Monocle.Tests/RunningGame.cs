@@ -28,15 +28,24 @@ namespace Monocle.Tests
             Binder = ((MVCSContext)Bootstrap.context).injectionBinder;
         }
 
-        /// <summary>Starts the game and runs it until the main menu has polled.</summary>
+        /// <summary>Starts the game and runs it until the main menu is shown and has polled.</summary>
         public static RunningGame AtMainMenu()
         {
             RunningGame game = new RunningGame();
-            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu"), 30)) throw new TimeoutException("no mainMenu poll");
+            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu" && game.Mine(r)) && game.View<MainMenuView>() != null, 30))
+                throw new TimeoutException("no main menu");
             return game;
         }
 
         public T Get<T>() { return Binder.GetInstance<T>(); }
+
+        // A request of this game's player (a previous game's late request may arrive after this one started).
+        bool Mine(ReceivedRequest r)
+        {
+            string session;
+            lock (TestEnvironment.Server.StateLock)
+                return r.Headers.TryGetValue("X-PRIROVEX-Session", out session) && TestEnvironment.Server.State.PlayerForSession(session)?.id == Get<PlayerService>().GetPlayerID();
+        }
 
         public bool RunUntil(Func<bool> condition, double seconds = 10) { return PlayerLoop.RunUntil(condition, seconds); }
 

@@ -21,7 +21,8 @@ namespace Monocle.Tests
             PlayerLoop.RunFrames(2);
             var sectors = Field<IDictionary>(game.View<CampaignView>(), "sectorItemsQuickRef");
             var missions = Field<IDictionary>(sectors["c1s1"], "missionItemOrgQuickRef");
-            Assert.Equal(new[] { "c1s1m1", "c1s1m2", "c1s1m3" }, missions.Keys.Cast<string>().OrderBy(k => k));
+            Assert.Equal(game.Get<CampaignsService>().GetMissions("c1s1").Select(m => m.id), missions.Keys.Cast<string>());
+            Assert.NotEmpty(missions);
 
             menu.OnShowCollectionButton();
             PlayerLoop.RunFrames(2);
@@ -35,7 +36,7 @@ namespace Monocle.Tests
             game.RunUntil(() => Field<IDictionary>(game.View<InboxView>(), "inboxItemOrgList").Count > 0);
             Assert.Equal(game.ServerPlayer(p => p.inbox.Select(i => i.itemID).ToList()),
                 Field<IDictionary>(game.View<InboxView>(), "inboxItemOrgList").Keys.Cast<string>());
-            Assert.True(game.Exceptions.Count == 0, string.Join("\n", game.Exceptions));
+            Assert.Empty(game.Exceptions);
         }
 
         static T Field<T>(object owner, string name)
