@@ -32,6 +32,9 @@ public static class Program
             "InventoryItemDetailsPopupView", "CardLevelUpPopupView", "CardEquipmentLevelUpPopupView",
             "SkillUpgradePopupView",
         },
+        // The tools' scenes: a bootstrap and its main view, which holds the tool's panels.
+        ["CampaignToolScene"] = new List<string> { "CampaignToolBootstrap", "CT_TopMenuView" },
+        ["ScheduleToolScene"] = new List<string> { "ST_Bootstrap", "ST_MainView" },
     };
 
     public static int Main(string[] args)
@@ -149,13 +152,18 @@ public static class Program
         }
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
         if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= MaxDepth) return null;
+        // A Transform field names a part of its own (every object above has a Transform).
+        if (type == typeof(Transform) || type == typeof(RectTransform)) return prefab ? Asset(name) : Child(owner, name);
         for (Transform t = owner.transform; t != null && !prefab; t = t.parent)
         {
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
             if (above != null) return above;
         }
+        // A prefab holds no scene view: its link to the view that uses it (a row's parent view) is set in code.
+        Transform top = owner.transform;
+        while (top.parent != null) top = top.parent;
+        if (!prefab && typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type) && !top.gameObject.activeSelf) return null;
         Transform child = prefab ? Asset(name) : Child(owner, name);
-        if (type == typeof(Transform) || type == typeof(RectTransform)) return child;
         return Add(child, type, owner.GetType(), depth + 1);
     }
 
@@ -207,7 +215,8 @@ public static class Program
 
     // The slots a scene or prefab lays out in a list, by the owner's type and field: a sector's mission buttons
     // and their places (the hard campaign's missions start at the third), the ten equipment level cells, a card's
-    // equipment slots and skills, an inbox message's reward slots.
+    // equipment slots and skills, an inbox message's reward slots, a collection card's equipment, the stars of the
+    // five evolution levels, a crafting mandala's material slots.
     static readonly Dictionary<string, int> Slots = new Dictionary<string, int>
     {
         ["CardMainPanelOrg.equipmentButtons"] = 6,
@@ -220,6 +229,12 @@ public static class Program
         ["CardEquipmentLevelOrg.levelLayoutLabels"] = 10,
         ["SectorItemOrg.missionItemOrgs"] = 6,
         ["SectorItemOrg.missionsLocations"] = 6,
+        ["ST_EventDetailsPanelOrg.dayToggles"] = 7,                 // a week
+        ["CT_WalkCampaignView.walkingCharacterOrgs"] = 5,           // a squad (PlayerRules' maxSquadSize)
+        ["IE_MainView.difficultyButtonImages"] = 3,                 // the remove button, then one per difficulty
+        ["CollectionItemOrg.equipmentItemOrgs"] = 6,
+        ["CollectionCardStarOrg.starImages"] = 5,
+        ["MandalaCraftingPanelOrg.mandalaMaterialSlots"] = 4,
     };
 
     // The engine components a class's code takes with GetComponent<T>() from its own object or the objects it
@@ -255,11 +270,10 @@ public static class Program
         return go.transform;
     }
 
+    // As a prefab that Resources hands out: inactive, its clones start active.
     static Transform Asset(string name)
     {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        return go.transform;
+        return Resources.Load<GameObject>(name).transform;
     }
 
     // A serialized field that the scene links to a component on the same object.

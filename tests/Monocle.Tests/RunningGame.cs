@@ -28,24 +28,19 @@ namespace Monocle.Tests
             Binder = ((MVCSContext)Bootstrap.context).injectionBinder;
         }
 
-        /// <summary>Starts the game and runs it until the main menu is shown and has polled.</summary>
+        /// <summary>Starts the game and runs it until the main menu is shown and has polled with its session (not a late request of an earlier game's).</summary>
         public static RunningGame AtMainMenu()
         {
             RunningGame game = new RunningGame();
-            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu" && game.Mine(r)) && game.View<MainMenuView>() != null, 30))
+            var server = game.Get<jalvabex.prirovex.sharedcomponents.core.IServerService>().GetServerManager();
+            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu" && r.Headers.TryGetValue("X-PRIROVEX-Session", out string s) && s == server.SessionID.ToString())
+                && game.View<MainMenuView>() != null, 30))
                 throw new TimeoutException("no main menu");
+            PlayerLoop.RunFrames(2);
             return game;
         }
 
         public T Get<T>() { return Binder.GetInstance<T>(); }
-
-        // A request of this game's player (a previous game's late request may arrive after this one started).
-        bool Mine(ReceivedRequest r)
-        {
-            string session;
-            lock (TestEnvironment.Server.StateLock)
-                return r.Headers.TryGetValue("X-PRIROVEX-Session", out session) && TestEnvironment.Server.State.PlayerForSession(session)?.id == Get<PlayerService>().GetPlayerID();
-        }
 
         public bool RunUntil(Func<bool> condition, double seconds = 10) { return PlayerLoop.RunUntil(condition, seconds); }
 
