@@ -103,7 +103,7 @@ namespace GameServer
                     {
                         Player bot = State.NewPlayer("Member " + (guild.memberIDs.Count + 1), p.language);
                         bot.guildID = guild.id;
-                        guild.memberIDs.Add(bot.id);
+                        if (!guild.memberIDs.Contains(bot.id)) guild.memberIDs.Add(bot.id);   // a new player may have joined it already
                     }
                     return Json(new Dictionary<string, object>());
                 case "variants":
