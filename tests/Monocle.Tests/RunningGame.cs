@@ -32,13 +32,14 @@ namespace Monocle.Tests
         GameBootstrap bootstrap;
         public IInjectionBinder Binder { get { return ((MVCSContext)Bootstrap.context).injectionBinder; } }
 
-        /// <summary>Starts the game and runs it until the main menu has polled with its session (not a late request of an earlier game's).</summary>
+        /// <summary>Starts the game and runs it until the main menu is shown and has polled with its session (not a late request of an earlier game's).</summary>
         public static RunningGame AtMainMenu()
         {
             RunningGame game = new RunningGame();
             var server = game.Get<jalvabex.prirovex.sharedcomponents.core.IServerService>().GetServerManager();
-            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu" && r.Headers.TryGetValue("X-PRIROVEX-Session", out string s) && s == server.SessionID.ToString()), 30))
-                throw new TimeoutException("no mainMenu poll");
+            if (!game.RunUntil(() => game.Requests.Any(r => r.Path == "mainMenu" && r.Headers.TryGetValue("X-PRIROVEX-Session", out string s) && s == server.SessionID.ToString())
+                && game.View<MainMenuView>() != null, 30))
+                throw new TimeoutException("no main menu");
             PlayerLoop.RunFrames(2);
             return game;
         }
