@@ -29,7 +29,7 @@ namespace GameServer
             List<Card> newCards = new List<Card>();
             foreach (InventoryItem item in items)
             {
-                GameState.Add(p, item.itemName, item.itemQuantity);
+                GameState.Add(p, item.itemName == "Gem" ? "GemEarned" : item.itemName, item.itemQuantity);   // gems given are earned ones
                 string cardID = item.itemName.StartsWith(CardPrefix) ? item.itemName.Substring(CardPrefix.Length) : null;
                 Card card = cardID == null || p.cards.Any(c => c.cardID == cardID) ? null : NewCard(cardID);
                 if (card == null) continue;
