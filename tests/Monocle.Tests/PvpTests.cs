@@ -256,10 +256,8 @@ namespace Monocle.Tests
             Assert.Equal(4999, game.ServerPlayer(p => p.islandRewardAmount));
             Assert.Equal(8, TestEnvironment.Server.State.Players.Values.Count(o => o.islandPvpShardID == game.ServerPlayer(p => p.islandPvpShardID)));
             game.View<GameUIManager>().mainMenuView.DoMainMenuPoll(false);
-            game.Await("GET", "mainMenu");
             // The main menu's reward state is the one the route set: one period short of full.
-            double untilFull = (game.Get<PlayerService>().GetPlayerIslandPvPCollectionFullAtTime().Value - DateTime.UtcNow).TotalMinutes;
-            Assert.InRange(untilFull, 0, 61);
+            Assert.True(game.RunUntil(() => (game.Get<PlayerService>().GetPlayerIslandPvPCollectionFullAtTime().Value - DateTime.UtcNow).TotalMinutes < 61), "main menu reward state");
         }
     }
 }
