@@ -34,7 +34,7 @@ namespace Monocle.Tests
         {
             game.View<GameUIManager>().mainMenuView.OnShowPvPButton();
             PvPView view = game.View<GameUIManager>().PvPView;
-            Assert.True(game.RunUntil(() => F<PvPIslandOpponentsPanelOrg>(view, "islandOpponentsPanelOrg").gameObject.activeSelf), "island panel shown");
+            Sees(game, () => F<PvPIslandOpponentsPanelOrg>(view, "islandOpponentsPanelOrg").gameObject.activeSelf, "island panel shown");
             return view;
         }
 
@@ -72,6 +72,11 @@ namespace Monocle.Tests
 
         static int Amount(Player p, string name) { return p.inventory.Where(i => i.itemName == name).Sum(i => i.itemQuantity); }
 
+        static void Sees(RunningGame game, Func<bool> condition, string what)
+        {
+            Assert.True(game.RunUntil(condition), what);
+        }
+
         static T F<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
@@ -90,6 +95,7 @@ namespace Monocle.Tests
             Assert.Equal(game.ServerPlayer(p => p.islandPvpRank), ps.GetPlayerIslandPvPRank());
             Assert.Empty(game.Exceptions);
         }
+
         [Fact]
         public void AttackingARivalStartsThePvPBattleAgainstTheirSquad()
         {
@@ -98,6 +104,7 @@ namespace Monocle.Tests
             EnterPvP(game);
 
             Assert.Equal(200, Attack(game, rivalID).Status);
+            Sees(game, () => game.View<BattleStageView>() != null, "battle shown");
             BattleStageViewStateData battle = F<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData");
             Assert.Equal(rivalID, battle.pvpOpponentID);
             Assert.Equal(new[] { "knight", "archer", "cleric" }, battle.viewParams.pvpEnemyList.Select(c => c.cardDefinitionID));
@@ -105,6 +112,7 @@ namespace Monocle.Tests
             Assert.Equal(rivalID, game.ServerPlayer(p => p.pvpBattleOpponentID));
             Assert.DoesNotContain(game.Exceptions, e => e.Contains("PvP"));
         }
+
         [Fact]
         public void WinningThePvPBattleTakesTheRivalsRankAndTerritory()
         {
@@ -115,7 +123,7 @@ namespace Monocle.Tests
 
             ReceivedRequest end = game.Press(game.View<BattleStageView>().OnDebugWinBattleButton, "POST", "islands/battles/end");
             Assert.Equal(200, end.Status);
-            Assert.Equal("t_ruins", PlayerPrefs.GetString(MonocleGameConstants.GetPvPPrevTerritoryKey(game.Get<PlayerService>().GetPlayerID())));
+            Sees(game, () => PlayerPrefs.GetString(MonocleGameConstants.GetPvPPrevTerritoryKey(game.Get<PlayerService>().GetPlayerID())) == "t_ruins", "territory kept");
             Assert.Equal((1L, "t_ruins", 1), game.ServerPlayer(p => (p.islandPvpRank.Value, p.islandPvpTerritory, p.pvpBattlesWon)));
             Assert.Equal(3L, TestEnvironment.Server.State.Players[rivalID].islandPvpRank);
             Assert.DoesNotContain(game.Exceptions, e => e.Contains("PvP"));
@@ -131,7 +139,7 @@ namespace Monocle.Tests
             game.ServerPlayer(p => p.pvpBattleExpiry = 0);
 
             Assert.Equal(400, game.Press(game.View<BattleStageView>().OnDebugWinBattleButton, "POST", "islands/battles/end").Status);
-            Assert.True(F<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData").ranOutOfPvPTime);
+            Sees(game, () => F<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData").ranOutOfPvPTime, "out of time");
             Assert.Equal(3L, game.ServerPlayer(p => p.islandPvpRank));
         }
 
@@ -151,10 +159,12 @@ namespace Monocle.Tests
             game.Get<ShowPopup1ChoiceSignal<Panel1ChoiceInfo>>().AddListener(i => popup = i);
 
             Assert.Equal(400, Attack(game, rivalID).Status);
+            Sees(game, () => popup != null, "error popup");
             Assert.Equal(LocalizationManager.GetInstance().GetString("kLang_PvP.OpponentEngaged"), popup.descriptionText);
             Assert.Equal(5, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "PvPAttempt").itemQuantity));
             Assert.Null(game.View<BattleStageView>());
         }
+
         [Fact]
         public void HurryingAnAttemptPaysItsGems()
         {
@@ -163,7 +173,7 @@ namespace Monocle.Tests
 
             view.OnRushButton();
             Assert.Equal(200, game.Press(game.View<Panel2ChoiceOrganizer>().OnOption2Button, "POST", "players/pvp/hurry").Status);
-            Assert.Equal(90, game.Get<PlayerService>().GetGems());
+            Sees(game, () => game.Get<PlayerService>().GetGems() == 90, "gems paid");
             Assert.True(game.Get<PlayerService>().HasAvailablePvPAttempt());
             Assert.Equal((90, 1, 1), game.ServerPlayer(p => (Amount(p, "GemEarned"), Amount(p, "PvPAttempt"), p.dailyPurchaseCounts["pvpHurry"])));
             Assert.Empty(game.Exceptions);
@@ -177,7 +187,7 @@ namespace Monocle.Tests
 
             view.OnRefreshButton();
             Assert.Equal(200, game.Press(game.View<Panel2ChoiceOrganizer>().OnOption2Button, "POST", "players/pvp/reset").Status);
-            Assert.Equal(50, game.Get<PlayerService>().GetGems());
+            Sees(game, () => game.Get<PlayerService>().GetGems() == 50, "gems paid");
             Assert.False(game.Get<PlayerService>().HasReachedDailyPvPAttemptLimit());
             Assert.Equal((50, 5, 0), game.ServerPlayer(p => (Amount(p, "GemEarned"), Amount(p, "PvPAttempt"), p.inventory.Single(i => i.itemName == "PvPAttempt").regeneratedSinceLastReset)));
             Assert.Empty(game.Exceptions);
@@ -207,7 +217,7 @@ namespace Monocle.Tests
             int points = ps.GetPvPPoints();
 
             Assert.Equal(200, game.Press(view.OnCollectRewardsButton, "POST", "islands/rewards/claim").Status);
-            Assert.Equal((points + 30, 30), (ps.GetPvPPoints(), ps.GetPvPTrophies()));
+            Sees(game, () => ps.GetPvPPoints() == points + 30 && ps.GetPvPTrophies() == 30, "reward added");
             Assert.Equal((0, 30), game.ServerPlayer(p => (p.islandRewardAmount, Amount(p, "PvPTrophy"))));
             Assert.Empty(game.Exceptions);
         }
@@ -217,9 +227,10 @@ namespace Monocle.Tests
         {
             RunningGame game = Returning((p, server) => { server.JoinIsland(p); GameState.Add(p, "PvPTrophy", 100); });
             game.View<GameUIManager>().mainMenuView.OnShowPvPButton();
-            game.Await("POST", "islands/promotions");
+            Sees(game, () => game.Get<PlayerService>().GetPlayerIslandPvPTier() == 2 && game.View<Panel1ChoiceOrganizer>() != null, "promotion popup");
+            PlayerLoop.RunFrames(2);
             game.View<Panel1ChoiceOrganizer>().OnOkButton();
-            Assert.True(game.RunUntil(() => F<PvPIslandOpponentsPanelOrg>(game.View<GameUIManager>().PvPView, "islandOpponentsPanelOrg").gameObject.activeSelf), "island panel shown");
+            Sees(game, () => F<PvPIslandOpponentsPanelOrg>(game.View<GameUIManager>().PvPView, "islandOpponentsPanelOrg").gameObject.activeSelf, "island panel shown");
 
             Assert.Equal(2, game.Get<PlayerService>().GetPlayerIslandPvPTier());
             Assert.Equal(2, game.ServerPlayer(p => p.islandPvpTierNumber));
@@ -234,13 +245,13 @@ namespace Monocle.Tests
             PvPView view = EnterPvP(game);
 
             // The chat bar shown with the island polls its log.
-            Assert.True(game.RunUntil(() => game.Get<PlayerService>().GetLastPvpLogEntry() != null), "activity log polled");
+            Sees(game, () => game.Get<PlayerService>().GetLastPvpLogEntry() != null, "activity log polled");
             Assert.Equal(PvpActivityLogEntryType.JOINED, game.Get<PlayerService>().GetLastPvpLogEntry().type);
             Assert.Equal(rivalID, game.Get<PlayerService>().GetLastPvpLogEntry().actorPlayer.id);
 
             Assert.Equal(200, game.Press(view.OnLeaderboardButton, "GET", "islands/trophies").Status);
             PvPLeaderboardPanelOrg board = game.View<PvPLeaderboardPanelOrg>();
-            Assert.Equal((2L, 0L), (board.playerCurrentRank, board.playerCurrentTrophyCount));
+            Sees(game, () => board.playerCurrentRank == 2 && board.playerCurrentTrophyCount == 0, "player's row on the board");
             Assert.Empty(game.Exceptions);
         }
 
@@ -257,7 +268,7 @@ namespace Monocle.Tests
             Assert.Equal(8, TestEnvironment.Server.State.Players.Values.Count(o => o.islandPvpShardID == game.ServerPlayer(p => p.islandPvpShardID)));
             game.View<GameUIManager>().mainMenuView.DoMainMenuPoll(false);
             // The main menu's reward state is the one the route set: one period short of full.
-            Assert.True(game.RunUntil(() => (game.Get<PlayerService>().GetPlayerIslandPvPCollectionFullAtTime().Value - DateTime.UtcNow).TotalMinutes < 61), "main menu reward state");
+            Sees(game, () => (game.Get<PlayerService>().GetPlayerIslandPvPCollectionFullAtTime().Value - DateTime.UtcNow).TotalMinutes < 61, "main menu reward state");
         }
     }
 }
