@@ -129,6 +129,7 @@ namespace Monocle.Tests
             EnterPvP(game);
             Attack(game, rivalID);
             game.ServerPlayer(p => p.pvpBattleExpiry = 0);
+            Assert.True(game.RunUntil(() => game.View<BattleStageView>() != null), "no battle view");
 
             Assert.Equal(400, game.Press(game.View<BattleStageView>().OnDebugWinBattleButton, "POST", "islands/battles/end").Status);
             Assert.True(F<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData").ranOutOfPvPTime);
