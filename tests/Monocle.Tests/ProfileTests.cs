@@ -95,7 +95,8 @@ namespace Monocle.Tests
             RunningGame game = RunningGame.AtMainMenu();
             // The new player's intro phase, begun with the account, shows its welcome at the main menu.
             FtuePopupView popup = null;
-            Assert.True(game.RunUntil(() => (popup = game.View<FtuePopupView>()) != null), "no welcome");
+            FieldInfo conversation = typeof(FtuePopupView).GetField("currentConversation", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.True(game.RunUntil(() => (popup = game.View<FtuePopupView>()) != null && conversation.GetValue(popup) != null), "no welcome");
 
             popup.OnConversationContinue();   // the welcome's two lines
             popup.OnConversationContinue();
