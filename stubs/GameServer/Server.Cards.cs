@@ -23,19 +23,13 @@ namespace GameServer
             return null;
         }
 
-        static int Count(Player p, string itemName)
-        {
-            InventoryItem item = p.inventory.FirstOrDefault(i => i.itemName == itemName);
-            return item == null ? 0 : item.itemQuantity;
-        }
-
         // Refuses (returns the error) unless the player holds every cost; otherwise moves them and returns null.
         static Reply Pay(Player p, Dictionary<string, int> costs)
         {
             foreach (KeyValuePair<string, int> c in costs)
-                if (Count(p, c.Key) < c.Value)
+                if (Amount(p, c.Key) < c.Value)
                     return Error(400, c.Key.StartsWith("SHARDS:") ? "ERR_NOT_ENOUGH_SHARDS" : c.Key == "Gold" ? "ERR_NOT_ENOUGH_GOLD" : "ERR_NOT_ENOUGH_ITEMS",
-                        "Not enough " + c.Key + ": " + Count(p, c.Key) + " of " + c.Value);
+                        "Not enough " + c.Key + ": " + Amount(p, c.Key) + " of " + c.Value);
             foreach (KeyValuePair<string, int> c in costs) GameState.Add(p, c.Key, -c.Value);
             return null;
         }
@@ -182,7 +176,7 @@ namespace GameServer
             {
                 string name = "EQUIPMENT:" + Str(def, "id");
                 int counted = costs.TryGetValue(name, out int n) ? n : 0;
-                if (Count(p, name) > counted || def["recipeCosts"].Count == 0) costs[name] = counted + 1;
+                if (Amount(p, name) > counted || def["recipeCosts"].Count == 0) costs[name] = counted + 1;
                 else recipe(def);
             };
             recipe = def =>

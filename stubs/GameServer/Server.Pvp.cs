@@ -38,7 +38,7 @@ namespace GameServer
             {
                 case "POST islands/promotions":
                     JsonData next = Tier(p.islandPvpTierNumber.Value + 1);
-                    if (next == null || Count(p, "PvPTrophy") < (int)next["promotionTrophyThreshold"])
+                    if (next == null || Amount(p, "PvPTrophy") < (int)next["promotionTrophyThreshold"])
                         return Error(400, "ERR_PROMOTION_NOT_EARNED", "Not enough trophies for the next tier");
                     Accrue(p);
                     PvpLog(p, "PROMOTION", p, null);
@@ -57,9 +57,9 @@ namespace GameServer
                         { "playerCurrentIslandTerritoryName", p.islandPvpTerritory }, { "topLeaderboardEntries", island.Select(Entry).ToList() },
                     });
                 case "GET islands/trophies":
-                    List<Player> byTrophies = island.OrderByDescending(o => Count(o, "PvPTrophy")).ToList();
+                    List<Player> byTrophies = island.OrderByDescending(o => Amount(o, "PvPTrophy")).ToList();
                     return Json(new Dictionary<string, object> { { "entries", byTrophies.Select((o, i) => new Dictionary<string, object>
-                        { { "rank", i + 1 }, { "numTrophies", Count(o, "PvPTrophy") }, { "playerInfo", PvpPlayerInfo(o) } }).ToList() } });
+                        { { "rank", i + 1 }, { "numTrophies", Amount(o, "PvPTrophy") }, { "playerInfo", PvpPlayerInfo(o) } }).ToList() } });
                 case "GET islands/activity":
                     return Json(new Dictionary<string, object> { { "entries", State.PvpLog
                         .Where(e => e.tier == p.islandPvpTierNumber && e.shardID == p.islandPvpShardID).Reverse().Take(20)
@@ -181,7 +181,7 @@ namespace GameServer
             List<KeyValuePair<string, int>> costs = ticket[costKey].Cast<JsonData>()
                 .Select(c => new KeyValuePair<string, int>((string)c["currency"], (int)c["quantity"] * multiplier)).ToList();
             foreach (KeyValuePair<string, int> c in costs)
-                if ((c.Key == "Gem" ? Count(p, "GemEarned") + Count(p, "GemPaid") : Count(p, c.Key)) < c.Value) return NotEnough(c.Key, c.Value);
+                if (Amount(p, c.Key) < c.Value) return NotEnough(c.Key, c.Value);
 
             List<InventoryItem> result = costs.SelectMany(c => StorePay(p, c.Key, c.Value)).ToList();
             InventoryItem attempt = GameState.Add(p, "PvPAttempt", 0);
@@ -313,7 +313,7 @@ namespace GameServer
             long period = (int)Tier(p.islandPvpTierNumber.Value)["rewardPeriodDurationSeconds"] * 1000L;
             return new Dictionary<string, object>
             {
-                { "availableToCollectAmount", p.islandRewardAmount }, { "numTrophies", Count(p, "PvPTrophy") },
+                { "availableToCollectAmount", p.islandRewardAmount }, { "numTrophies", Amount(p, "PvPTrophy") },
                 { "fullAtTime", perPeriod <= 0 ? null : (object)(p.islandRewardSince + (missing + perPeriod - 1) / perPeriod * period) },
                 { "currentTerritory", p.islandPvpTerritory }, { "currentIslandTierNumber", p.islandPvpTierNumber },
                 { "currentIslandTierVersion", p.islandPvpTierVersion }, { "currentIslandShardID", p.islandPvpShardID },
