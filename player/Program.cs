@@ -38,6 +38,7 @@ public static class Program
         ["CampaignToolScene"] = new List<string> { "CampaignToolBootstrap", "CT_TopMenuView" },
         ["ScheduleToolScene"] = new List<string> { "ST_Bootstrap", "ST_MainView" },
         ["AdminToolScene"] = new List<string> { "AT_Bootstrap", "AT_ScreenMaster", "AT_MainView" },
+        ["IslandEditorScene"] = new List<string> { "IE_Bootstrap", "IE_MainView" },
         // The client's restart (RestartClientCommand) goes through these two on its way back to MonocleMainScene.
         ["RestartScene"] = new List<string> { "TransitionToTitleScene" },
         ["TitleScene"] = new List<string> { "TransitionToMainScene" },
@@ -188,13 +189,16 @@ public static class Program
             Component above = t.GetComponents<Component>().FirstOrDefault(c => type.IsInstanceOfType(c));
             if (above != null) return above;
         }
-        // Or the one the scene holds among its objects (the admin tool's screen master).
+        // Or the one the scene holds among its objects that are no view (the admin tool's screen master).
         Transform top = owner.transform;
         while (top.parent != null) top = top.parent;
-        Component inScene = prefab || top != sceneRoot ? null : sceneHeld.FirstOrDefault(c => type.IsInstanceOfType(c));
+        Component inScene = prefab || top != sceneRoot ? null
+            : sceneHeld.FirstOrDefault(c => type.IsInstanceOfType(c) && !(c is strange.extensions.mediation.impl.View));
         if (inScene != null) return inScene;
-        // A prefab holds no scene view: its link to the view that uses it (a row's parent view) is set in code.
-        if (!prefab && typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type) && !top.gameObject.activeSelf) return null;
+        // A prefab holds no scene view, nor the user it is made for: its link to the view or organizer that uses it
+        // (a row's parent view, a wall button's island map) is set in code.
+        bool user = typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type) || PrefabHolds.Keys.Any(k => k.StartsWith(type.Name + ".", StringComparison.Ordinal));
+        if (!prefab && user && !top.gameObject.activeSelf) return null;
         Transform child = prefab ? Asset(name) : Child(owner, name);
         return Add(child, type, owner.GetType(), depth + 1);
     }
@@ -228,6 +232,8 @@ public static class Program
         ["ShipmentsStoreOrg.storeItemPrefab"] = new[] { typeof(DualStoreItemOrg) },
         ["BaseStoresContainerOrg.tabPrefab"] = new[] { typeof(MonocleButtonGroupItem) },
         ["PackDetailsOrg.itemPrefab"] = new[] { typeof(StoreRewardsItemOrg) },
+        ["IE_TerritoryMap.hexImagePrefab"] = new[] { typeof(PvPIslandHexOrg) },
+        ["IE_TerritoryMap.hexWallButtonsPrefab"] = new[] { typeof(PvPIslandWallButtonsOrg) },
     };
 
     // The store panels a store container lists by store id (storePanelsPrefabs), as the scene maps the catalog's
