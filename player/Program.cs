@@ -16,6 +16,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.sharedcomponents.core;
+using strange.extensions.context.impl;
 
 public static class Program
 {
@@ -42,6 +43,15 @@ public static class Program
         // The client's restart (RestartClientCommand) goes through these two on its way back to MonocleMainScene.
         ["RestartScene"] = new List<string> { "TransitionToTitleScene" },
         ["TitleScene"] = new List<string> { "TransitionToMainScene" },
+        // The battle sets' scenes (SetRules' sceneName), which a battle loads beside the main scene: the environment.
+        ["set_nostromo1"] = new List<string> { "BattleEnvironmentOrg" },
+        ["set_arena1"] = new List<string> { "BattleEnvironmentOrg" },
+    };
+
+    // The tags that scene objects carry, by their component: the battle environment that the battle states find by its tag.
+    static readonly Dictionary<string, string> Tags = new Dictionary<string, string>
+    {
+        ["BattleEnvironmentOrg"] = MonocleGameConstants.TAG_ENVIRONMENT_PARENT,
     };
 
     public static int Main(string[] args)
@@ -103,6 +113,7 @@ public static class Program
     public static Component LoadScene(Type type, List<Type> sceneObjects)
     {
         GameObject go = new GameObject(type.Name);
+        if (Tags.TryGetValue(type.Name, out string tag)) go.tag = tag;
         sceneRoot = go.transform;
         sceneHeld.Clear();
         foreach (Type sceneType in sceneObjects)
@@ -115,11 +126,13 @@ public static class Program
             sceneGo.SetActive(true);
         }
 
-        // The object's components and the links between them are in place before Awake.
-        if (type.Name != "LaunchAutoCombat") return go.AddComponent(type);
+        // The object's components and the links between them are in place before Awake; a scene object that is no
+        // bootstrap (a context view) has its serialized fields filled as the others.
+        if (type.Name != "LaunchAutoCombat" && typeof(ContextView).IsAssignableFrom(type)) return go.AddComponent(type);
         go.SetActive(false);
         Component bootstrap = go.AddComponent(type);
-        Link(bootstrap, "autoCombatManager");
+        if (type.Name == "LaunchAutoCombat") Link(bootstrap, "autoCombatManager");
+        else Fill(bootstrap, 0);
         go.SetActive(true);
         return bootstrap;
     }
@@ -138,23 +151,26 @@ public static class Program
 
     // Serialized fields as a scene holds them: strings empty, lists empty, a component or GameObject on a
     // child (or the one of that type above it), to a few levels, a prefab as an asset; art and other assets stay missing.
-    static void Fill(Component owner, int depth)
+    static void Fill(Component owner, int depth) { Fill(owner, owner, depth); }
+
+    // The fields of the owner, or of a serializable object that it holds (its parts are the owner's).
+    static void Fill(object target, Component owner, int depth)
     {
-        for (Type t = owner.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+        for (Type t = target.GetType(); t != typeof(MonoBehaviour) && t != typeof(object) && t != null; t = t.BaseType)
         {
             foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
-                if (serialized && field.GetValue(owner) is StringGameObjectDictionary panels && StorePanels.TryGetValue(owner.GetType().Name, out var byStore))
+                if (serialized && field.GetValue(target) is StringGameObjectDictionary panels && StorePanels.TryGetValue(owner.GetType().Name, out var byStore))
                     foreach (KeyValuePair<string, Type> panel in byStore)
                         panels.dictionary[panel.Key] = Add(Asset(field.Name + panels.dictionary.Count), panel.Value, owner.GetType(), depth + 1).gameObject;
                 // An array the class sizes itself (new Image[3]) holds as many parts in the scene.
-                if (serialized && field.GetValue(owner) is Component[] sized)
+                if (serialized && field.GetValue(target) is Component[] sized)
                     for (int i = 0; i < sized.Length && depth < MaxDepth; i++)
                         if (sized[i] == null) sized[i] = (Component)Placeholder(owner, field.FieldType.GetElementType(), field.Name + i, depth);
-                if (!serialized || field.IsNotSerialized || field.IsInitOnly || field.GetValue(owner) != null) continue;
+                if (!serialized || field.IsNotSerialized || field.IsInitOnly || field.GetValue(target) != null) continue;
                 object value = Placeholder(owner, field.FieldType, field.Name, depth);
-                if (value != null) field.SetValue(owner, value);
+                if (value != null) field.SetValue(target, value);
             }
         }
     }
@@ -168,6 +184,16 @@ public static class Program
         if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))) return Items(owner, type, name, depth);
         // Unity serializes no interface-typed field: it stays null.
         if (type.IsInterface) return null;
+        // The combat's model (skills, combatants) is made by the combat at run time, never a part of a scene.
+        if (typeof(jalvabex.prirovex.monocle.combat.Skill).IsAssignableFrom(type) || typeof(jalvabex.prirovex.monocle.combat.CombatCardState).IsAssignableFrom(type)) return null;
+        // A serializable class of the game's is an object of its own in the scene, its fields filled.
+        if (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
+            && type.Assembly == typeof(GameBootstrap).Assembly && type.GetConstructor(Type.EmptyTypes) != null && depth < MaxDepth)
+        {
+            object made = Activator.CreateInstance(type);
+            Fill(made, owner, depth + 1);
+            return made;
+        }
         // A prefab (a field named so, for Instantiate and pools) is an asset: an inactive object outside the scene.
         bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
         if (type == typeof(GameObject))

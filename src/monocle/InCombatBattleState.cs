@@ -925,7 +925,7 @@ namespace jalvabex.prirovex.monocle
             SkillAction.AnimationTypes animationType = skillActionToAnimate.skillActionAnimation;
             // With no animation set, the skill type's name is parsed as an AnimationTypes value.
             // Enum.Parse throws if the skill type has no member of the same name.
-            if (animationType == SkillAction.AnimationTypes.NoAnimation)
+            if (animationType == SkillAction.AnimationTypes.UseSkillType)
             {
                 animationType = (SkillAction.AnimationTypes) Enum.Parse(typeof(SkillAction.AnimationTypes), skillType.ToString());
             }

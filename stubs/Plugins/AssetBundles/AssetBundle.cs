@@ -16,6 +16,8 @@ namespace UnityEngine
     {
         private readonly List<Object> assets = new List<Object>();
         private readonly Dictionary<(string, Type), Object> assetsByKey = new Dictionary<(string, Type), Object>();
+        // The component that every other prefab of the bundle holds (its "*" entry: the effects bundle's effects).
+        private Type prefabsHold;
 
         internal AssetBundle(string bundleName)
         {
@@ -27,6 +29,8 @@ namespace UnityEngine
         /// The bundle's data assets, from Resources/AssetBundles/<bundle>.json when there is one: an object whose
         /// keys are the assets' names and whose values are ScriptableObjects, "class" naming the class and the other
         /// keys its serialized fields (enums by name; a field holding an asset names another asset of the file).
+        /// A "class" that is a component makes the asset a prefab holding it; the entry "*" gives that component to
+        /// every other prefab asked for.
         /// </summary>
         private void LoadWrittenAssets()
         {
@@ -37,13 +41,20 @@ namespace UnityEngine
                 Dictionary<string, Object> written = new Dictionary<string, Object>();
                 foreach (JsonProperty asset in doc.RootElement.EnumerateObject())
                 {
-                    Object made = (Object)Activator.CreateInstance(ScriptableObjectType(asset.Value.GetProperty("class").GetString()), true);
+                    Type type = AssetType(asset.Value.GetProperty("class").GetString());
+                    if (asset.Name == "*")
+                    {
+                        prefabsHold = type;
+                        continue;
+                    }
+                    Object made = typeof(Component).IsAssignableFrom(type) ? Placeholder(asset.Name, type) : (Object)Activator.CreateInstance(type, true);
                     made.name = asset.Name;
                     written[asset.Name] = made;
                     assetsByKey[(asset.Name, made.GetType())] = made;
                     assets.Add(made);
                 }
-                foreach (JsonProperty asset in doc.RootElement.EnumerateObject()) Fill(written[asset.Name], asset.Value, written);
+                foreach (JsonProperty asset in doc.RootElement.EnumerateObject())
+                    if (written.ContainsKey(asset.Name)) Fill(written[asset.Name], asset.Value, written);
             }
         }
 
@@ -52,12 +63,24 @@ namespace UnityEngine
             foreach (JsonProperty value in json.EnumerateObject())
             {
                 FieldInfo field = target.GetType().GetField(value.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (field != null) field.SetValue(target, Value(field.FieldType, value.Value, written));
+                PropertyInfo property = field == null ? target.GetType().GetProperty(value.Name) : null;
+                Type type = field?.FieldType ?? property?.PropertyType;
+                if (type == null) continue;
+                object made = Value(type, value.Value, written, target);
+                if (field != null) field.SetValue(target, made);
+                else property.SetValue(target, made);
             }
         }
 
-        private static object Value(Type type, JsonElement json, Dictionary<string, Object> written)
+        // A component field written as an object is a component of its own on the prefab that holds the field.
+        private static object Value(Type type, JsonElement json, Dictionary<string, Object> written, object owner = null)
         {
+            if (typeof(Component).IsAssignableFrom(type) && json.ValueKind == JsonValueKind.Object && owner is Component holder)
+            {
+                Component part = holder.gameObject.AddComponent(type);
+                Fill(part, json, written);
+                return part;
+            }
             if (typeof(Object).IsAssignableFrom(type)) return written.TryGetValue(json.GetString(), out Object asset) ? asset : null;
             if (type == typeof(string)) return json.GetString();
             if (type.IsEnum) return Enum.Parse(type, json.GetString());
@@ -96,7 +119,7 @@ namespace UnityEngine
                 case ".controller": return LoadAsset(assetName, typeof(RuntimeAnimatorController));
                 case ".mat": return LoadAsset(assetName, typeof(Material));
                 case ".asset":
-                    Type type = ScriptableObjectType(System.IO.Path.GetFileNameWithoutExtension(assetName));
+                    Type type = AssetType(System.IO.Path.GetFileNameWithoutExtension(assetName));
                     return type == null ? null : LoadAsset(assetName, type);
                 default: return null;
             }
@@ -171,7 +194,10 @@ namespace UnityEngine
             {
                 // Resources hands out a prefab that is not written as an inactive asset GameObject (holding the
                 // component asked for); the path names a folder that holds no file.
-                return Resources.Load("AssetBundles/" + name + "/" + assetName.Replace('/', '_'), type == typeof(Object) ? typeof(GameObject) : type);
+                Object prefab = Resources.Load("AssetBundles/" + name + "/" + assetName.Replace('/', '_'), type == typeof(Object) ? typeof(GameObject) : type);
+                GameObject go = prefab is Component c ? c.gameObject : (GameObject)prefab;
+                if (prefabsHold != null && go.GetComponent(prefabsHold) == null) go.AddComponent(prefabsHold);
+                return prefab;
             }
             if (type == typeof(TextAsset))
             {
@@ -211,7 +237,7 @@ namespace UnityEngine
             return false;
         }
 
-        private static Type ScriptableObjectType(string typeName)
+        private static Type AssetType(string typeName)
         {
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
@@ -220,7 +246,7 @@ namespace UnityEngine
                 catch (ReflectionTypeLoadException e) { types = e.Types; }
                 foreach (Type t in types)
                 {
-                    if (t != null && t.Name == typeName && typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract) return t;
+                    if (t != null && t.Name == typeName && typeof(Object).IsAssignableFrom(t) && !t.IsAbstract) return t;
                 }
             }
             return null;

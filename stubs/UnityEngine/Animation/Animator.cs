@@ -1,5 +1,5 @@
 // Stand-in for Unity: UnityEngine.Animator (parameters keep what is set; no state machine runs, so layers stay in
-// their default state with no transition and no clip).
+// their controller's default state with no transition and no clip).
 using System.Collections.Generic;
 using System.Text;
 
@@ -47,7 +47,8 @@ namespace UnityEngine
         public void SetTrigger(string name) => Get(StringToHash(name), AnimatorControllerParameterType.Trigger).boolValue = true;
         public void SetTrigger(int id) => Get(id, AnimatorControllerParameterType.Trigger).boolValue = true;
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => default(AnimatorStateInfo);
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
+            new AnimatorStateInfo { shortNameHash = runtimeAnimatorController?.defaultState == null ? 0 : StringToHash(runtimeAnimatorController.defaultState) };
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => default(AnimatorTransitionInfo);
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
 

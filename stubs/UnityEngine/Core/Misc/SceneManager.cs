@@ -1,7 +1,10 @@
 // Stand-in for Unity: UnityEngine.SceneManagement.SceneManager. There are no scene files here: LoadScene, at the
 // end of the frame as in Unity, destroys the current scene's objects and hands the name to the host (sceneLoader,
-// set by player/ and the tests), which builds that scene's objects. Additive loads are logged and done at once.
+// set by player/ and the tests), which builds that scene's objects. An additive load builds them beside the current
+// scene's at once; its unload destroys them.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
@@ -29,16 +32,29 @@ namespace UnityEngine.SceneManagement
             sceneLoader?.Invoke(name);
         }
 
-        internal static void Reset() => pending = null;
+        internal static void Reset()
+        {
+            pending = null;
+            additive.Clear();
+        }
+
+        // The objects that each additively loaded scene added at its root.
+        static readonly Dictionary<string, List<GameObject>> additive = new Dictionary<string, List<GameObject>>();
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             Debug.Log("SceneManager.LoadSceneAsync: " + sceneName + " " + mode);
+            HashSet<GameObject> before = new HashSet<GameObject>(Engine.gameObjects);
+            sceneLoader?.Invoke(sceneName);
+            additive[sceneName] = Engine.gameObjects.Where(g => !before.Contains(g) && !g.isAsset && g.transform.parent == null).ToList();
             return new AsyncOperation(true);
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
+            if (additive.TryGetValue(sceneName, out List<GameObject> roots))
+                foreach (GameObject g in roots) Object.Destroy(g);
+            additive.Remove(sceneName);
             return new AsyncOperation(true);
         }
     }

@@ -72,7 +72,7 @@ namespace UnityEngine
             return c;
         }
 
-        internal Component GetComponent(Type type)
+        public Component GetComponent(Type type)
         {
             foreach (Component c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
