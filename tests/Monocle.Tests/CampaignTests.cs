@@ -131,6 +131,47 @@ namespace Monocle.Tests
             Assert.True(game.RunUntil(() => battle.playerCombatantsList.Count == 3, 10));
         }
 
+        // The player's turns in the running battle: the skill panel's first (basic) skill, pressed each time the battle
+        // waits for the player's choice, until the condition holds.
+        internal static bool Fight(RunningGame game, Func<bool> until, double seconds = 120)
+        {
+            BattleStageView view = game.View<BattleStageView>();
+            var battle = Field<BattleStageViewStateData>(view, "battleStateData");
+            return game.RunUntil(() =>
+            {
+                if (view.combatManager != null && view.combatManager.GetActiveCombatantState() == jalvabex.prirovex.monocle.combat.CombatManager.ActiveCombatantStates.WaitForSelectSkillAndTarget
+                    && battle.activeCombatant != null && battle.activeCombatant.cardOwner == jalvabex.prirovex.monocle.combat.CombatCardState.CardOwnerTypes.Player && battle.manuallySelectedSkill == null)
+                    view.OnUseManualSkillButton(battle.activeCombatant.GetManualSkills()[0]);
+                return until();
+            }, seconds);
+        }
+
+        [Fact]
+        public void A_mission_battle_is_fought_to_a_win_and_ends_with_its_stars_and_rewards()
+        {
+            var game = PlayerProgressTests.Returning(p => { });
+            StartFirstMission(game);
+            var rewards = new List<MissionRewardsPopupViewParams>();
+            game.Get<ShowMissionRewardsPopupViewSignal<MissionRewardsPopupViewParams>>().AddListener(r => rewards.Add(r));
+
+            Assert.True(Fight(game, () => game.Requests.Any(r => r.Path == "battles/end")), "no battles/end\n" + string.Join("\n", game.Exceptions));
+            ReceivedRequest end = game.Requests.Single(r => r.Path == "battles/end");
+            BattleStageView view = game.View<BattleStageView>();
+            Assert.True(game.RunUntil(() => view.battleResultsPanel.gameObject.activeSelf, 5), "no results");
+            Input.HoldMouseButton(0, true);
+            game.RunUntil(() => rewards.Count > 0, 5);
+            Input.HoldMouseButton(0, false);
+
+            Assert.Equal(200, end.Status);
+            JsonData sent = JsonMapper.ToObject(end.Body);
+            Assert.True((bool)sent["battleLog"]["combatResultsLogEndInfo"]["didPlayerWin"]);
+            Assert.Equal(3, (int)sent["stars"]);
+            Assert.Equal(3, game.ServerPlayer(p => p.missions.Single(m => m.missionDefID == "c1s1m1").stars));
+            Assert.Equal(3, game.Get<PlayerService>().GetMission("c1s1m1").stars);
+            Assert.Single(rewards);
+            Assert.Empty(game.Exceptions);
+        }
+
         [Fact]
         public void A_start_without_the_energy_on_the_server_reaches_the_failure_popup()
         {

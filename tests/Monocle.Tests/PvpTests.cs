@@ -110,7 +110,15 @@ namespace Monocle.Tests
             Assert.Equal(new[] { "knight", "archer", "cleric" }, battle.viewParams.pvpEnemyList.Select(c => c.cardDefinitionID));
             Assert.Equal(4, game.Get<PlayerService>().GetAmount("PvPAttempt"));
             Assert.Equal(rivalID, game.ServerPlayer(p => p.pvpBattleOpponentID));
-            Assert.DoesNotContain(game.Exceptions, e => e.Contains("PvP"));
+            // The battle runs as a campaign battle does: both squads reach the combat.
+            InCombat(game);
+            Assert.Equal(6, battle.allCombatantsList.Count);
+            Assert.Empty(game.Exceptions);
+        }
+
+        static void InCombat(RunningGame game)
+        {
+            Assert.True(game.RunUntil(() => game.View<BattleStageView>()?.currentBattleState is InCombatBattleState, 30), "in combat");
         }
 
         [Fact]
@@ -120,6 +128,7 @@ namespace Monocle.Tests
             RunningGame game = Returning((p, server) => rivalID = WithRival(p, server));
             EnterPvP(game);
             Attack(game, rivalID);
+            InCombat(game);
 
             ReceivedRequest end = game.Press(game.View<BattleStageView>().OnDebugWinBattleButton, "POST", "islands/battles/end");
             Assert.Equal(200, end.Status);
@@ -137,7 +146,7 @@ namespace Monocle.Tests
             EnterPvP(game);
             Attack(game, rivalID);
             game.ServerPlayer(p => p.pvpBattleExpiry = 0);
-            Assert.True(game.RunUntil(() => game.View<BattleStageView>() != null), "no battle view");
+            InCombat(game);
 
             Assert.Equal(400, game.Press(game.View<BattleStageView>().OnDebugWinBattleButton, "POST", "islands/battles/end").Status);
             Sees(game, () => F<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData").ranOutOfPvPTime, "out of time");
