@@ -16,6 +16,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.sharedcomponents.core;
+using jalvabex.prirovex.monoclesandbox;
 using strange.extensions.context.impl;
 
 public static class Program
@@ -46,6 +47,18 @@ public static class Program
         // The battle sets' scenes (SetRules' sceneName), which a battle loads beside the main scene: the environment.
         ["set_nostromo1"] = new List<string> { "BattleEnvironmentOrg" },
         ["set_arena1"] = new List<string> { "BattleEnvironmentOrg" },
+        // The character sandbox: its entry and the camera locator whose animation it starts.
+        ["SandboxScene"] = new List<string> { "SandboxEnvironmentInit", "CameraLocatorOrg" },
+    };
+
+    // What a scene sets in its objects' serialized fields, by the owner's type and field: where the camera locator's
+    // start and end stand (a place is a Vector3), and its start move and turn, from the one to the other in a second.
+    static readonly Dictionary<string, object> SceneValues = new Dictionary<string, object>
+    {
+        ["CameraLocatorOrg.startLocator"] = new Vector3(0f, 3f, -10f),
+        ["CameraLocatorOrg.endLocator"] = new Vector3(0f, 1.5f, -5f),
+        ["CameraLocatorOrg.cameraMoveStart"] = new CameraLocatorOrg.CameraLocatorAnimation { curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)) },
+        ["CameraLocatorOrg.cameraRotateStart"] = new CameraLocatorOrg.CameraLocatorAnimation { curve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)) },
     };
 
     // The tags that scene objects carry, by their component: the battle environment that the battle states find by its tag.
@@ -168,6 +181,8 @@ public static class Program
                 if (serialized && field.GetValue(target) is Component[] sized)
                     for (int i = 0; i < sized.Length && depth < MaxDepth; i++)
                         if (sized[i] == null) sized[i] = (Component)Placeholder(owner, field.FieldType.GetElementType(), field.Name + i, depth);
+                if (serialized && SceneValues.TryGetValue(owner.GetType().Name + "." + field.Name, out object set) && !(set is Vector3))
+                    field.SetValue(target, set);
                 if (!serialized || field.IsNotSerialized || field.IsInitOnly || field.GetValue(target) != null) continue;
                 object value = Placeholder(owner, field.FieldType, field.Name, depth);
                 if (value != null) field.SetValue(target, value);
@@ -208,7 +223,12 @@ public static class Program
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
         if (type == null || !typeof(Component).IsAssignableFrom(type) || depth >= MaxDepth) return null;
         // A Transform, graphic or button field names a part of its own (the objects above have theirs).
-        if (type == typeof(Transform) || type == typeof(RectTransform)) return prefab ? Asset(name) : Child(owner, name);
+        if (type == typeof(Transform) || type == typeof(RectTransform))
+        {
+            Transform placed = prefab ? Asset(name) : Child(owner, name);
+            if (SceneValues.TryGetValue(owner.GetType().Name + "." + name, out object place)) placed.localPosition = (Vector3)place;
+            return placed;
+        }
         bool part = typeof(Graphic).IsAssignableFrom(type) || typeof(Selectable).IsAssignableFrom(type);
         for (Transform t = owner.transform; t != null && !prefab && !part; t = t.parent)
         {

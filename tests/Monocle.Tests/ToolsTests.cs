@@ -43,6 +43,20 @@ namespace Monocle.Tests
         }
 
         [Fact]
+        public void Sandbox_scene_moves_its_camera_from_the_start_locator_to_the_end()
+        {
+            Program.LoadScene("SandboxScene");
+            var locator = Object.FindObjectOfType<jalvabex.prirovex.monoclesandbox.CameraLocatorOrg>();
+            PlayerLoop.RunFrames(2);
+            Vector3 start = locator.battleSetCamera.transform.position;
+
+            Assert.True(PlayerLoop.RunUntil(() => locator.cameraState == jalvabex.prirovex.monoclesandbox.CameraLocatorOrg.CameraLocatorState.SetEnd, 5), "the camera's animation did not end");
+            Assert.True(Vector3.Distance(start, locator.startLocator.position) < 0.5f);
+            Assert.Equal(locator.endLocator.position, locator.battleSetCamera.transform.position);
+            Assert.NotEqual(start, locator.endLocator.position);
+        }
+
+        [Fact]
         public void CampaignTool_loads_campaigns_and_cards_then_starts()
         {
             IInjectionBinder binder = TestEnvironment.Boot<CampaignToolBootstrap>();
