@@ -88,7 +88,7 @@ namespace jalvabex.prirovex.monocle
         protected void SetCurrentStartTime()
         {
             // Records the combat start from the time service, not the local clock.
-            battleStateData.pvpCombatStartTime = view.timeService.s.time;
+            battleStateData.battleStartTime = view.timeService.s.time;
         }
 
         /// <summary>

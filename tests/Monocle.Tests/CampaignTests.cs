@@ -129,10 +129,12 @@ namespace Monocle.Tests
             Assert.Equal(seed, battle.combatSeed);
             // The battle loads: the squad's three characters join the combat.
             Assert.True(game.RunUntil(() => battle.playerCombatantsList.Count == 3, 10));
+            Assert.Empty(game.Exceptions);
         }
 
-        // The player's turns in the running battle: the skill panel's first (basic) skill, pressed each time the battle
-        // waits for the player's choice, until the condition holds.
+        // The player's turns in the running battle: the skill panel's last skill that is ready (the special once it is
+        // unlocked and cooled down, else the basic), pressed each time the battle waits for the player's choice, until
+        // the condition holds.
         internal static bool Fight(RunningGame game, Func<bool> until, double seconds = 120)
         {
             BattleStageView view = game.View<BattleStageView>();
@@ -141,7 +143,7 @@ namespace Monocle.Tests
             {
                 if (view.combatManager != null && view.combatManager.GetActiveCombatantState() == jalvabex.prirovex.monocle.combat.CombatManager.ActiveCombatantStates.WaitForSelectSkillAndTarget
                     && battle.activeCombatant != null && battle.activeCombatant.cardOwner == jalvabex.prirovex.monocle.combat.CombatCardState.CardOwnerTypes.Player && battle.manuallySelectedSkill == null)
-                    view.OnUseManualSkillButton(battle.activeCombatant.GetManualSkills()[0]);
+                    view.OnUseManualSkillButton(battle.activeCombatant.GetManualSkills().Last(k => k.IsSkillUnlocked() && battle.activeCombatant.GetCooldownTime(k) <= 0));
                 return until();
             }, seconds);
         }
@@ -165,10 +167,34 @@ namespace Monocle.Tests
             Assert.Equal(200, end.Status);
             JsonData sent = JsonMapper.ToObject(end.Body);
             Assert.True((bool)sent["battleLog"]["combatResultsLogEndInfo"]["didPlayerWin"]);
-            Assert.Equal(3, (int)sent["stars"]);
-            Assert.Equal(3, game.ServerPlayer(p => p.missions.Single(m => m.missionDefID == "c1s1m1").stars));
-            Assert.Equal(3, game.Get<PlayerService>().GetMission("c1s1m1").stars);
+            int stars = (int)sent["stars"];
+            Assert.InRange(stars, 1, 3);
+            Assert.InRange(long.Parse(sent["battleTimeSeconds"].ToString()), 1, 120);   // from the combat's start
+            Assert.Equal(stars, game.ServerPlayer(p => p.missions.Single(m => m.missionDefID == "c1s1m1").stars));
+            Assert.Equal(stars, game.Get<PlayerService>().GetMission("c1s1m1").stars);
             Assert.Single(rewards);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void Exiting_a_battle_in_combat_ends_it_as_exited_and_unloads_its_set()
+        {
+            var game = PlayerProgressTests.Returning(p => { });
+            StartFirstMission(game);
+            BattleStageView view = game.View<BattleStageView>();
+            Assert.True(game.RunUntil(() => view.currentBattleState is InCombatBattleState, 30), "not in combat");
+            Assert.NotNull(GameObject.FindGameObjectWithTag(MonocleGameConstants.TAG_ENVIRONMENT_PARENT));
+
+            PressAndConfirm(game, view.OnExitButton);
+            ReceivedRequest end = game.Await("POST", "battles/end");
+            // The exit shows the defeat panel; its back button leaves the battle.
+            Assert.True(game.RunUntil(() => view.battleResultsFailurePanelOrg.gameObject.activeSelf, 5), "no defeat panel");
+            view.battleResultsFailurePanelOrg.OnBackButton();
+            game.RunUntil(() => GameObject.FindGameObjectWithTag(MonocleGameConstants.TAG_ENVIRONMENT_PARENT) == null, 5);
+
+            Assert.Equal(-1, (int)JsonMapper.ToObject(end.Body)["stars"]);
+            Assert.Null(game.ServerPlayer(p => p.currentBattle));
+            Assert.Null(GameObject.FindGameObjectWithTag(MonocleGameConstants.TAG_ENVIRONMENT_PARENT));
             Assert.Empty(game.Exceptions);
         }
 
@@ -326,6 +352,10 @@ namespace Monocle.Tests
             Assert.Equal(80, game.Get<PlayerService>().GetGems());
             Assert.Equal("npc_captain", (string)JsonMapper.ToObject(start.Body)["borrowedCardPlayerID"]);
             game.ServerPlayer(p => { Assert.Equal(80, Amount(p, "GemEarned")); Assert.Equal(1, p.guildBorrowsToday); return 0; });
+            // The borrowed hero joins the squad in the battle.
+            var battle = Field<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData");
+            Assert.True(game.RunUntil(() => battle.playerCombatantsList.Count == 4, 20), "the borrowed hero is not in the battle");
+            Assert.Empty(game.Exceptions);
         }
     }
 }

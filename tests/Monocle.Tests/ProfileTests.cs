@@ -105,6 +105,8 @@ namespace Monocle.Tests
 
             // The next sequence's battle step starts its mission through the campaign path.
             Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/start" && r.Body.Contains("c1s1m1"))), "no first battle");
+            Assert.True(game.RunUntil(() => game.View<BattleStageView>()?.currentBattleState is InCombatBattleState, 30), "the first battle is not fought");
+            Assert.Empty(game.Exceptions);
         }
     }
 }
