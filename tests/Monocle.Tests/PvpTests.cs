@@ -7,6 +7,7 @@ using jalvabex.prirovex.monocle;
 using jalvabex.prirovex.monocle.server.Requests;
 using jalvabex.prirovex.sharedcomponents.core;
 using jalvabex.prirovex.sharedcomponents.popupmanager;
+using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -97,7 +98,7 @@ namespace Monocle.Tests
         }
 
         [Fact]
-        public void AttackingARivalStartsThePvPBattleAgainstTheirSquad()
+        public void AttackingARivalStartsThePvPBattleAgainstTheirSquadAndFightsItToItsEnd()
         {
             string rivalID = null;
             RunningGame game = Returning((p, server) => rivalID = WithRival(p, server));
@@ -110,9 +111,14 @@ namespace Monocle.Tests
             Assert.Equal(new[] { "knight", "archer", "cleric" }, battle.viewParams.pvpEnemyList.Select(c => c.cardDefinitionID));
             Assert.Equal(4, game.Get<PlayerService>().GetAmount("PvPAttempt"));
             Assert.Equal(rivalID, game.ServerPlayer(p => p.pvpBattleOpponentID));
-            // The battle runs as a campaign battle does: both squads reach the combat.
+            // The battle runs as a campaign battle does: both squads fight it to its end, which the server records.
             InCombat(game);
             Assert.Equal(6, battle.allCombatantsList.Count);
+            Assert.True(CampaignTests.Fight(game, () => game.Requests.Any(r => r.Path == "islands/battles/end")), "no islands/battles/end");
+            ReceivedRequest end = game.Requests.Single(r => r.Path == "islands/battles/end");
+            bool won = (bool)JsonMapper.ToObject(end.Body)["battleLog"]["combatResultsLogEndInfo"]["didPlayerWin"];
+            Assert.Equal(200, end.Status);
+            Assert.Equal(won ? 1 : 0, game.ServerPlayer(p => p.pvpBattlesWon));
             Assert.Empty(game.Exceptions);
         }
 
