@@ -137,6 +137,7 @@ namespace Monocle.Tests
         // the condition holds.
         internal static bool Fight(RunningGame game, Func<bool> until, double seconds = 120)
         {
+            game.RunUntil(() => game.View<BattleStageView>() != null, 10);
             BattleStageView view = game.View<BattleStageView>();
             var battle = Field<BattleStageViewStateData>(view, "battleStateData");
             return game.RunUntil(() =>

@@ -90,7 +90,7 @@ namespace Monocle.Tests
         }
     
         [Fact]
-        public void A_new_player_is_welcomed_by_the_tutorial_and_taken_into_its_first_battle()
+        public void A_new_player_is_welcomed_by_the_tutorial_and_wins_its_first_battle()
         {
             RunningGame game = RunningGame.AtMainMenu();
             // The new player's intro phase, begun with the account, shows its welcome at the main menu.
@@ -105,7 +105,8 @@ namespace Monocle.Tests
 
             // The next sequence's battle step starts its mission through the campaign path.
             Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/start" && r.Body.Contains("c1s1m1"))), "no first battle");
-            Assert.True(game.RunUntil(() => game.View<BattleStageView>()?.currentBattleState is InCombatBattleState, 30), "the first battle is not fought");
+            Assert.True(CampaignTests.Fight(game, () => game.Requests.Any(r => r.Path == "battles/end")), "the first battle did not end");
+            Assert.Contains("\"stars\":3", game.Requests.Single(r => r.Path == "battles/end").Body);
             Assert.Empty(game.Exceptions);
         }
     }
