@@ -63,16 +63,7 @@ namespace GameServer
             List<JsonData> list = costs.ToList();
             if (list.Any(c => Amount(p, Str(c, "currency")) < (int)c["quantity"] * n)) return false;
             foreach (JsonData c in list)
-            {
-                int left = (int)c["quantity"] * n;
-                foreach (string name in Str(c, "currency") == "Gem" ? new[] { "GemEarned", "GemPaid" } : new[] { Str(c, "currency") })
-                {
-                    int taken = Math.Min(left, Amount(p, name));
-                    GameState.Add(p, name, -taken);
-                    left -= taken;
-                    changed.Add(name);
-                }
-            }
+                foreach (InventoryItem paid in StorePay(p, Str(c, "currency"), (int)c["quantity"] * n)) changed.Add(paid.itemName);
             return true;
         }
 

@@ -192,23 +192,14 @@ namespace GameServer
             return UpdatedGuild(g);
         }
 
-        // The cost's items taken from the inventory, as (negative) deltas; null when the player has too little.
-        // "Gem" is the earned gems and then the paid ones.
+        // The cost's items taken from the inventory (as StorePay takes them), as (negative) deltas; null when the player
+        // has too little.
         static List<InventoryItem> Spend(Player p, string currency, int quantity)
         {
-            string[] items = currency == "Gem" ? new[] { "GemEarned", "GemPaid" } : new[] { currency };
-            List<InventoryItem> held = p.inventory.Where(i => items.Contains(i.itemName)).OrderBy(i => Array.IndexOf(items, i.itemName)).ToList();
-            if (held.Sum(i => i.itemQuantity) < quantity) return null;
-            List<InventoryItem> deltas = new List<InventoryItem>();
-            foreach (InventoryItem i in held)
-            {
-                int taken = Math.Min(i.itemQuantity, quantity);
-                if (taken == 0) continue;
-                i.itemQuantity -= taken;
-                quantity -= taken;
-                deltas.Add(new InventoryItem { itemName = i.itemName, itemQuantity = -taken });
-            }
-            return deltas;
+            Dictionary<string, int> before = p.inventory.GroupBy(i => i.itemName).ToDictionary(g => g.Key, g => g.First().itemQuantity);
+            Func<InventoryItem, int> held = i => before.TryGetValue(i.itemName, out int q) ? q : 0;
+            return StorePay(p, currency, quantity)?.Where(i => i.itemQuantity != held(i))
+                .Select(i => new InventoryItem { itemName = i.itemName, itemQuantity = i.itemQuantity - held(i) }).ToList();
         }
 
         // The page of items whose name holds the query's partialName, from its resultsOffset.

@@ -85,19 +85,12 @@ namespace GameServer
             p.lastDailyPurchaseCountResetDate = GameState.Now();
         }
 
-        static InventoryItem StoreHeld(Player p, string itemName)
-        {
-            InventoryItem held = p.inventory.FirstOrDefault(i => i.itemName == itemName);
-            if (held == null) p.inventory.Add(held = new InventoryItem { itemName = itemName });
-            return held;
-        }
-
         // Takes the price from the inventory ("Gem" from GemEarned, then GemPaid) and returns the items paid with as
         // they are now (a response's resultInventory, before any award); null, and nothing taken, when too few.
         static List<InventoryItem> StorePay(Player p, string currency, int quantity)
         {
             string[] names = currency == "Gem" ? new[] { "GemEarned", "GemPaid" } : new[] { currency };
-            List<InventoryItem> held = names.Select(n => StoreHeld(p, n)).ToList();
+            List<InventoryItem> held = names.Select(n => GameState.Add(p, n, 0)).ToList();
             if (held.Sum(i => i.itemQuantity) < quantity) return null;
             foreach (InventoryItem i in held)
             {
