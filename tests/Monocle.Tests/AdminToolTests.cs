@@ -21,11 +21,6 @@ namespace Monocle.Tests
         readonly List<string> exceptions = new List<string>();
         AT_MainView view;
 
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
-        }
-
         List<ReceivedRequest> Since(int before) { return TestEnvironment.Server.Received.Skip(before).ToList(); }
 
         // Presses a handler and runs until the stand-in has answered the admin route and the view has the answer

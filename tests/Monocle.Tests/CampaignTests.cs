@@ -16,15 +16,6 @@ namespace Monocle.Tests
     /// <summary>Campaign missions from the main menu: browse, squad and borrow, start, end, resume, simulate, attempts, events.</summary>
     public class CampaignTests : UnityTest
     {
-        static T Field<T>(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (f != null) return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, name);
-        }
 
         // The player changed on the server (as by play elsewhere), then the client started again on the same account.
         static RunningGame Restart(RunningGame game, Action<Player> change)
@@ -39,8 +30,6 @@ namespace Monocle.Tests
             p.inventory.RemoveAll(i => i.itemName == name);
             p.inventory.Add(new GameServer.InventoryItem { itemName = name, itemQuantity = quantity, lastRechargeTime = lastRecharge });
         }
-
-        static int Amount(Player p, string name) { return p.inventory.Where(i => i.itemName == name).Sum(i => i.itemQuantity); }
 
         // The view of that type once it is shown.
         static T Shown<T>(RunningGame game) where T : UnityEngine.Object
@@ -67,8 +56,7 @@ namespace Monocle.Tests
         {
             OpenCampaign(game).OnBattleButton();
             PlayerLoop.RunFrames(2);
-            Shown<SquadSelectionView>(game).OnBattle();
-            ReceivedRequest start = game.Await("POST", "battles/start");
+            ReceivedRequest start = game.Press(Shown<SquadSelectionView>(game).OnBattle, "POST", "battles/start");
             if (start == null) throw new TimeoutException("no battles/start\n" + string.Join("\n", game.Requests.Select(r => r.Path)) + string.Join("\n", game.Exceptions));
             return start;
         }
@@ -321,8 +309,7 @@ namespace Monocle.Tests
             EventMissionItemOrg mission = OpenDailyEvent(game);
             mission.OnBattleButton();
             game.Await("GET", "battles/borrow");
-            Shown<SquadSelectionView>(game).OnBattle();
-            ReceivedRequest start = game.Await("POST", "battles/start");
+            ReceivedRequest start = game.Press(Shown<SquadSelectionView>(game).OnBattle, "POST", "battles/start");
 
             Assert.Equal("e1s1m1", (string)JsonMapper.ToObject(start.Body)["missionID"]);
             Assert.Equal(22, game.Get<PlayerService>().GetEnergy());

@@ -36,16 +36,6 @@ namespace Monocle.Tests
             p.inventory.Add(new InventoryItem { itemName = item, itemQuantity = quantity });
         }
 
-        static T Field<T>(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (f != null) return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, name);
-        }
-
         // The collection from the main menu, then the card's details.
         CardDetailsView Details(string cardID)
         {

@@ -46,7 +46,7 @@ namespace Monocle.Tests
         // The guild items the panel lists, by name.
         static GuildSelectItemOrg Listed(RunningGame game, Component panel, string name)
         {
-            Func<GuildSelectItemOrg> item = () => panel.GetComponentsInChildren<GuildSelectItemOrg>(true).LastOrDefault(i => i != null && F<GuildInfo>(i, "guildInfo")?.name == name);
+            Func<GuildSelectItemOrg> item = () => panel.GetComponentsInChildren<GuildSelectItemOrg>(true).LastOrDefault(i => i != null && Field<GuildInfo>(i, "guildInfo")?.name == name);
             Sees(game, () => item() != null, name + " listed");
             return item();
         }
@@ -70,11 +70,6 @@ namespace Monocle.Tests
         static string Text(string key)
         {
             return LocalizationManager.GetInstance().GetString(key);
-        }
-
-        static T F<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
         }
 
         static R Server<R>(Func<GameState, R> read)
@@ -102,14 +97,14 @@ namespace Monocle.Tests
         // The members tab, shown and loaded.
         static GuildMembersPanelOrg MembersTab(RunningGame game, GuildView view)
         {
-            Assert.NotNull(game.Press(F<InGuildPanelOrg>(view, "inGuildPanel").OnGuildMembersButton, "GET", "guilds/" + GuildOf(game).id + "/leaderboard"));
-            return F<GuildMembersPanelOrg>(F<InGuildPanelOrg>(view, "inGuildPanel"), "guildMembersPanelOrg");
+            Assert.NotNull(game.Press(Field<InGuildPanelOrg>(view, "inGuildPanel").OnGuildMembersButton, "GET", "guilds/" + GuildOf(game).id + "/leaderboard"));
+            return Field<GuildMembersPanelOrg>(Field<InGuildPanelOrg>(view, "inGuildPanel"), "guildMembersPanelOrg");
         }
 
         // The live row of the panel that shows the player.
         static T Row<T>(RunningGame game, Component panel, string playerID) where T : Component
         {
-            Func<T> row = () => panel.GetComponentsInChildren<T>(true).LastOrDefault(i => i != null && F<PlayerInfo>(i, "playerInfo")?.id == playerID);
+            Func<T> row = () => panel.GetComponentsInChildren<T>(true).LastOrDefault(i => i != null && Field<PlayerInfo>(i, "playerInfo")?.id == playerID);
             Sees(game, () => row() != null, playerID + " shown");
             return row();
         }
@@ -120,23 +115,23 @@ namespace Monocle.Tests
             string id = game.Get<PlayerService>().GetPlayerID();
             FieldInfo clients = typeof(ChatServer).GetField("clients", BindingFlags.Instance | BindingFlags.NonPublic);
             lock (TestEnvironment.Server.StateLock)
-                return ((IEnumerable)clients.GetValue(TestEnvironment.Server.Chat)).Cast<object>().Where(c => F<Player>(c, "player")?.id == id)
-                    .SelectMany(c => F<HashSet<string>>(c, "channels")).ToList();
+                return ((IEnumerable)clients.GetValue(TestEnvironment.Server.Chat)).Cast<object>().Where(c => Field<Player>(c, "player")?.id == id)
+                    .SelectMany(c => Field<HashSet<string>>(c, "channels")).ToList();
         }
 
         // The guild of that name in the open guilds the no-guild page lists.
         static GuildSelectItemOrg Available(RunningGame game, GuildView view, string name)
         {
-            return Listed(game, F<JoinGuildPanelOrg>(F<NoGuildPanelOrg>(view, "noGuildPanel"), "guildsJoinPanel"), name);
+            return Listed(game, Field<JoinGuildPanelOrg>(Field<NoGuildPanelOrg>(view, "noGuildPanel"), "guildsJoinPanel"), name);
         }
 
         // The guild of that name in the results of a search for the text, on the no-guild page's search tab.
         static GuildSelectItemOrg Search(RunningGame game, GuildView view, string text, string name)
         {
-            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(view, "noGuildPanel");
+            NoGuildPanelOrg noGuild = Field<NoGuildPanelOrg>(view, "noGuildPanel");
             noGuild.OnSearchPanelButton();
-            SearchGuildPanelOrg search = F<SearchGuildPanelOrg>(noGuild, "searchGuildPanelOrg");
-            F<TMPro.TMP_InputField>(search, "searchInputField").text = text;
+            SearchGuildPanelOrg search = Field<SearchGuildPanelOrg>(noGuild, "searchGuildPanelOrg");
+            Field<TMPro.TMP_InputField>(search, "searchInputField").text = text;
             search.OnSearchButton();
             return Listed(game, search, name);
         }
@@ -144,10 +139,10 @@ namespace Monocle.Tests
         // Confirms the no-guild page's create tab with that name.
         static void Create(GuildView view, string name)
         {
-            NoGuildPanelOrg noGuild = F<NoGuildPanelOrg>(view, "noGuildPanel");
+            NoGuildPanelOrg noGuild = Field<NoGuildPanelOrg>(view, "noGuildPanel");
             noGuild.OnCreatePanelButton();
-            CreateGuildPanelOrg create = F<CreateGuildPanelOrg>(noGuild, "createGuildPanel");
-            F<TMPro.TMP_InputField>(create, "guildNameInput").text = name;
+            CreateGuildPanelOrg create = Field<CreateGuildPanelOrg>(noGuild, "createGuildPanel");
+            Field<TMPro.TMP_InputField>(create, "guildNameInput").text = name;
             create.OnConfirmCreateGuildButton();
         }
 
@@ -162,7 +157,7 @@ namespace Monocle.Tests
             Assert.NotNull(game.Press(Search(game, view, "tide", "Iron Tide").OnInfoButton, "GET", "guilds/guild_tide"));
             Assert.Equal("tide", game.Requests.Last(r => r.Path == "guilds/search").Query["partialName"]);
             GuildDetailsPopupView details = game.View<GuildDetailsPopupView>();
-            Sees(game, () => F<TMPro.TMP_Text>(details, "nameLabel").text == "Iron Tide", "details");
+            Sees(game, () => Field<TMPro.TMP_Text>(details, "nameLabel").text == "Iron Tide", "details");
             Assert.Empty(game.Exceptions);
         }
 
@@ -180,11 +175,11 @@ namespace Monocle.Tests
             string guildID = GuildOf(game).id;
             Assert.Equal(name, Server(s => s.Guilds[guildID].name));
             Sees(game, () => Chat(game).Contains("guildMembers_" + guildID) && Chat(game).Contains("guildAdmins_" + guildID), "guild chats joined");
-            Sees(game, () => F<InGuildPanelOrg>(view, "inGuildPanel").gameObject.activeSelf, "in-guild page");
+            Sees(game, () => Field<InGuildPanelOrg>(view, "inGuildPanel").gameObject.activeSelf, "in-guild page");
 
             view.OnManageGuildPanelButton();
-            ManageGuildPanelOrg manage = F<ManageGuildPanelOrg>(game.View<ManageGuildPopupView>(), "manageGuildPanelOrg");
-            F<TMPro.TMP_InputField>(manage, "guildMottoInput").text = "All hands";
+            ManageGuildPanelOrg manage = Field<ManageGuildPanelOrg>(game.View<ManageGuildPopupView>(), "manageGuildPanelOrg");
+            Field<TMPro.TMP_InputField>(manage, "guildMottoInput").text = "All hands";
             Assert.Equal(200, game.Press(manage.OnAcceptButton, "POST", "guilds/updates").Status);
             Sees(game, () => player.GetPlayerGuildInfo().motto == "All hands", "motto");
             Assert.Equal("All hands", Server(s => s.Guilds[guildID].motto));
@@ -211,11 +206,11 @@ namespace Monocle.Tests
             Sees(game, () => game.Get<PlayerService>().GetPlayerGuildInfo()?.id == "guild_wind", "joined");
             Assert.Equal("guild_wind", GuildOf(game).id);
             Sees(game, () => Chat(game).Contains("guildMembers_guild_wind"), "guild chat joined");
-            Sees(game, () => F<InGuildPanelOrg>(view, "inGuildPanel").gameObject.activeSelf, "in-guild page");
+            Sees(game, () => Field<InGuildPanelOrg>(view, "inGuildPanel").gameObject.activeSelf, "in-guild page");
 
             MembersTab(game, view).OnLeaveOrDisbandButton();
             Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/leave").Status);
-            Sees(game, () => !game.Get<PlayerService>().HasGuild() && F<NoGuildPanelOrg>(view, "noGuildPanel").gameObject.activeSelf, "left");
+            Sees(game, () => !game.Get<PlayerService>().HasGuild() && Field<NoGuildPanelOrg>(view, "noGuildPanel").gameObject.activeSelf, "left");
             Assert.Null(GuildOf(game));
             Sees(game, () => !Chat(game).Any(c => c.StartsWith("guild")), "guild chat left");
             Assert.Empty(game.Exceptions);
@@ -243,7 +238,7 @@ namespace Monocle.Tests
             MembersTab(game, view).OnLeaveOrDisbandButton();
 
             Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/disband").Status);
-            Sees(game, () => !game.Get<PlayerService>().HasGuild() && F<NoGuildPanelOrg>(view, "noGuildPanel").gameObject.activeSelf, "disbanded");
+            Sees(game, () => !game.Get<PlayerService>().HasGuild() && Field<NoGuildPanelOrg>(view, "noGuildPanel").gameObject.activeSelf, "disbanded");
             Assert.False(Server(s => s.Guilds.ContainsKey(guildID)));
             Assert.Empty(game.Exceptions);
         }
@@ -318,13 +313,13 @@ namespace Monocle.Tests
                 askers.ForEach(a => state.GuildOf(p).requests.Add(new GuildInvite { playerID = a.id, date = GameState.Now() }));
             });
             GuildView view = OpenGuild(game);
-            InGuildPanelOrg inGuild = F<InGuildPanelOrg>(view, "inGuildPanel");
+            InGuildPanelOrg inGuild = Field<InGuildPanelOrg>(view, "inGuildPanel");
             inGuild.OnGuildInvitesButton();
-            GuildInvitesPanelOrg invites = F<GuildInvitesPanelOrg>(inGuild, "guildInvitesPanelOrg");
+            GuildInvitesPanelOrg invites = Field<GuildInvitesPanelOrg>(inGuild, "guildInvitesPanelOrg");
 
-            F<TMPro.TMP_InputField>(invites, "searchInputField").text = "Mara";
+            Field<TMPro.TMP_InputField>(invites, "searchInputField").text = "Mara";
             Assert.Equal("Mara", game.Press(invites.OnPlayerSearchRequested, "GET", "players/search/names").Query["partialName"]);
-            SearchResultsPanelOrg results = F<SearchResultsPanelOrg>(view, "playerSearchPanel");
+            SearchResultsPanelOrg results = Field<SearchResultsPanelOrg>(view, "playerSearchPanel");
             Sees(game, () => results.GetComponentsInChildren<GuildPlayerSearchItem>(true).Any(i => i.playerInfo?.id == "npc_mara"), "Mara found");
             results.GetComponentsInChildren<GuildPlayerSearchItem>(true).Last(i => i.playerInfo?.id == "npc_mara").OnInviteButton();
             Assert.Equal(200, game.Press(() => Confirm(game), "POST", "guilds/members/npc_mara/invite").Status);
@@ -357,15 +352,15 @@ namespace Monocle.Tests
                 p.quests.Add(new QuestProgress { questID = "guild_task_reward", progress = 10, isCompleted = true, lastUpdatedDate = GameState.Now() });
             });
             GuildView view = OpenGuild(game);
-            GuildTasksPanelOrg tasks = F<GuildTasksPanelOrg>(F<InGuildPanelOrg>(view, "inGuildPanel"), "guildTasksPanelOrg");
+            GuildTasksPanelOrg tasks = Field<GuildTasksPanelOrg>(Field<InGuildPanelOrg>(view, "inGuildPanel"), "guildTasksPanelOrg");
             Sees(game, () => tasks.gameObject.activeSelf, "tasks tab");
             QuestDefinitionService quests = game.Get<QuestDefinitionService>();
             string description = quests.GetLocalizedDescription(quests.GetQuestDefinition("quest_win_first_mission"));
-            Assert.Contains(F<List<GuildTaskItemOrg>>(tasks, "tasks"), t => F<TMPro.TMP_Text>(t, "descriptionLabel").text == description
-                && F<TMPro.TMP_Text>(t, "pointLabel").text == LocalizationManager.GetInstance().GetString("kLang_Guild.Points", "10"));
-            Assert.DoesNotContain(F<List<GuildTaskItemOrg>>(tasks, "tasks"), t => F<TMPro.TMP_Text>(t, "descriptionLabel").text == quests.GetLocalizedDescription(quests.GetQuestDefinition("quest_reach_level_3")));
+            Assert.Contains(Field<List<GuildTaskItemOrg>>(tasks, "tasks"), t => Field<TMPro.TMP_Text>(t, "descriptionLabel").text == description
+                && Field<TMPro.TMP_Text>(t, "pointLabel").text == LocalizationManager.GetInstance().GetString("kLang_Guild.Points", "10"));
+            Assert.DoesNotContain(Field<List<GuildTaskItemOrg>>(tasks, "tasks"), t => Field<TMPro.TMP_Text>(t, "descriptionLabel").text == quests.GetLocalizedDescription(quests.GetQuestDefinition("quest_reach_level_3")));
 
-            Assert.Equal(200, game.Press(F<InGuildPanelOrg>(view, "inGuildPanel").OnTaskClaimButton, "POST", "quests/guild_task_reward/claim").Status);
+            Assert.Equal(200, game.Press(Field<InGuildPanelOrg>(view, "inGuildPanel").OnTaskClaimButton, "POST", "quests/guild_task_reward/claim").Status);
             Sees(game, () => game.Get<PlayerService>().HasClaimedQuest("guild_task_reward") && game.Get<PlayerService>().GetAmount("GuildCurrency") == 50, "guild reward claimed");
             Assert.Equal(50, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "GuildCurrency").itemQuantity));
             Assert.Empty(game.Exceptions);

@@ -35,7 +35,7 @@ namespace Monocle.Tests
         {
             game.View<GameUIManager>().mainMenuView.OnShowPvPButton();
             PvPView view = game.View<GameUIManager>().PvPView;
-            Sees(game, () => F<PvPIslandOpponentsPanelOrg>(view, "islandOpponentsPanelOrg").gameObject.activeSelf, "island panel shown");
+            Sees(game, () => Field<PvPIslandOpponentsPanelOrg>(view, "islandOpponentsPanelOrg").gameObject.activeSelf, "island panel shown");
             return view;
         }
 
@@ -58,7 +58,7 @@ namespace Monocle.Tests
             PlayerService ps = game.Get<PlayerService>();
             island.OnTerritorySelected(rules.GetTerritory(rules.GetActiveIslandTopologyID(ps.GetPlayerIslandPvPTierVersion(), ps.GetPlayerIslandPvPTier()), "t_ruins"));
             PlayerLoop.RunFrames(2);
-            game.View<PvPViewPopups>().GetComponentsInChildren<PvP3DViewTerritoryOpponentItem>().Single(i => F<PvpLeaderboardEntryInfo>(i, "playerEntryInfo").playerInfo.id == rivalID).OnButton();
+            game.View<PvPViewPopups>().GetComponentsInChildren<PvP3DViewTerritoryOpponentItem>().Single(i => Field<PvpLeaderboardEntryInfo>(i, "playerEntryInfo").playerInfo.id == rivalID).OnButton();
             PlayerLoop.RunFrames(2);
             return game.Press(game.View<SquadSelectionView>().OnBattle, "POST", "islands/battles/start");
         }
@@ -71,16 +71,9 @@ namespace Monocle.Tests
             GameState.Add(p, "GemEarned", gems);
         }
 
-        static int Amount(Player p, string name) { return p.inventory.Where(i => i.itemName == name).Sum(i => i.itemQuantity); }
-
         static void Sees(RunningGame game, Func<bool> condition, string what)
         {
             Assert.True(game.RunUntil(condition), what);
-        }
-
-        static T F<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
         }
 
         [Fact]
@@ -106,7 +99,7 @@ namespace Monocle.Tests
 
             Assert.Equal(200, Attack(game, rivalID).Status);
             Sees(game, () => game.View<BattleStageView>() != null, "battle shown");
-            BattleStageViewStateData battle = F<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData");
+            BattleStageViewStateData battle = Field<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData");
             Assert.Equal(rivalID, battle.pvpOpponentID);
             Assert.Equal(new[] { "knight", "archer", "cleric" }, battle.viewParams.pvpEnemyList.Select(c => c.cardDefinitionID));
             Assert.Equal(4, game.Get<PlayerService>().GetAmount("PvPAttempt"));
@@ -155,7 +148,7 @@ namespace Monocle.Tests
             InCombat(game);
 
             Assert.Equal(400, game.Press(game.View<BattleStageView>().OnDebugWinBattleButton, "POST", "islands/battles/end").Status);
-            Sees(game, () => F<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData").ranOutOfPvPTime, "out of time");
+            Sees(game, () => Field<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData").ranOutOfPvPTime, "out of time");
             Assert.Equal(3L, game.ServerPlayer(p => p.islandPvpRank));
         }
 
@@ -246,7 +239,7 @@ namespace Monocle.Tests
             Sees(game, () => game.Get<PlayerService>().GetPlayerIslandPvPTier() == 2 && game.View<Panel1ChoiceOrganizer>() != null, "promotion popup");
             PlayerLoop.RunFrames(2);
             game.View<Panel1ChoiceOrganizer>().OnOkButton();
-            Sees(game, () => F<PvPIslandOpponentsPanelOrg>(game.View<GameUIManager>().PvPView, "islandOpponentsPanelOrg").gameObject.activeSelf, "island panel shown");
+            Sees(game, () => Field<PvPIslandOpponentsPanelOrg>(game.View<GameUIManager>().PvPView, "islandOpponentsPanelOrg").gameObject.activeSelf, "island panel shown");
 
             Assert.Equal(2, game.Get<PlayerService>().GetPlayerIslandPvPTier());
             Assert.Equal(2, game.ServerPlayer(p => p.islandPvpTierNumber));

@@ -39,14 +39,5 @@ namespace Monocle.Tests
             Assert.Empty(game.Exceptions);
         }
 
-        static T Field<T>(object owner, string name)
-        {
-            for (System.Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null) return (T)f.GetValue(owner);
-            }
-            throw new KeyNotFoundException(name);
-        }
     }
 }

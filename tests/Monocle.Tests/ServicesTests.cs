@@ -17,10 +17,6 @@ namespace Monocle.Tests
     /// <summary>Chat, settings, terms of service and push registration, from the running game.</summary>
     public class ServicesTests : UnityTest
     {
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
 
         [Fact]
         public void A_chat_message_typed_in_the_chat_view_comes_back_from_the_chat_server_on_its_channel()

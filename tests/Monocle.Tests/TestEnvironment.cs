@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using GameServer;
 using LitJson;
 using strange.extensions.context.impl;
@@ -100,5 +101,19 @@ namespace Monocle.Tests
         {
             TestEnvironment.Reset();
         }
+
+        // A field of the object, public or not, declared on its class or a base class.
+        protected static T Field<T>(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                System.Reflection.FieldInfo f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (f != null) return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        // How many of the item the stand-in's player holds.
+        protected static int Amount(Player p, string name) { return p.inventory.Where(i => i.itemName == name).Sum(i => i.itemQuantity); }
     }
 }

@@ -28,11 +28,6 @@ namespace Monocle.Tests
             return ((MVCSContext)((ContextView)root).context).injectionBinder;
         }
 
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
-        }
-
         [Fact]
         public void CampaignTool_adds_a_sector_two_missions_loot_and_requirements_and_renames_the_campaign()
         {
