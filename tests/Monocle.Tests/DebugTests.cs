@@ -48,12 +48,10 @@ namespace Monocle.Tests
 
             // A personal mail, seen in the next main-menu poll.
             int mails = game.Get<InboxService>().GetInboxItems().Count;
-            debug.OnAddIndividualInboxItemButton();
-            game.Await("POST", "debug/inboxItems");
-            game.View<GameUIManager>().mainMenuView.DoMainMenuPoll(false);
-            game.Await("GET", "mainMenu");
+            game.Press(debug.OnAddIndividualInboxItemButton, "POST", "debug/inboxItems");
+            game.Press(() => game.View<GameUIManager>().mainMenuView.DoMainMenuPoll(false), "GET", "mainMenu");
             Assert.Equal(200, game.Requests.Last(r => r.Path == "debug/inboxItems").Status);
-            Assert.Equal(mails + 1, game.Get<InboxService>().GetInboxItems().Count);
+            Assert.True(game.RunUntil(() => game.Get<InboxService>().GetInboxItems().Count == mails + 1), "mail not seen");
 
             // The time panel's offset goes with the next request.
             debug.OnEventTimeDebugButton();
