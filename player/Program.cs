@@ -246,8 +246,16 @@ public static class Program
         bool user = typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type) || PrefabHolds.Keys.Any(k => k.StartsWith(type.Name + ".", StringComparison.Ordinal));
         if (!prefab && user && !top.gameObject.activeSelf) return null;
         Transform child = prefab ? Asset(name) : Child(owner, name);
-        return Add(child, type, owner.GetType(), depth + 1);
+        Component added = Add(child, type, owner.GetType(), depth + 1);
+        if (PartHolds.TryGetValue(owner.GetType().Name + "." + name, out Type partHeld)) Add(child, partHeld, owner.GetType(), depth + 1);
+        return added;
     }
+
+    // The own component that a part holds beside its engine component, by the owner's type and field.
+    static readonly Dictionary<string, Type> PartHolds = new Dictionary<string, Type>
+    {
+        ["CT_GroupedListEnemyEntryOrg.enemyIdDropdown"] = typeof(CT_EnemyDropdown),
+    };
 
     // The component on its object with the engine components that it and its owner take from it, its fields filled.
     // A Button has its Image as its target graphic, as Unity's default button.

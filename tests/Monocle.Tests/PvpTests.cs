@@ -101,7 +101,7 @@ namespace Monocle.Tests
             Sees(game, () => game.View<BattleStageView>() != null, "battle shown");
             BattleStageViewStateData battle = Field<BattleStageViewStateData>(game.View<BattleStageView>(), "battleStateData");
             Assert.Equal(rivalID, battle.pvpOpponentID);
-            Assert.Equal(new[] { "knight", "archer", "cleric" }, battle.viewParams.pvpEnemyList.Select(c => c.cardDefinitionID));
+            Assert.Equal(new[] { "card_Knight", "card_Archer", "card_Cleric" }, battle.viewParams.pvpEnemyList.Select(c => c.cardDefinitionID));
             Assert.Equal(4, game.Get<PlayerService>().GetAmount("PvPAttempt"));
             Assert.Equal(rivalID, game.ServerPlayer(p => p.pvpBattleOpponentID));
             // The battle runs as a campaign battle does: both squads fight it to its end, which the server records.

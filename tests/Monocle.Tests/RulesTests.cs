@@ -126,30 +126,30 @@ namespace Monocle.Tests
             // GameData: the basic pack holds the mage's shards only through the shared shard table.
             loot.Read(GameDataText("SharedLootDefinitions.json"), "1");
             stores.Read(GameDataText("StoreDefinitions.json"), "1");
-            Assert.Equal(new[] { "pack_basic" }, stores.GetStoreItemsContainingItem("SHARDS:mage").Select(i => i.productID));
-            Assert.Equal(new[] { "pack_basic", "pack_gold" }, stores.GetStoreItemsContainingItem("SHARDS:knight").Select(i => i.productID));
+            Assert.Equal(new[] { "pack_basic" }, stores.GetStoreItemsContainingItem("SHARDS:card_Magus").Select(i => i.productID));
+            Assert.Equal(new[] { "pack_basic", "pack_gold" }, stores.GetStoreItemsContainingItem("SHARDS:card_Knight").Select(i => i.productID));
 
             // A mission table naming a shared table that names another.
             loot.Read(@"{""version"":""2"",""tables"":[
                 {""name"":""inner"",""entries"":[[{""itemName"":""Gold"",""itemQuantity"":5,""weight"":1},{""itemName"":""None"",""itemQuantity"":0,""weight"":1}]]},
-                {""name"":""middle"",""entries"":[[{""itemName"":""SHARDS:wolf"",""itemQuantity"":2,""weight"":1}],
+                {""name"":""middle"",""entries"":[[{""itemName"":""SHARDS:card_Wolf"",""itemQuantity"":2,""weight"":1}],
                     [{""itemName"":""inner"",""namedTableReference"":""inner"",""weight"":1},{""itemName"":""Gold"",""itemQuantity"":40,""weight"":1}]]}]}", "2");
             LootTableInfo mission = JsonMapper.ToObject<LootTableInfo>(@"{""entries"":[
                 [{""itemName"":""Gold"",""itemQuantity"":20,""weight"":1},{""itemName"":""middle"",""namedTableReference"":""middle"",""weight"":1}],
-                [{""itemName"":""inner"",""namedTableReference"":""inner"",""weight"":1},{""itemName"":""SHARDS:wolf"",""itemQuantity"":7,""weight"":1}]]}");
+                [{""itemName"":""inner"",""namedTableReference"":""inner"",""weight"":1},{""itemName"":""SHARDS:card_Wolf"",""itemQuantity"":7,""weight"":1}]]}");
 
             var expected = new[]
             {
-                Entry("Gold", 20), Entry("SHARDS:wolf", 2), Entry("Gold", 5), Entry("None", 0), Entry("Gold", 40),
-                Entry("Gold", 5), Entry("None", 0), Entry("SHARDS:wolf", 7),
+                Entry("Gold", 20), Entry("SHARDS:card_Wolf", 2), Entry("Gold", 5), Entry("None", 0), Entry("Gold", 40),
+                Entry("Gold", 5), Entry("None", 0), Entry("SHARDS:card_Wolf", 7),
             };
             Func<IEnumerable<LootTableEntryInfo>, string> show = list => string.Join(" ", list.Select(e => e.itemName + "x" + e.itemQuantity));
             Assert.Equal(show(expected), show(loot.ParseTable(mission)));
 
             Dictionary<string, MinMaxAmounts> amounts = loot.GetMinAndMaxAmounts(mission);
-            Assert.Equal(new[] { "Gold", "SHARDS:wolf" }, amounts.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            Assert.Equal(new[] { "Gold", "SHARDS:card_Wolf" }, amounts.Keys.OrderBy(k => k, StringComparer.Ordinal));
             Assert.Equal((5, 40), (amounts["Gold"].minAmount, amounts["Gold"].maxAmount));
-            Assert.Equal((2, 7), (amounts["SHARDS:wolf"].minAmount, amounts["SHARDS:wolf"].maxAmount));
+            Assert.Equal((2, 7), (amounts["SHARDS:card_Wolf"].minAmount, amounts["SHARDS:card_Wolf"].maxAmount));
         }
 
         [Fact]

@@ -59,15 +59,15 @@ namespace Monocle.Tests
             Assert.Equal(200, Answered(game, "POST", "store/purchases").Status);
             Assert.True(game.RunUntil(() => shown != null), "no reward room");
             Assert.True(game.View<RewardRoomView>().gameObject.activeSelf);
-            Assert.Equal(new[] { "CARD:mage", "SHARDS:knight", "Gold" }, shown.itemsAwarded.Select(i => i.itemName));
-            Assert.Equal("mage", shown.cardsAwarded.Single().cardID);
+            Assert.Equal(new[] { "CARD:card_Magus", "SHARDS:card_Knight", "Gold" }, shown.itemsAwarded.Select(i => i.itemName));
+            Assert.Equal("card_Magus", shown.cardsAwarded.Single().cardID);
             Assert.Equal(0, player.GetGems());
             Assert.Equal(1500, player.GetGold());
-            Assert.Equal(5, player.GetAmount("SHARDS:knight"));
+            Assert.Equal(5, player.GetAmount("SHARDS:card_Knight"));
             Assert.Equal(1, player.GetAmountPurchasedToday(pack));
             Assert.Equal(1, player.GetNumberOfLifetimePurchases(pack));
             Assert.Equal(Tuple.Create(0, 1500, true, 1), game.ServerPlayer(p => Tuple.Create(Gems(p),
-                p.inventory.Single(i => i.itemName == "Gold").itemQuantity, p.cards.Any(c => c.cardID == "mage"), p.lifetimePurchaseCounts["storeItem:pack_basic"])));
+                p.inventory.Single(i => i.itemName == "Gold").itemQuantity, p.cards.Any(c => c.cardID == "card_Magus"), p.lifetimePurchaseCounts["storeItem:pack_basic"])));
 
             // The client's own check: with no gems left, the same buy shows the not-enough-gems popup and asks nothing.
             Panel1ChoiceInfo popup = null;
@@ -100,7 +100,7 @@ namespace Monocle.Tests
             Assert.Equal("Not enough gems", popup.titleText);
             Assert.Equal(100, game.Get<PlayerService>().GetGems());
             Assert.Equal(0, game.Get<PlayerService>().GetNumberOfLifetimePurchases(pack));
-            Assert.Equal(Tuple.Create(40, false), game.ServerPlayer(p => Tuple.Create(Gems(p), p.cards.Any(c => c.cardID == "mage"))));
+            Assert.Equal(Tuple.Create(40, false), game.ServerPlayer(p => Tuple.Create(Gems(p), p.cards.Any(c => c.cardID == "card_Magus"))));
             Assert.Empty(game.Exceptions);
         }
 
@@ -241,7 +241,7 @@ namespace Monocle.Tests
             StoreDefinitionService stores = game.Get<StoreDefinitionService>();
             Assert.Equal(200, Answered(game, "GET", "store/shipments").Status);
             Assert.True(game.RunUntil(() => !stores.AnyShipmentsNeedRefresh()), "shipments not updated");
-            Assert.Equal(new[] { "SHARDS:knight", "TRAINING:1" }, stores.GetShipments(id).itemsList.Select(i => i.itemName));
+            Assert.Equal(new[] { "SHARDS:card_Knight", "TRAINING:1" }, stores.GetShipments(id).itemsList.Select(i => i.itemName));
 
             // The reset time comes (set back on both sides): the shipments view's store fetches the new goods.
             stores.GetShipments(id).nextResetTimestamp = DateTime.UtcNow.AddSeconds(-1);
@@ -256,7 +256,7 @@ namespace Monocle.Tests
             game.View<Panel2ChoiceOrganizer>().OnOption2Button();
             Assert.Equal(200, Answered(game, "POST", route + "/refreshes").Status);
             Assert.True(game.RunUntil(() => stores.GetShipments(id).GetStoreVersion() == 3), "not refreshed");
-            Assert.Equal(new[] { "SHARDS:cleric", "TRAINING:1" }, stores.GetShipments(id).itemsList.Select(i => i.itemName));
+            Assert.Equal(new[] { "SHARDS:card_Cleric", "TRAINING:1" }, stores.GetShipments(id).itemsList.Select(i => i.itemName));
             Assert.Equal(90, game.Get<PlayerService>().GetGems());
 
             // The training item's button, then the confirm panel's buy.
@@ -269,6 +269,34 @@ namespace Monocle.Tests
             Assert.Equal(75, game.Get<PlayerService>().GetGems());
             Assert.Equal(Tuple.Create(75, 3), game.ServerPlayer(p => Tuple.Create(Gems(p), p.inventory.Single(i => i.itemName == "TRAINING:1").itemQuantity)));
             Assert.Contains("shipment_training", game.ServerPlayer(p => p.shipmentStores[id].purchased));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void A_shipment_of_shards_and_one_of_a_card_are_shown_in_the_confirm_panel_and_bought()
+        {
+            const string id = "store:shipmentsMain", route = "store/shipments/store%3AshipmentsMain";
+            var game = RunningGame.AtMainMenu();
+            StoreDefinitionService stores = game.Get<StoreDefinitionService>();
+            PlayerService player = game.Get<PlayerService>();
+            Assert.True(game.RunUntil(() => stores.GetShipments(id) != null && !stores.AnyShipmentsNeedRefresh()), "shipments not updated");
+            foreach (var (version, item, name, quantity) in new[] { (1, "SHARDS:card_Knight", "Knight", "10"), (4, "CARD:card_Wolf", "Wolf", "1") })
+            {
+                game.ServerPlayer(p => { p.shipmentStores[id].version = version - 1; p.shipmentStores[id].nextResetTimestamp = 0; return 0; });
+                stores.GetShipments(id).nextResetTimestamp = DateTime.UtcNow.AddSeconds(-1);
+                game.View<MainMenuView>().OnShowMainShipments();
+                Assert.True(game.RunUntil(() => stores.GetShipments(id).GetStoreVersion() == version), "no goods of version " + version);
+                PlayerLoop.RunFrames(2);
+                game.View<ShipmentsView>().GetComponentsInChildren<HalfStoreItemOrg>().Single(i => i.sdi.itemName == item).OnButton();
+                ConfirmInGamePurchaseOrg confirm = game.View<ConfirmInGamePurchaseOrg>();
+                Assert.Equal((name, "Quantity: " + quantity, "300"), (confirm.itemName.text, confirm.itemQuantity.text, confirm.purchaseButtonText.text));
+                confirm.OnPurchase();
+                Assert.True(game.RunUntil(() => stores.GetShipments(id).itemsList[0].isAlreadyPurchased == true), item + " not bought");
+                game.View<ShipmentsView>().OnNavBackButton();
+                Assert.True(game.RunUntil(() => game.View<MainMenuView>() != null), "main menu not back");
+            }
+            Assert.Equal((10, true), (player.GetNumShardsForCard("card_Knight"), player.PlayerHasCard("card_Wolf")));
+            Assert.True(game.ServerPlayer(p => p.cards.Any(c => c.cardID == "card_Wolf")));
             Assert.Empty(game.Exceptions);
         }
     }

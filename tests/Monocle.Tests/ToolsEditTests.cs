@@ -71,6 +71,25 @@ namespace Monocle.Tests
         }
 
         [Fact]
+        public void CampaignTool_enemy_dropdown_jumps_to_the_card_of_the_typed_letter()
+        {
+            IInjectionBinder binder = Boot("CampaignToolScene");
+            CT_TopMenuView menu = UnityEngine.Object.FindObjectOfType<CT_TopMenuView>();
+            menu.OnEditButton();
+            CT_EditCampaignView edit = Field<CT_EditCampaignView>(menu, "editCampaignView");
+            Field<CT_MissionDetailsPanelOrg>(edit, "missionDetailsPanelOrg").OnEditMissionEnemies();
+            PlayerLoop.RunFrames(2);
+
+            CT_EnemyDropdown enemy = UnityEngine.Object.FindObjectOfType<CT_EnemyDropdown>();
+            Dropdown dropdown = enemy.GetComponent<Dropdown>();
+            enemy.OnPointerEnter(null);
+            Event.KeyDown('g');
+            PlayerLoop.RunFrames(1);
+            Assert.Equal("card_Golem", dropdown.options[dropdown.value].text);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
         public void CampaignWalker_with_an_empty_starting_level_walks_from_level_1_and_opens_its_results()
         {
             // The machine's opener (xdg-open) is a script here that notes the file it is asked to open.

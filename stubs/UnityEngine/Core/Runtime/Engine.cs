@@ -283,6 +283,10 @@ namespace UnityEngine
             RunInvokes();
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (mb.started && Alive(mb) && mb.isActiveAndEnabled) Call(mb, "LateUpdate");
+            if ((Event.current = Event.typed) != null)
+                foreach (MonoBehaviour mb in behaviours.ToArray())
+                    if (mb.started && Alive(mb) && mb.isActiveAndEnabled) Call(mb, "OnGUI");
+            Event.current = Event.typed = null;
             RunCoroutines(Phase.EndOfFrame);
             ProcessDestroys();
             SceneManagement.SceneManager.LoadPending();
