@@ -219,7 +219,7 @@ namespace jalvabex.prirovex.monocle
                 return;
             }
 
-            currentCampaignViewParams = viewParams ?? currentCampaignViewParams;
+            currentCampaignViewParams = viewParams ?? currentCampaignViewParams ?? new CampaignViewParams();
 
             this.gameObject.SetActive(true);
 

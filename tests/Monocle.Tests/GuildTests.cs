@@ -365,5 +365,24 @@ namespace Monocle.Tests
             Assert.Equal(50, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "GuildCurrency").itemQuantity));
             Assert.Empty(game.Exceptions);
         }
+
+        [Fact]
+        public void A_guild_tasks_go_opens_the_campaign_on_its_sectors()
+        {
+            var game = Returning(p => Own(p, 0));
+            GuildView view = OpenGuild(game);
+            GuildTasksPanelOrg tasks = Field<GuildTasksPanelOrg>(Field<InGuildPanelOrg>(view, "inGuildPanel"), "guildTasksPanelOrg");
+            QuestDefinitionService quests = game.Get<QuestDefinitionService>();
+            string description = quests.GetLocalizedDescription(quests.GetQuestDefinition("quest_win_first_mission"));
+            Sees(game, () => Field<List<GuildTaskItemOrg>>(tasks, "tasks").Any(t => Field<TMPro.TMP_Text>(t, "descriptionLabel").text == description), "the task listed");
+
+            Field<List<GuildTaskItemOrg>>(tasks, "tasks").First(t => Field<TMPro.TMP_Text>(t, "descriptionLabel").text == description).OnGoButton();
+
+            Sees(game, () => game.View<SectorItemOrg>() != null, "the campaign's sectors");
+            Assert.Equal("c1s1m1", game.View<SectorItemOrg>().selectedMissionId);
+            Assert.Equal("c1", game.View<GameUIManager>().CampaignView.currentCampaignViewParams.campaignID);
+            Assert.False(view.gameObject.activeSelf);
+            Assert.Empty(game.Exceptions);
+        }
 }
 }
