@@ -1925,6 +1925,7 @@ namespace jalvabex.prirovex.monocle
         public bool IsLastMissionAvailable(string missionId)
         {
             var campaign = campaignService.GetCampaignForMission(missionId);
+            if (campaign == null) return false;
             var missionInfos = campaignService.GetAllMissions(campaign.id);
 
             string lastAvailableMission = null;

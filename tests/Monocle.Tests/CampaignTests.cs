@@ -101,6 +101,22 @@ namespace Monocle.Tests
         }
 
         [Fact]
+        public void Tapping_a_locked_mission_clears_the_selection_and_disables_battle()
+        {
+            var game = PlayerProgressTests.Returning(p => { });
+            SectorItemOrg sector = OpenCampaign(game);
+            var items = Field<List<MissionItemOrg>>(sector, "missionItemOrgs");
+            Assert.False(items[1].IsAvailable());
+
+            items[1].OnItemButton();
+
+            Assert.Null(sector.selectedMissionId);
+            Assert.False(sector.battleButton.interactable);
+            Assert.Null(game.Get<CampaignsService>().GetLastVisitedMissionId("c1"));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void Starting_a_mission_takes_its_energy_and_opens_the_battle_with_the_served_seed()
         {
             var game = RunningGame.AtMainMenu();
