@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using jalvabex.prirovex.monocle;
@@ -90,23 +91,39 @@ namespace Monocle.Tests
         }
     
         [Fact]
-        public void A_new_player_is_welcomed_by_the_tutorial_and_wins_its_first_battle()
+        public void A_new_player_is_welcomed_by_the_tutorial_and_wins_its_first_battle_which_ends_the_intro_phase()
         {
             RunningGame game = RunningGame.AtMainMenu();
+            var warnings = new List<string>();
+            Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Warning && message.Contains("Ftue")) warnings.Add(message); };
+            bool restarted = false;
+            game.Get<RestartClientSignal>().AddListener(() => restarted = true);
             // The new player's intro phase, begun with the account, shows its welcome at the main menu.
             FtuePopupView popup = null;
             FieldInfo conversation = typeof(FtuePopupView).GetField("currentConversation", BindingFlags.Instance | BindingFlags.NonPublic);
             Assert.True(game.RunUntil(() => (popup = game.View<FtuePopupView>()) != null && conversation.GetValue(popup) != null), "no welcome");
 
-            popup.OnConversationContinue();   // the welcome's two lines
-            popup.OnConversationContinue();
+            popup.OnConversationContinue();   // the welcome's line
             Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "players/ftue/step" && r.Status == 200 && r.Body.Contains("intro_welcome"))), "welcome not completed");
-            Assert.Empty(game.Exceptions);
-
-            // The next sequence's battle step starts its mission through the campaign path.
+            // The first battle's sequence opens with its own line; continued, its battle step starts the mission.
+            Assert.True(game.RunUntil(() => conversation.GetValue(popup) != null), "no first battle line");
+            popup.OnConversationContinue();
             Assert.True(game.RunUntil(() => game.Requests.Any(r => r.Path == "battles/start" && r.Body.Contains("c1s1m1"))), "no first battle");
             Assert.True(CampaignTests.Fight(game, () => game.Requests.Any(r => r.Path == "battles/end")), "the first battle did not end");
             Assert.Contains("\"stars\":3", game.Requests.Single(r => r.Path == "battles/end").Body);
+            BattleStageView battle = game.View<BattleStageView>();
+            Assert.True(game.RunUntil(() => battle.battleResultsPanel.gameObject.activeSelf, 5), "no results");
+            Input.HoldMouseButton(0, true);
+            game.RunUntil(() => game.View<MissionRewardsPopupView>() != null, 5);
+            Input.HoldMouseButton(0, false);
+            game.View<MissionRewardsPopupView>().OnOkButton();
+            Assert.True(game.RunUntil(() => game.View<MainMenuView>() != null, 10), "not back at the main menu");
+
+            Assert.Equal(200, game.Requests.Single(r => r.Path == "players/ftue/step" && r.Body.Contains("intro_first_battle")).Status);
+            Assert.Equal("intro_first_battle", game.ServerPlayer(p => p.ftueProgress.Single(f => f.phaseID == "intro").lastCompletedStep));
+            Assert.Null(game.Get<FtueManagerService>().GetCurrentFtuePhase());
+            Assert.False(restarted);
+            Assert.Empty(warnings);
             Assert.Empty(game.Exceptions);
         }
     }
