@@ -241,9 +241,10 @@ public static class Program
         Component inScene = prefab || top != sceneRoot ? null
             : sceneHeld.FirstOrDefault(c => type.IsInstanceOfType(c) && !(c is strange.extensions.mediation.impl.View));
         if (inScene != null) return inScene;
-        // A prefab holds no scene view, nor the user it is made for: its link to the view or organizer that uses it
-        // (a row's parent view, a wall button's island map) is set in code.
-        bool user = typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type) || PrefabHolds.Keys.Any(k => k.StartsWith(type.Name + ".", StringComparison.Ordinal));
+        // A prefab holds no scene view, nor the user it is made for (whose prefab holds the owner): its link to the view
+        // or organizer that uses it (a row's parent view, a wall button's island map) is set in code.
+        bool user = typeof(strange.extensions.mediation.impl.View).IsAssignableFrom(type)
+            || PrefabHolds.Any(k => k.Key.StartsWith(type.Name + ".", StringComparison.Ordinal) && k.Value.Any(h => h.IsInstanceOfType(owner)));
         if (!prefab && user && !top.gameObject.activeSelf) return null;
         Transform child = prefab ? Asset(name) : Child(owner, name);
         return Add(child, type, owner.GetType(), depth + 1);
@@ -330,6 +331,7 @@ public static class Program
         ["SectorItemOrg.missionsLocations"] = 6,
         ["ST_EventDetailsPanelOrg.dayToggles"] = 7,                 // a week
         ["CT_WalkCampaignView.walkingCharacterOrgs"] = 5,           // a squad (PlayerRules' maxSquadSize)
+        ["SelectedPartyPanelOrg.partyOrganizers"] = 5,              // a squad
         ["IE_MainView.difficultyButtonImages"] = 3,                 // the remove button, then one per difficulty
         ["CollectionItemOrg.equipmentItemOrgs"] = 6,
         ["CollectionCardStarOrg.starImages"] = 5,

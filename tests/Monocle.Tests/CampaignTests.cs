@@ -101,6 +101,46 @@ namespace Monocle.Tests
         }
 
         [Fact]
+        public void Selecting_a_mission_shows_its_enemies_and_rewards()
+        {
+            var game = PlayerProgressTests.Returning(p => p.missions.Add(new MissionState { missionDefID = "c1s1m1", stars = 3 }));
+            SectorItemOrg sector = OpenCampaign(game);
+            MissionItemOrg mission = Field<Dictionary<string, MissionItemOrg>>(sector, "missionItemOrgQuickRef")["c1s1m1"];
+
+            sector.OnMissionSelectedButton(mission);
+
+            var details = Field<MissionDetailsOrg>(sector, "missionDetailsOrg");
+            Func<string, Transform[]> shown = f => Field<Transform>(details, f).Cast<Transform>().Where(t => t.gameObject.activeSelf).ToArray();
+            // Each enemy of its waves once; the rewards of a mission won before (no first-time gems): its shard, Gold, XP.
+            Assert.Equal(mission.myMissionDefinitionInfo.enemiesPerWave.SelectMany(w => w).Select(e => e.cardDefinitionID).Distinct(),
+                shown("enemiesItemsContainer").Select(t => t.GetComponent<CharacterCarouselItem>().cardDefinitionID));
+            Transform[] rewards = shown("rewardsItemsContainer");
+            Assert.Equal("wolf", rewards[0].GetComponent<CharacterCarouselItem>().cardDefinitionID);
+            Assert.Equal(new[] { "100", "20" }, rewards.Skip(1).Select(t => t.GetComponent<EquipmentThumbnailOrg>().badgeTxt.text));
+            Assert.Equal("c1s1m1", sector.selectedMissionId);
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
+        public void Squad_selection_shows_the_last_squad_then_the_other_cards_in_the_party_slots()
+        {
+            List<string> last = null;
+            var game = PlayerProgressTests.Returning(p => p.priorSquads["c1"] = last = new List<string> { p.cards[2].cardID, p.cards[0].cardID });
+            OpenCampaign(game).OnBattleButton();
+            SquadSelectionView squad = Shown<SquadSelectionView>(game);
+            PlayerLoop.RunFrames(2);
+
+            var slots = Field<SelectedCardItemOrg[]>(squad.selectedPartyPanelOrg, "partyOrganizers");
+            List<string> chosen = last.Concat(game.Get<PlayerService>().GetCardList().Select(c => c.cardDefinitionID).Except(last)).ToList();
+            Assert.Equal(chosen.Concat(new string[] { null, null }), slots.Select(s => s.GetCardStateInfo()?.cardDefinitionID));
+            Assert.Equal(chosen.Select(id => LocalizationManager.GetInstance().GetString(game.Get<CardDefinitionService>().GetCardDefinition(id).GetLocKeyForName())),
+                slots.Take(3).Select(s => Field<TMPro.TMP_Text>(s, "titleText").text));
+            game.Press(squad.OnBattle, "POST", "battles/start");
+            Assert.Equal(chosen, game.ServerPlayer(p => p.priorSquads["c1"]));
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void Starting_a_mission_takes_its_energy_and_opens_the_battle_with_the_served_seed()
         {
             var game = RunningGame.AtMainMenu();
@@ -335,6 +375,7 @@ namespace Monocle.Tests
             rows = Field<Transform>(panel, "contentParent").GetComponentsInChildren<BorrowHeroInfoPanelOrg>();
             BorrowHeroInfoPanelOrg guildmate = rows.Single(r => r.guildPlayerNameLabel.text == "Captain Vell");
             guildmate.selectButton.onClick.Invoke();
+            PlayerLoop.RunFrames(2);   // the squad with the borrowed hero is shown before the start
             ReceivedRequest start = game.Press(Shown<SquadSelectionView>(game).OnBattle, "POST", "battles/start");
 
             Assert.Equal(80, game.Get<PlayerService>().GetGems());
