@@ -220,7 +220,7 @@ namespace GameServer
                     string held = name == "Gem" ? "GemEarned" : name;
                     GameState.Add(p, held, quantity);
                     changed.Add(held);
-                    rewards.Add(new Dictionary<string, object> { { "itemName", name }, { "itemQuantity", quantity } });
+                    rewards.Add(new Dictionary<string, object> { { "itemName", held }, { "itemQuantity", quantity } });
                 }
             if (tables.Count > 0 && m[2].Keys.Contains("attemptTicket"))
             {

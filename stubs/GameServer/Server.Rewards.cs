@@ -23,13 +23,14 @@ namespace GameServer
         }
 
         // Adds the items to the player's inventory; a card item of a card the player lacks also adds the card. Returns
-        // the new cards (a response's cardsAwarded); the items are its itemsAwarded.
+        // the new cards (a response's cardsAwarded); the items are its itemsAwarded, named as credited.
         List<Card> Give(Player p, IEnumerable<InventoryItem> items)
         {
             List<Card> newCards = new List<Card>();
             foreach (InventoryItem item in items)
             {
-                GameState.Add(p, item.itemName == "Gem" ? "GemEarned" : item.itemName, item.itemQuantity);   // gems given are earned ones
+                if (item.itemName == "Gem") item.itemName = "GemEarned";   // gems given are earned ones
+                GameState.Add(p, item.itemName, item.itemQuantity);
                 string cardID = item.itemName.StartsWith(CardPrefix) ? item.itemName.Substring(CardPrefix.Length) : null;
                 Card card = cardID == null || p.cards.Any(c => c.cardID == cardID) ? null : NewCard(cardID);
                 if (card == null) continue;
