@@ -1,8 +1,9 @@
 // Stand-in for the game server's campaign battle routes: borrowable heroes and the guild borrow reset, the start
 // of a mission (its energy cost, the combat seed, the battle kept as the player's current battle), its end (the
-// stars and attempt recorded, the mission's rewards), the auto-completion of a mastered mission and the reset of
-// a mission's attempt tickets. Costs and rewards come from GameData (CampaignDefinitions, CardRules, GameRules,
-// CardDefinitions); the combat itself runs in the client. A loot group gives its most likely entry.
+// stars and attempt recorded, the mission's rewards, the battle and a win counted for quests), the auto-completion
+// of a mastered mission and the reset of a mission's attempt tickets. Costs and rewards come from GameData
+// (CampaignDefinitions, CardRules, GameRules, CardDefinitions); the combat itself runs in the client. A loot group
+// gives its most likely entry.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,7 +170,14 @@ namespace GameServer
             }
             else result = Rewards(p, m, new List<string>(), 1);
             result["missionInfo"] = new Dictionary<string, object> { { "missionDefID", missionID }, { "stars", state.stars } };
-            return Json(result);
+            return Json(CountBattles(result, p, missionID, stars > 0, 1));
+        }
+
+        // The quests of campaign battles, counted `times` times: every battle ended, and a win of the mission.
+        Dictionary<string, object> CountBattles(Dictionary<string, object> response, Player p, string missionID, bool won, int times)
+        {
+            if (won) CountQuests(response, p, "Campaign_WinMission", times, new Dictionary<string, string> { { "missionID", missionID } });
+            return CountQuests(response, p, "Combat_AnyBattle", times);
         }
 
         // battles/auto: a mission of three stars completed `times` times at once, paid in energy and sim tickets.
@@ -187,7 +195,7 @@ namespace GameServer
             Dictionary<string, object> result = Rewards(p, m, new List<string> { "rewardsLootTable" }, times);
             result["resultInventory"] = Inventory(p, changed.Concat(((List<object>)result["resultInventory"]).Select(i => ((InventoryItem)i).itemName)).Distinct());
             result["missionInfo"] = new Dictionary<string, object> { { "missionDefID", missionID }, { "stars", state.stars } };
-            return Json(result);
+            return Json(CountBattles(result, p, missionID, true, times));
         }
 
         // The rewards of the loot tables named (each group's most likely entry, scaled as GameRules scales the

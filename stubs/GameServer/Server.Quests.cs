@@ -32,11 +32,12 @@ namespace GameServer
             q.isClaimed = true;
             q.lastUpdatedDate = GameState.Now();
             List<InventoryItem> items = LootItems(def.Keys.Contains("rewards") ? def["rewards"] : null);
-            return Json(new Dictionary<string, object>
-            {
-                { "claimedQuest", q }, { "itemsAwarded", items }, { "cardsAwarded", Give(p, items) },
-                { "updatedQuests", new List<QuestProgress> { q } },
-            });
+            Dictionary<string, object> response = new Dictionary<string, object> { { "claimedQuest", q }, { "updatedQuests", new List<QuestProgress> { q } } };
+            // The currencies given count for the quests of earning them (a task's guild points for the guild task reward).
+            foreach (InventoryItem item in items) CountQuests(response, p, "Inv_EarnCurrency", item.itemQuantity, QuestCurrency(item.itemName));
+            response["itemsAwarded"] = items;
+            response["cardsAwarded"] = Give(p, items);
+            return Json(response);
         }
 
         List<JsonData> QuestDefinitions()

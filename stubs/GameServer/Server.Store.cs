@@ -138,11 +138,11 @@ namespace GameServer
                 { "itemsAwarded", awarded }, { "cardsAwarded", cards }, { "resultInventory", paid },
                 { "dailyPurchaseCounts", p.dailyPurchaseCounts }, { "lastDailyPurchaseCountResetDate", p.lastDailyPurchaseCountResetDate },
                 { "lifetimePurchaseCounts", p.lifetimePurchaseCounts },
-            }, p, "Inv_SpendCurrency", price, SpentCurrency(currency)));
+            }, p, "Inv_SpendCurrency", price, QuestCurrency(currency)));
         }
 
-        // The trigger parameters of the quests of spending a currency (QuestDefinitionService reads currencyName).
-        static Dictionary<string, string> SpentCurrency(string currency)
+        // The trigger parameters of the quests of spending or earning a currency (QuestDefinitionService reads currencyName).
+        static Dictionary<string, string> QuestCurrency(string currency)
         {
             return new Dictionary<string, string> { { "currencyName", currency } };
         }
@@ -255,7 +255,7 @@ namespace GameServer
             s.purchased.Clear();
             p.dailyPurchaseCounts[key] = StoreCount(p.dailyPurchaseCounts, key) + 1;
             return Json(CountQuests(new Dictionary<string, object> { { "newStore", ShipmentStore(p, def) }, { "resultInventory", paid } },
-                p, "Inv_SpendCurrency", price.Value, SpentCurrency(currency)));
+                p, "Inv_SpendCurrency", price.Value, QuestCurrency(currency)));
         }
 
         // PurchaseRequest {itemID, purchaseCurrency} on a shipment store: the price paid, the item's goods given, the

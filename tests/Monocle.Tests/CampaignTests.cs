@@ -165,6 +165,47 @@ namespace Monocle.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // The first win of c1s1m1 gives gems and completes quest_win_first_mission, a guild task whose claim gives gems and
+        // the guild points that complete the guild task reward; gems are held as the stand-in credits them (GemEarned).
+        [Fact]
+        public void A_mission_win_counts_for_its_quests_which_are_claimed_with_the_guild_task_reward_and_gems_held_as_credited()
+        {
+            var game = PlayerProgressTests.Returning(p => p.level = 3);
+            var errors = new List<string>();
+            Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
+            PlayerService players = game.Get<PlayerService>();
+            StartFirstMission(game);
+
+            Assert.True(Fight(game, () => game.Requests.Any(r => r.Path == "battles/end")), "no battles/end\n" + string.Join("\n", game.Exceptions));
+            Assert.True(game.RunUntil(() => players.CanClaimQuest("quest_win_first_mission")), "the win did not complete its quest");
+            Assert.Equal(1, players.GetQuestProgressInfo("quest_daily_battles").progress);
+            Assert.Null(players.GetInventoryStateInfo("Gem"));
+            Assert.Equal(game.ServerPlayer(p => Amount(p, "GemEarned") + Amount(p, "GemPaid")), players.GetGems());
+            Assert.Equal((true, 1), game.ServerPlayer(p => (p.quests.Single(q => q.questID == "quest_win_first_mission").isCompleted, p.quests.Single(q => q.questID == "quest_daily_battles").progress)));
+
+            // The results, then the rewards popup's OK button, leave the battle; the campaign's home button opens the main menu.
+            Assert.True(game.RunUntil(() => game.View<BattleStageView>().battleResultsPanel.gameObject.activeSelf, 5), "no results");
+            Input.HoldMouseButton(0, true);
+            Shown<MissionRewardsPopupView>(game).OnOkButton();
+            Input.HoldMouseButton(0, false);
+            game.RunUntil(() => game.View<BattleStageView>() == null, 10);
+            Shown<CampaignView>(game).OnNavHomeButton();
+            Shown<QuestsView>(game);
+            PlayerLoop.RunFrames(2);
+            int gems = players.GetGems();
+            QuestItemOrg row = game.View<QuestsView>().GetComponentsInChildren<QuestItemOrg>(true).Single(q => q.GetQuestInfo().id == "quest_win_first_mission");
+            Assert.Equal(200, game.Press(row.OnClaimButton, "POST", "quests/quest_win_first_mission/claim").Status);
+            Assert.True(game.RunUntil(() => players.CanClaimQuest("guild_task_reward")), "the task's guild points did not complete the guild task reward");
+            Assert.Equal(gems + 20, players.GetGems());
+            Assert.Null(players.GetInventoryStateInfo("Gem"));
+            Assert.DoesNotContain(errors, e => e.Contains("localChangesList"));
+            Assert.Equal(200, game.Press(Field<InGuildPanelOrg>(GuildTests.OpenGuild(game), "inGuildPanel").OnTaskClaimButton, "POST", "quests/guild_task_reward/claim").Status);
+            Assert.True(game.RunUntil(() => players.HasClaimedQuest("guild_task_reward") && players.GetAmount("GuildCurrency") == 50), "guild task reward not claimed");
+            game.ServerPlayer(p => { Assert.Equal(gems + 20, Amount(p, "GemEarned") + Amount(p, "GemPaid")); Assert.Equal(50, Amount(p, "GuildCurrency")); return 0; });
+            Assert.True(game.ServerPlayer(p => p.quests.Single(q => q.questID == "quest_win_first_mission").isClaimed));
+            Assert.Empty(game.Exceptions);
+        }
+
         [Fact]
         public void Exiting_a_battle_in_combat_ends_it_as_exited_and_unloads_its_set()
         {

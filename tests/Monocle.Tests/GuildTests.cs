@@ -36,7 +36,7 @@ namespace Monocle.Tests
         }
 
         // Opens the guild screen from the main menu's guild button.
-        static GuildView OpenGuild(RunningGame game)
+        internal static GuildView OpenGuild(RunningGame game)
         {
             GuildView view = game.View<GameUIManager>().GuildView;
             Assert.NotNull(game.Press(game.View<GameUIManager>().mainMenuView.OnShowGuildButton, "GET", "guilds"));
