@@ -59,7 +59,7 @@ namespace GameServer
                 case "GET islands/trophies":
                     List<Player> byTrophies = island.OrderByDescending(o => Amount(o, "PvPTrophy")).ToList();
                     return Json(new Dictionary<string, object> { { "entries", byTrophies.Select((o, i) => new Dictionary<string, object>
-                        { { "rank", i + 1 }, { "numTrophies", Amount(o, "PvPTrophy") }, { "playerInfo", PvpPlayerInfo(o) } }).ToList() } });
+                        { { "rank", i + 1 }, { "numTrophies", Amount(o, "PvPTrophy") }, { "playerInfo", PlayerInfo(o) } }).ToList() } });
                 case "GET islands/activity":
                     return Json(new Dictionary<string, object> { { "entries", State.PvpLog
                         .Where(e => e.tier == p.islandPvpTierNumber && e.shardID == p.islandPvpShardID).Reverse().Take(20)
@@ -323,16 +323,7 @@ namespace GameServer
         // PvpLeaderboardEntryInfo
         Dictionary<string, object> Entry(Player o)
         {
-            return new Dictionary<string, object> { { "rank", o.islandPvpRank }, { "islandPvpTerritoryName", o.islandPvpTerritory }, { "playerInfo", PvpPlayerInfo(o) } };
-        }
-
-        // PlayerInfo with the player's PvP squad.
-        Dictionary<string, object> PvpPlayerInfo(Player o)
-        {
-            Dictionary<string, object> info = PlayerInfo(o);
-            List<string> squad = o.priorSquads.GetValueOrDefault(PvpSquadKey) ?? new List<string>();
-            info["pvpSquad"] = o.cards.Where(c => squad.Contains(c.cardID)).ToList();
-            return info;
+            return new Dictionary<string, object> { { "rank", o.islandPvpRank }, { "islandPvpTerritoryName", o.islandPvpTerritory }, { "playerInfo", PlayerInfo(o) } };
         }
 
         void PvpLog(Player island, string type, Player actor, Player subject)

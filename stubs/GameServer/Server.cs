@@ -390,11 +390,15 @@ namespace GameServer
             return d;
         }
 
-        // PlayerInfo
+        // PlayerInfo, with the player's PvP squad (none where the player has set none).
         Dictionary<string, object> PlayerInfo(Player p)
         {
             Guild g = State.GuildOf(p);
-            return PlayerFields(p, new Dictionary<string, object> { { "guildID", p.guildID }, { "guildName", g == null ? null : g.name } });
+            List<string> squad = p.priorSquads.GetValueOrDefault(PvpSquadKey) ?? new List<string>();
+            return PlayerFields(p, new Dictionary<string, object>
+            {
+                { "guildID", p.guildID }, { "guildName", g == null ? null : g.name }, { "pvpSquad", p.cards.Where(c => squad.Contains(c.cardID)).ToList() },
+            });
         }
 
         // GuildInfo

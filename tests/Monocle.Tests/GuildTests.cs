@@ -78,7 +78,7 @@ namespace Monocle.Tests
         }
 
         // Makes the player the owner of a new open guild with that many other new members; returns them.
-        static List<Player> Own(Player p, int others)
+        internal static List<Player> Own(Player p, int others)
         {
             GameState state = TestEnvironment.Server.State;
             Guild g = new Guild { id = Guid.NewGuid().ToString(), name = "Own " + p.id.Substring(0, 8), accessType = "OPEN", ownerID = p.id, adminIDs = new List<string>(), memberIDs = new List<string>() };
@@ -95,14 +95,14 @@ namespace Monocle.Tests
         }
 
         // The members tab, shown and loaded.
-        static GuildMembersPanelOrg MembersTab(RunningGame game, GuildView view)
+        internal static GuildMembersPanelOrg MembersTab(RunningGame game, GuildView view)
         {
             Assert.NotNull(game.Press(Field<InGuildPanelOrg>(view, "inGuildPanel").OnGuildMembersButton, "GET", "guilds/" + GuildOf(game).id + "/leaderboard"));
             return Field<GuildMembersPanelOrg>(Field<InGuildPanelOrg>(view, "inGuildPanel"), "guildMembersPanelOrg");
         }
 
         // The live row of the panel that shows the player.
-        static T Row<T>(RunningGame game, Component panel, string playerID) where T : Component
+        internal static T Row<T>(RunningGame game, Component panel, string playerID) where T : Component
         {
             Func<T> row = () => panel.GetComponentsInChildren<T>(true).LastOrDefault(i => i != null && Field<PlayerInfo>(i, "playerInfo")?.id == playerID);
             Sees(game, () => row() != null, playerID + " shown");

@@ -264,6 +264,58 @@ namespace Monocle.Tests
             Assert.Empty(game.Exceptions);
         }
 
+        // Presses, then runs until the player details popup shows the rival's name and PvP squad (as the stand-in keeps
+        // it); closes it.
+        static void SeesRivalsProfile(RunningGame game, Action press, string rivalID)
+        {
+            List<string> squad = game.ServerPlayer(p => TestEnvironment.Server.State.Players[rivalID].priorSquads["islandPvpSquad"].OrderBy(c => c).ToList());
+            press();
+            Func<PlayerDetailsPopupView> popup = () => game.View<PlayerDetailsPopupView>();
+            Sees(game, () => popup() != null && Field<GameObject>(popup(), "dataParent").activeSelf && Field<TMPro.TMP_Text>(popup(), "nameLabel").text == "Rival"
+                && Field<Transform>(popup(), "squadContentParent").GetComponentsInChildren<CharacterCarouselItem>().Select(c => c.cardDefinitionID).OrderBy(c => c).SequenceEqual(squad), "the rival's profile and squad");
+            popup().OnCancelButton();
+        }
+
+        // The rival says something on the global chat, through its own connection to the chat server stand-in.
+        static void RivalSays(string rivalID, string text)
+        {
+            string session;
+            lock (TestEnvironment.Server.StateLock) session = TestEnvironment.Server.State.NewSession(TestEnvironment.Server.State.Players[rivalID]);
+            using var tcp = new System.Net.Sockets.TcpClient("127.0.0.1", TestEnvironment.Server.Chat.Port);
+            var reader = new System.IO.StreamReader(tcp.GetStream());
+            var writer = new System.IO.StreamWriter(tcp.GetStream()) { AutoFlush = true, NewLine = "\n" };
+            writer.WriteLine(JsonMapper.ToJson(new Dictionary<string, string> { { "type", "AUTH" }, { "sessionID", session } }));
+            writer.WriteLine(JsonMapper.ToJson(new Dictionary<string, string> { { "type", "SEND" }, { "channel", "global" }, { "message", text } }));
+            while (!reader.ReadLine().Contains("\"SEND\"")) { }
+        }
+
+        [Fact]
+        public void AnotherPlayersProfileShowsTheirSquadFromTheGuildMembersThePvPLeaderboardAndAChatLine()
+        {
+            string rivalID = null;
+            RunningGame game = Returning((p, server) =>
+            {
+                rivalID = WithRival(p, server);
+                GuildTests.Own(p, 0);
+                server.State.AddMember(server.State.GuildOf(p), server.State.Players[rivalID]);
+            });
+
+            GuildMembersPanelOrg members = GuildTests.MembersTab(game, GuildTests.OpenGuild(game));
+            SeesRivalsProfile(game, GuildTests.Row<GuildMemberItemOrg>(game, members, rivalID).OnInfoButton, rivalID);
+
+            PvPView view = EnterPvP(game);
+            Assert.Equal(200, game.Press(view.OnLeaderboardButton, "GET", "islands/trophies").Status);
+            PvPPlayerItemOrg row = GuildTests.Row<PvPPlayerItemOrg>(game, game.View<PvPLeaderboardPanelOrg>(), rivalID);
+            SeesRivalsProfile(game, () => Assert.Equal(200, game.Press(row.OnInfoButton, "GET", "players/" + rivalID).Status), rivalID);
+
+            game.View<ChatBarView>().OnChatBarButton();
+            RivalSays(rivalID, "well fought");
+            Func<MessageOrg> line = () => game.View<ChatView>()?.GetComponentsInChildren<MessageOrg>().LastOrDefault(m => Field<string>(m, "senderId") == rivalID);
+            Sees(game, () => line() != null, "the rival's chat line");
+            SeesRivalsProfile(game, () => Assert.Equal(200, game.Press(line().OnSenderButton, "GET", "players/" + rivalID).Status), rivalID);
+            Assert.Empty(game.Exceptions);
+        }
+
         [Fact]
         public void DebugPanelFillsTheIslandCurrencyAndPopulatesTheIsland()
         {
