@@ -214,10 +214,8 @@ public static class Program
         if (type == typeof(GameObject))
         {
             Transform made = prefab ? Asset(name) : Child(owner, name);
-            Type[] held = null;
-            for (Type o = owner.GetType(); o != null && held == null; o = o.BaseType) PrefabHolds.TryGetValue(o.Name + "." + name, out held);
-            if (prefab && depth < MaxDepth && held != null)
-                foreach (Type heldType in held) Add(made, heldType, owner.GetType(), depth + 1);
+            if (prefab && depth < MaxDepth)
+                foreach (Type heldType in Held(owner, name)) Add(made, heldType, owner.GetType(), depth + 1);
             return made.gameObject;
         }
         if (type.IsAbstract) type = type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
@@ -248,15 +246,17 @@ public static class Program
         if (!prefab && user && !top.gameObject.activeSelf) return null;
         Transform child = prefab ? Asset(name) : Child(owner, name);
         Component added = Add(child, type, owner.GetType(), depth + 1);
-        if (PartHolds.TryGetValue(owner.GetType().Name + "." + name, out Type partHeld)) Add(child, partHeld, owner.GetType(), depth + 1);
+        foreach (Type heldType in Held(owner, name)) Add(child, heldType, owner.GetType(), depth + 1);
         return added;
     }
 
-    // The own component that a part holds beside its engine component, by the owner's type and field.
-    static readonly Dictionary<string, Type> PartHolds = new Dictionary<string, Type>
+    // What the owner's field holds (PrefabHolds), by the owner's type or a type it derives from.
+    static Type[] Held(Component owner, string name)
     {
-        ["CT_GroupedListEnemyEntryOrg.enemyIdDropdown"] = typeof(CT_EnemyDropdown),
-    };
+        Type[] held = null;
+        for (Type o = owner.GetType(); o != null && held == null; o = o.BaseType) PrefabHolds.TryGetValue(o.Name + "." + name, out held);
+        return held ?? Type.EmptyTypes;
+    }
 
     // The component on its object with the engine components that it and its owner take from it, its fields filled.
     // A Button has its Image as its target graphic, as Unity's default button.
@@ -275,7 +275,8 @@ public static class Program
     }
 
     // What a prefab typed GameObject holds, as the prefab would: the components that its users take from its
-    // instances (GameObjectPool.Pop<T>, GetComponent<T>), by the owner's type and field.
+    // instances (GameObjectPool.Pop<T>, GetComponent<T>), by the owner's type and field; and what a part holds beside
+    // its own component (the campaign tool's enemy row's dropdown, which jumps by a typed letter).
     static readonly Dictionary<string, Type[]> PrefabHolds = new Dictionary<string, Type[]>
     {
         ["MissionDetailsOrg.enemyPrefab"] = new[] { typeof(CharacterCarouselItem) },
@@ -289,6 +290,7 @@ public static class Program
         ["PackDetailsOrg.itemPrefab"] = new[] { typeof(StoreRewardsItemOrg) },
         ["IE_TerritoryMap.hexImagePrefab"] = new[] { typeof(PvPIslandHexOrg) },
         ["IE_TerritoryMap.hexWallButtonsPrefab"] = new[] { typeof(PvPIslandWallButtonsOrg) },
+        ["CT_GroupedListEnemyEntryOrg.enemyIdDropdown"] = new[] { typeof(CT_EnemyDropdown) },
     };
 
     // The store panels a store container lists by store id (storePanelsPrefabs), as the scene maps the catalog's

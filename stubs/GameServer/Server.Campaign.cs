@@ -225,7 +225,7 @@ namespace GameServer
                         unlocked.Add(card);
                         quantity = 1;
                     }
-                    string held = name == "Gem" ? "GemEarned" : name;
+                    string held = Credited(name);
                     GameState.Add(p, held, quantity);
                     changed.Add(held);
                     rewards.Add(new Dictionary<string, object> { { "itemName", held }, { "itemQuantity", quantity } });

@@ -29,7 +29,7 @@ namespace GameServer
             List<Card> newCards = new List<Card>();
             foreach (InventoryItem item in items)
             {
-                if (item.itemName == "Gem") item.itemName = "GemEarned";   // gems given are earned ones
+                item.itemName = Credited(item.itemName);
                 GameState.Add(p, item.itemName, item.itemQuantity);
                 string cardID = item.itemName.StartsWith(CardPrefix) ? item.itemName.Substring(CardPrefix.Length) : null;
                 Card card = cardID == null || p.cards.Any(c => c.cardID == cardID) ? null : NewCard(cardID);
@@ -39,6 +39,9 @@ namespace GameServer
             }
             return newCards;
         }
+
+        // The item a reward credits and names: gems given are earned ones.
+        static string Credited(string itemName) => itemName == "Gem" ? "GemEarned" : itemName;
 
         // A card as the player first gets it, from its definition (CardDefinitions.json): first evo level, every skill
         // at level 1, no equipment; null when no card is defined so.
