@@ -53,6 +53,7 @@ namespace Monocle.Tests
         static T Shown<T>(RunningGame game) where T : UnityEngine.Object
         {
             Assert.True(game.RunUntil(() => game.View<T>() != null, 30), "no " + typeof(T).Name);
+            PlayerLoop.RunFrames(1);   // started (a popup takes its manager in Start) before it is pressed, as a user's tap comes
             return game.View<T>();
         }
 
