@@ -50,6 +50,7 @@ namespace UnityStandardAssets.ImageEffects {
                     (1.0f * maxPixels) / (1.0f * maxTris)
                 );
 
+            Cleanup();
             meshes = new Mesh[meshCount];
 
             int yIter = 0;
