@@ -65,9 +65,9 @@ namespace jalvabex.prirovex.monocle
             for (var i = 0; i < this.GetStore().Count; i++)
             {
                 var store = this.GetStore()[i];
-                // storeVisible.Value throws if it has no value, so the HasValue check below runs
-                // too late to guard it.
-                var storeVisible = store.storeVisible.Value;
+                // An unset visibility flag reads as false here and the HasValue check below hides
+                // the store.
+                var storeVisible = store.storeVisible.GetValueOrDefault();
 
                 // The gem store's visibility follows the game configuration instead of its own
                 // flag.
@@ -98,9 +98,9 @@ namespace jalvabex.prirovex.monocle
                             // last one wins.
                             if (itemInfo.productID.Equals(parameters.deepLinkItemID))
                             {
-                                // This is a store index, while tabs and panels count only visible
-                                // stores; with hidden stores before it the wrong tab is selected.
-                                forcedTabIndex = i;
+                                // Tabs and panels count only visible stores, so the index of the
+                                // panel about to be added is used.
+                                forcedTabIndex = this.storePanels.Count;
                             }
                         }
                         
@@ -108,7 +108,7 @@ namespace jalvabex.prirovex.monocle
                         // priority.
                         if (forcedTabIndex == -1 && store.id == parameters.deepLinkItemID)
                         {
-                            forcedTabIndex = i;
+                            forcedTabIndex = this.storePanels.Count;
                         }
 
                         this.PopulateStorePanel(i);
