@@ -244,7 +244,7 @@ namespace jalvabex.prirovex.monocle {
 		}
 		
 		/// <summary>
-		/// Returns the target's position offset towards the attacker by the attacker-to-target vector scaled with attackerEngageDistance.
+		/// Returns the target's position offset towards the attacker by attackerEngageDistance units.
 		/// </summary>
 		/// <param name="target">The character being engaged.</param>
 		/// <returns>The world space engagement point, or zero without a target.</returns>
@@ -254,10 +254,9 @@ namespace jalvabex.prirovex.monocle {
 				return Vector3.zero;
 			}
 
-			// The offset is the full attacker-to-target vector scaled, not a unit vector, so the
-			// stop point depends on distance: 4 units apart with a factor of 1.5 puts the stop
-			// point 6 units from the target on the attacker's side.
-			var rootLess = characterController.transform.position - target.transform.position;
+			// The offset is a unit vector scaled, so the stop point lies attackerEngageDistance
+			// units from the target on the attacker's side, whatever the distance.
+			var rootLess = (characterController.transform.position - target.transform.position).normalized;
 			
 			return target.transform.position + (rootLess * attackerEngageDistance);
 		}
@@ -562,7 +561,7 @@ namespace jalvabex.prirovex.monocle {
 			while(time <= duration) {
 				float t = time / duration;
 				characterController.transform.position = Vector3.Lerp( originalPosition, targetEngagementPoint, t );
-				var lookAtRotation = Vector3.Lerp(originalForward, lookAtTarget, t);
+				var lookAtRotation = Vector3.Lerp(characterController.transform.position + originalForward, lookAtTarget, t);
 				characterController.transform.LookAt(lookAtRotation, Vector3.up);
 
 				time += Time.deltaTime;
@@ -598,7 +597,7 @@ namespace jalvabex.prirovex.monocle {
 			while ( time <= duration ) {
 				float t = time / duration;
 				characterController.transform.position = Vector3.Lerp( originalPosition, targetEngagementPoint, t );
-				var lookAtRotation = Vector3.Lerp( originalForward, lookAtTarget, t );
+				var lookAtRotation = Vector3.Lerp( characterController.transform.position + originalForward, lookAtTarget, t );
 				characterController.transform.LookAt( lookAtRotation, Vector3.up );
 
 				time += Time.deltaTime;
@@ -632,7 +631,7 @@ namespace jalvabex.prirovex.monocle {
 
 			while(time <= duration) {
 				float t = time / duration;
-				var lookAtRotation = Vector3.Lerp(originalForward, lookAtTarget, t);
+				var lookAtRotation = Vector3.Lerp(characterController.transform.position + originalForward, lookAtTarget, t);
 				characterController.transform.LookAt(lookAtRotation, Vector3.up);
 
 				time += Time.deltaTime;
@@ -765,9 +764,8 @@ namespace jalvabex.prirovex.monocle {
 			data.startForward = characterController.transform.forward;
 			data.targetContainers = targetContainers;
 			data.battleSkillAnimation = GetSkillAnimationFromGrouping(animationGrouping, stateNameHash, skill);
-			// battleSkillAnimation is dereferenced here before the null check below, so a grouping
-			// that yields no animation fails at this line rather than skipping the effect setup.
-			data.effectPlaybackHash = data.battleSkillAnimation.materialEffectAnimationParameter;
+			// A grouping that yields no animation leaves the hash at 0 and skips the effect setup below.
+			data.effectPlaybackHash = data.battleSkillAnimation != null ? data.battleSkillAnimation.materialEffectAnimationParameter : 0;
 			data.isValid = true;
 			
 			if(data.battleSkillAnimation != null) {
