@@ -163,7 +163,7 @@ namespace jalvabex.prirovex.monocle
             }
             
             // don't take inputs when ui is giong to be tapped
-            if (EventSystem.current.IsPointerOverGameObject())
+            if (EventSystem.current.IsPointerOverGameObject() || (Input.touchCount > 0 && EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)))
             {
                 return;
             }

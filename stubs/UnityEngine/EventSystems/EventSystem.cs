@@ -10,6 +10,7 @@ namespace UnityEngine.EventSystems
 
         // No pointer is ever over the UI: nothing is drawn and no pointer events are raised.
         public bool IsPointerOverGameObject() => false;
+        public bool IsPointerOverGameObject(int pointerId) => false;
 
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
