@@ -18,7 +18,7 @@ namespace jalvabex.prirovex.monocle
         /// </summary>
         public void Initialize(Campaign3DView parentView, SectorDefinitionInfo sector)
         {
-            campaignMissionOrgs = GetComponentsInChildren<CampaignMissionsOrg>();
+            campaignMissionOrgs = GetComponentsInChildren<CampaignMissionsOrg>(true);
 
             if (sector == null)
             {
