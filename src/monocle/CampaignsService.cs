@@ -77,9 +77,9 @@ namespace jalvabex.prirovex.monocle
 
         public IEnumerable<MissionDefinitionInfo> GetMissionsContainingItem(string inventoryItemID)
         {
-            // Throws if any mission has a null rewardsLootTable, even though the reward getters
-            // below allow for one.
-            return campaignsModel.missions.Where(m=>m.rewardsLootTable.entries.Any(e=> e.Any(l=>l.itemName.Equals(inventoryItemID))));
+            // Missions with a null rewardsLootTable are skipped, as the reward getters below allow
+            // for one.
+            return campaignsModel.missions.Where(m=>m.rewardsLootTable != null && m.rewardsLootTable.entries.Any(e=> e.Any(l=>l.itemName.Equals(inventoryItemID))));
         }
 
         public int GetEnergyCostForSector(string sectorID)
@@ -98,9 +98,10 @@ namespace jalvabex.prirovex.monocle
 
         public List<LootTableEntryInfo> GetFirstTimeLootEntriesForMission(string missionID)
         {
-            // Resolved before the null check below, so an unknown mission throws here instead of
-            // returning an empty list.
-            string campaignID=GetCampaignForMission(missionID).id;
+            // An unknown mission gives an empty list; a mission whose campaign cannot be resolved is
+            // scaled as no campaign.
+            CampaignDefinitionInfo campaign = GetCampaignForMission(missionID);
+            string campaignID = campaign != null ? campaign.id : null;
             MissionDefinitionInfo missionInfo = GetMissionInfo(missionID);
 
             if (missionInfo == null || missionInfo.firstTimeRewardsLootTable == null)
@@ -118,7 +119,8 @@ namespace jalvabex.prirovex.monocle
 
         public List<LootTableEntryInfo> GetRewardLootEntriesForMission(string missionID)
         {
-            string campaignID = GetCampaignForMission(missionID).id;
+            CampaignDefinitionInfo campaign = GetCampaignForMission(missionID);
+            string campaignID = campaign != null ? campaign.id : null;
             MissionDefinitionInfo missionInfo = GetMissionInfo(missionID);
             if (missionInfo == null || missionInfo.rewardsLootTable == null)
                 return new List<LootTableEntryInfo>();
