@@ -290,10 +290,9 @@ namespace jalvabex.prirovex.monocle
             {
                 currencyGroup.gameObject.SetActive(true);
             }
-            else
+            else if(currencyGroup != null)
             {
-                // If currencyGroup is null and items are assigned, this branch still runs and
-                // dereferences it.
+                // The group is hidden while no items are assigned.
                 currencyGroup.gameObject.SetActive(false);
             }
 
