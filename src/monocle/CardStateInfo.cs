@@ -132,14 +132,13 @@ namespace jalvabex.prirovex.monocle
 
 		public int GetNumEquipmentSlots()
 		{
-			// This throws when equipmentAtSlots is null, and Populate can leave it null when no
-			// list is passed.
-			return equipmentAtSlots.Count;
+			// Populate can leave equipmentAtSlots null when no list is passed; that counts as no slots.
+			return equipmentAtSlots != null ? equipmentAtSlots.Count : 0;
 		}
 
 		public bool HasEquipmentAtSlot(int slotIndex)
 		{
-			if (slotIndex >= 0 && slotIndex < equipmentAtSlots.Count)
+			if (equipmentAtSlots != null && slotIndex >= 0 && slotIndex < equipmentAtSlots.Count)
 			{
 				return equipmentAtSlots[slotIndex];
 			}
@@ -153,7 +152,7 @@ namespace jalvabex.prirovex.monocle
 		public bool FullyEquipped()
 		{
 			// Make sure some list exists - want this to evaluate to false.
-			if (equipmentAtSlots.Count > 0)
+			if (equipmentAtSlots != null && equipmentAtSlots.Count > 0)
 			{
 				return equipmentAtSlots.TrueForAll(e => e);
 			}
@@ -506,9 +505,8 @@ namespace jalvabex.prirovex.monocle
 
 		public void PopulateFromCardInfo(CardInfo ci, CardDefinitionInfo cdi, int cardLevel, Dictionary<SkillAction.Stats, float> statModifiersFromEquipmentIn, string missionEnemyTypeString = "")
 		{
-			// missionEnemyTypeString is not passed on, so missionEnemyType is always Invalid
-			// afterwards, and the check below is then always true.
-			Populate(cdi, ci.xp, cardLevel, ci.evoLevel, ci.equipmentLevel, statModifiersFromEquipmentIn);
+			// missionEnemyTypeString is passed on, so Minion cards skip the copy below.
+			Populate(cdi, ci.xp, cardLevel, ci.evoLevel, ci.equipmentLevel, statModifiersFromEquipmentIn, missionEnemyTypeString);
 
 			if (missionEnemyType != MissionEnemyInfo.MissionEnemyTypes.Minion)
 			{
@@ -535,10 +533,10 @@ namespace jalvabex.prirovex.monocle
 				csi.xp = this.xp;
 				csi.evoLevel = this.evoLevel;
 				// Both collections are copied, so the clone does not share them with this
-				// instance. This throws if either one is null.
-				csi.skillLevels = new Dictionary<string, int>(this.skillLevels);
+				// instance. A null collection stays null in the clone.
+				csi.skillLevels = this.skillLevels != null ? new Dictionary<string, int>(this.skillLevels) : null;
 				csi.equipmentLevel = equipmentLevel;
-				csi.equipmentAtSlots = new List<bool>(equipmentAtSlots);
+				csi.equipmentAtSlots = equipmentAtSlots != null ? new List<bool>(equipmentAtSlots) : null;
 				csi.missionEnemyType = this.missionEnemyType;
 				csi.cardDefinitionInfo = this.cardDefinitionInfo;
 				Array.Copy(statModifiersFromEquipment, csi.statModifiersFromEquipment, 23);				
