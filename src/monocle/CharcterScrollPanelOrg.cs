@@ -42,26 +42,26 @@ namespace jalvabex.prirovex.monocle
 
 			items.Clear();
 
-			// Clearing the authored children and building the buffer happen only on the first
-			// Populate, so the buffer setting of later calls has no effect on allocation.
+			// Clearing the authored children happens only on the first Populate; the buffer is
+			// built by the first Populate that asks for it.
 			if (!initialized)
 			{
 				for (int i = 0; i < contentParent.transform.childCount; i++)
 				{
 					Destroy(contentParent.transform.GetChild(i).gameObject);
 				}
-				
-				if(p.useBufferImages) {
-					for (int i = 0; i < EMPTY_ITEMS_BUFFER_SIZE; i++) {
-						CharacterCarouselItem item = GameObject.Instantiate(characterCarouselItemPrefab, contentParent.transform) as CharacterCarouselItem;
-						item.transform.localScale = Vector3.one;
-						item.gameObject.SetActive(false);
-						item.InitializeEmpty();
-						bufferItems.Add(item);
-					}
-				}
 
 				initialized = true;
+			}
+
+			if(p.useBufferImages && bufferItems.Count == 0) {
+				for (int i = 0; i < EMPTY_ITEMS_BUFFER_SIZE; i++) {
+					CharacterCarouselItem item = GameObject.Instantiate(characterCarouselItemPrefab, contentParent.transform) as CharacterCarouselItem;
+					item.transform.localScale = Vector3.one;
+					item.gameObject.SetActive(false);
+					item.InitializeEmpty();
+					bufferItems.Add(item);
+				}
 			}
 
 			//turn off all other items
