@@ -122,10 +122,10 @@ namespace jalvabex.prirovex.monocle {
 			// Reselecting replays the saved backlog into the view for the active channel.
 			HandleChannelSelected(currentChannelUiID);
 
-			// The flag is not cleared here; it stays set after the refetch, so guild channels stay
-			// excluded from later connects.
+			// The flag is cleared once the refetch succeeds, so later connects include guild channels again.
 			if(needToReloadInfo) {
 				serverService.GetServerManager().GetCurrentGuild((resp) => {
+					needToReloadInfo = false;
 					playerService.UpdateGuildInfo(resp.guild);
 				}, (httpErr, errResp) => {
 					Debug.LogWarningFormat("[ChatViewMediator] Failed to fetch refreshed guild info {0} {1}", httpErr, errResp);
