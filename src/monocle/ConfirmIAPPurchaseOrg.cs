@@ -53,9 +53,9 @@ public class ConfirmIAPPurchaseOrg : MonoBehaviour, IViewOrganizer {
 		if (!string.IsNullOrEmpty(this.orgParams.storeDefinitionInfo.itemImageBundle)) {
 			string assetPackName = string.Empty;
 			// Uses the bundle already in memory. If the bundle has not been loaded, itemBundle may
-			// be null and this throws.
+			// be null and no sprite is set.
 			var itemBundle = AssetBundleManager.GetLoadedAssetBundle(this.orgParams.storeDefinitionInfo.itemImageBundle, out assetPackName);
-			Sprite itemSprite = itemBundle.m_AssetBundle.LoadAsset(this.orgParams.storeDefinitionInfo.itemImageAsset, typeof(Sprite)) as Sprite;
+			Sprite itemSprite = itemBundle != null ? itemBundle.m_AssetBundle.LoadAsset(this.orgParams.storeDefinitionInfo.itemImageAsset, typeof(Sprite)) as Sprite : null;
 			if (itemSprite != null) {
 				this.itemImage.sprite = itemSprite;
 			} else {
