@@ -136,8 +136,8 @@ public class ConfirmInGamePurchaseOrg : MonoBehaviour, IViewOrganizer {
 			var curr = AssetBundleManager.GetLoadedAssetBundle(this.orgParams.playerService.GetAssetBundleNameForInventoryItem(costOptions[0].currency), out assetPackName);
 			var currIconName = this.orgParams.playerService.GetIconNameForInventoryItem(costOptions[0].currency);
 
-			// Without an icon name, the currency sprite keeps its previous value.
-			if (!String.IsNullOrEmpty(currIconName)) {
+			// Without a loaded bundle or an icon name, the currency sprite keeps its previous value.
+			if (curr != null && !String.IsNullOrEmpty(currIconName)) {
 				Sprite currSprite = curr.m_AssetBundle.LoadAsset(currIconName, typeof(Sprite)) as Sprite;
 				this.purchaseCurrency.sprite = currSprite;
 			}

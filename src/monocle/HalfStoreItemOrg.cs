@@ -190,7 +190,7 @@ namespace jalvabex.prirovex.monocle
                 AssetBundles.LoadedAssetBundle loadedAssetBundle = AssetBundles.AssetBundleManager.GetLoadedAssetBundle(
                     parameters.playerService.GetAssetBundleNameForInventoryItem(premiumCost.currency), out errorMsg);
 
-                Sprite spriteAtlas = loadedAssetBundle.m_AssetBundle.LoadAsset(parameters.playerService.GetIconNameForInventoryItem(premiumCost.currency), typeof(Sprite)) as Sprite;
+                Sprite spriteAtlas = loadedAssetBundle != null ? loadedAssetBundle.m_AssetBundle.LoadAsset(parameters.playerService.GetIconNameForInventoryItem(premiumCost.currency), typeof(Sprite)) as Sprite : null;
 
                 currency.sprite = spriteAtlas;
             }

@@ -58,10 +58,9 @@ namespace jalvabex.prirovex.monocle
 
 			if (refreshCurrency!=null) {
 				string bundleName = string.Empty;
-				// Assumes the currency's asset bundle is already loaded; no null check is made on
-				// the result.
+				// A currency whose asset bundle is not loaded gets no sprite.
 				AssetBundles.LoadedAssetBundle loadedBundle = AssetBundles.AssetBundleManager.GetLoadedAssetBundle(parameters.playerService.GetAssetBundleNameForInventoryItem(costToRefreshOption.currency), out bundleName);
-				Sprite currencySprite = loadedBundle.m_AssetBundle.LoadAsset<Sprite>(parameters.playerService.GetIconNameForInventoryItem(costToRefreshOption.currency));
+				Sprite currencySprite = loadedBundle != null ? loadedBundle.m_AssetBundle.LoadAsset<Sprite>(parameters.playerService.GetIconNameForInventoryItem(costToRefreshOption.currency)) : null;
 				refreshCurrency.sprite = currencySprite;
 			}
 		}
