@@ -64,9 +64,11 @@ namespace jalvabex.prirovex.monocle
             debugLogElement.textLabel.text = formattedLog;
 
             // Delete old logs if we have too many
-            if (contentParent.transform.childCount > 50)
+            while (contentParent.transform.childCount > 50)
             {
-                Destroy(contentParent.transform.GetChild(0).gameObject);
+                Transform oldest = contentParent.transform.GetChild(0);
+                oldest.SetParent(null, false);
+                Destroy(oldest.gameObject);
             }
         }
 
