@@ -112,10 +112,10 @@ namespace jalvabex.prirovex.monocle
 
         public void FtueNeedsHighlightElement(FtueSequenceStepHighlight highlight, Action<FtueSequenceStepHighlight> callback)
         {
-            this.highlight = highlight; 
             switch (highlight.highlightElement)
             {
                 case FtueSequenceStepHighlight.HighlightElements.EquipmentDetailsView_CraftOrEquipButton:
+                    this.highlight = highlight;
                     this.ftueCallback = callback;
 
                     // Both button transforms are fetched once here, so Update only swaps which one
@@ -125,8 +125,11 @@ namespace jalvabex.prirovex.monocle
 
                     highlight.maskStyle = FtueSequenceStepHighlight.MaskStyles.Rectangular;
                     break;
+                default:
+                    // Another view's element: this view stops updating its own highlight.
+                    this.ftueCallback = null;
+                    break;
             }
-            this.ftueCallback = callback;
         }
 
         public void Hide()
