@@ -233,9 +233,9 @@ namespace jalvabex.prirovex.monocle
 
             // Now add on the boosts from the max equipment level they can wear
             EquipmentProgressionDefinition progressionDef = GetEquipmentProgression(progressionId);
-            // The top level is added only when it is below the set count. When the character can
-            // wear every level, only the levels below the last are counted.
-            if (maxEquipmentLevel < progressionDef.setsPerLevel.Count)
+            // The top level is added when it is within the set count, including when the
+            // character can wear every level.
+            if (maxEquipmentLevel > 0 && maxEquipmentLevel <= progressionDef.setsPerLevel.Count)
             {
                 int index = maxEquipmentLevel - 1; // Zero-index
                 List<string> equipmentOfLevel = progressionDef.setsPerLevel[index];
