@@ -420,7 +420,7 @@ namespace  jalvabex.prirovex.monocle
                         // example, with a 1800 s interval and 1000 s elapsed, 800 s are left and
                         // the label reads "13m 20s".
                         TimeSpan span = parentEventsView.timeService.s.time - currentTicketStateInfo.lastRechargeTime.Value;
-                        regenCountDown = attemptTicket.regenIntervalSeconds.Value - (int)span.TotalSeconds;
+                        regenCountDown = attemptTicket.regenIntervalSeconds.HasValue ? attemptTicket.regenIntervalSeconds.Value - (int)span.TotalSeconds : 0;
 
                         if (regenCountDown > 0)
                         {

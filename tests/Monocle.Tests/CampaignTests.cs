@@ -401,6 +401,18 @@ namespace Monocle.Tests
         }
 
         [Fact]
+        public void A_daily_event_mission_refilled_by_its_reset_hour_offers_its_battle()
+        {
+            var game = RunningGame.AtMainMenu();
+            game = Restart(game, p => Item(p, "MISSION_ATTEMPT:e1s1m1", 0, GameState.Now() - 2 * 24 * 3600 * 1000L));
+            EventMissionItemOrg mission = OpenDailyEvent(game);
+
+            game.RunUntil(() => false, 1.5);
+            Assert.Empty(game.Exceptions);
+            Assert.True(Field<UnityEngine.UI.Button>(mission, "battleButton").interactable);
+        }
+
+        [Fact]
         public void Events_view_lists_the_daily_event_and_starts_its_mission()
         {
             var game = RunningGame.AtMainMenu();
