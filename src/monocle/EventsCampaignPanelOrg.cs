@@ -228,6 +228,9 @@ namespace jalvabex.prirovex.monocle {
 					visibleCount++;
 					item.Value.Show();
 				}
+				else {
+					item.Value.Hide();
+				}
 			}
 			noEventsLabel.gameObject.SetActive(visibleCount == 0);
 		}
