@@ -179,12 +179,13 @@ namespace jalvabex.prirovex.monocle {
 
 		// called on player update call back
 		public void OnPlayerModelUpdated() {
-			// With no event open, the list is refreshed through the daily tab, which also selects
-			// that tab.
+			// With no event open, the list is refreshed through the tab that is currently shown.
 			if(currentEventDefinitionInfo != null) {
 				eventMissionsPanel.PopulateForEventMissionDetails(this, currentEventDefinitionInfo);
-			} else {
+			} else if(eventsCampaignPanel.showingDaily) {
 				eventsCampaignPanel.PopulateForDaily();
+			} else {
+				eventsCampaignPanel.PopulateForSpecial();
 			}
 		}
 
