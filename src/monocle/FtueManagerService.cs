@@ -323,6 +323,10 @@ namespace jalvabex.prirovex.monocle
 		private bool IsPhaseCompleted( string phaseID )
 		{
 			FtuePhase phase = ftueRulesService.GetFtuePhase( phaseID );
+			if( phase == null )
+			{
+				return true; // phase no longer in rules, so should consider completed
+			}
 			FtuePhaseVersion phaseVersion = phase.GetCurrentVersion();
 			
 			// A null sequence list means the phase has no entry for this variant, so it is treated
@@ -411,6 +415,10 @@ namespace jalvabex.prirovex.monocle
 					FtuePhaseVersion phaseVersion = phase.GetVersion(status.version);					
 
 					List<String> phaseVariant = phaseVersion.GetVariantSequence( currentFtueVariant );
+					if( phaseVariant == null )
+					{
+						continue; // not found in current variant, so should consider completed
+					}
 					string goToSequenceStep = string.Empty;
 
 					// progress is defined as lastCompletedStep, which means we have to check if that one is that particular

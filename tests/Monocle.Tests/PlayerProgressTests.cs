@@ -135,6 +135,15 @@ namespace Monocle.Tests
         }
 
         [Fact]
+        public void Progress_in_a_tutorial_phase_no_longer_in_the_rules_counts_as_done()
+        {
+            var game = Returning(p => p.ftueProgress.Add(new FtueProgress { phaseID = "retired_phase", lastCompletedStep = "retired_step" }));
+            Assert.True(game.RunUntil(() => game.View<DailyRewardsPopupView>() != null), "no main menu\n" + string.Join("\n", game.Exceptions));
+            Assert.False(game.Get<FtueManagerService>().IsInAnyPhase());
+            Assert.Empty(game.Exceptions);
+        }
+
+        [Fact]
         public void The_daily_reward_is_claimed_once_a_day_from_its_popup()
         {
             var game = Returning(p => { });
