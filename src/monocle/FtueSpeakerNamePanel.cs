@@ -17,7 +17,7 @@ namespace jalvabex.prirovex.monocle {
 			if( speaker != null && !string.IsNullOrEmpty(speaker.nameLoc))
 			{
 				hasName = true;			
-				SetName(LocalizationManager.GetInstance().GetString(speaker.nameLoc));
+				SetName(speaker.nameLoc);
 			}
 			else
 			{
