@@ -25,7 +25,7 @@ public class GameConfigurationService
 {
     /// <summary>
     /// Keyed by definition type, so a repeated id in the server response overwrites the earlier
-    /// entry and counts once in the map but twice in configurationCount.
+    /// entry and counts once.
     /// </summary>
     public Dictionary<GameDefsType, GameDefsInfo> currentGameDefinitions = new Dictionary<GameDefsType, GameDefsInfo>();
     public Dictionary <GameDefsType, string> downloadedTexts = new Dictionary <GameDefsType, string>();
@@ -102,9 +102,8 @@ public class GameConfigurationService
     public GameRulesService gameRulesService { get; set; }
 
     /// <summary>
-    /// Counts down as each text arrives; reaching zero triggers parsing. Reset only in
-    /// GetConfigFromServer, so a second LoadAllConfigurations without a fresh fetch starts at zero
-    /// and parses after the first text.
+    /// Counts down as each text arrives; reaching zero triggers parsing. Reset to the number of
+    /// definitions at the start of each LoadAllConfigurations.
     /// </summary>
     int configurationCount;
     int partialProgressCount;
@@ -179,6 +178,7 @@ public class GameConfigurationService
         // present.
         downloadedTexts.Clear();
         int totalConfigCount = currentGameDefinitions.Count;
+        configurationCount = totalConfigCount;
         partialProgressCount = 0;
         // Cached files are read synchronously inside this loop, so with everything cached the
         // success callback fires before this method returns.
