@@ -304,6 +304,10 @@ namespace jalvabex.prirovex.monocle
             views.Add(InboxView);
             views.Add(QuestsView);
             views.Add(mainMenuView);
+            views.Add(cardInfoView);
+            views.Add(CampaignMissionSelectView);
+            views.Add(RewardRoomView);
+            views.Add(ChatView);
 
             viewsWithSecondaryHUD.Add(CollectionView);
             viewsWithSecondaryHUD.Add(CampaignView);
@@ -363,8 +367,12 @@ namespace jalvabex.prirovex.monocle
             ? (long)(timeService.s.time - lastSessionStartEvent.Value).TotalSeconds
             : 0;
 
-            // Unlike the resume handler, this call does not check GetServerManager for null, so a
-            // pause before the server manager exists throws here.
+            // As in the resume handler, nothing is sent before the server manager exists.
+            if (serverService.GetServerManager() == null)
+            {
+                return;
+            }
+
             serverService.GetServerManager().RecordSessionEnded(
                 viewName,
                 loadingTime,
@@ -471,10 +479,10 @@ namespace jalvabex.prirovex.monocle
         private void Update()
         {
             // Handle the Android native back button press
-            if (Input.GetKey(KeyCode.Escape))
+            if (Input.GetKeyDown(KeyCode.Escape))
             {
-                // GetKey is true on every frame the key is held, so this runs once per frame while
-                // back is down; a view must refuse or finish closing to stop repeated pops.
+                // GetKeyDown is true only on the frame the key goes down, so this runs once per
+                // press.
                 bool handleBackButton = true;
 
                 if (this.viewQueue.Count > 0)
@@ -1046,8 +1054,9 @@ namespace jalvabex.prirovex.monocle
                 case "campaign":
                     // Each deep link first unwinds the whole back stack without showing the
                     // screens in between, so the target view becomes the only entry and back from
-                    // it leads to the main menu. If the top view returns false from
-                    // OnNavBackButtonTriggered, nothing is popped and this loop never ends.
+                    // it leads to the main menu. A view that returns false from
+                    // OnNavBackButtonTriggered (EventsView closing its missions panel) is popped on
+                    // the next pass.
                     while (this.viewQueue.Count > 0)
                     {
                         this.NavBackButtonTriggered(false);
@@ -1320,8 +1329,8 @@ namespace jalvabex.prirovex.monocle
         protected void HideAllButSelected(List<ViewAndParamsPair> visibleComponents)
         {
             // Every view in views is hidden, then the chosen ones are shown, so the order matters:
-            // showing first would let the hide pass undo it. Views not in views, such as card
-            // info, chat, reward room and mission select, are never hidden here.
+            // showing first would let the hide pass undo it. Views not in views are never hidden
+            // here.
             this.views.ForEach(view =>
             {
                 view.Hide();
