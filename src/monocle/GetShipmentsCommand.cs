@@ -61,9 +61,10 @@ namespace jalvabex.prirovex.monocle
                     },
                     (string httpError, ErrorResponse errResponse) =>
                     {
-                        // On a server error neither callback runs and Release is not called, so
-                        // the command stays retained.
+                        // On a server error the fail callback runs and the command is released.
                         Debug.LogWarningFormat("Getting shipments failed {0} {1} {2}", httpError, errResponse.code, errResponse.message);
+                        commandParams.failCallback();
+                        Release();
                     });
             }
             else
