@@ -126,6 +126,10 @@ namespace jalvabex.prirovex.monocle
                     parentGuildView.showServerSyncPopupSignal.Dispatch(false);
                 });
             }
+            else
+            {
+                parentGuildView.showServerSyncPopupSignal.Dispatch(false);
+            }
         }
 
 
