@@ -78,9 +78,12 @@ namespace jalvabex.prirovex.monocle
 
             gameObject.SetActive(true);
 
-            // The leaderboard is hidden on every Show, even when it is the active tab, so
-            // returning to an already-shown panel can leave it with no visible sub-panel.
-            leaderboardsPanelOrg.Hide();
+            // The leaderboard is hidden only on the first Show after Hide, so an active
+            // leaderboard tab keeps its sub-panel when the panel is shown again.
+            if (!hasShown)
+            {
+                leaderboardsPanelOrg.Hide();
+            }
 
             if (!hasShown)
             {
