@@ -248,6 +248,11 @@ namespace jalvabex.prirovex.monocle
 					}
 				}, (string httpError, ErrorResponse errorResponse) =>
 				{	
+					pollTimer = POLL_TIME;
+					if (showSyncPopup)
+					{
+						showServerSyncPopupSignal.Dispatch(false);
+					}
 				}
 			);
 		}
@@ -711,9 +716,14 @@ namespace jalvabex.prirovex.monocle
 				// The key has three states: unset, "False" and "True". The first pass outside
 				// every FTUE phase stores "True", including when the key was never set, for
 				// example when this install never saw the tutorial. Inside FTUE, an unset key is
-				// initialised to "False" instead.
+				// initialised to "False" instead. Only "False" asks for a restart, since only an
+				// install that started in the tutorial loaded its bundles without the others.
 				if (!AreBundlesUpdatedPostTutorial())
 				{
+					if (AreBundleUpdatedPostTutorialInitialized())
+					{
+						clientRestartRequested = true;
+					}
 					SetBundlesUpdatedPostTutorial(true);
 					clientRestartRequestedReason = "Need to load non FTUE asset bundles";
 				}
