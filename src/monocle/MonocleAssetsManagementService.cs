@@ -132,6 +132,10 @@ namespace jalvabex.prirovex.monocle
         {
             // Headshot sprites are named after the card's bundle, e.g. bundle "hero01" is loaded
             // as "hero01_headshot".
+            if (cardDefinitionInfo == null)
+            {
+                return GetAsset<Sprite>("icon_missing", ICONS_BUNDLE);
+            }
             return GetAsset<UnityEngine.Sprite>(string.Format("{0}_headshot", cardDefinitionInfo.assetsBundle), HEADSHOTS_BUNDLE);
         }
 

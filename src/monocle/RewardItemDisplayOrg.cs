@@ -139,8 +139,9 @@ namespace jalvabex.prirovex.monocle
 					MonocleAssetInfo assetInfo;
 					Sprite image = orgParams.assetsMgtService.GetIcon(inventoryInfo.itemName, out assetInfo);
 					// Shards get a built character; cards in itemsAwarded are skipped here because
-					// cardsAwarded drives the card sequence.
-					if (assetInfo.isShard)
+					// cardsAwarded drives the card sequence. A shard of an unknown card shows as a
+					// basic item.
+					if (assetInfo.isShard && assetInfo.cardDefinitionInfo != null)
 					{
 						IAssetDefinition assetDefinition = null;
 						Action<UnityEngine.Object> onCompleteGetDefinition = delegate (UnityEngine.Object d)
