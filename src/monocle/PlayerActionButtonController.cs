@@ -133,8 +133,8 @@ namespace jalvabex.prirovex.monocle
         }
 
         /// <summary>
-        /// A second press while already pressed acts as a cancel, closing any tooltip without
-        /// changing the skill type.
+        /// A second press while already pressed acts as a cancel, closing any tooltip and
+        /// clearing the skill type.
         /// </summary>
         public void OnPressUnique1()
         {
@@ -143,6 +143,7 @@ namespace jalvabex.prirovex.monocle
                 isPressed = false;
                 isEnabled = false;
                 view.OnEndTooltip();
+                currentPabst = PlayerActionButtonSkillType.None;
                 return;
             }
             currentPabst = PlayerActionButtonSkillType.Unique1;
@@ -157,6 +158,7 @@ namespace jalvabex.prirovex.monocle
                 isPressed = false;
                 isEnabled = false;
                 view.OnEndTooltip();
+                currentPabst = PlayerActionButtonSkillType.None;
                 return;
             }
             currentPabst = PlayerActionButtonSkillType.Unique2;
@@ -171,6 +173,7 @@ namespace jalvabex.prirovex.monocle
                 isPressed = false;
                 isEnabled = false;
                 view.OnEndTooltip();
+                currentPabst = PlayerActionButtonSkillType.None;
                 return;
             }
             currentPabst = PlayerActionButtonSkillType.Leader;
@@ -185,6 +188,7 @@ namespace jalvabex.prirovex.monocle
                 isPressed = false;
                 isEnabled = false;
                 view.OnEndTooltip();
+                currentPabst = PlayerActionButtonSkillType.None;
                 return;
             }
             currentPabst = PlayerActionButtonSkillType.Manual;
