@@ -2315,7 +2315,7 @@ namespace jalvabex.prirovex.monocle
                 bool hasEquipmentLevel = equipmentLevel >= requiredEquipmentLevel;
 
                 bool hasEnoughItems = true;
-                List<CostOptionInfo> cost = cardRulesService.GetSkillUpgradeCosts(sdi, currentLevel);
+                List<CostOptionInfo> cost = cardRulesService.GetSkillUpgradeCosts(sdi, i);
                 if (cost != null)
                 {
                     allCosts.AddRange(cost);
