@@ -52,7 +52,7 @@ namespace jalvabex.prirovex.monocle
             // Viewport coordinates run 0..1 across the camera view, not in pixels.
             screenPosition = camera.WorldToViewportPoint(character.transform.position);
 
-            panelPositionOffset *= (screenPosition.y > Screen.height / 2.0f ? -1 : 1);
+            panelPositionOffset = Mathf.Abs(panelPositionOffset) * (screenPosition.y > 0.5f ? -1 : 1);
 
             // Viewport position is mapped to canvas units centred on zero. For example, on a
             // canvas 1080 wide, x 0.75 gives 810 - 540 = 270.
