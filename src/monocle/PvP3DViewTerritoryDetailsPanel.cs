@@ -109,7 +109,7 @@ namespace jalvabex.prirovex.monocle
 						int currentQty = 0;
 						// If the current territory has fewer entries, its quantity counts as zero,
 						// so the full amount shows as a gain.
-						if (currentDaily.entries.Count > i) {
+						if (currentDaily != null && currentDaily.entries.Count > i) {
 							currentQty = currentDaily.entries [i] [0].itemQuantity;
 						}
 						int del = qty - currentQty;
