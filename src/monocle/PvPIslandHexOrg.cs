@@ -295,7 +295,7 @@ namespace jalvabex.prirovex.monocle
 
         public void ShowPlayerDetailsPanel()
         {
-            playerDetailsPanel.SetActive(false);
+            playerDetailsPanel.SetActive(true);
         }
 
         /// <summary>
