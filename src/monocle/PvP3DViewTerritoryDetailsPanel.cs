@@ -59,8 +59,9 @@ namespace jalvabex.prirovex.monocle
 				parent.playerService.GetPlayerIslandPvPTierVersion (), topologyName, itd1.difficulty);
 			IslandTerritoryDefinition cUD = parent.islandPvpRulesService.GetTerritory (topologyName,
 				parent.playerService.GetPlayerIslandPvPTerritoryName());
-			int currentReward = parent.islandPvpRulesService.GetDurationRewardForDifficulty (tierLvl,
-				parent.playerService.GetPlayerIslandPvPTierVersion (), topologyName, cUD.difficulty);
+			// A current territory missing from the topology counts as no reward.
+			int currentReward = cUD != null ? parent.islandPvpRulesService.GetDurationRewardForDifficulty (tierLvl,
+				parent.playerService.GetPlayerIslandPvPTierVersion (), topologyName, cUD.difficulty) : 0;
 			// Compares the chosen territory's hourly reward with that of the player's current
 			// territory. For example, 120 against 100 shows "120 (+20)" and 80 against 100 shows
 			// "80 (-20)". An equal reward shows "(+0)".
@@ -93,8 +94,8 @@ namespace jalvabex.prirovex.monocle
 				dailyRewardAmountIcons [i].enabled = false;
 				dailyRewardAmountTexts [i].enabled = false;
 			}
-			LootTableInfo currentDaily = parent.islandPvpRulesService.GetDailyRewardForDifficulty (tierLvl, parentPvPViewPopups.playerService.GetPlayerIslandPvPTierVersion (),
-				topologyName, cUD.difficulty);
+			LootTableInfo currentDaily = cUD != null ? parent.islandPvpRulesService.GetDailyRewardForDifficulty (tierLvl, parentPvPViewPopups.playerService.GetPlayerIslandPvPTierVersion (),
+				topologyName, cUD.difficulty) : null;
 			LootTableInfo daily = parent.islandPvpRulesService.GetDailyRewardForDifficulty (tierLvl, parent.playerService.GetPlayerIslandPvPTierVersion (),
 				topologyName, itd1.difficulty);
 			// This text stays in place unless at least one entry lands in a slot.

@@ -129,7 +129,7 @@ namespace jalvabex.prirovex.monocle
 			int islandPvPTier = parentPvPView.playerService.GetPlayerIslandPvPTier();
 			string topologyID = parentPvPView.islandPvpRulesService.GetActiveIslandTopologyID(parentPvPView.playerService.GetPlayerIslandPvPTierVersion(), islandPvPTier);
 			IslandTerritoryDefinition territoryDefinition = parentPvPView.islandPvpRulesService.GetTerritory(topologyID, parentPvPView.playerService.GetPlayerIslandPvPTerritoryName());
-			LootTableInfo rewardTable = parentPvPView.islandPvpRulesService.GetDailyRewardForDifficulty(islandPvPTier, parentPvPView.playerService.GetPlayerIslandPvPTierVersion(), topologyID, territoryDefinition.difficulty);
+			LootTableInfo rewardTable = territoryDefinition != null ? parentPvPView.islandPvpRulesService.GetDailyRewardForDifficulty(islandPvPTier, parentPvPView.playerService.GetPlayerIslandPvPTierVersion(), topologyID, territoryDefinition.difficulty) : null;
 			string rewardItemIconName = string.Empty;
 			string rewardItemBundleName = string.Empty;
 

@@ -40,7 +40,8 @@ namespace jalvabex.prirovex.monocle
 
             //get territory difficulty:
             var playerTerritory = parent.islandPvpRulesService.GetTerritory(defaultTopologyID, parent.playerService.GetPlayerIslandPvPTerritoryName());
-            var playerTerritoryDurationReward = parent.islandPvpRulesService.GetDurationRewardForDifficulty(playerTerritoryDifficulty, 
+            // A territory missing from the topology counts as no reward.
+            var playerTerritoryDurationReward = playerTerritory == null ? 0 : parent.islandPvpRulesService.GetDurationRewardForDifficulty(playerTerritoryDifficulty, 
                                                                                                             parent.playerService.GetPlayerIslandPvPTierVersion(),
                                                                                                             defaultTopologyID, 
                                                                                                             playerTerritory.difficulty);
@@ -80,7 +81,7 @@ namespace jalvabex.prirovex.monocle
 
             // Here the player's own territory is the baseline, while the hourly code above named
             // it the other way round.
-            var defaultDailyReward = parent.islandPvpRulesService.GetDailyRewardForDifficulty(
+            var defaultDailyReward = playerTerritory == null ? null : parent.islandPvpRulesService.GetDailyRewardForDifficulty(
                                                                                     playerTerritoryDifficulty,
                                                                                     parent.playerService.GetPlayerIslandPvPTierVersion(),
                                                                                     defaultTopologyID,

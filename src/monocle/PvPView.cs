@@ -315,10 +315,10 @@ namespace jalvabex.prirovex.monocle
 				int tier = playerService.GetPlayerIslandPvPTier ();
 				string topologyID = islandPvpRulesService.GetActiveIslandTopologyID (playerService.GetPlayerIslandPvPTierVersion (), tier);
 				IslandTerritoryDefinition territory = islandPvpRulesService.GetTerritory (topologyID,playerService.GetPlayerIslandPvPTerritoryName ());
-				LootTableInfo dailyReward = islandPvpRulesService.GetDailyRewardForDifficulty (tier, playerService.GetPlayerIslandPvPTierVersion (), topologyID, territory.difficulty);
+				LootTableInfo dailyReward = territory != null ? islandPvpRulesService.GetDailyRewardForDifficulty (tier, playerService.GetPlayerIslandPvPTierVersion (), topologyID, territory.difficulty) : null;
 
 				//check if the player lost their territory
-				if (PlayerPrefs.HasKey (pvpPrevTerritoryKey)) 
+				if (territory != null && PlayerPrefs.HasKey (pvpPrevTerritoryKey)) 
 				{
 					string prevTerritoryName = PlayerPrefs.GetString (pvpPrevTerritoryKey);
 					if (!prevTerritoryName.Equals (territory.territoryName)) 
