@@ -98,9 +98,9 @@ namespace jalvabex.prirovex.monocle
 				if(disrictDailyReward.entries.Count > 0 && disrictDailyReward.entries[0].Count > 0)
 				{
 					int currentAmount = disrictDailyReward.entries[0][0].itemQuantity;
-					// Assumes the player's own daily reward has at least one item whenever the
-					// territory's does.
-					int defaultAmount = defaultDailyReward.entries[0][0].itemQuantity;
+					// A missing or empty daily reward for the player's own territory counts as zero.
+					int defaultAmount = (defaultDailyReward != null && defaultDailyReward.entries != null && defaultDailyReward.entries.Count > 0 && defaultDailyReward.entries[0].Count > 0)
+						? defaultDailyReward.entries[0][0].itemQuantity : 0;
 					int dailyDelta = currentAmount - defaultAmount;
 					dailyRewardAmountText.text = currentAmount.ToString();
 					if(dailyDelta < 0 )
