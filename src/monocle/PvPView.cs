@@ -491,6 +491,10 @@ namespace jalvabex.prirovex.monocle
 				p.battleExpiredCallback = ()=> { OnPvPBattleLoseSuccess (0, null); };
 				endPvPBattleSignal.Dispatch (p);
 			}
+			else
+			{
+				OnServerCallSuccess();
+			}
 		}
 
 		private bool NextServerCall()
