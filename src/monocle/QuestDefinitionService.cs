@@ -333,21 +333,25 @@ namespace jalvabex.prirovex.monocle {
                         string variantIds = requirement.parameters["variants"].ToString().Trim();
                         string[] variantsArray = variantIds.Split(',');
                         string myVariant = ftueManagerService.GetFtueVariant();
+                        bool variantMatched = false;
                         if (!String.IsNullOrEmpty(myVariant))
                         {
                             foreach (string variant in variantsArray)
                             {
                                 if (myVariant.Equals(variant))
                                 {
-                                    // A matching FTUE variant returns true at once, so any
-                                    // requirements listed after this one are not checked.
-                                    return true;
+                                    // A matching FTUE variant passes this requirement; any
+                                    // requirements listed after this one are still checked.
+                                    variantMatched = true;
                                 }
                             }
                         }
                         // A player with no variant, or one not in the comma list, fails; entries
                         // are compared exactly, so spaces after commas stop a match.
-                        return false;
+                        if (!variantMatched)
+                        {
+                            return false;
+                        }
                     }
                     break;
                 case QuestAvailabilityRequirementsType.EventIsActive:
