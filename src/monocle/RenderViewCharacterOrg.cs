@@ -28,6 +28,7 @@ namespace jalvabex.prirovex.monocle
         bool isConstructingAsset = false;
 
         Coroutine currentConstructionRoutine;
+        CharacterAssetDefinition subscribedAssetDefinition;
 
         /// <summary>
         /// Entry point for the preview. If a build is already running, the running coroutine is
@@ -58,6 +59,11 @@ namespace jalvabex.prirovex.monocle
             else
             {
                 if (currentConstructionRoutine != null) StopCoroutine(currentConstructionRoutine);
+                if (subscribedAssetDefinition != null)
+                {
+                    subscribedAssetDefinition.assetConstructor.OnCompleteDelegate -= OnCompleteCharacterConstruction;
+                    subscribedAssetDefinition = null;
+                }
 
                 isConstructingAsset = false;
                 BuildCharacterFromAssets(assetsMgtService, cdi, callback);
@@ -117,9 +123,11 @@ namespace jalvabex.prirovex.monocle
                 // removed right after, so later builds from the same definition do not call back
                 // into this object.
                 assetDefinition.assetConstructor.OnCompleteDelegate += OnCompleteCharacterConstruction;
+                subscribedAssetDefinition = assetDefinition;
                 ICharacterAsset asset = assetDefinition.Generate(transform);
                 yield return asset.waitUntilComplete;
                 assetDefinition.assetConstructor.OnCompleteDelegate -= OnCompleteCharacterConstruction;
+                subscribedAssetDefinition = null;
             }
             else
             {
