@@ -182,6 +182,7 @@ namespace jalvabex.prirovex.monocle {
 			}
 
 			missionItemOrgQuickRef = new Dictionary<string, MissionItemOrg>();
+			activeMissions.Clear();
 
 			sectorDefInfo = sdi;
 			IEnumerable<MissionDefinitionInfo> missions = parentCampaignView.campaignsService.GetMissions(sdi.id);
@@ -228,8 +229,8 @@ namespace jalvabex.prirovex.monocle {
 				} else {
 					missionItemOrgs[i + missionsIndexOffset].Populate(parameters);
 				}
-				// activeMissions is never cleared here, so it keeps ids from earlier Populate
-				// calls on this object.
+				// activeMissions is cleared at the start of each Populate, so it holds only
+				// this sector's available ids.
 				missionItemOrgs[i + missionsIndexOffset].onButtonPressed = this.OnMissionSelectedButton;
 				Vector2 missionLoc = missionsLocations[i + missionsIndexOffset];
 				missionItemOrgs[i + missionsIndexOffset].transform.localPosition = new Vector3(missionLoc.x, missionLoc.y,0);
