@@ -99,11 +99,11 @@ namespace jalvabex.prirovex.monocle
             }
 
             // recurseCount counts nesting depth, bounding reference chains and cycles; past the
-            // limit null is returned, and AddRange on that null throws in the caller.
+            // limit an empty list is returned.
             if (this.recurseCount > RECURSE_LIMIT)
             {
                 Debug.LogWarning("Too many recursions for table: "+table.name);
-                return null;
+                return new List<LootTableEntryInfo>();
             }
 
             this.recurseCount++;
@@ -115,7 +115,15 @@ namespace jalvabex.prirovex.monocle
                 if (rawEntries[i].IsNamedReference())
                 {
                     // An unknown table name dereferences to null, which ParseTable cannot handle.
-                    dereferencedEntries.AddRange(this.ParseTable(this.DereferenceSharedTable(rawEntries[i].namedTableReference)));
+                    LootTableInfo referencedTable = this.DereferenceSharedTable(rawEntries[i].namedTableReference);
+                    if (referencedTable != null)
+                    {
+                        dereferencedEntries.AddRange(this.ParseTable(referencedTable));
+                    }
+                    else
+                    {
+                        Debug.LogWarning("Shared table not found: " + rawEntries[i].namedTableReference);
+                    }
                 }
                 else
                 {
