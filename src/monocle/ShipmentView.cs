@@ -114,12 +114,11 @@ namespace jalvabex.prirovex.monocle
         }
 
         /// <summary>
-        /// The caller's callback runs before the base navigation. This reads parameters without a
-        /// null check, so Show must have been given parameters first.
+        /// The caller's callback runs before the base navigation, when parameters were given.
         /// </summary>
         public override void OnNavBackButton()
         {
-            if(this.parameters.callback != null)
+            if(this.parameters != null && this.parameters.callback != null)
             {
                 this.parameters.callback();
             }
@@ -128,7 +127,7 @@ namespace jalvabex.prirovex.monocle
 
         public override void OnNavHomeButton()
         {
-            if(this.parameters.callback != null)
+            if(this.parameters != null && this.parameters.callback != null)
             {
                 this.parameters.callback();
             }
