@@ -185,9 +185,9 @@ namespace jalvabex.prirovex.monocle
             }
             else if (!ftueManagerService.IsInMandatoryFlowPhase())
             {
-                // When the player skips squad select, the auto-filled squad goes straight to
-                // OnBattle and the player never sees it.
-                if(playerService.ShouldSkipSquadSelect())
+                // When the player skips squad select and the auto-filled squad meets the battle
+                // requirements, it goes straight to OnBattle and the player never sees it.
+                if(playerService.ShouldSkipSquadSelect() && battleButton.interactable)
                 {
                     OnBattle();
                 }
@@ -589,10 +589,11 @@ namespace jalvabex.prirovex.monocle
             AutoFillSquadSlots();
             RebuildPage();
             // This mirrors Show. Outside the mandatory FTUE flow, a skip-squad-select player goes
-            // straight to battle. Inside it, the FTUE is told that the screen was entered.
+            // straight to battle when the squad meets the battle requirements. Inside it, the FTUE
+            // is told that the screen was entered.
             if (!ftueManagerService.IsInMandatoryFlowPhase())
             {
-                if (playerService.ShouldSkipSquadSelect())
+                if (playerService.ShouldSkipSquadSelect() && battleButton.interactable)
                 {
                     OnBattle();
                 }
@@ -670,8 +671,8 @@ namespace jalvabex.prirovex.monocle
         public void OnBattle()
         {
             // Only an empty squad is refused here. The minimum count and the tag character are
-            // enforced through battleButton.interactable, which is set in RebuildPage, and the
-            // skip-squad-select path calls this method without going through the button.
+            // enforced through battleButton.interactable, which is set in RebuildPage; the
+            // skip-squad-select path checks it before calling this method.
             if ( selectedPartyPanelOrg.numAssignedChars <= 0 ) {
 				Panel1ChoiceInfo panelParams = new Panel1ChoiceInfo ();
 				panelParams.confirmButtonText =  LocalizationManager.GetInstance().GetString ("kLang_Button.Ok");
