@@ -233,7 +233,7 @@ namespace jalvabex.prirovex.monocle
 				{
 					// The first item whose productID matches decides the result. If it has no
 					// entry for this storeType, other stores are still searched.
-					if(string.Compare(productID, sdi.productID) == 0)
+					if(string.Compare(productID, sdi.productID) == 0 && sdi.nativeStoreProducts != null)
 					{
 						foreach(NativeStoreDefinitionInfo ndi in sdi.nativeStoreProducts)
 						{
@@ -363,7 +363,11 @@ namespace jalvabex.prirovex.monocle
 					
 					foreach(ShipmentStoreProductInfo sspi in store.products)
 					{
-						ship.itemsList.Add(CreateShipmentStoreDefinitionInfo(sspi));
+						StoreDefinitionInfo sdi = CreateShipmentStoreDefinitionInfo(sspi);
+						if(sdi != null)
+						{
+							ship.itemsList.Add(sdi);
+						}
 					}
 
 					break;
