@@ -43,7 +43,7 @@ namespace jalvabex.prirovex.monocle
         if (icon != null)
           characterHeadshot.sprite = icon;
 
-        button.interactable = false;
+        button.interactable = buttonEnabled;
 
         // Only show skills that are Manual type (have cooldowns) and unlocked
         List<Skill> skillsList = currentCombatCardState.GetWholeSkillsList();
