@@ -19,10 +19,9 @@ namespace jalvabex.prirovex.monocle
 
 		private void Move (float distance)
 		{
-			var currentRotation = gameObject.transform.localRotation.eulerAngles;
 			float targetRotateZ = Time.deltaTime * distance;
 		    
-			gameObject.transform.Rotate(new Vector3(currentRotation.x, currentRotation.y, targetRotateZ));
+			gameObject.transform.Rotate(new Vector3(0f, 0f, targetRotateZ));
 		}
 	}
 
