@@ -177,8 +177,11 @@ namespace jalvabex.prirovex.monocle
                 Debug.Log("Carousel refresh " + this.playerService.GetCardList () [i].cardDefinitionID);
             }			
             this.currentListIndex = this.filteredCardList.IndexOf(this.cardID);
-            filteredCardList.Add(this.cardID);
-            this.currentListIndex = 0;
+            if (this.currentListIndex < 0)
+            {
+                filteredCardList.Add(this.cardID);
+                this.currentListIndex = filteredCardList.Count - 1;
+            }
             CharcterScrollPanelOrgParams orgParams = GetAvailableSelectionParams();
             orgParams.filteredCardList = this.filteredCardList;
             availableSelectionOrg.Populate(orgParams);

@@ -67,6 +67,7 @@ namespace Monocle.Tests
         {
             Start(p => { p.level = 2; Set(p, "TRAINING:0", 2); });
             Details("card_Knight").OnTrainButton();
+            Assert.Equal(Client.GetCardList().Count, Field<List<string>>(game.View<TrainingView>(), "filteredCardList").Count);   // each owned card once in the carousel
             var panel = Field<CardTrainingPanelOrg>(game.View<TrainingView>(), "cardTrainingPanelOrg");
             panel.OnAssignAllButton();   // one item: 100 XP, the cap of a level 2 player's cards
             panel.OnTrainButton();
