@@ -180,6 +180,11 @@ namespace jalvabex.prirovex.monocle.assets
 
             foreach(var animation in animationList)
             {
+                if(animation == null)
+                {
+                    continue;
+                }
+
                 // Duplicates inside one animation's list are not removed, because the filter is
                 // checked against the list as it was before this AddRange.
                 uniqueEffectList.AddRange(animation.uniqueEffectAssetsUsed.Where(x => !uniqueEffectList.Contains(x)));
