@@ -34,10 +34,14 @@ namespace jalvabex.prirovex.monocle.assets {
 			Cleanup();
 			
 			m_animator = GetComponent<Animator>();
-			// Both property components are added again on every call, so a second Initialize
-			// leaves more than one of each on the object.
-			baseMaterialProperties = gameObject.AddComponent<CharacterMaterialProperties>();
-			propMaterialProperties = gameObject.AddComponent<CharacterPropMaterialProperties>();
+			// Each property component is added only when missing, so a second Initialize
+			// reuses the ones already on the object.
+			if (baseMaterialProperties == null) {
+				baseMaterialProperties = gameObject.AddComponent<CharacterMaterialProperties>();
+			}
+			if (propMaterialProperties == null) {
+				propMaterialProperties = gameObject.AddComponent<CharacterPropMaterialProperties>();
+			}
 			// Rebind follows the AddComponent calls so the Animator picks up the new property
 			// components as animation targets.
 			m_animator.Rebind();
