@@ -190,7 +190,7 @@ namespace jalvabex.prirovex.monocle.combat
 		private float GetTotalAddPctAtSkillLevelWithAccumuators(int level)
 		{
 			float totalAdd = GetAddPctAtSkillLevel(level);
-			float accumulatorAddPct = GetAccumulatorAddPctAtSkillLevel(level);
+			float accumulatorAddPct = GetAccumulatorAddPct(level);
 			if (accumulatorAddPct != 0)
 			{
 				if (combatManager.UseCombatLogString())
