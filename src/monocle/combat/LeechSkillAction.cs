@@ -133,8 +133,8 @@ namespace jalvabex.prirovex.monocle.combat
                 return;
             }
 			
-			// Damage is computed once so that the heal below uses the same value even when the
-			// damage result is a resist.
+			// Damage is computed once so that the heal below uses the same value as the damage
+			// result; a resist sets it to zero.
 			int myDamageAmount = CalculateDamageForTarget(skillUser, target);
             //Add damage result first so it goes first in the Combat Log
             for (int i = 0; i < skillActionResultsPool.Length;i++)
@@ -144,11 +144,12 @@ namespace jalvabex.prirovex.monocle.combat
                     skillActionResultsPool[i].target = target;
                     skillActionResultsPool[i].skillActionSource = this;
                     skillActionResultsPool[i].isUsed = true;
-                    // On a resist, damageAmount stays unset, but the heal below still uses the
-                    // computed damage.
+                    // On a resist, damageAmount stays unset and the heal below is based on zero
+                    // damage.
                     if (IsSkillActionResisted(skillUser, target))
                     {
                         skillActionResultsPool[i].damageResultFlag |= SkillActionResult.DamageResultFlag.Resist;
+                        myDamageAmount = 0;
                     }
                     else
                     {
