@@ -128,6 +128,10 @@ namespace jalvabex.prirovex.monocle.combat
                     }
 					else
 					{
+						if (trackSuccessesForAccumulator)
+						{
+							owningSkill.AddToAccumulatorValue(1);
+						}
 						skillActionResultsPool[i].cooldownChange = myCooldownChange;
 					}
 	                return;
