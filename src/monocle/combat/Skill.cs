@@ -178,7 +178,7 @@ namespace jalvabex.prirovex.monocle.combat
             if (int.TryParse(capture, out index))
             {
                 index -= 1;
-                return Math.Max(0, index - 1);
+                return Math.Max(0, index);
             }
             else
             {
