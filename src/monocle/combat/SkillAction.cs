@@ -510,13 +510,14 @@ namespace jalvabex.prirovex.monocle.combat
 			}
 			
 			// Adds the target's resistance (less the user's persistence, floored at 0) to the
-			// stored proc roll, wrapped to 0-99. Example: roll 40 with resistance 70 gives 10.
+			// stored proc roll (0-99) without wrapping, capped at 99. Example: roll 40 with resistance
+			// 70 gives 99.
 			// With ResistanceCanBlockProc false the stored roll alone is compared. This reads
 			// randNumRolled from the last RollAgainstProcPct call, and that field is not set when
 			// procPct is 100 or more.
-			double percentChanceToProc = (this.randNumRolled + resistanceWithOGE) % 100; // 100 will prevent fall through
+			double percentChanceToProc = System.Math.Min(99, (this.randNumRolled % 100) + resistanceWithOGE); // 100 will prevent fall through
 				
-			// A wrapped value above the proc percent counts as resisted, so the same comparison
+			// A shifted value above the proc percent counts as resisted, so the same comparison
 			// used for the proc roll is repeated with the shifted value.
 			if (percentChanceToProc > this.GetProcPctAtSkillLevel(this.currentSkillLevel))
 			{
