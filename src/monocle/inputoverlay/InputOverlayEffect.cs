@@ -90,7 +90,8 @@ namespace jalvabex.prirovex.monocle.inputoverlay
             // Touch input is handled before mouse input, and the hold check runs after both, so it
             // sees this frame's holdTime.
             TouchHandling();
-            MouseHandling();
+            if(Input.touchCount == 0)
+                MouseHandling();
             OnHold();
 
             // Console.
@@ -198,8 +199,8 @@ namespace jalvabex.prirovex.monocle.inputoverlay
         }
 
         /// <summary>
-        /// On touch devices Unity can also emulate mouse events, so these checks may run alongside
-        /// the touch path and use the same state.
+        /// On touch devices Unity can also emulate mouse events, so these checks run only while no
+        /// touch is active.
         /// </summary>
         void MouseHandling()
         {
@@ -357,11 +358,14 @@ namespace jalvabex.prirovex.monocle.inputoverlay
         {
             // Sets the flag to the opposite of the panel's current visibility. DebugConsole
             // applies it on the next Update.
-            enableDebugPanel = !debugPanel.gameObject.activeSelf;
+            enableDebugPanel = debugPanel != null && !debugPanel.gameObject.activeSelf;
         }
 
         void DebugConsole()
         {
+            if(debugPanel == null)
+                return;
+
             // Debug panel show-and-hide logic.
             if(debugPanel.activeSelf)
             {
