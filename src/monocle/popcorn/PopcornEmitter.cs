@@ -37,7 +37,7 @@ namespace jalvabex.prirovex.monocle.popcorn {
 			CreateLocalAnchor();
 			// Pool creation is skipped outside play mode so that no particle instances get spawned
 			// into the scene while editing.
-			if(Application.isPlaying) {
+			if(Application.isPlaying && popcornReferences == null) {
 				CreatePool();
 			}
 			SetupCamera();
@@ -116,7 +116,7 @@ namespace jalvabex.prirovex.monocle.popcorn {
 		private void BillboardToTarget(Transform anchor, Transform target) {
 			// Looks from the camera toward the anchor, so the anchor's forward axis points away
 			// from the camera and text reads the right way round.
-			anchor.LookAt(anchor.position - target.position, Vector3.up);
+			anchor.LookAt(anchor.position + (anchor.position - target.position), Vector3.up);
 		} 
 
 		private void CreateWorldAnchor() { 
@@ -178,6 +178,8 @@ namespace jalvabex.prirovex.monocle.popcorn {
 			string text, 
 			PopcornDisplay ptcs = PopcornDisplay.None
 		) {
+			CreateWorldAnchor();
+			CreateLocalAnchor();
 			PrimeTransforms();
 			if(popcornReferences == null) {
 				CreatePool();
