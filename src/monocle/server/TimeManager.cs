@@ -120,6 +120,7 @@ namespace jalvabex.prirovex.monocle.server {
 				// Receiving an application resume signal means that the network may have gone down/up since our last 
 				// sample. To avoid partial samples getting us in a weird state, dump all current samples.
 				samples.Clear();
+				currentSyncID = null;
 
 				StartCoroutine( SyncTime( 0f, true ) );
 			}
@@ -176,6 +177,9 @@ namespace jalvabex.prirovex.monocle.server {
         /// DELAY_BETWEEN_SAMPLES_SEC.
         /// </summary>
         private void OnGetTimeSuccess( string syncID, long offset) {
+            if( syncID != currentSyncID ) {
+                return;
+            }
             samples.Add( offset );
 
             if( samples.Count >= targetSampleCount ) {
@@ -203,6 +207,9 @@ namespace jalvabex.prirovex.monocle.server {
         /// On failure all samples are dropped and a single-sample sync is retried after 5 seconds.
         /// </summary>
         private void OnGetTimeError( string syncID, string httpError, jalvabex.prirovex.monocle.server.Requests.ErrorResponse errorResponse ) {
+            if( syncID != currentSyncID ) {
+                return;
+            }
             // Ditch all samples
             samples.Clear();
 
