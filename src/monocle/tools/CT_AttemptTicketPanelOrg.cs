@@ -84,6 +84,10 @@ namespace jalvabex.prirovex.monocle.tools
                 {
                     resetCostInputField.text = currentCampaignDefinitionInfo.attemptTicket.resetCost[0].quantity.ToString();
                 }
+                else
+                {
+                    resetCostInputField.text = "0";
+                }
             }
             else
             {
