@@ -57,16 +57,16 @@ namespace jalvabex.prirovex.monocle.tools
             Debug.Log("CT_ExportCampaignJsonCommand:Execute");
 			Stopwatch sw = new Stopwatch();
 			sw.Start();
-            // The old file is deleted before writing so no stale content is left if serialization
-            // fails before the write.
-            if(File.Exists(campaignDefinitionsFile))
-            {
-                File.Delete(campaignDefinitionsFile);
-            }
             StringBuilder builder = new StringBuilder();
             JsonWriter writer = new JsonWriter(builder);
             writer.PrettyPrint = true;
             JsonMapper.ToJson(campaignService.campaignsModel, writer);
+            // The old file is deleted only after serialization succeeds, so it is kept if
+            // serialization fails.
+            if(File.Exists(campaignDefinitionsFile))
+            {
+                File.Delete(campaignDefinitionsFile);
+            }
             File.WriteAllText(campaignDefinitionsFile, builder.ToString());
 			if(parameters.exportLootTables)
 			{
