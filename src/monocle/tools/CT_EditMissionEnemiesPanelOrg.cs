@@ -66,6 +66,11 @@ namespace jalvabex.prirovex.monocle.tools
                 CT_GroupedListOrg newGroup = Instantiate(groupedListOrgPrefab, contentParent);
                 newGroup.transform.localScale = Vector3.one;
 
+                // A wave without a list gets an empty one, so the enemies added to it are kept.
+                if (currentMissionDefinitionInfo.enemiesPerWave[i] == null)
+                {
+                    currentMissionDefinitionInfo.enemiesPerWave[i] = new List<MissionEnemyInfo>();
+                }
                 List<MissionEnemyInfo> waveEnemies = currentMissionDefinitionInfo.enemiesPerWave[i];
 
                 // Each group edits the same list object stored in enemiesPerWave, so changes land
