@@ -48,9 +48,9 @@ namespace jalvabex.prirovex.monocle.tools
 				if (!missionsList[i].id.Equals(mdi.id))
 				{
 					prereqList.Add(missionsList[i].id + " (" + jalvabex.prirovex.sharedcomponents.core.LocalizationManager.GetInstance().GetString(CampaignsService.GetLocKeyForMission(missionsList[i])) + ")");
-					// Options are "id (name)", matched by prefix; an ID that prefixes another ID
-					// can select the wrong mission, and the last match wins.
-					if (firstPrereq.StartsWith(missionsList[i].id))
+					// Options are "id (name)"; the stored prerequisite is matched against the ID
+					// exactly.
+					if (firstPrereq.Equals(missionsList[i].id))
 					{
 						startingValue = prereqList.Count - 1;
 					}
@@ -93,6 +93,10 @@ namespace jalvabex.prirovex.monocle.tools
 			currentMission.missionSetPiece = setNameDropdown.options[setNameDropdown.value].text;
 			// Only one prerequisite is edited; any others stored on the mission are dropped on
 			// every change.
+			if (currentMission.prerequisites == null)
+			{
+				currentMission.prerequisites = new List<string>();
+			}
 			currentMission.prerequisites.Clear();
 			if (prereqDropdown.value > 0)
 			{
@@ -109,7 +113,7 @@ namespace jalvabex.prirovex.monocle.tools
 				for (int i = 0 ; i < allMissions.Count ; i ++)
 				{
 					MissionDefinitionInfo itr = allMissions[i];
-					if (itr.prerequisites.Contains(prevID))
+					if (itr.prerequisites != null && itr.prerequisites.Contains(prevID))
 					{
 						itr.prerequisites.Remove(prevID);
 						itr.prerequisites.Add(currentMission.id);
