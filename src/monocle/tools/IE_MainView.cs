@@ -313,7 +313,7 @@ namespace jalvabex.prirovex.monocle.tools
 
             selectTierDifficultyDropdown.ClearOptions();
             List<string> difficultyList = new List<string>();
-            for (int i = 0; i < referenceTopologyDef.territoryDifficulties.Count; i++)
+            for (int i = 0; referenceTopologyDef != null && i < referenceTopologyDef.territoryDifficulties.Count; i++)
             {
                 // Labels are 1-based and the dropdown value is label - 1. A topology with 3
                 // difficulties gives "1", "2", "3".
