@@ -206,6 +206,18 @@ namespace jalvabex.prirovex.monocle.tools
 					selectedEventDefinitionInfo.eventID = eventIdInput.text;
 					parentMainView.PopulateEventIdsDropdown();
 				}
+
+				// Copy campaign, type and image fields into the event
+				if (campaignDropdown.value >= 0 && campaignDropdown.value < campaignsInDropdown.Count)
+				{
+					selectedEventDefinitionInfo.campaignID = campaignsInDropdown[campaignDropdown.value].id;
+				}
+				if (typeDropdown.value >= 0 && typeDropdown.value < typeDropdown.options.Count)
+				{
+					selectedEventDefinitionInfo.eventType = typeDropdown.options[typeDropdown.value].text;
+				}
+				selectedEventDefinitionInfo.eventImageBundle = imageBundleInput.text;
+				selectedEventDefinitionInfo.eventImage = imageNameInput.text;
 			}
 		}
 
