@@ -92,8 +92,12 @@ namespace jalvabex.prirovex.monocle.tools
 
 		private void PopulateforEvent()
 		{
-			// This indexes options by the dropdown value, so if no events are defined the list is
-			// empty and this throws.
+			// This indexes options by the dropdown value, so if no events are defined there is
+			// nothing to show.
+			if (eventIdsDropdown.options.Count == 0)
+			{
+				return;
+			}
 			string text = eventIdsDropdown.options[eventIdsDropdown.value].text;
 			EventDefinitionInfo eventDefinition = eventDefinitionsService.GetEventDefinition(text);
 			if (eventDefinition != null)

@@ -53,6 +53,10 @@ namespace jalvabex.prirovex.monocle.tools
                 string jsonString = File.ReadAllText(eventDefinitionsFile);
                 eventDefinitionsService.Read(jsonString, "scheduleTool");
             }
+            else if (eventDefinitionsService.eventDefintionModel == null)
+            {
+                eventDefinitionsService.eventDefintionModel = new EventDefinitionModel();
+            }
             // Dispatched after loading so listeners, such as the main view, see populated
             // services.
             startSignal.Dispatch();
