@@ -129,6 +129,9 @@ namespace Monocle.Tests
                 TestEnvironment.Server.State.Guilds[guild.guild.id].motto = guild.guild.motto;
                 Captain.name = name;
             }
+            AT_GuildDetailsOrg guildDetails = Field<AT_GuildDetailsOrg>(view, "guildDetails");
+            guildDetails.OnClose();
+            Assert.False(Field<AT_Screen>(guildDetails, "screen").gameObject.activeSelf);   // shown again by the reset, closed at once
             Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
         }
 

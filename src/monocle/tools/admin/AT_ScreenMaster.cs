@@ -17,6 +17,7 @@ namespace jalvabex.prirovex.monocle.tools.admin{
 		 * 3. activate the new one
 		 */
 		public void AddScreen(AT_Screen screen){
+			stack.Remove (screen);
 			if (stack.Count > 0) {
 				stack.Last.Value.gameObject.SetActive (false); //1
 			}
