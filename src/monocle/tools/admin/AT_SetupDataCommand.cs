@@ -103,8 +103,8 @@ namespace jalvabex.prirovex.monocle.tools.admin {
 
 		public void MilestoneProgressHasBeenMade () {
 			notifyWaitLog.Clear();
-			// This can be reached more than once with an empty list. Each such call dispatches
-			// completion and calls Release again.
+			// The localization callback reports progress only while milestones remain, so
+			// completion is dispatched and Release called once.
 			if (milestones.Count <= 0) {
 				notifyWaitLog.Append("Milestones Complete");
 				Debug.Log(notifyWaitLog.ToString());
@@ -211,14 +211,17 @@ namespace jalvabex.prirovex.monocle.tools.admin {
 		protected void LoadGameConfigurationsComplete() {
 			AssetBundleManagerInitializer initializer = AssetBundleManagerInitializer.CreateInstance(this.contextView.transform);
 			assetBundleRules = assetBundleRulesService.GetAssetBundleRules();
-			// With null rules the callback is a no-op. Otherwise it only reports progress.
+			// With null rules the callback is a no-op. Otherwise it only reports progress, while
+			// milestones remain.
 			var locBundleLoadedAction = (Action)( () => {});;
 			if (assetBundleRules != null) {
 				locBundleLoadedAction = (Action)(() => {
 					Debug.Log("ABMI starting");
 
 					Debug.Log("ABMI loaded localization text");
-					UpdateProgressBar();
+					if (milestones.Count > 0) {
+						UpdateProgressBar();
+					}
 				});
 			}
 			initializer.Initialize (
