@@ -29,9 +29,7 @@ namespace jalvabex.prirovex.monoclesandbox
 		private bool isInputHappening;
 
 		private float horizontalRotation;
-		private float oldHorizontalRotation;
 		private float verticalPitch;
-		private float oldVerticalPitch;
 		private bool rotationHasChanged = true;
 
 		private float oldZoomPositionLerp;
@@ -94,9 +92,13 @@ namespace jalvabex.prirovex.monoclesandbox
                 else
                     StopUpdateCameraZoom();
             }
+            else
+            {
+                StopUpdateCameraRotation();
+            }
 
-			// The flags are cleared only by the Stop methods, so with input disabled the initial
-			// true values keep re-applying the last rotation and zoom every frame.
+			// The flags are cleared only by the Stop methods. The rotation flag is also cleared while
+			// input is disabled, but the zoom flag keeps re-applying the last zoom every frame.
 			if(rotationHasChanged)
 			{
 				RotateCamera();
@@ -177,7 +179,7 @@ namespace jalvabex.prirovex.monoclesandbox
 			horizontalRotation = touchDelta.normalized.x * -turnXSpeed;
 			verticalPitch = touchDelta.normalized.y * turnYSpeed;
 
-			rotationHasChanged = horizontalRotation != oldHorizontalRotation || verticalPitch != oldVerticalPitch;
+			rotationHasChanged = horizontalRotation != 0.0f || verticalPitch != 0.0f;
 		}
 
 		void StopUpdateCameraRotation()
@@ -226,9 +228,6 @@ namespace jalvabex.prirovex.monoclesandbox
 			// Yaw is about world up and pitch about world right, not the pivot's local axes.
 			transform.Rotate(Vector3.up, horizontalRotation);
 			transform.Rotate(Vector3.right, verticalPitch);
-
-			oldHorizontalRotation 	= horizontalRotation;
-			oldVerticalPitch 		= verticalPitch;
 		}
 
 		void ZoomCamera()
