@@ -117,20 +117,11 @@ namespace jalvabex.prirovex.monoclesandbox
         [ContextMenu("Add in Mesh Root Anchor")]
         public void AddBarycentricAnchor()
         {
-            // Performs the same rebuild as AutofillAnchorList and has no validator, so it also
-            // runs when children already exist.
-            anchorList.Clear();
-
+            // Adds one anchor that follows the mesh root and keeps the existing anchors, so it
+            // also runs when children already exist.
             List<Transform> locatorTransforms = new List<Transform>();
-            Transform[] allTransforms = transform.parent.GetComponentsInChildren<Transform>();
-
-            foreach (var item in allTransforms)
-            {
-                if (item.name.Contains("_loc"))
-                {
-                    locatorTransforms.Add(item);
-                }
-            }
+            // The mesh root is the parent whose hierarchy AutofillAnchorList searches.
+            locatorTransforms.Add(transform.parent);
 
             foreach (var location in locatorTransforms)
             {
