@@ -126,9 +126,9 @@ namespace jalvabex.prirovex.monoclesandbox
             directionalLightPitchLimit = Quaternion.Euler(Vector3.right * 90f);
 
             rotationHalfOne = Quaternion.Euler(Vector3.up * 180f);
-            // Slightly short of 180 degrees so the second half slerps back the other way round,
+            // Slightly past 180 degrees so the second half slerps on the other way round,
             // giving a full 0..360 sweep instead of retracing the first half.
-            rotationHalfTwo = Quaternion.Euler(Vector3.up * 179.9f);
+            rotationHalfTwo = Quaternion.Euler(Vector3.up * 180.1f);
         }
 
         private void Update()
