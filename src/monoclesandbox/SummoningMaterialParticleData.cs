@@ -16,8 +16,8 @@ namespace jalvabex.prirovex.monoclesandbox
 		private Vector3 m_cachedCenter;
 
 		/// <summary>
-		/// Unlike the mesh variant, this does not check that the renderer has a mesh, yet
-		/// needsUpdate and Update read mesh.bounds.
+		/// Unlike the mesh variant, this does not check that the renderer has a mesh; Update
+		/// checks it before reading mesh.bounds.
 		/// </summary>
 		private bool hasValidMaterial
 		{
@@ -73,7 +73,7 @@ namespace jalvabex.prirovex.monoclesandbox
 		void Update() 
 		{
 			// Don't update the parameters if we don't need to
-			if(!hasValidMaterial || !needsUpdate) return;
+			if(!hasValidMaterial || m_renderer.mesh == null || !needsUpdate) return;
 			
 			if(m_mpb == null)
 			{
