@@ -96,8 +96,8 @@ namespace jalvabex.prirovex.sharedcomponents
 
         protected IEnumerator GetBatchFromQueueRoutine()
         {
-            // The map is never cleared between batches, so a later parallel batch rechecks earlier
-            // entries, and adding a repeated item instance throws.
+            // The map is cleared at the start of each batch, so a parallel batch only checks its
+            // own entries.
             Dictionary<AsyncBundlesQueueItem, ManagedAssetHandlerData> batchProcessingMap = new Dictionary<AsyncBundlesQueueItem, ManagedAssetHandlerData>();
             isProcessing = true;
 
@@ -105,6 +105,7 @@ namespace jalvabex.prirovex.sharedcomponents
             while (batchCount > 0)
             {
                 AsyncBundlesQueueItem[] batch = GetBatchFromQueue();
+                batchProcessingMap.Clear();
                 foreach (var item in batch)
                 {
                     var data = requestCallback(item.assetBundleID, item.completeCallback, item.progressCallback, item.errorCallback);
