@@ -106,7 +106,8 @@ namespace jalvabex.prirovex.sharedcomponents
 
 			if (isLoading)
             {
-                while ((loadedAssetBundle = AssetBundleManager.GetLoadedAssetBundle(data.assetBundleName, out loadingError)) == null)
+                while ((loadedAssetBundle = AssetBundleManager.GetLoadedAssetBundle(data.assetBundleName, out loadingError)) == null
+                       && string.IsNullOrEmpty(loadingError))
                 {
                     yield return null;
                 }
@@ -114,8 +115,8 @@ namespace jalvabex.prirovex.sharedcomponents
                 loadedAssetBundle = AssetBundleManager.GetLoadedAssetBundle(data.assetBundleName, out loadingError);
 				UnityEngine.Profiling.Profiler.BeginSample (
 					"$$$$$ LoadedAssetBundle LoadAllAssetsAsync >> " + data.assetBundleName);
-				AssetBundleRequest request = loadedAssetBundle.m_AssetBundle.LoadAllAssetsAsync();
-                while (!request.isDone)
+				AssetBundleRequest request = loadedAssetBundle != null ? loadedAssetBundle.m_AssetBundle.LoadAllAssetsAsync() : null;
+                while (request != null && !request.isDone)
                 {
                     data.OnProgress(request.progress);
                     yield return null;
