@@ -25,6 +25,14 @@ namespace jalvabex.prirovex.sharedcomponents {
 
         private Queue<Vector3[]> recentPositions = new Queue<Vector3[]> ();
 
+        private Mesh streamMesh;
+
+        void OnDestroy () {
+            if (streamMesh == null) return;
+            if (meshRenderer != null) meshRenderer.additionalVertexStreams = null;
+            if (Application.isPlaying) Destroy (streamMesh); else DestroyImmediate (streamMesh);
+        }
+
         void Awake () {
             Initialize ();
         }
@@ -78,11 +86,16 @@ namespace jalvabex.prirovex.sharedcomponents {
         }
 
         void ApplyVertexPositionToBuffer (Vector3[] verticies) {
-            // This writes into the shared mesh, so every renderer using it sees the same tangents.
-            var buffer = meshFilter.sharedMesh;
+            // This writes into a mesh owned by this component, so the shared mesh stays untouched.
+            if (streamMesh == null) {
+                streamMesh = new Mesh ();
+                streamMesh.hideFlags = HideFlags.HideAndDontSave;
+            }
+            var buffer = streamMesh;
+            buffer.vertices = meshFilter.sharedMesh.vertices;
             // Past world positions travel in the tangent channel for the shader to read.
             buffer.tangents = ToVector4 (verticies);
-            // false keeps the CPU copy readable, which GetVertexPositions needs on the next frame.
+            // false keeps the CPU copy readable so it can be rewritten on the next frame.
             buffer.UploadMeshData (false);
 
             meshRenderer.additionalVertexStreams = buffer;

@@ -6,5 +6,6 @@ namespace UnityEngine
     {
         None = 0,
         DontSave = 52,
+        HideAndDontSave = 61,
     }
 }
