@@ -22,7 +22,9 @@ namespace jalvabex.prirovex.sharedcomponents.core {
 
         public override void Stop() {
             base.Stop();
-            delta.StopSDK();
+            if (delta != null) {
+                delta.StopSDK();
+            }
         }
 
         public override void Init(string userID, DeltaDNAInfo info) {
