@@ -1,59 +1,64 @@
-namespace jalvabex.prirovex.monocle
-{
-	using UnityEngine;
-	using UnityEngine.UI;
-	using strange.extensions.command.api;
-	using strange.extensions.command.impl;
-	using strange.extensions.context.impl;
-	using strange.extensions.context.api;
-	using strange.extensions.injector.api;
-	using strange.extensions.injector.impl;
-	using strange.extensions.mediation.api;
-	using strange.extensions.mediation.impl;
-	using strange.extensions.signal.impl;
-	using strange.framework.api;
-	using jalvabex.prirovex.sharedcomponents.core;
-	using TMPro;
-	using jalvabex.prirovex.sharedcomponents.audiomanager;
+using strange.extensions.mediation.impl;
 
+using jalvabex.prirovex.sharedcomponents.core;
+using UnityEngine;
+
+namespace jalvabex.prirovex.monocle {
 	/// <summary>
-	/// Sets up the context for the equipment level-up popup.
+	/// Mediator for the equipment level-up popup: hides it on setup, initialises it on start, and
+	/// routes the show signal straight to the view.
 	/// </summary>
-	public class CardEquipmentLevelUpPopupViewContextInitializer : IContextInitializer
+	public class CardEquipmentLevelUpPopupViewMediator : EventMediator
 	{
-		/**
-		 *  Add core components to the context that are then injected.
-		 */
-		public void addCoreComponents(IInjectionBinder injectionBinder, IMediationBinder mediationBinder, ICommandBinder commandBinder)
+		[Inject]
+		public CardEquipmentLevelUpPopupView view{get;set;}
+
+		[Inject]
+		public jalvabex.prirovex.sharedcomponents.core.SetupSignal setupSignal { get; set; }
+
+		[Inject]
+		public jalvabex.prirovex.sharedcomponents.core.StartSignal readySignal { get; set; }
+
+		[Inject]
+		public ShowCardEquipmentLevelUpPopupViewSignal<CardInfo> showViewSignal { get; set; }
+
+
+		/// <summary>
+		/// The show signal is bound to view.Show directly, so the signal's argument type must match
+		/// the view method's signature.
+		/// </summary>
+		public override void OnRegister ()
 		{
+			setupSignal.AddListener(OnSetupDetected);
+			readySignal.AddListener(OnStartDetected);
+			showViewSignal.AddListener (view.Show);
 		}
 
-		/**
-		 *  Map bindings to the injector, mediator, and command bindings
-		 */
-		public void mapBindings(IInjectionBinder injectionBinder, IMediationBinder mediationBinder, ICommandBinder commandBinder)
+		/// <summary>
+		/// Every listener added in OnRegister is removed here so a destroyed view is not called by
+		/// the shared signals.
+		/// </summary>
+		public override void OnRemove ()
 		{
-			//Mediators
-			mediationBinder.Bind<CardEquipmentLevelUpPopupView>().To<CardEquipmentLevelUpPopupViewMediator>();
-
-			//Signals
-			injectionBinder.Bind<ShowCardEquipmentLevelUpPopupViewSignal<CardInfo>>().ToSingleton().CrossContext();
+			setupSignal.RemoveListener(OnSetupDetected);
+			readySignal.RemoveListener(OnStartDetected);
+			showViewSignal.RemoveListener (view.Show);
 		}
 
-		/**
-         *  Kick off any launch actions after the context is set up
-         */
-		public void Launch(IInjectionBinder injectionBinder, IMediationBinder mediationBinder, ICommandBinder commandBinder)
+		protected void OnSetupDetected ()
 		{
+			if (view != null)
+			{
+				view.Hide ();
+			}
 		}
-	}
 
-	/// <summary>
-	/// Carries the card to show; bound below as a cross-context singleton, so any context
-	/// dispatching it reaches the same popup instance.
-	/// </summary>
-	public class ShowCardEquipmentLevelUpPopupViewSignal<T> : Signal<T>
-	{
-
+		protected void OnStartDetected()
+		{
+			if (view != null)
+			{
+				view.Init ();
+			}
+		}
 	}
 }

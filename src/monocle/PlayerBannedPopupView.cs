@@ -1,45 +1,55 @@
-using jalvabex.prirovex.sharedcomponents.core;
-using strange.extensions.command.api;
-using strange.extensions.command.impl;
-using strange.extensions.injector.api;
-using strange.extensions.mediation.api;
-using strange.extensions.mediation.impl;
-using strange.extensions.signal.impl;
-using TMPro;
+using System;
 using UnityEngine;
-using UnityEngine.UI;
+using strange.extensions.mediation.impl;
+using jalvabex.prirovex.sharedcomponents.audiomanager;
 
 namespace jalvabex.prirovex.monocle
 {
     /// <summary>
-    /// Dispatched with a PlayerBannedPopupViewParams; only that closed generic form is bound, so
-    /// dispatching another type argument reaches no listener.
+    /// Popup telling a blocked player their account is banned, with a link to customer support.
     /// </summary>
-    public class ShowPlayerBannedPopupViewSignal<T> : Signal<T> { }
-
-    public class PlayerBannedPopupViewContextInitializer : IContextInitializer
+    public class PlayerBannedPopupView : View
     {
-        #region context initializer
-        public void addCoreComponents(IInjectionBinder injectionBinder, IMediationBinder mediationBinder, ICommandBinder commandBinder)
+        public Action closedCallback;
+
+        public PlayerBannedPopupView()
         {
-            //Nothing to do here really.
         }
 
-        public void mapBindings(IInjectionBinder injectionBinder, IMediationBinder mediationBinder, ICommandBinder commandBinder)
+        /// <summary>
+        /// Replaces any callback stored by an earlier Show.
+        /// </summary>
+        public void Show(PlayerBannedPopupViewParams viewParams)
         {
-            // Each PlayerBannedPopupView gets its own mediator, which wires the show signal to
-            // that view.
-            mediationBinder.Bind<PlayerBannedPopupView>().To<PlayerBannedPopupViewMediator>();
+            this.closedCallback = viewParams.closedCallback;
 
-            // Bound as one cross-context singleton so dispatches from any context reach the same
-            // listeners.
-            injectionBinder.Bind<ShowPlayerBannedPopupViewSignal<PlayerBannedPopupViewParams>>().ToSingleton().CrossContext();
+            gameObject.SetActive(true);
         }
 
-        public void Launch(IInjectionBinder injectionBinder, IMediationBinder mediationBinder, ICommandBinder commandBinder)
+        public void Hide()
         {
-            //Nothing to do here really.
+            gameObject.SetActive(false);
         }
-        #endregion
+
+        /// <summary>
+        /// Hides before invoking the callback, so a popup the callback opens is not hidden
+        /// afterwards.
+        /// </summary>
+        public void OnOkButton()
+        {
+            Hide();
+
+            if (closedCallback != null)
+            {
+                closedCallback();
+            }
+        }
+
+        public void OnContactCustomerSupport()
+        {
+            AudioManager.GetInstance().PlaySoundForUI(AudioManager.UISoundTypes.Nav_Click);
+
+            Application.OpenURL("https://www.publisher.example/support");
+        }
     }
 }
