@@ -96,20 +96,20 @@ namespace UnityEngine
                     map[st] = ct;
                     continue;
                 }
-                Component cc = (Component)c.ShallowClone();
-                cc.go = copy;
-                cc.destroyPending = false;
-                if (cc is MonoBehaviour mb) { mb.awoken = false; mb.started = false; mb.liveEnabled = false; }
-                cc.OnCloned();
-                copy.components.Add(cc);
-                map[c] = cc;
+                Component componentCopy = (Component)c.ShallowClone();
+                componentCopy.go = copy;
+                componentCopy.destroyPending = false;
+                if (componentCopy is MonoBehaviour mb) { mb.awoken = false; mb.started = false; mb.liveEnabled = false; }
+                componentCopy.OnCloned();
+                copy.components.Add(componentCopy);
+                map[c] = componentCopy;
             }
             foreach (Transform child in src.transform.children)
             {
                 if (child.go.destroyed) continue;
-                GameObject cc = CopyTree(child.go, map);
-                cc.transform.parentT = copy.transform;
-                copy.transform.children.Add(cc.transform);
+                GameObject childCopy = CopyTree(child.go, map);
+                childCopy.transform.parentT = copy.transform;
+                copy.transform.children.Add(childCopy.transform);
             }
             return copy;
         }
