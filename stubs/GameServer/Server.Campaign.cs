@@ -216,10 +216,10 @@ namespace GameServer
                     string key = name == "Gold" ? "gold" : name == "XP" ? "xp" : null;
                     if (scale != null && key != null && scale.Keys.Contains(key)) quantity = (int)(quantity * Num(scale[key]));
                     if (name == "None" || quantity <= 0) continue;
-                    if (name.StartsWith("CARD:") && p.cards.Any(c => c.cardID == name.Substring(5))) continue;
+                    if (name.StartsWith("CARD:") && p.cards.Any(c => c.cardID == name.Substring(CardPrefix.Length))) continue;
                     if (name.StartsWith("CARD:"))
                     {
-                        Card card = NewCard(name.Substring(5));
+                        Card card = NewCard(name.Substring(CardPrefix.Length));
                         if (card == null) continue;
                         p.cards.Add(card);
                         unlocked.Add(card);
