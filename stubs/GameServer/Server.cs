@@ -297,8 +297,7 @@ namespace GameServer
         // Short content hash: a file's version changes when its text does.
         static string Hash(string text)
         {
-            byte[] h = SHA1.HashData(Encoding.UTF8.GetBytes(text));
-            return Convert.ToHexString(h).Substring(0, 12).ToLowerInvariant();
+            return Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(text))).Substring(0, 12).ToLowerInvariant();
         }
 
         // The versions of the game definition files present and of the whole configuration (those and the

@@ -44,8 +44,7 @@ namespace UnityEngine
             string dir = Path.GetDirectoryName(full);
             if (!Directory.Exists(dir)) return null;
             if (File.Exists(full)) return full;
-            string[] matches = Directory.GetFiles(dir, Path.GetFileName(full) + ".*");
-            foreach (string m in matches)
+            foreach (string m in Directory.GetFiles(dir, Path.GetFileName(full) + ".*"))
                 if (!m.EndsWith(".meta", StringComparison.Ordinal)) return m;
             return null;
         }
