@@ -159,14 +159,14 @@ namespace jalvabex.prirovex.monocle
         public bool IsMissionUsedByDefaultCampaigns(string missionID)
         {
             // Only campaigns "c1" and "c2" are checked. Missions in any other campaign give false.
-            foreach (MissionDefinitionInfo cI in GetAllMissions("c1"))
+            foreach (MissionDefinitionInfo mission in GetAllMissions("c1"))
             {
-                if (cI.id.Equals(missionID))
+                if (mission.id.Equals(missionID))
                     return true;
             }
-            foreach (MissionDefinitionInfo cI in GetAllMissions("c2"))
+            foreach (MissionDefinitionInfo mission in GetAllMissions("c2"))
             {
-                if (cI.id.Equals(missionID))
+                if (mission.id.Equals(missionID))
                     return true;
             }
             return false;

@@ -51,18 +51,18 @@ namespace jalvabex.prirovex.monocle
                 Button currentButton = item.GetComponent<Button>();
                 currentButton.onClick.AddListener(() =>
                 {
-                    StoreItemDetailsOrgParams sipsp = new StoreItemDetailsOrgParams();
-                    sipsp.assetsMgtService = parameters.assetsMgtService;
-                    sipsp.cardRulesService = parameters.cardRulesService;
-                    sipsp.equipmentRulesService = parameters.equipmentRulesService;
+                    StoreItemDetailsOrgParams detailsParams = new StoreItemDetailsOrgParams();
+                    detailsParams.assetsMgtService = parameters.assetsMgtService;
+                    detailsParams.cardRulesService = parameters.cardRulesService;
+                    detailsParams.equipmentRulesService = parameters.equipmentRulesService;
 
-                    sipsp.playerService = parameters.playerService;
-                    sipsp.storePurchasingService = parameters.storePurchasingService;
-                    sipsp.storeInfo = thisSDI;
+                    detailsParams.playerService = parameters.playerService;
+                    detailsParams.storePurchasingService = parameters.storePurchasingService;
+                    detailsParams.storeInfo = thisSDI;
 
                     // The details view gets no price or currency here; it receives only the
                     // services and the definition.
-                    parameters.OnPurchaseItem(sipsp);
+                    parameters.OnPurchaseItem(detailsParams);
                     AudioManager.GetInstance().PlaySoundForUI(AudioManager.UISoundTypes.Nav_Click);
                 });
 

@@ -135,9 +135,9 @@ namespace jalvabex.prirovex.monocle
         {
             for(int i = 0; i < islandPvpRulesModel.topologies.Count; i++)
             {
-                IslandTopologyDefinition ell = islandPvpRulesModel.topologies[i];
-                if(ell.topologyID.Equals (topologyID))
-                    return ell;
+                IslandTopologyDefinition topology = islandPvpRulesModel.topologies[i];
+                if(topology.topologyID.Equals (topologyID))
+                    return topology;
             }
 
             Debug.LogError("GetIslandTopologyDefinition Failed! topologyID:" + topologyID);

@@ -1776,8 +1776,8 @@ namespace jalvabex.prirovex.monocle
             // counts as not met.
             foreach (var missionPrerequisitesId in def.prerequisites)
             {
-                var prereqList = GetMission(missionPrerequisitesId);
-                if (prereqList == null || prereqList.stars <= 0)
+                var prereqMission = GetMission(missionPrerequisitesId);
+                if (prereqMission == null || prereqMission.stars <= 0)
                 {
                     met = false;
                 }
