@@ -223,8 +223,7 @@ namespace jalvabex.prirovex.monocle.tools.admin
 			{
 				AT_PlayerOrg row = Instantiate(playerProto, resultsParent);
 				row.player = player;
-				AdminPlayerInfo shown = player;
-				row.SetOnRightClick(() => ShowPlayerDetails(shown, true));
+				row.SetOnRightClick(() => ShowPlayerDetails(player, true));
 				row.Populate();
 				playerRows.Add(row);
 			}
@@ -333,8 +332,7 @@ namespace jalvabex.prirovex.monocle.tools.admin
 			{
 				AT_GuildOrg row = Instantiate(guildProto, resultsParent);
 				row.guild = guild;
-				GuildInfo shown = guild;
-				row.SetOnRightClick(() => guildDetails.Populate(shown));
+				row.SetOnRightClick(() => guildDetails.Populate(guild));
 				row.Populate();
 				guildRows.Add(row);
 			}
