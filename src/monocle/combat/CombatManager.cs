@@ -964,7 +964,7 @@ namespace jalvabex.prirovex.monocle.combat
                     fallen++;
                 }
             }
-            return Mathf.Max(1, 3 - fallen);
+            return Mathf.Max(1, MonocleGameConstants.MAX_MISSION_STARS - fallen);
         }
 
         public void DebugWinBattle()
