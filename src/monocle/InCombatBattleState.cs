@@ -214,8 +214,8 @@ namespace jalvabex.prirovex.monocle
                     battleStateData.deadEnemies = battleStateData.deadEnemies + 1;
                     if (view.ftueManagerService.IsInMandatoryFlowPhase())
                     {
-                        ServerManager serverService = view.serverService.GetServerManager();
-                        serverService.RecordAnalytics("tutorialProgress", view.timeService.s.time,
+                        ServerManager serverManager = view.serverService.GetServerManager();
+                        serverManager.RecordAnalytics("tutorialProgress", view.timeService.s.time,
                             new List<object>()
                             {
                                 "tutorialPhase", view.ftueManagerService.GetCurrentFtuePhase().id, "tutorialVariant",
