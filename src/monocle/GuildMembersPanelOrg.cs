@@ -315,8 +315,8 @@ namespace jalvabex.prirovex.monocle
             guildMemberItem.transform.localScale = Vector3.one;
             
             bool showOptions = false;
-            bool promoteButton = false;
-            bool demoteButton = false;
+            bool canPromote = false;
+            bool canDemote = false;
 
             bool isOwner = parentGuildView.IsPlayerGuildOwner(guildMember.playerInfo.id);
             bool isAdmin = parentGuildView.IsPlayerAnAdmin(guildMember.playerInfo.id);
@@ -329,17 +329,17 @@ namespace jalvabex.prirovex.monocle
                 
                 if(isAdmin)
                 {
-                    demoteButton = true;
+                    canDemote = true;
                 }
                 else
                 {
-                    promoteButton = true;
+                    canPromote = true;
                 }
             }
             else if(parentGuildView.playerService.IsPlayerGuildAdmin() && !isAdmin && !isOwner)
             {
                 showOptions = true;
-                promoteButton = true;
+                canPromote = true;
             }
             
             // Applied last so the player's own row never shows actions, whatever the role checks
@@ -347,8 +347,8 @@ namespace jalvabex.prirovex.monocle
             if(parentGuildView.playerService.GetPlayerID().Equals(guildMember.playerInfo.id))
             {
                 showOptions = false;
-                promoteButton = false;
-                demoteButton = false;
+                canPromote = false;
+                canDemote = false;
             }
 
             string roleKey = "kLang_Guild.Member";
@@ -362,7 +362,7 @@ namespace jalvabex.prirovex.monocle
                 roleKey = "kLang_Guild.Admin";
             }
             
-            guildMemberItem.Populate(parentGuildView, guildMember.playerInfo, guildMember.leaderboardEntry, roleKey, showOptions, promoteButton, demoteButton);
+            guildMemberItem.Populate(parentGuildView, guildMember.playerInfo, guildMember.leaderboardEntry, roleKey, showOptions, canPromote, canDemote);
 
             guildMemberItem.onInfoButtonPressed = OnMemberInfoSelected;
             guildMemberItem.onPromoteButtonPressed = OnMemberPromoteSelected;
