@@ -42,7 +42,6 @@ namespace jalvabex.prirovex.monocle
 
 			string iconName;
 			string bundleName;
-			IslandTerritoryDefinition itd1 = itd;
 			ElementItemOrgParams p = new ElementItemOrgParams ();
 			p.assetsMgtService = parentPvPViewPopups.assetsMgtService;
 			p.setDefinitionId = parentPvPViewPopups.setRulesService.GetPvPSetName (itd.territoryName);
@@ -56,12 +55,12 @@ namespace jalvabex.prirovex.monocle
 			string topologyName = parentPvPViewPopups.islandPvpRulesService.GetActiveIslandTopologyID (
 				parent.playerService.GetPlayerIslandPvPTierVersion (), tierLvl);
 			int rewardAmount = parent.islandPvpRulesService.GetDurationRewardForDifficulty (tierLvl,
-				parent.playerService.GetPlayerIslandPvPTierVersion (), topologyName, itd1.difficulty);
-			IslandTerritoryDefinition cUD = parent.islandPvpRulesService.GetTerritory (topologyName,
+				parent.playerService.GetPlayerIslandPvPTierVersion (), topologyName, itd.difficulty);
+			IslandTerritoryDefinition currentTerritory = parent.islandPvpRulesService.GetTerritory (topologyName,
 				parent.playerService.GetPlayerIslandPvPTerritoryName());
 			// A current territory missing from the topology counts as no reward.
-			int currentReward = cUD != null ? parent.islandPvpRulesService.GetDurationRewardForDifficulty (tierLvl,
-				parent.playerService.GetPlayerIslandPvPTierVersion (), topologyName, cUD.difficulty) : 0;
+			int currentReward = currentTerritory != null ? parent.islandPvpRulesService.GetDurationRewardForDifficulty (tierLvl,
+				parent.playerService.GetPlayerIslandPvPTierVersion (), topologyName, currentTerritory.difficulty) : 0;
 			// Compares the chosen territory's hourly reward with that of the player's current
 			// territory. For example, 120 against 100 shows "120 (+20)" and 80 against 100 shows
 			// "80 (-20)". An equal reward shows "(+0)".
@@ -94,10 +93,10 @@ namespace jalvabex.prirovex.monocle
 				dailyRewardAmountIcons [i].enabled = false;
 				dailyRewardAmountTexts [i].enabled = false;
 			}
-			LootTableInfo currentDaily = cUD != null ? parent.islandPvpRulesService.GetDailyRewardForDifficulty (tierLvl, parentPvPViewPopups.playerService.GetPlayerIslandPvPTierVersion (),
-				topologyName, cUD.difficulty) : null;
+			LootTableInfo currentDaily = currentTerritory != null ? parent.islandPvpRulesService.GetDailyRewardForDifficulty (tierLvl, parentPvPViewPopups.playerService.GetPlayerIslandPvPTierVersion (),
+				topologyName, currentTerritory.difficulty) : null;
 			LootTableInfo daily = parent.islandPvpRulesService.GetDailyRewardForDifficulty (tierLvl, parent.playerService.GetPlayerIslandPvPTierVersion (),
-				topologyName, itd1.difficulty);
+				topologyName, itd.difficulty);
 			// This text stays in place unless at least one entry lands in a slot.
 			dailyRewardsTimerText.text = LocalizationManager.GetInstance().GetString("kLang_PvP.NoDailyReward");
 			if (daily != null && daily.entries.Count > 0) {
