@@ -283,7 +283,7 @@ namespace jalvabex.prirovex.monocle
                 {
                     Vector3 ogPoint = Vector3.zero;
                     Vector3 deltaPoint = Vector3.zero;
-                    bool shouldDoIt = true;
+                    bool bothRaysHit = true;
                     // casting out from screen point into there 
                     RaycastHit hit;
 
@@ -296,7 +296,7 @@ namespace jalvabex.prirovex.monocle
                     {
                         // Both rays must hit the scroll layer, or this frame's drag is dropped.
                         // lastTouchPosition still updates below.
-                        shouldDoIt = false;
+                        bothRaysHit = false;
                     }
 
                     ray = campaign3DViewCamera.ScreenPointToRay(touchPosition + deltaTouchPos);
@@ -306,10 +306,10 @@ namespace jalvabex.prirovex.monocle
                     }
                     else
                     {
-                        shouldDoIt = false;
+                        bothRaysHit = false;
                     }
                         
-                    if (shouldDoIt)
+                    if (bothRaysHit)
                     {
                         // translate along WORLD WORLD WORLD
                             

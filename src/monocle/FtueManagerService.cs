@@ -220,11 +220,11 @@ namespace jalvabex.prirovex.monocle
 			FtueProgressInfo toRemove = null;
 			// Throws if progress was never set. If no entry matches, Remove(null) changes nothing
 			// and the new entry is simply appended, so each phase keeps one entry.
-			foreach(FtueProgressInfo test in playerFtueProgress)
+			foreach(FtueProgressInfo progress in playerFtueProgress)
 			{
-				if(test.phaseID.Equals(resp.updatedProgress.phaseID))
+				if(progress.phaseID.Equals(resp.updatedProgress.phaseID))
 				{
-					toRemove = test;
+					toRemove = progress;
 				}
 			}
 

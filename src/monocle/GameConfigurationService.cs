@@ -187,10 +187,10 @@ public class GameConfigurationService
             bool needToDownload = true;
 
             //Check for the file on the local drive
-            string[] tmp = gameDef.Value.url.Split('/');
+            string[] urlSegments = gameDef.Value.url.Split('/');
             // The local file is named after the last URL segment only, so two definitions whose
             // URLs end in the same file name share one cache file.
-            string FileName = tmp[tmp.Length - 1];
+            string FileName = urlSegments[urlSegments.Length - 1];
             string fileNameWithPath = Path.Combine(Application.persistentDataPath, FileName);
             Debug.Log("File name with load path: " + fileNameWithPath);
 

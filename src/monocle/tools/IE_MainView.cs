@@ -667,9 +667,9 @@ namespace jalvabex.prirovex.monocle.tools
 
         public void OnExportButton()
         {
-            IE_ExportIslandJsonParams paramss = new IE_ExportIslandJsonParams();
-            paramss.callback = OnExportSuccess;
-            exportIslandJsonSignal.Dispatch(paramss);
+            IE_ExportIslandJsonParams exportParams = new IE_ExportIslandJsonParams();
+            exportParams.callback = OnExportSuccess;
+            exportIslandJsonSignal.Dispatch(exportParams);
             // Cleared right after dispatch, not in OnExportSuccess. Edit rights from these lists
             // are lost even if the callback never runs.
             changeableTierDefinitions.Clear();
