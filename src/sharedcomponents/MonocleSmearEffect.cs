@@ -90,9 +90,9 @@ namespace jalvabex.prirovex.sharedcomponents {
             if (streamMesh == null) {
                 streamMesh = new Mesh ();
                 streamMesh.hideFlags = HideFlags.HideAndDontSave;
+                streamMesh.vertices = meshFilter.sharedMesh.vertices;
             }
             var buffer = streamMesh;
-            buffer.vertices = meshFilter.sharedMesh.vertices;
             // Past world positions travel in the tangent channel for the shader to read.
             buffer.tangents = ToVector4 (verticies);
             // false keeps the CPU copy readable so it can be rewritten on the next frame.
