@@ -256,7 +256,7 @@ namespace Monocle.Tests
             Assert.Null(players.GetInventoryStateInfo("Gem"));
             Assert.DoesNotContain(errors, e => e.Contains("localChangesList"));
             InGuildPanelOrg guild = Field<InGuildPanelOrg>(GuildTests.OpenGuild(game), "inGuildPanel");
-            Assert.True(game.RunUntil(() => Field<GuildTasksPanelOrg>(guild, "guildTasksPanelOrg").gameObject.activeSelf), "no tasks tab");
+            Assert.True(game.RunUntil(() => Field<GuildTasksPanelOrg>(guild, "guildTasksPanelOrg").gameObject.activeInHierarchy), "no tasks tab");
             Assert.Equal(200, game.Press(guild.OnTaskClaimButton, "POST", "quests/guild_task_reward/claim").Status);
             Assert.True(game.RunUntil(() => players.HasClaimedQuest("guild_task_reward") && players.GetAmount("GuildCurrency") == 50), "guild task reward not claimed");
             game.ServerPlayer(p => { Assert.Equal(gems + 20, Amount(p, "GemEarned") + Amount(p, "GemPaid")); Assert.Equal(50, Amount(p, "GuildCurrency")); return 0; });

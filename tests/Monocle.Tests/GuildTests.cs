@@ -353,7 +353,7 @@ namespace Monocle.Tests
             });
             GuildView view = OpenGuild(game);
             GuildTasksPanelOrg tasks = Field<GuildTasksPanelOrg>(Field<InGuildPanelOrg>(view, "inGuildPanel"), "guildTasksPanelOrg");
-            Sees(game, () => tasks.gameObject.activeSelf, "tasks tab");
+            Sees(game, () => tasks.gameObject.activeInHierarchy, "tasks tab");
             QuestDefinitionService quests = game.Get<QuestDefinitionService>();
             string description = quests.GetLocalizedDescription(quests.GetQuestDefinition("quest_win_first_mission"));
             Assert.Contains(Field<List<GuildTaskItemOrg>>(tasks, "tasks"), t => Field<TMPro.TMP_Text>(t, "descriptionLabel").text == description
