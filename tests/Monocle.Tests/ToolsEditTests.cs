@@ -62,9 +62,17 @@ namespace Monocle.Tests
             Assert.Equal("None", mission.firstTimeRewardsLootTable.entries.Single().Single().itemName);
 
             // Renaming the campaign moves its sectors; editing a sector then keeps the new id.
+            // Ids typed on the way, an empty one and one that another campaign holds, take nothing from it.
             CT_CampaignDetailsPanelOrg campaignPanel = Field<CT_CampaignDetailsPanelOrg>(edit, "campaignDetailsPanelOrg");
-            Field<TMPro.TMP_InputField>(campaignPanel, "idInputField").text = "renamed";
-            campaignPanel.OnAnyValueChanged();
+            CampaignDefinitionInfo other = campaigns.GetCampaigns().Single(c => c.id == campaigns.GetCampaign(campaign).nextDifficulty);
+            int otherSectors = campaigns.GetSectors(other.id).Count();
+            foreach (string id in new[] { "", other.id, "renamed" })
+            {
+                Field<TMPro.TMP_InputField>(campaignPanel, "idInputField").text = id;
+                campaignPanel.OnAnyValueChanged();
+            }
+            Assert.Equal(otherSectors, campaigns.GetSectors(other.id).Count());
+            Assert.Equal(other.id, campaigns.GetCampaign("renamed").nextDifficulty);
             Field<CT_SectorDetailsPanelOrg>(edit, "sectorDetailsPanelOrg").OnAnyValueChanged();
             Assert.Equal(sectors + 1, campaigns.GetSectors("renamed").Count());
             Assert.Empty(exceptions);

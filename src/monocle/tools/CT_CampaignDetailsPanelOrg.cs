@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.Linq;
 using jalvabex.prirovex.sharedcomponents.core;
 using TMPro;
 
@@ -35,8 +36,8 @@ namespace jalvabex.prirovex.monocle.tools
 
         private bool initialized = false;
         /// <summary>
-        /// Last identifier written to the model, used to find sectors and campaigns still pointing
-        /// at the old value.
+        /// Last identifier the sectors and next-difficulty links were moved to, used to find them
+        /// again at the next rename.
         /// </summary>
         private string prevID = string.Empty;
 
@@ -97,8 +98,10 @@ namespace jalvabex.prirovex.monocle.tools
             }
 
             // Runs on every keystroke in the id field, so references follow each intermediate id,
-            // e.g. "camp" to "campa" to "campai".
-            if (!this.prevID.Equals(currentCampaign.id))
+            // e.g. "camp" to "campa" to "campai". An empty id, or one that another campaign holds,
+            // is passed over, so the references wait on the last free id and none are taken over.
+            if (!this.prevID.Equals(currentCampaign.id) && !string.IsNullOrEmpty(currentCampaign.id)
+                && !parentCampaignToolMainView.campaignsService.GetCampaigns().Any(cdi => cdi != currentCampaign && cdi.id.Equals(currentCampaign.id)))
             {
                 //update all sector that had the old id to the new id
                 IEnumerable<SectorDefinitionInfo> sectorsToUpdate = parentCampaignToolMainView.campaignsService.GetSectors(this.prevID);
@@ -118,9 +121,8 @@ namespace jalvabex.prirovex.monocle.tools
                         cdi.nextDifficulty = this.currentCampaign.id;
                     }
                 }
+                this.prevID = this.currentCampaign.id;
             }
-            // Updated even when unchanged so the next edit compares against the id just written.
-            this.prevID = this.currentCampaign.id;
             // Rebuilt so the dropdown shows the new id.
             this.parentCampaignToolMainView.PopulateCampaignDropdown();
         }
