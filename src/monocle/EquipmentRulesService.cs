@@ -272,9 +272,8 @@ namespace jalvabex.prirovex.monocle
         }
 
         /// <summary>
-        /// Adds up, for each level 1..equipmentLevel-1, all upgrade boosts at indices up to that
-        /// level, plus every item in that level's set. Upgrade boosts therefore accumulate again at
-        /// each level: with equipmentLevel 3, entry 0 is added twice and entry 1 once.
+        /// Adds up, for each level 1..equipmentLevel-1, that level's upgrade boosts plus every item
+        /// in that level's set: with equipmentLevel 3, entries 0 and 1 are each added once.
         /// </summary>
         public Dictionary<SkillAction.Stats, float> GetAllBoostsFromPreviousEquipmentLevels(string progressionId, int equipmentLevel)
         {
@@ -296,7 +295,7 @@ namespace jalvabex.prirovex.monocle
                 // The null check above only logs, so a missing list still throws here.
                 for(int i=0; i < epd.equipmentLevelUpgradeBoosts.Count; i++)
                 {
-                    if(i <= boostLevel)
+                    if(i == boostLevel)
                     {
                         // Loop over all upgrade boosts for this level and
                         // add to the final result
