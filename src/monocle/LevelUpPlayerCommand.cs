@@ -61,8 +61,7 @@ namespace jalvabex.prirovex.monocle
                     },
                     (httpError, errResp) =>
                     {
-                        // The error branch does not dispatch false, so the sync popup shown above
-                        // stays up.
+                        showServerSyncPopupSignal.Dispatch(false);
                         Debug.LogError(string.Format("Http Error: {0}, ErrResp: {1}", httpError, errResp == null ? "<none>" : errResp.err));
                     }
                 );

@@ -99,6 +99,13 @@ namespace Monocle.Tests
             Assert.Equal(60, game.ServerPlayer(p => p.inventory.Single(i => i.itemName == "Energy").itemQuantity));
             Assert.Equal(2, players.GetQuestProgressInfo("quest_reach_level_3").progress);
             game.View<PlayerLevelUpPopupView>().OnOkButton();
+
+            // A level-up the server refuses (XP that only the client holds) takes the sync popup down again.
+            var waits = new List<bool>();
+            game.Get<ShowServerSyncPopupSignal<bool>>().AddListener(waits.Add);
+            players.AddInventoryItemsToPlayerInventory(new List<jalvabex.prirovex.monocle.server.Requests.InventoryInfo> { new jalvabex.prirovex.monocle.server.Requests.InventoryInfo { itemName = "XP", itemQuantity = 1000 } });
+            Assert.Equal(400, Press(game, game.Get<PlayerModelUpdatedSignal>().Dispatch, "POST", "players/levels").Status);
+            Assert.Equal(new[] { true, false }, waits);
             Assert.Empty(game.Exceptions);
         }
 
