@@ -124,10 +124,11 @@ public class GameConfigurationService
     /// Get current config and start downloading all configs from the server (s3 buckets)
     /// </summary>
     /// <param name="callback">Callback.</param>
-    public void GetConfigFromServer(Action callback = null)
+    /// <param name="failureCallbackIn">Runs instead of the callback when the server answers an error.</param>
+    public void GetConfigFromServer(Action callback = null, Action failureCallbackIn = null)
     {
         // Overwrites the paths and definition list on every success; on failure nothing is changed
-        // and the callback never runs.
+        // and only the failure callback runs.
         serverService.GetServerManager().GetCurrentConfiguration((GetConfigurationResponse response) =>
             {
                 lastVersionFromServer = response.version;
@@ -148,6 +149,7 @@ public class GameConfigurationService
             }, (string httpError, ErrorResponse errResp) => 
             {
                 Debug.LogErrorFormat("Http Error: {0}, ErrResp: {1}", httpError, (errResp == null ? "<none>" : errResp.err));
+                if (failureCallbackIn != null) failureCallbackIn();
             });  
     }
 

@@ -437,12 +437,12 @@ namespace jalvabex.prirovex.monocle
 									serverService.GetServerManager().RegisterConfigVariant(configVariant == null ? string.Empty : configVariant.ToString(),
 										() =>
 									{
-										gameConfigurationService.GetConfigFromServer(LoadRemoteConfigs);
+										gameConfigurationService.GetConfigFromServer(LoadRemoteConfigs, FailedToDownloadAnItem);
 									}, 
 									(string err, ErrorResponse errResponse) =>
 									{
 										Debug.LogErrorFormat("Error registering config variant: {0} {1} {2} {3}", err, errResponse.err, errResponse.code, errResponse.message);
-										gameConfigurationService.GetConfigFromServer(LoadRemoteConfigs);
+										gameConfigurationService.GetConfigFromServer(LoadRemoteConfigs, FailedToDownloadAnItem);
 									});
 								});
 						});
