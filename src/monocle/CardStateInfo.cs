@@ -494,11 +494,10 @@ namespace jalvabex.prirovex.monocle
 			newCardInfo.cardID = cardDefinitionID;
 			newCardInfo.xp = xp;
 			newCardInfo.evoLevel = evoLevel;
-			// This throws if skillLevels or equipmentAtSlots is null, which can happen right after
-			// Populate.
-			newCardInfo.skillLevels = new Dictionary<string, int>(skillLevels);
+			// As in Clone, a null collection (right after Populate) stays null in the copy.
+			newCardInfo.skillLevels = skillLevels != null ? new Dictionary<string, int>(skillLevels) : null;
 			newCardInfo.equipmentLevel = equipmentLevel;
-			newCardInfo.equipmentAtSlots = new List<bool>(equipmentAtSlots);
+			newCardInfo.equipmentAtSlots = equipmentAtSlots != null ? new List<bool>(equipmentAtSlots) : null;
 			
 			return newCardInfo;
 		}			
