@@ -64,7 +64,7 @@ namespace Monocle.Tests
             // Renaming the campaign moves its sectors; editing a sector then keeps the new id.
             // Ids typed on the way, an empty one and one that another campaign holds, take nothing from it.
             CT_CampaignDetailsPanelOrg campaignPanel = Field<CT_CampaignDetailsPanelOrg>(edit, "campaignDetailsPanelOrg");
-            CampaignDefinitionInfo other = campaigns.GetCampaigns().Single(c => c.id == campaigns.GetCampaign(campaign).nextDifficulty);
+            CampaignDefinitionInfo other = campaigns.GetCampaign(campaigns.GetCampaign(campaign).nextDifficulty);
             int otherSectors = campaigns.GetSectors(other.id).Count();
             foreach (string id in new[] { "", other.id, "renamed" })
             {
